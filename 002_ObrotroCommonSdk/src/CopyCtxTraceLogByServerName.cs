@@ -1,0 +1,114 @@
+namespace Obrotro.Common.Sdk
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Management.Automation;
+    using System.Management.Automation.Runspaces;
+    using Obrotro.Management.Automation;
+    using Obrotro.Common.Commands.Data;
+    
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("CommandGeneratorGenerator.tt", "1.0.0.0")]
+    public class CopyCtxTraceLogByServerName : Obrotro.Management.Automation.ShouldProcessCommandGeneratorBase, Obrotro.Management.Automation.ICommandGenerator<Obrotro.Common.Commands.Data.CtxTraceSession>
+    {
+        
+        private string[] _ServerName;
+        
+        private bool _ServerName_set;
+        
+        private string _LogFileFolderPath;
+        
+        private bool _LogFileFolderPath_set;
+        
+        private Nullable<bool> _PassThru;
+        
+        private bool _PassThru_set;
+        
+        public string[] ServerName
+        {
+            get
+            {
+                return this._ServerName;
+            }
+            set
+            {
+                this._ServerName_set = true;
+                this._ServerName = value;
+            }
+        }
+        
+        public string LogFileFolderPath
+        {
+            get
+            {
+                return this._LogFileFolderPath;
+            }
+            set
+            {
+                this._LogFileFolderPath_set = true;
+                this._LogFileFolderPath = value;
+            }
+        }
+        
+        public Nullable<bool> PassThru
+        {
+            get
+            {
+                return this._PassThru;
+            }
+            set
+            {
+                this._PassThru_set = true;
+                this._PassThru = value;
+            }
+        }
+        
+        public override Command Command
+        {
+            get
+            {
+                Command command = new Command("Copy-CtxTraceLog");
+                if (this._ServerName_set)
+                {
+                    command.Parameters.Add("ServerName", this.ServerName);
+                }
+                if (this._LogFileFolderPath_set)
+                {
+                    command.Parameters.Add("LogFileFolderPath", this.LogFileFolderPath);
+                }
+                if (this._PassThru_set)
+                {
+                    command.Parameters.Add("PassThru", this.PassThru);
+                }
+                this.AddCommonParameters(command);
+                return command;
+            }
+        }
+        
+        public IEnumerable<CtxTraceSession> ParseResult(IEnumerable<PSObject> results)
+        {
+            if ((results != null))
+            {
+                IEnumerator<PSObject> enumerator = results.GetEnumerator();
+                try
+                {
+                    for (
+                    ; enumerator.MoveNext(); 
+                    )
+                    {
+                        PSObject result = enumerator.Current;
+                        CtxTraceSession typedResult = Obrotro.Management.Automation.PSObjectHelper.ConvertTo<CtxTraceSession>(result);
+                        if ((null != typedResult))
+                        {
+                            yield return typedResult;
+                        }
+                    }
+                }
+                finally
+                {
+                    enumerator.Dispose();
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,81 @@
+namespace Obrotro.Common.Sdk
+{
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("CommandGeneratorGenerator.tt", "1.0.0.0")]
+    public class GetCtxIconByObrotroProvided : Obrotro.Management.Automation.CommandGeneratorBase, Obrotro.Management.Automation.ICommandGenerator<Obrotro.Common.Commands.Data.CtxIcon>
+    {
+        
+        private System.Nullable<bool> _ObrotroProvided;
+        
+        private bool _ObrotroProvided_set;
+        
+        private System.Nullable<int> _Index;
+        
+        private bool _Index_set;
+        
+        public GetCtxIconByObrotroProvided(System.Nullable<bool> ObrotroProvided)
+        {
+            this.ObrotroProvided = ObrotroProvided;
+        }
+
+        public System.Nullable<bool> ObrotroProvided
+        {
+            get
+            {
+                return _ObrotroProvided;
+            }
+            set
+            {
+                _ObrotroProvided_set = true;
+                _ObrotroProvided = value;
+            }
+        }
+        
+        public System.Nullable<int> Index
+        {
+            get
+            {
+                return _Index;
+            }
+            set
+            {
+                _Index_set = true;
+                _Index = value;
+            }
+        }
+        
+        public override System.Management.Automation.Runspaces.Command Command
+        {
+            get
+            {
+                System.Management.Automation.Runspaces.Command command1 = new System.Management.Automation.Runspaces.Command("Get-CtxIcon");
+                if (_ObrotroProvided_set) {
+                    command1.Parameters.Add("ObrotroProvided", ObrotroProvided);
+                }
+                if (_Index_set) {
+                    command1.Parameters.Add("Index", Index);
+                }
+                this.AddCommonParameters(command1);
+                return command1;
+            }
+        }
+        public System.Collections.Generic.IEnumerable<Obrotro.Common.Commands.Data.CtxIcon> ParseResult(System.Collections.Generic.IEnumerable<System.Management.Automation.PSObject> results)
+        {
+            if ((results != null)) {
+                System.Collections.Generic.IEnumerator<System.Management.Automation.PSObject> enumerator1 = results.GetEnumerator();
+                try {
+                    while (enumerator1.MoveNext()) {
+                        System.Management.Automation.PSObject result1 = enumerator1.Current;
+                        Obrotro.Common.Commands.Data.CtxIcon temp1 = Obrotro.Management.Automation.PSObjectHelper.ConvertTo<Obrotro.Common.Commands.Data.CtxIcon>(result1);
+                        if ((temp1 == null)) {
+                            continue;
+                        }
+                        yield return temp1;
+                    }
+                }
+                finally {
+                    enumerator1.Dispose();
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,5 @@
+using System;
+using System.Reflection;
+
+[assembly: AssemblyVersion(VersionConstants.Version)]
+[assembly: AssemblyFileVersion(VersionConstants.Version)]

@@ -1,0 +1,17 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+namespace Obrotro.Console.CommonControls.Spacers
+{
+    /// <summary>
+    /// Row sized only by the theme style keyed to this type.
+    /// </summary>
+    public class TextFieldRowSpacer : RowDefinition
+    {
+        static TextFieldRowSpacer()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(TextFieldRowSpacer), new FrameworkPropertyMetadata(typeof(TextFieldRowSpacer)));
+        }
+
+    }
+}

@@ -1,0 +1,17 @@
+using Obrotro.DeliveryServices.Admin.Presentation.Dialogs;
+using Obrotro.DeliveryServices.Admin.Presentation.TextAndLinkControl;
+
+
+namespace Obrotro.DeliveryServices.Admin.Authentication.Dialogs.UpdateProtocols
+{
+    public partial class UpdateProtocolsFormControl : MMCOkCancelDialog<UpdateProtocolsFormViewModel>
+    {
+        public UpdateProtocolsFormControl()
+        {
+            this.InitializeComponent();
+            // The view model is set up after InitializeComponent so the loaded controls exist
+            // first.
+            this.InitializeViewModel();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace Obrotro.DeliveryServices.Admin.Cluster.ScopeNode.Controls
+{
+    public partial class ClusterMemberListControl : UserControl
+    {
+        public ClusterMemberListControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System.Windows.Controls;
+
+namespace Obrotro.DeliveryServices.Admin.Presentation.Controls
+{
+
+    /// <summary>
+    /// Interaction logic for ProgressSpinnerWithText.xaml
+    /// </summary>
+    public partial class ProgressSpinnerWithText : UserControl
+    {
+
+        /// <summary>
+        /// Builds the elements declared in the XAML. It must run before any named element is used.
+        /// </summary>
+        public ProgressSpinnerWithText()
+        {
+            InitializeComponent();
+        }
+
+    }
+
+}

@@ -1,0 +1,60 @@
+namespace Obrotro.DeliveryServices.Admin.Roaming.Gateways.Commands.SilentAuthentication
+{
+    using ViewModels;
+
+    /// <summary>
+    /// This class implements the move Silent Authentication url up command.
+    /// </summary>
+    public class MoveSilentAuthenticationUrlUpCommand : SilentAuthenticationCommandBase
+    {
+
+        /// <summary>
+        /// Initializes a new instance of the MoveSilentAuthenticationUrlUpCommand class.
+        /// </summary>
+        /// <param name="viewModel">The view model that is being modified by this command</param>
+        public MoveSilentAuthenticationUrlUpCommand(SilentAuthenticationViewModel viewModel) : base(viewModel) { }
+
+        /// <summary>
+        /// Defines the method that determines whether the command can execute in its current state.
+        /// </summary>
+        /// <param name="parameter">
+        /// Data used by the command.  If the command does not require data to be passed,
+        /// this object can be set to null.
+        /// </param>
+        /// <returns>
+        /// true if this command can be executed; otherwise, false.
+        /// </returns>
+        public override bool CanExecute(object parameter)
+        {
+            // With no selection there is nothing to move up.
+            if (string.IsNullOrEmpty(ViewModel.SelectedSilentAuthenticationUrl)) { return false; }
+
+            var index = SelectedSilentAuthenticationUrlIndex();
+            // The first entry cannot move up, and -1 for an unmatched selection also fails this
+            // check.
+            return index > 0;
+        }
+
+
+        /// <summary>
+        /// Defines the method to be called when the command is invoked.
+        /// </summary>
+        /// <param name="parameter">
+        /// Data used by the command.  If the command does not require data to be passed,
+        /// this object can be set to null.
+        /// </param>
+        public override void Execute(object parameter)
+        {
+            var selectedAdapter = ViewModel.SelectedSilentAuthenticationUrl;
+            var selectedSilentAuthSvrIndex = SelectedSilentAuthenticationUrlIndex();
+            // Example: in [x,y,z], moving y removes it to give [x,z], then inserting at 0 gives
+            // [y,x,z].
+            var moveDestinationIndex = selectedSilentAuthSvrIndex - 1;
+
+            ViewModel.SilentAuthenticationUrls.RemoveAt(selectedSilentAuthSvrIndex);
+            ViewModel.SilentAuthenticationUrls.Insert(moveDestinationIndex, selectedAdapter);
+            // The moved entry is reselected so repeated clicks keep moving the same item.
+            ViewModel.SelectedSilentAuthenticationUrl = selectedAdapter;
+        }
+    }
+}

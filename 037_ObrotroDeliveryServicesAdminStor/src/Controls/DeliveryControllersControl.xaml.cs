@@ -1,0 +1,19 @@
+using System.Windows;
+using System.Windows.Controls;
+using Obrotro.DeliveryServices.Admin.Presentation.Controls;
+using Obrotro.DeliveryServices.Admin.Stores.ViewModel;
+
+namespace Obrotro.DeliveryServices.Admin.Stores.Controls
+{
+	public partial class DeliveryControllersControl : UserControl
+	{
+		/// <summary>
+		/// Code-behind only loads the XAML; the add, edit and remove list is declared there and
+		/// named deliveryControllersList.
+		/// </summary>
+		public DeliveryControllersControl()
+		{
+			this.InitializeComponent();
+		}
+	}
+}

@@ -1,0 +1,18 @@
+using System;
+using Obrotro.DeliveryServices.Authentication.FormsProtocol.Views.Base;
+using Obrotro.DeliveryServices.Authentication.FormsProtocol.Views.Controls;
+
+namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Views
+{
+    public class FailureMessage : FormsViewBase
+    {
+        public String FailureText
+        {
+            get
+            {
+                // This is a resource key such as bundle plus status name, not display text.
+                return (String)this.ViewData[ExplicitFormsViewConstants.FailureErrorTextKey];
+            }
+        }
+    }
+}

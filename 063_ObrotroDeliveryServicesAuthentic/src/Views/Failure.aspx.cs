@@ -1,0 +1,11 @@
+using Obrotro.DeliveryServices.Authentication.FormsProtocol.Views.Base;
+
+namespace Obrotro.DeliveryServices.Authentication.FormsProtocol.Views
+{
+    /// <summary>
+    /// The view named by FormsViewConstants.FailureViewName; it has no code of its own.
+    /// </summary>
+    public class Failure : FormsViewBase
+    {
+    }
+}

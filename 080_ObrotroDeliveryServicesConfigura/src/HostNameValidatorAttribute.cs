@@ -1,0 +1,17 @@
+using System;
+using System.Configuration;
+using System.Diagnostics.CodeAnalysis;
+
+namespace Obrotro.DeliveryServices.Configuration.Helpers
+{
+    /// <summary>
+    /// Adding this to a string property makes it take a valid host name.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property, AllowMultiple = false)]
+    public class HostNameValidatorAttribute : ConfigurationValidatorAttribute
+    {
+        public HostNameValidatorAttribute() : base(typeof(HostNameValidator))
+        {}
+
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+
+namespace Obrotro.DeliveryServices.DazzleResources.Workflow
+{
+    ///<summary>
+    /// Exceptions associated with workflow execution, provides strongly-typed exceptions used to determine success/failure. 
+    ///</summary>
+    [Serializable]
+    public class WorkflowUnavailableException : Exception
+    {
+        #region Constructors
+        /// <summary>
+        /// Workflow Execution exception basic constructor
+        /// </summary>
+        /// <param name="message">a user message for the exception</param>
+        public WorkflowUnavailableException(string message)
+            :base(message)
+        {
+        }
+
+        /// <summary>
+        /// Workflow Execution exception constructor with inner exception 
+        /// </summary>
+        /// <param name="message">a user message for the exception</param>
+        /// <param name="innerException">the inner exception that caused this exception to occur</param>
+        public WorkflowUnavailableException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
+
+        /// <summary>
+        /// Workflow Execution exception constructor with inner exception 
+        /// </summary>
+        /// <param name="innerException">the inner exception that caused this exception to occur</param>
+        public WorkflowUnavailableException(Exception innerException)
+            : base(String.Empty, innerException)
+        {
+        }
+
+        /// <summary>
+        /// Workflow Execution exception default constructor
+        /// </summary>
+        public WorkflowUnavailableException()
+        {
+        }
+
+        /// <summary>
+        /// Workflow Execution exception constructor
+        /// </summary>
+        /// <param name="info">serialization info used to create the object</param>
+        /// <param name="context">serialization context used to create the object</param>
+        protected WorkflowUnavailableException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+           :base(info, context)
+        {
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,46 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Obrotro.DeliveryServices.Framework.Tenant.Exceptions
+{
+    /// <summary>
+    /// An exception that signifies that a Tenant is already bound to a particular certificate
+    /// </summary>
+    [Serializable]
+    public class CertificateOwnershipException : Exception
+    {
+        
+        ///<summary>
+        /// Initializes a new instance of the <see cref="CertificateOwnershipException"/> class with serialized data.
+        ///</summary>
+        ///<param name="info">The <see langword="SerializationInfo"/> that holds the serialized object data about the exception being thrown. </param>
+        ///<param name="context">The <see langword="StreamingContext"/> that contains contextual information about the source or destination.</param>
+        protected CertificateOwnershipException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="CertificateOwnershipException"/> class with a default message
+        /// </summary>
+        public CertificateOwnershipException()
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="CertificateOwnershipException"/> class with a default message
+        /// </summary>
+        /// <param name="message">The exception message that this instance holds</param>
+        public CertificateOwnershipException(string message) : base(message)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="CertificateOwnershipException"/> class with a default message
+        /// </summary>
+        /// <param name="message">The exception message that this instance holds</param>
+        /// <param name="innerException">If this exception wraps another exception provide it here</param>
+        public CertificateOwnershipException(string message, Exception innerException) : base(message, innerException)
+        {
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace Obrotro.DeliveryServices.Install.ServerSetup.Core
+{
+    /// <summary>
+    /// Values are explicit, and zero is the default for an unset field.
+    /// </summary>
+    public enum InstallMode
+    {
+        NotSpecified = 0,
+        Express = 1,
+        RoleBased = 2,
+        Resumed = 3,
+        SingleUpgrade = 4,
+        Uninstall = 5
+    }
+}

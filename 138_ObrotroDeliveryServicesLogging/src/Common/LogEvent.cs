@@ -1,0 +1,35 @@
+using System;
+
+namespace Obrotro.DeliveryServices.Logging.Common
+{
+	/// <summary>
+	/// Carries one message with its ids for ILogConsumer handlers; all values are fixed once
+	/// constructed.
+	/// </summary>
+	public class LogEvent : EventArgs
+	{
+		public LogEvent(string message, MessageType type, ushort categoryId, ushort eventId)
+		{
+			Message = message;
+			Type = type;
+			Id = eventId;
+			Category = categoryId;
+		}
+
+		public MessageType Type { get; private set; }
+		public string Message { get; private set; }
+		public ushort Id { get; private set; }
+		public ushort Category { get; private set; }
+	}
+
+	/// <summary>
+	/// Message type.
+	/// </summary>
+	public enum MessageType
+	{
+		SUCCESS,
+		INFORMATION,
+		WARNING,
+		ERROR
+	}
+}

@@ -1,0 +1,16 @@
+using System;
+
+using com.obrotro.wing.apps;
+using com.obrotro.wing.control;
+
+namespace Obrotro.DeliveryServices.PnaProtocol.Resources
+{
+    /// <summary>
+    /// Launch payload paired with the content type it is sent under.
+    /// </summary>
+    public struct PnaLaunchDirectives
+    {
+        public String Directives;
+        public String ContentType;
+    }
+}

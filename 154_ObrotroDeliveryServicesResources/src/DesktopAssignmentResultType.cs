@@ -1,0 +1,12 @@
+namespace Obrotro.DeliveryServices.ResourcesCommon.Models
+{
+    /// <summary>
+    /// Success is 0, so an unassigned value of this type reads as Success.
+    /// </summary>
+    public enum DesktopAssignmentResultType
+    {
+        Success,
+        Unavailable,
+        Failed,
+    }
+}

@@ -1,0 +1,24 @@
+using System.Collections.ObjectModel;
+
+namespace Obrotro.DeliveryServices.ResourcesCommon.Models.Images
+{
+    public interface IImageCollection
+    {
+        int Count { get; }
+        ReadOnlyCollection<ImageMetaData> MetaData { get; }
+        IImageContent GetIco(OperatingSystemIconFormat targetIconFormat);
+        /// <summary>
+        /// desiredDepth is nullable so that a request can leave the colour depth unspecified.
+        /// </summary>
+        IImageContent GetImage(ImageFormat desiredFormat, int desiredSize, int? desiredDepth);
+    }
+
+    /// <summary>
+    /// XP is 0 and so the default format.
+    /// </summary>
+    public enum OperatingSystemIconFormat
+    {
+        XP,
+        Vista,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Obrotro.DeliveryServices.ResourcesCommon.Models.Images
+{
+    public interface IImageContent
+    {
+        /// <summary>
+        /// Raw image bytes, encoded as Format describes.
+        /// </summary>
+        byte[] Content { get; }
+        ImageFormat Format { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Obrotro.DeliveryServices.Web.IconCache
+{
+    public interface IIconCacheConsumer
+    {
+        IIconCache IconCache { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Obrotro.Web.DeliveryServicesProxy.Config.Server
+{
+    /// <summary>
+    /// Authentication modes; Auto is the first member and so the enum's default value.
+    /// </summary>
+    public enum AuthenticationMode
+    {
+        Auto,
+        Explicit,
+        AGSSO
+    }
+}

@@ -1,0 +1,59 @@
+namespace Obrotro.ICA.MultimediaPolicies {
+    using System.ComponentModel;
+    using Obrotro.GroupPolicy.Utilities.Transactions;
+
+    /// <summary>
+    /// The Policy definition for Multimedia/HDX MediaStream for Flash Player/Intelligent fallback
+    /// </summary>
+    public sealed class FlashIntelligentFallback : INotifyPropertyChanged {
+
+        /// <summary>
+        /// Stores the single State value in the transactional bag, so it commits or rolls back with
+        /// other edits.
+        /// </summary>
+        private TransactionalPropertyBag _properties;
+
+        /// <summary>
+        /// Create the policy and initialize it to it's default values.
+        /// </summary>
+        public FlashIntelligentFallback() {
+            // The bag needs this instance as owner to raise PropertyChanged for it.
+            _properties = new TransactionalPropertyBag(this);
+
+            // Hooks validation into the commit's prepare step; an exception there blocks the save.
+            _properties.Preparing += (s, e) => this.Validate();
+        }
+
+        
+        /// <summary>
+        /// State for Multimedia/HDX MediaStream for Flash Player/Intelligent fallback
+        /// </summary>
+        public State State {
+            get {
+                return _properties.Get<State>("State");
+            }
+            set {
+                _properties.Set("State", value);
+            }
+        }
+        
+
+        /// <summary>
+        /// Must be Implemented for transactional behaviors
+        /// </summary>
+        public event PropertyChangedEventHandler PropertyChanged {
+            add {
+                _properties.AddPropertyChangedHandler(this, value);
+            }
+            remove {
+                _properties.RemovePropertyChangedHandler(this, value);
+            }
+        }
+
+        /// <summary>
+        /// Holds no rules, so nothing is rejected at prepare time.
+        /// </summary>
+        public void Validate() {
+        }
+    }
+}

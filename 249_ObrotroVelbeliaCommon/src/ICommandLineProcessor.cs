@@ -1,0 +1,10 @@
+namespace Obrotro.Velbelia.Common
+{
+    /// <summary>
+    /// Contract for handling the command line.
+    /// </summary>
+    public interface ICommandLineProcessor
+    {
+        void ProcessCommandLine();
+    };
+}

@@ -1,0 +1,10 @@
+namespace Obrotro.Velbelia.Common
+{
+    /// <summary>
+    /// Supplies the group of dialogs to show.
+    /// </summary>
+    public interface IDialogInfoProvider
+    {
+        DialogGroup Dialogs { get; }
+    }
+}

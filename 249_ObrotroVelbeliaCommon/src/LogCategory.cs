@@ -1,0 +1,13 @@
+namespace Obrotro.Velbelia.Common
+{
+    /// <summary>
+    /// Severity given with each log entry.
+    /// </summary>
+    public enum LogCategory
+    {
+        Debug,
+        Error,
+        Warning,
+        Information
+    }
+}

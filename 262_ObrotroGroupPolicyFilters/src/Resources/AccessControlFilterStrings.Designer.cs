@@ -1,0 +1,57 @@
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+
+namespace Obrotro.GroupPolicy.Filters.Resources
+{
+    [GeneratedCode("Obrotro.DevTools.ResXFileCodeGenerator.ResXFileCodeGeneratorEx", "1.0.3532.31437")]
+    [DebuggerNonUserCode]
+    internal class AccessControlFilterStrings
+    {
+        private static global::System.Resources.ResourceManager _resourceManager;
+        private static global::System.Globalization.CultureInfo _culture;
+
+        private AccessControlFilterStrings()
+        {
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Advanced)]
+        public static global::System.Resources.ResourceManager ResourceManager
+        {
+            get
+            {
+                if (object.ReferenceEquals(_resourceManager, null)) _resourceManager = new global::System.Resources.ResourceManager("Obrotro.GroupPolicy.Filters.Resources.AccessControlFilterStrings", typeof(AccessControlFilterStrings).Assembly);
+                return _resourceManager;
+            }
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Advanced)]
+        public static global::System.Globalization.CultureInfo Culture
+        {
+            get { return _culture; }
+            set { _culture = value; }
+        }
+
+        public static string Format(string format, params object[] args)
+        {
+            return string.Format(Culture, format, args);
+        }
+
+        public static string AccessCondition { get { return Raw.AccessCondition; } }
+        public static string AGFarmName { get { return Raw.AGFarmName; } }
+        public static string ConnectionType { get { return Raw.ConnectionType; } }
+
+        [GeneratedCode("Obrotro.DevTools.ResXFileCodeGenerator.ResXFileCodeGeneratorEx", "1.0.3532.31437")]
+        [DebuggerNonUserCode]
+        public class Raw
+        {
+            private Raw()
+            {
+            }
+
+            public static string AccessCondition { get { return ResourceManager.GetString("AccessCondition", Culture); } }
+            public static string AGFarmName { get { return ResourceManager.GetString("AGFarmName", Culture); } }
+            public static string ConnectionType { get { return ResourceManager.GetString("ConnectionType", Culture); } }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+using Obrotro.BuiltInTemplates.XAXDTemplates;
+
+namespace Obrotro.BuiltInTemplates.XAXDTemplates
+{
+    public partial class XAUserOptimizedForWANView : UserControl
+    {
+        /// <summary>
+        /// The settings object becomes the DataContext, so bindings in the XAML resolve against it;
+        /// any type is accepted and nothing is checked here.
+        /// </summary>
+        public XAUserOptimizedForWANView(object settingObject)
+        {
+            InitializeComponent();
+            DataContext = settingObject;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Obrotro.Windows.Controls;
+
+public enum HorizontalRevealMode : int {
+    None,
+    FromLeftToRight,
+    FromRightToLeft,
+    FromCenterToEdge
+}

@@ -1,0 +1,7 @@
+namespace Obrotro.Windows.Controls;
+
+public enum NumericTextBoxType : int {
+    Any,
+    Integer,
+    Decimal
+}

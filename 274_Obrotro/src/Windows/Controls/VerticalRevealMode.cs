@@ -1,0 +1,8 @@
+namespace Obrotro.Windows.Controls;
+
+public enum VerticalRevealMode : int {
+    None,
+    FromTopToBottom,
+    FromBottomToTop,
+    FromCenterToEdge
+}

@@ -1,0 +1,82 @@
+using System;
+using System.ComponentModel;
+using Obrotro.GroupPolicy.Utilities.Transactions;
+using Obrotro.ShadowPolicyUI;
+using Obrotro.ShadowPolicyUI.Properties;
+
+namespace Obrotro.ICAPolicies
+{
+    /// <summary>
+    /// Holds the idle timer interval policy: a State and a non-negative integer Value. Both are
+    /// stored transactionally.
+    /// </summary>
+    public sealed class IdleTimerInterval : INotifyPropertyChanged 
+    {
+        #region Properties
+
+        public StateDefault State
+        {
+            get { return this._properties.Get<StateDefault>("State"); }
+            set { this._properties.Set<StateDefault>("State", value); }
+        }
+
+        public int Value
+        {
+            get { return this._properties.Get<int>("Value"); }
+            set 
+            {
+                // Values below zero throw before the write, so the stored interval is always 0 or
+                // greater. Zero is accepted, and there is no upper limit.
+                if (value < 0)
+                {
+                    throw new InvalidOperationException(Resources.NegativeValues_ValidationMessage);
+                }
+                this._properties.Set<int>("Value", value);
+            }
+        }
+
+        #endregion // Properties
+
+        #region Raw Data
+
+        TransactionalPropertyBag _properties;
+
+        #endregion // Raw Data
+
+        #region Constructor
+
+        public IdleTimerInterval()
+        {
+            // The bag must exist before the Preparing handler is attached to it.
+            this._properties = new TransactionalPropertyBag(this);
+
+            // We want to validate all properties at once, because the non-default-ness of one
+            // property can be dependent upon another
+            this._properties.Preparing += new EventHandler<EventArgs>(delegate { this.Validate(); });
+        }
+
+        #endregion // Constructor
+
+        #region Validation
+
+        ///<summary>
+        /// Throws an exception if the holder is in an invalid state.
+        ///</summary>
+        public void Validate()
+        {
+        }
+
+        #endregion  // Validation
+
+        #region INotifyPropertyChanged Members
+
+        public event PropertyChangedEventHandler PropertyChanged
+        {
+            // Event handlers are kept by the bag, with this object as the sender.
+            add { this._properties.AddPropertyChangedHandler(this, value); }
+            remove { this._properties.RemovePropertyChangedHandler(this, value); }
+        }
+
+        #endregion
+    }
+}

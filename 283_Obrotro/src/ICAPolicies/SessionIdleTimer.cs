@@ -1,0 +1,68 @@
+using System;
+using System.ComponentModel;
+using Obrotro.GroupPolicy.Utilities.Transactions;
+using Obrotro.ShadowPolicyUI;
+
+namespace Obrotro.ICAPolicies
+{
+    /// <summary>
+    /// Holds the session idle timer setting as a single State value. The value is kept in a
+    /// transactional property bag.
+    /// </summary>
+    public sealed class SessionIdleTimer : INotifyPropertyChanged 
+    {
+        #region Raw Data
+
+        TransactionalPropertyBag _properties;
+
+        #endregion // Raw Data
+
+        #region Constructor
+
+        public SessionIdleTimer()
+        {
+            this._properties = new TransactionalPropertyBag(this);
+
+            // We want to validate all properties at once, because the non-default-ness of one
+            // property can be dependent upon another
+            this._properties.Preparing += new EventHandler<EventArgs>(delegate { this.Validate(); });
+        }
+
+        #endregion // Constructor
+
+        #region Properties
+
+        public State State
+        {
+            // The getter and setter must agree on the "State" key, because the bag stores values
+            // by name.
+            get { return this._properties.Get<State>("State"); }
+            set { this._properties.Set<State>("State", value); }
+        }
+
+        #endregion // Properties
+
+        #region Validation
+
+        ///<summary>
+        /// Throws an exception if the holder is in an invalid state.
+        ///</summary>
+        public void Validate()
+        {
+        }
+
+        #endregion  // Validation
+
+        #region INotifyPropertyChanged Members
+
+        public event PropertyChangedEventHandler PropertyChanged
+        {
+            // Subscriptions are forwarded to the bag, which raises PropertyChanged for this
+            // object.
+            add { this._properties.AddPropertyChangedHandler(this, value); }
+            remove { this._properties.RemovePropertyChangedHandler(this, value); }
+        }
+
+        #endregion
+    }
+}
