@@ -62,18 +62,14 @@ namespace Obrotro.DeliveryServices.Configuration.Helpers
             var validationResult = validator.Validate(input);
             switch (validationResult)
             {
-                case UrlValidatorResultCode.InvalidInput:
+                case UrlValidatorResultCode.NotWellFormed:
                     throw new ConfigurationErrorsException(string.Format(Resources.BadlyFormedUri, input));
-                case UrlValidatorResultCode.DisallowedScheme:
+                case UrlValidatorResultCode.InvalidScheme:
                     throw new ConfigurationErrorsException(string.Format(Resources.UnacceptableUriScheme, input));
-                case UrlValidatorResultCode.DisallowedQueryString:
+                case UrlValidatorResultCode.QueryStringNotAllowed:
                     throw new ConfigurationErrorsException(string.Format(Resources.UriQueryStringDisallowedFormat, input));
-                case UrlValidatorResultCode.DisallowedFragment:
+                case UrlValidatorResultCode.FragmentNotAllowed:
                     throw new ConfigurationErrorsException(string.Format(Resources.UriFragmentDisallowedFormat, input));
-                // Relative and protocol-relative addresses pass.
-                case UrlValidatorResultCode.RelativeScheme:
-                case UrlValidatorResultCode.ProtocolRelativeScheme:
-                    break;
             }
         }
     }

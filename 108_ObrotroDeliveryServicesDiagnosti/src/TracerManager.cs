@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using Obrotro.DeliveryServices.CoreUtilities;
+using LockingHelpers = Obrotro.DeliveryServices.CoreUtilities.LockingHelpers;
 
 namespace Obrotro.DeliveryServices.Diagnostics
 {

@@ -158,7 +158,7 @@ namespace Obrotro.DeliveryServices.ServiceLocator
         {
             try
             {
-                return Microsoft.Practices.ServiceLocation.ServiceLocator.Current;
+                return CommonServiceLocator.ServiceLocator.Current;
             }
             catch (Exception exception)
             {

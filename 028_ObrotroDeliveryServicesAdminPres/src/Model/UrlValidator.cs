@@ -19,7 +19,7 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Model
 
             switch (validatorResult)
             {
-                case CoreUtilities.UrlValidatorResultCode.Invalid:
+                case CoreUtilities.UrlValidatorResultCode.NotWellFormed:
                     return UrlValidationResult.Invalid;
                 case CoreUtilities.UrlValidatorResultCode.UserInfoNotAllowed:
                     return UrlValidationResult.UserInfoNotAllowed;

@@ -30,6 +30,14 @@ namespace Obrotro.DeliveryServices.Logging.Common
 		SUCCESS,
 		INFORMATION,
 		WARNING,
-		ERROR
+		ERROR,
+
+		// The names that the later parts log under; Critical is written as an error.
+		Success = SUCCESS,
+		Audit = SUCCESS,
+		Information = INFORMATION,
+		Warning = WARNING,
+		Error = ERROR,
+		Critical
 	}
 }

@@ -58,7 +58,7 @@ namespace Obrotro.DeliveryServices.Admin.Authentication.Extensions.ExplicitCommo
         {
             var validator = new UrlValidator {ForceEmptyPath = true};
             
-            if (string.IsNullOrEmpty(DomainName) || validator.Validate("http://" + DomainName) != UrlValidatorResultCode.Success)
+            if (string.IsNullOrEmpty(DomainName) || validator.Validate("http://" + DomainName) != UrlValidatorResultCode.Valid)
             {
                 IsValid = false;
                 InvalidReason = Properties.Resources.DomainForm_ValidateInternal_Enter_a_valid_domain;
