@@ -1,7 +1,7 @@
 using System;
 using Obrotro.DeliveryServices.Logging.Attributes;
 using Obrotro.DeliveryServices.Logging.Interfaces;
-using Obrotro.DeliveryServices.Logging.Properties;
+using Obrotro.DeliveryServices.Logging.Common.Properties;
 using Microsoft.Practices.ServiceLocation;
 
 namespace Obrotro.DeliveryServices.Logging.Common

@@ -1,4 +1,4 @@
-namespace Obrotro.DeliveryServices.Logging.Properties {
+namespace Obrotro.DeliveryServices.Logging.Common.Properties {
     using System;
 
 
@@ -29,7 +29,7 @@ namespace Obrotro.DeliveryServices.Logging.Properties {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Obrotro.DeliveryServices.Logging.Properties.Resources", typeof(Resources).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Obrotro.DeliveryServices.Logging.Common.Properties.Resources", typeof(Resources).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;
