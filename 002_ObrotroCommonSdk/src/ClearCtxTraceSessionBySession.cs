@@ -9,10 +9,10 @@ namespace Obrotro.Common.Sdk
     
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("CommandGeneratorGenerator.tt", "1.0.0.0")]
-    public class ClearCtxTraceSessionBySession : Obrotro.Management.Automation.ShouldProcessCommandGeneratorBase, Obrotro.Management.Automation.ICommandGenerator<Obrotro.Common.Commands.Data.CtxTraceSession>
+    public class ClearCtxTraceSessionBySession : Obrotro.Management.Automation.ShouldProcessCommandGeneratorBase, Obrotro.Management.Automation.ICommandGenerator<Obrotro.Common.Commands.Data.GalretiaTraceSession>
     {
         
-        private Obrotro.Common.Commands.Data.CtxTraceSession[] _TraceSessions;
+        private Obrotro.Common.Commands.Data.GalretiaTraceSession[] _TraceSessions;
         
         private bool _TraceSessions_set;
         
@@ -20,7 +20,7 @@ namespace Obrotro.Common.Sdk
         
         private bool _PassThru_set;
         
-        public Obrotro.Common.Commands.Data.CtxTraceSession[] TraceSessions
+        public Obrotro.Common.Commands.Data.GalretiaTraceSession[] TraceSessions
         {
             get
             {
@@ -64,7 +64,7 @@ namespace Obrotro.Common.Sdk
             }
         }
         
-        public IEnumerable<CtxTraceSession> ParseResult(IEnumerable<PSObject> results)
+        public IEnumerable<GalretiaTraceSession> ParseResult(IEnumerable<PSObject> results)
         {
             if ((results != null))
             {
@@ -76,7 +76,7 @@ namespace Obrotro.Common.Sdk
                     )
                     {
                         PSObject result = enumerator.Current;
-                        CtxTraceSession typedResult = Obrotro.Management.Automation.PSObjectHelper.ConvertTo<CtxTraceSession>(result);
+                        GalretiaTraceSession typedResult = Obrotro.Management.Automation.PSObjectHelper.ConvertTo<GalretiaTraceSession>(result);
                         if ((null != typedResult))
                         {
                             yield return typedResult;

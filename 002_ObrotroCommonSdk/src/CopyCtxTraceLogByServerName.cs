@@ -9,7 +9,7 @@ namespace Obrotro.Common.Sdk
     
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("CommandGeneratorGenerator.tt", "1.0.0.0")]
-    public class CopyCtxTraceLogByServerName : Obrotro.Management.Automation.ShouldProcessCommandGeneratorBase, Obrotro.Management.Automation.ICommandGenerator<Obrotro.Common.Commands.Data.CtxTraceSession>
+    public class CopyCtxTraceLogByServerName : Obrotro.Management.Automation.ShouldProcessCommandGeneratorBase, Obrotro.Management.Automation.ICommandGenerator<Obrotro.Common.Commands.Data.GalretiaTraceSession>
     {
         
         private string[] _ServerName;
@@ -85,7 +85,7 @@ namespace Obrotro.Common.Sdk
             }
         }
         
-        public IEnumerable<CtxTraceSession> ParseResult(IEnumerable<PSObject> results)
+        public IEnumerable<GalretiaTraceSession> ParseResult(IEnumerable<PSObject> results)
         {
             if ((results != null))
             {
@@ -97,7 +97,7 @@ namespace Obrotro.Common.Sdk
                     )
                     {
                         PSObject result = enumerator.Current;
-                        CtxTraceSession typedResult = Obrotro.Management.Automation.PSObjectHelper.ConvertTo<CtxTraceSession>(result);
+                        GalretiaTraceSession typedResult = Obrotro.Management.Automation.PSObjectHelper.ConvertTo<GalretiaTraceSession>(result);
                         if ((null != typedResult))
                         {
                             yield return typedResult;

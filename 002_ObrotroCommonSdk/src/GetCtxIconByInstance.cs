@@ -1,7 +1,7 @@
 namespace Obrotro.Common.Sdk
 {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("CommandGeneratorGenerator.tt", "1.0.0.0")]
-    public class GetCtxIconByInstance : Obrotro.Management.Automation.CommandGeneratorBase, Obrotro.Management.Automation.ICommandGenerator<Obrotro.Common.Commands.Data.CtxIcon>
+    public class GetCtxIconByInstance : Obrotro.Management.Automation.CommandGeneratorBase, Obrotro.Management.Automation.ICommandGenerator<Obrotro.Common.Commands.Data.GalretiaIcon>
     {
         
         private string _EncodedIconData;
@@ -58,14 +58,14 @@ namespace Obrotro.Common.Sdk
                 return command1;
             }
         }
-        public System.Collections.Generic.IEnumerable<Obrotro.Common.Commands.Data.CtxIcon> ParseResult(System.Collections.Generic.IEnumerable<System.Management.Automation.PSObject> results)
+        public System.Collections.Generic.IEnumerable<Obrotro.Common.Commands.Data.GalretiaIcon> ParseResult(System.Collections.Generic.IEnumerable<System.Management.Automation.PSObject> results)
         {
             if ((results != null)) {
                 System.Collections.Generic.IEnumerator<System.Management.Automation.PSObject> enumerator1 = results.GetEnumerator();
                 try {
                     while (enumerator1.MoveNext()) {
                         System.Management.Automation.PSObject result1 = enumerator1.Current;
-                        Obrotro.Common.Commands.Data.CtxIcon temp1 = Obrotro.Management.Automation.PSObjectHelper.ConvertTo<Obrotro.Common.Commands.Data.CtxIcon>(result1);
+                        Obrotro.Common.Commands.Data.GalretiaIcon temp1 = Obrotro.Management.Automation.PSObjectHelper.ConvertTo<Obrotro.Common.Commands.Data.GalretiaIcon>(result1);
                         if ((temp1 == null)) {
                             continue;
                         }

@@ -9,7 +9,7 @@ namespace Obrotro.Common.Sdk
 {
     #region Command Helpers
     [GeneratedCode("CommandGeneratorGenerator.tt", "1.0.0.0")]
-    public class GetCtxProfileApplicationByProfileLocation : CommandGeneratorBase, ICommandGenerator<CtxProfileApplication>
+    public class GetCtxProfileApplicationByProfileLocation : CommandGeneratorBase, ICommandGenerator<GalretiaProfileApplication>
     {
         public GetCtxProfileApplicationByProfileLocation(string[] ProfileLocation)
         {
@@ -35,13 +35,13 @@ namespace Obrotro.Common.Sdk
             }
         }
 
-        public IEnumerable<CtxProfileApplication> ParseResult(IEnumerable<PSObject> results)
+        public IEnumerable<GalretiaProfileApplication> ParseResult(IEnumerable<PSObject> results)
         {
             if (results == null)
                 yield break;
             foreach (var v in results)
             {
-                var o = PSObjectHelper.ConvertTo<CtxProfileApplication>(v);
+                var o = PSObjectHelper.ConvertTo<GalretiaProfileApplication>(v);
                 if (o == null)
                     continue;
                 yield return o;
@@ -102,7 +102,7 @@ namespace Obrotro.Common.Sdk
         }
     }
     [GeneratedCode("CommandGeneratorGenerator.tt", "1.0.0.0")]
-    public class GetCtxTraceProviderByProviderName : ShouldProcessCommandGeneratorBase, ICommandGenerator<CtxTraceProvider>
+    public class GetCtxTraceProviderByProviderName : ShouldProcessCommandGeneratorBase, ICommandGenerator<GalretiaTraceProvider>
     {
         private string[] _ProviderName;
         public string[] ProviderName
@@ -132,13 +132,13 @@ namespace Obrotro.Common.Sdk
             }
         }
 
-        public IEnumerable<CtxTraceProvider> ParseResult(IEnumerable<PSObject> results)
+        public IEnumerable<GalretiaTraceProvider> ParseResult(IEnumerable<PSObject> results)
         {
             if (results == null)
                 yield break;
             foreach (var v in results)
             {
-                var o = PSObjectHelper.ConvertTo<CtxTraceProvider>(v);
+                var o = PSObjectHelper.ConvertTo<GalretiaTraceProvider>(v);
                 if (o == null)
                     continue;
                 yield return o;
@@ -204,15 +204,15 @@ namespace Obrotro.Common.Sdk
         }
     }
     [GeneratedCode("CommandGeneratorGenerator.tt", "1.0.0.0")]
-    public class StartCtxTraceSessionByTraceProvider : ShouldProcessCommandGeneratorBase, ICommandGenerator<CtxTraceSession>
+    public class StartCtxTraceSessionByTraceProvider : ShouldProcessCommandGeneratorBase, ICommandGenerator<GalretiaTraceSession>
     {
-        public StartCtxTraceSessionByTraceProvider(CtxTraceProvider[] TraceProviders)
+        public StartCtxTraceSessionByTraceProvider(GalretiaTraceProvider[] TraceProviders)
         {
             this.TraceProviders = TraceProviders;
         }
 
-        private CtxTraceProvider[] _TraceProviders;
-        public CtxTraceProvider[] TraceProviders
+        private GalretiaTraceProvider[] _TraceProviders;
+        public GalretiaTraceProvider[] TraceProviders
         {
             get { return _TraceProviders; }
             set { _TraceProviders_set = true; _TraceProviders = value; }
@@ -275,13 +275,13 @@ namespace Obrotro.Common.Sdk
             }
         }
 
-        public IEnumerable<CtxTraceSession> ParseResult(IEnumerable<PSObject> results)
+        public IEnumerable<GalretiaTraceSession> ParseResult(IEnumerable<PSObject> results)
         {
             if (results == null)
                 yield break;
             foreach (var v in results)
             {
-                var o = PSObjectHelper.ConvertTo<CtxTraceSession>(v);
+                var o = PSObjectHelper.ConvertTo<GalretiaTraceSession>(v);
                 if (o == null)
                     continue;
                 yield return o;

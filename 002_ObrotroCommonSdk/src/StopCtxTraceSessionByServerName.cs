@@ -8,7 +8,7 @@ using Obrotro.Common.Commands.Data;
 namespace Obrotro.Common.Sdk {
   [GeneratedCode("CommandGeneratorGenerator.tt", "1.0.0.0")]
   public class StopCtxTraceSessionByServerName
-       : ShouldProcessCommandGeneratorBase, ICommandGenerator<CtxTraceSession> {
+       : ShouldProcessCommandGeneratorBase, ICommandGenerator<GalretiaTraceSession> {
 
     private System.String[] _ServerName;
     private bool _ServerName_set;
@@ -44,11 +44,11 @@ if (_PassThru_set) { cmd.Parameters.Add("PassThru", PassThru); }
       }
     }
 
-    public IEnumerable<CtxTraceSession> ParseResult(IEnumerable<PSObject> results) {
+    public IEnumerable<GalretiaTraceSession> ParseResult(IEnumerable<PSObject> results) {
 if (results != null) {
 foreach (var result in results)
 {
-var session = PSObjectHelper.ConvertTo<CtxTraceSession>(result);
+var session = PSObjectHelper.ConvertTo<GalretiaTraceSession>(result);
 if (session != null)
 {
 yield return session;

@@ -8,11 +8,11 @@ using Obrotro.Common.Commands.Data;
 namespace Obrotro.Common.Sdk {
   [GeneratedCode("CommandGeneratorGenerator.tt", "1.0.0.0")]
   public class StopCtxTraceSessionBySession
-       : ShouldProcessCommandGeneratorBase, ICommandGenerator<CtxTraceSession> {
+       : ShouldProcessCommandGeneratorBase, ICommandGenerator<GalretiaTraceSession> {
 
-    private Obrotro.Common.Commands.Data.CtxTraceSession[] _TraceSessions;
+    private Obrotro.Common.Commands.Data.GalretiaTraceSession[] _TraceSessions;
     private bool _TraceSessions_set;
-    public Obrotro.Common.Commands.Data.CtxTraceSession[] TraceSessions {
+    public Obrotro.Common.Commands.Data.GalretiaTraceSession[] TraceSessions {
       get {
                 return _TraceSessions;
       }
@@ -44,11 +44,11 @@ if (_PassThru_set) { cmd.Parameters.Add("PassThru", PassThru); }
       }
     }
 
-    public IEnumerable<CtxTraceSession> ParseResult(IEnumerable<PSObject> results) {
+    public IEnumerable<GalretiaTraceSession> ParseResult(IEnumerable<PSObject> results) {
 if (results != null) {
 foreach (var result in results)
 {
-var session = PSObjectHelper.ConvertTo<CtxTraceSession>(result);
+var session = PSObjectHelper.ConvertTo<GalretiaTraceSession>(result);
 if (session != null)
 {
 yield return session;

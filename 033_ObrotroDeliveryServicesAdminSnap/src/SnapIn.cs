@@ -95,7 +95,7 @@ namespace Obrotro.DeliveryServices.Admin.SnapIn
             var consumers = new LogConsumerCollection(new[] { eventLog });
             // The logger is given a one-minute interval and a count of 10.
             var logger = new LoggerImpl(consumers, TimeSpan.FromMinutes(1), 10);
-            IoC.RegisterInstance<ILogger>(logger);
+            IoC.RegisterInstance<Obrotro.DeliveryServices.Logging.Interfaces.ILogger>(logger);
 
             var loc = new LocatorImpl();
             // Only GetInstance<T> forwards to the container; every other lookup on this provider

@@ -11,6 +11,7 @@ namespace Obrotro.DeliveryServices.Admin.SnapIn.Interfaces
         /// <summary>
         /// The is RalveVanSideBySideDeployment Deployment .
         /// </summary>
-        RalveVanSideBySideDeploymentProperty
+        RalveVanSideBySideDeploymentProperty,
+        RalveVanSideBySideDeployment = RalveVanSideBySideDeploymentProperty
     }
 }

@@ -34,7 +34,7 @@ namespace Obrotro.DeliveryServices.Admin.Utils
         public static void RegisterType<T>(LifetimeManager lifetimeManager)
         {
             Logger.TraceInfo("[IoC.RegisterType] Controlled {0}", typeof(T).FullName);
-            container.RegisterType<T>(lifetimeManager);
+            container.RegisterType<T>((ITypeLifetimeManager)lifetimeManager);
         }
 
         public static void RegisterType<T>(String name)
@@ -46,7 +46,7 @@ namespace Obrotro.DeliveryServices.Admin.Utils
         public static void RegisterType<T>(String name, LifetimeManager lifetimeManager)
         {
             Logger.TraceInfo("[IoC.RegisterType] Controlled {0} named {1}", typeof(T).FullName, name);
-            container.RegisterType<T>(name, lifetimeManager);
+            container.RegisterType<T>(name, (ITypeLifetimeManager)lifetimeManager);
         }
 
         public static void RegisterType<TFrom, TTo>()
@@ -67,14 +67,14 @@ namespace Obrotro.DeliveryServices.Admin.Utils
             where TTo : TFrom
         {
             Logger.TraceInfo("[IoC.RegisterType] Controlled {0} mapped to {1}", typeof(TFrom).FullName, typeof(TTo).FullName);
-            container.RegisterType<TFrom, TTo>(lifetimeManager);
+            container.RegisterType<TFrom, TTo>((ITypeLifetimeManager)lifetimeManager);
         }
 
         public static void RegisterType<TFrom, TTo>(String name, LifetimeManager lifetimeManager)
             where TTo : TFrom
         {
             Logger.TraceInfo("[IoC.RegisterType] Controlled {0} mapped to {1} named {2}", typeof(TFrom).FullName, typeof(TTo).FullName, name);
-            container.RegisterType<TFrom, TTo>(name, lifetimeManager);
+            container.RegisterType<TFrom, TTo>(name, (ITypeLifetimeManager)lifetimeManager);
         }
 
         public static void RegisterInstance<T>(T instance)

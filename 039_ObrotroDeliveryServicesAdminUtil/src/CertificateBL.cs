@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Obrotro.DeliveryServices.Admin.Utils.CertificateMgmt;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;
 using Obrotro.DeliveryServices.Admin.Utils.PowerShell.Commands.Utils;
 using Obrotro.DeliveryServices.Admin.Utils.PowerShell.Interfaces;

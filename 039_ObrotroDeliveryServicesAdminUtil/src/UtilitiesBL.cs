@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Obrotro.DeliveryServices.Admin.Utils.HostBaseUri;
 using Obrotro.DeliveryServices.Admin.Utils.IIS;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;
 using Obrotro.DeliveryServices.Admin.Utils.PowerShell.Commands.Utils;

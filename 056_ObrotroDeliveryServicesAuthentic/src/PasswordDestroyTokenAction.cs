@@ -1,5 +1,4 @@
 using Obrotro.DeliveryServices.Authentication.Services.Framework.TokenServices;
-using Obrotro.DeliveryServices.Authentication.Services.Framework.Utilities.Loggers;
 using Obrotro.DeliveryServices.Security.Claims;
 using Obrotro.DeliveryServices.Security.Claims.Specializations;
 using Obrotro.DeliveryServices.Security.Tokens.Interfaces;

@@ -9,12 +9,12 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core.Configuration
     /// <summary>
     /// Enum representing the possible custom values for the AllowUserPasswordChange Setting.
     /// </summary>
-    public enum AllowPasswordChangeValue { Always, Never, ExpiredOnly }
+    public enum AllowPasswordChangeValue { Always, Never, ExpiredOnly, OnlyWhenPasswordExpired = ExpiredOnly }
 
     /// <summary>
     /// Enum representing the possible custom values for the PasswordExpiryWarning Setting.
     /// </summary>
-    public enum PasswordExpiryWarningValue { Never, Windows, Custom }
+    public enum PasswordExpiryWarningValue { Never, Windows, Custom, DoNotWarnOfExpiredPassword = Never, WarnOfExpiredPasswordForDaysSettingOnly = Custom }
 
     /// <summary>
     /// Configuration section for the Explicit settings.

@@ -51,7 +51,7 @@ namespace Obrotro.DeliveryServices.ClusterService.ClientProxy
             // given by the caller are set on it.
             var endpoint = new Wcf.Configuration.Abstractions.ClientEndpointBase
                                                       {
-                                                        AuthenticationMode = Wcf.Configuration.Interfaces.AuthenticationMode.Anonymous,
+                                                        AuthenticationMode = Wcf.Configuration.Interfaces.AuthenticationMode.none,
                                                         Uri = uri,
                                                         OpenTimeout = openTimeout,
                                                         CloseTimeout = closeTimeout,
@@ -74,7 +74,7 @@ namespace Obrotro.DeliveryServices.ClusterService.ClientProxy
             // on this machine.
             var endpoint = new Wcf.Configuration.Abstractions.ClientEndpointBase
                                {
-                                   AuthenticationMode = Wcf.Configuration.Interfaces.AuthenticationMode.Anonymous,
+                                   AuthenticationMode = Wcf.Configuration.Interfaces.AuthenticationMode.none,
                                    Uri = new Uri("net.pipe://localhost/Obrotro/ClusterService"),
                                    OpenTimeout = timeout,
                                    CloseTimeout = timeout,

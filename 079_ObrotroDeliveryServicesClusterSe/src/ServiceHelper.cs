@@ -8,7 +8,7 @@ using Obrotro.DeliveryServices.ClusterService.Contract;
 using Obrotro.DeliveryServices.ClusterService.PowerShell.Interfaces;
 using Obrotro.DeliveryServices.ClusterService.Service.Properties;
 using Obrotro.DeliveryServices.Framework.Utilities;
-using Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
+using static Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
 
 namespace Obrotro.DeliveryServices.ClusterService.Service
 {

@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.Diagnostics;
 using System.Linq;
 
 namespace Obrotro.DeliveryServices.Configuration.Helpers
@@ -19,12 +21,29 @@ namespace Obrotro.DeliveryServices.Configuration.Helpers
 
         public static IEnumerable<ConfigurationSection> FindAllSections(this ConfigurationSectionCollection sections)
         {
-            return sections.Cast<ConfigurationSection>();
+            return sections.Keys.Cast<string>().Select(name => GetSection(sections, name)).Where(section => section != null);
+        }
+
+        /// <summary>
+        /// Null for a section that the runtime does not implement (Mono's system.net/requestCaching).
+        /// </summary>
+        private static ConfigurationSection GetSection(ConfigurationSectionCollection sections, string name)
+        {
+            try
+            {
+                return sections[name];
+            }
+            catch (NotImplementedException ex)
+            {
+                Trace.TraceWarning("Configuration section '{0}' is not implemented here: {1}", name, ex.Message);
+                return null;
+            }
         }
 
         public static IEnumerable<ConfigurationSection> FindAllSections(this ConfigurationSectionGroupCollection groups)
         {
-            return groups.Cast<ConfigurationSectionGroup>().SelectMany(FindAllSections);
+            // Mono enumerates a group collection as its names, so each group is fetched by name.
+            return groups.Keys.Cast<string>().Select(name => groups[name]).SelectMany(FindAllSections);
         }
 
         private static IEnumerable<ConfigurationSection> FindAllSections(this ConfigurationSectionGroup csg)

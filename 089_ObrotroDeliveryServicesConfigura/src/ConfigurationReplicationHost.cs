@@ -5,6 +5,7 @@ using Obrotro.DeliveryServices.ConfigurationReplication.Helpers;
 using Obrotro.DeliveryServices.ConfigurationReplication.ServiceHost.Properties;
 using Obrotro.DeliveryServices.ConfigurationReplication.WCF;
 using Obrotro.DeliveryServices.WindsorServiceLocator;
+using Obrotro.DeliveryServices.ServiceHosting.WindowsServiceHost.Diagnostics;
 
 namespace Obrotro.DeliveryServices.ConfigurationReplication.ServiceHost
 {

@@ -58,32 +58,32 @@ namespace Obrotro.DeliveryServices.CoreUtilities
             return IsEqualTo(value.OfType<object>(), compareList.OfType<object>());
         }
         /// <summary>Returns true if the array is null or empty.</summary>
-        public static bool IsNullOrEmpty<T>(T[] array)
+        public static bool IsNullOrEmpty<T>(this T[] array)
         {
             return (null == array) || (0 == array.Length);
         }
 
         /// <summary>Returns true if the IList is null or empty.</summary>
-        public static bool IsNullOrEmpty<T>(IList<T> list)
+        public static bool IsNullOrEmpty<T>(this IList<T> list)
         {
             return (null == list) || (0 == list.Count);
         }
 
         /// <summary>Returns true if the IEnumerable is null or empty.</summary>
-        public static bool IsNullOrEmpty<T>(IEnumerable<T> values)
+        public static bool IsNullOrEmpty<T>(this IEnumerable<T> values)
         {
             // Count() walks the whole sequence only to test for zero.
             return ((null == values) || (0 == values.Count()));
         }
 
-        public static string ToArrayString<T>(IEnumerable<T> items)
+        public static string ToArrayString<T>(this IEnumerable<T> items)
         {
             // Null items print as empty text, e.g. {1, null, 3} gives "[1,,3]"; a null sequence
             // gives "" rather than "[]".
             return (null != items) ? "[" + string.Join(",", items.Select(item => (null == item) ? "" : item.ToString()).ToArray()) + "]" : "";
         }
 
-        public static TResult[] ConvertArray<TSource, TResult>(TSource[] source, Func<TSource, TResult> converter)
+        public static TResult[] ConvertArray<TSource, TResult>(this TSource[] source, Func<TSource, TResult> converter)
         {
             if (null == converter)
             {
@@ -142,6 +142,67 @@ namespace Obrotro.DeliveryServices.CoreUtilities
             int newItemsLength = newItems.Length;
             Array.Resize(ref originalArray, originalLength + newItemsLength);
             Array.Copy(newItems, 0, originalArray, originalLength, newItemsLength);
+        }
+
+        /// <summary>
+        /// Each value that stands more than once, listed once, in the order of its first repeat; the
+        /// comparer, if given, decides which values are the same.
+        /// </summary>
+        public static IEnumerable<T> Duplicates<T>(this IEnumerable<T> values, IEqualityComparer<T> comparer = null)
+        {
+            var seen = new HashSet<T>(comparer);
+            var repeated = new HashSet<T>(comparer);
+            return values.Where(value => !seen.Add(value) && repeated.Add(value)).ToList();
+        }
+
+        /// <summary>
+        /// The first occurrence of each value, in the order of the source; the comparer, if given,
+        /// decides which values are the same.
+        /// </summary>
+        public static IEnumerable<T> DistinctPreservingOrder<T>(this IEnumerable<T> values, IEqualityComparer<T> comparer = null)
+        {
+            var seen = new HashSet<T>(comparer);
+            return values.Where(seen.Add).ToList();
+        }
+
+        public static void ForEach<T>(this IEnumerable<T> values, Action<T> action)
+        {
+            foreach (var value in values)
+            {
+                action(value);
+            }
+        }
+
+        /// <summary>
+        /// The values that are not null, in the order of the source.
+        /// </summary>
+        public static IEnumerable<T> WhereNotNull<T>(this IEnumerable<T> values) where T : class
+        {
+            return values.Where(value => value != null);
+        }
+
+        /// <summary>
+        /// The results of the selector that are not null, in the order of the source.
+        /// </summary>
+        public static IEnumerable<TResult> SelectIgnoringNulls<TSource, TResult>(this IEnumerable<TSource> values, Func<TSource, TResult> selector) where TResult : class
+        {
+            return values.Select(selector).Where(value => value != null);
+        }
+
+        /// <summary>
+        /// The values up to and including the first one that meets the condition; the rest of the
+        /// source is not enumerated.
+        /// </summary>
+        public static IEnumerable<T> TakeUntil<T>(this IEnumerable<T> values, Func<T, bool> condition)
+        {
+            foreach (var value in values)
+            {
+                yield return value;
+                if (condition(value))
+                {
+                    yield break;
+                }
+            }
         }
     }
 }

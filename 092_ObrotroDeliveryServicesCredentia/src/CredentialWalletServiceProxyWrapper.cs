@@ -11,7 +11,7 @@ namespace Obrotro.DeliveryServices.CredentialWallet.ClientProxy
     /// Wraps the CredentialWalletServiceProxy.
     /// </summary>
     public class CredentialWalletServiceProxyWrapper
-        : ClientProxyBase<ICredentialWalletClientSettings, ICredentialWalletService>
+        : ClientProxyBase<ICredentialWalletClientSettings, ICredentialWalletService>, ICredentialWalletService
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="CredentialWalletServiceProxyWrapper"/> class.

@@ -7,6 +7,7 @@ using Obrotro.DeliveryServices.CredentialWallet.ServiceHost.Properties;
 using Obrotro.DeliveryServices.Diagnostics;
 using Obrotro.DeliveryServices.ServiceLocator;
 using Obrotro.DeliveryServices.WindsorServiceLocator;
+using Obrotro.DeliveryServices.ServiceHosting.WindowsServiceHost.Diagnostics;
 
 namespace Obrotro.DeliveryServices.CredentialWallet.ServiceHost
 {

@@ -1,13 +1,11 @@
 using System.Collections.Generic;
 using System.IO;
-using Obrotro.DeliveryServices.Framework.Commands;
 using Obrotro.DeliveryServices.Framework.FileBased.Abstractions;
 using Obrotro.DeliveryServices.Framework.FileBased.DataObjects;
 using Obrotro.DeliveryServices.Framework.FileBased.Exceptions;                       
 using Obrotro.DeliveryServices.Framework.FileBased.Helpers;
 using Obrotro.DeliveryServices.Framework.FileBased.Properties;
 using Obrotro.DeliveryServices.Framework.Tenant;
-using Obrotro.DeliveryServices.Framework.Utility;
 
 namespace Obrotro.DeliveryServices.Framework.FileBased
 {

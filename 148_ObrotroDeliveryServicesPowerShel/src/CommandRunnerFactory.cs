@@ -291,7 +291,7 @@ namespace Obrotro.DeliveryServices.PowerShell.Command.Runner
         {
             CmdRunnerTraceHelper.Tracer.WriteInformation("Creating runspace");
             var runspaceSession = new PowerShellHost();
-            runspace = RunspaceFactory.CreateRunspace(runspaceSession);
+            runspace = RunspaceFactory.CreateRunspace(runspaceSession, InitialSessionState.CreateDefault2());
             runspace.Open();
         }
 

@@ -41,7 +41,8 @@ namespace Obrotro.DeliveryServices.PowerShell.Command.RunnerInterfaces
             }
 
             // ModuleFile must be set by the subclass. Path.Combine throws on null.
-            return Path.Combine(thisModuleFolder, ModuleFile);
+            // ModuleFile is written with Windows separators, such as @"Cmdlets\Module.psm1".
+            return Path.Combine(thisModuleFolder, ModuleFile.Replace('\\', Path.DirectorySeparatorChar));
         }
 
         /// <summary>

@@ -68,7 +68,7 @@ namespace Obrotro.DeliveryServices.PowerShell.Command.RunnerInterfaces
     /// </summary>
     public static class PowerShellObjectUtils
     {
-        public static bool GetBoolMemberValue(PSObject psObject, string memberName)
+        public static bool GetBoolMemberValue(this PSObject psObject, string memberName)
         {
             PSMemberInfo psMemberInfo = psObject.Members[memberName];
             // Convert maps a null value to false, or 0 for the numeric getters.
@@ -83,13 +83,13 @@ namespace Obrotro.DeliveryServices.PowerShell.Command.RunnerInterfaces
             return Convert.ToInt32(psMemberInfo.Value);
         }
 
-        public static long GetLongMemberValue(PSObject psObject, string memberName)
+        public static long GetLongMemberValue(this PSObject psObject, string memberName)
         {
             PSMemberInfo psMemberInfo = psObject.Members[memberName];
             return Convert.ToInt64(psMemberInfo.Value);
         }
 
-        public static string GetStringMemberValue(PSObject psObject, string memberName)
+        public static string GetStringMemberValue(this PSObject psObject, string memberName)
         {
             object theValue;
             // Null for a missing member, as opposed to the empty string Convert gives for a member
@@ -104,7 +104,7 @@ namespace Obrotro.DeliveryServices.PowerShell.Command.RunnerInterfaces
             return GetMemberValue(psObject, memberName) as T;
         }
 
-        public static object GetMemberValue(PSObject psObject, string memberName)
+        public static object GetMemberValue(this PSObject psObject, string memberName)
         {
             object theValue;
             return TryGetMemberValue(psObject, memberName, out theValue) ? theValue : null;
@@ -155,7 +155,7 @@ namespace Obrotro.DeliveryServices.PowerShell.Command.RunnerInterfaces
             return (TEnum)Enum.Parse(typeof(TEnum), GetStringMemberValue(psObject, memberName));
         }
 
-        public static bool HasResult(Collection<PSObject> results)
+        public static bool HasResult(this Collection<PSObject> results)
         {
             // Only the first element is checked for null. Later null elements still count as a
             // result.

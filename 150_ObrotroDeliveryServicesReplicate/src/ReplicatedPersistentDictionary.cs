@@ -12,6 +12,7 @@ using Obrotro.DeliveryServices.ReplicatedPersistentDictionary.Diagnostics;
 using Obrotro.DeliveryServices.Wcf.Configuration;
 using Obrotro.DeliveryServices.Wcf.Configuration.Interfaces;
 using Microsoft.Isam.Esent.Collections.Generic;
+using LockingHelpers = Obrotro.DeliveryServices.CoreUtilities.LockingHelpers;
 
 namespace Obrotro.DeliveryServices.ReplicatedPersistentDictionary
 {
@@ -461,7 +462,7 @@ namespace Obrotro.DeliveryServices.ReplicatedPersistentDictionary
         /// </summary>
         protected void Demand()
         {
-            // Security is skipped only when the endpoint authentication mode is Disabled, as set
+            // Security is skipped only when the endpoint authentication mode is none, as set
             // in InitialiseReplication.
             if (!ApplyReplicationSecurity)
             {
@@ -490,8 +491,8 @@ namespace Obrotro.DeliveryServices.ReplicatedPersistentDictionary
 
             ChunkSize = Settings.ReplicationSettings.ChunkSize;
             // Security depends only on the endpoint's authentication mode. Any mode other than
-            // Disabled means Demand is checked.
-            ApplyReplicationSecurity = Settings.ReplicationSettings.Endpoint.AuthenticationSettings.Mode != AuthenticationMode.Disabled;
+            // none means Demand is checked.
+            ApplyReplicationSecurity = Settings.ReplicationSettings.Endpoint.AuthenticationSettings.Mode != AuthenticationMode.none;
             ReplicationRole = ApplyReplicationSecurity ? new Authorizer(Settings.ReplicationSettings.Endpoint) : null;
 
             if (!ApplyReplicationSecurity)
@@ -600,7 +601,7 @@ namespace Obrotro.DeliveryServices.ReplicatedPersistentDictionary
             var factory = new DuplexChannelFactory<TChannel>(instanceContext, binding, new EndpointAddress(Settings.ReplicationSettings.Endpoint.Uri));
             // ReSharper restore AssignNullToNotNullAttribute
 
-            if (Settings.ReplicationSettings.Endpoint.AuthenticationSettings.Mode != AuthenticationMode.Disabled)
+            if (Settings.ReplicationSettings.Endpoint.AuthenticationSettings.Mode != AuthenticationMode.none)
             {
                 // ReSharper disable RedundantBoolCompare
 

@@ -18,6 +18,8 @@ namespace Obrotro.DeliveryServices.Web.IIS7.Impl
     using Obrotro.DeliveryServices.Web.IIS7.Properties;
 
     using Microsoft.Web.Administration;
+    using static Obrotro.DeliveryServices.Web.IIS8.Impl.SiteExtensions;
+    using WebSite7 = Obrotro.DeliveryServices.Web.IIS8.Impl.WebSite8;
 
     /// <summary>
     ///  Abstracts the IIS 7 management functionality

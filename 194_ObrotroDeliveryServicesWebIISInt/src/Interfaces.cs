@@ -18,7 +18,9 @@ namespace Obrotro.DeliveryServices.Web.IISInterfaces
         AuthNTLM = 0x04, // Windows Authentication
         AuthMD5 = 0x10,
         AuthPassport = 0x40,
-        AuthCertificate = 0x80
+        AuthCertificate = 0x80,
+        AnonymousAuth = AuthAnonymous,
+        Anonymous = AuthAnonymous
     }
 
     /// <summary>
@@ -122,9 +124,13 @@ namespace Obrotro.DeliveryServices.Web.IISInterfaces
 
     public enum WebSiteBindingHostnameSource
     {
+        None = 0,
         MachineName = 1,
         BindingInformation = 2,
-        Certificate = 3
+        Certificate = 3,
+        Machine = MachineName,
+        Binding = BindingInformation,
+        Host = BindingInformation
     }
 
     /// <summary>

@@ -47,7 +47,7 @@ namespace Obrotro.DeliveryServices.WebApplication
             // Written only once the container exists, since the startup host calls this after
             // service locator setup and the first round of startup modules; calling it earlier
             // would log before those services are ready.
-            Logger.LogMessage(WebApplicationLogger.ApplicationStartingId, WebApplicationLogger.WebApplicationCategory, MessageType.Info, null, Resources.WebApplicationStarting);
+            Logger.LogMessage(WebApplicationLogger.ApplicationStartingId, WebApplicationLogger.WebApplicationCategory, MessageType.Information, null, Resources.WebApplicationStarting);
         }
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace Obrotro.DeliveryServices.WebApplication
         {
             // No exception is passed for an informational stop message, so the null argument is
             // expected here.
-            Logger.LogMessage(WebApplicationLogger.ApplicationStoppingId, WebApplicationLogger.WebApplicationCategory, MessageType.Info, null, Resources.WebApplicationStopping);
+            Logger.LogMessage(WebApplicationLogger.ApplicationStoppingId, WebApplicationLogger.WebApplicationCategory, MessageType.Information, null, Resources.WebApplicationStopping);
         }
 
         /// <summary>

@@ -44,6 +44,11 @@ namespace Obrotro.DeliveryServicesClients.Utilities
 			_initialized = true;
 		}
 
+		public static WebResponseWrapper ReceiveResponse(string url, string token, HttpRequestParameters options)
+		{
+			return ReceiveResponse(url, token, options, null, null);
+		}
+
 		public static WebResponseWrapper ReceiveResponse(string url, string token, HttpRequestParameters options, object requestData)
 		{
 			return ReceiveResponse(url, token, options, requestData, null);

@@ -5,6 +5,8 @@ namespace Obrotro.Web.PerformanceCounters
 {
     public class IconPerformanceCounter : AverageRateTotalCounterStopWatch
     {
+        private const string ThisCounterName = "Get icon";
+
         public IconPerformanceCounter()
             : base(PerformanceCountersInstaller.Category, "Get icon", true)
         {

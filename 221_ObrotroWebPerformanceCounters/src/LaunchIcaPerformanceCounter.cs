@@ -5,6 +5,8 @@ namespace Obrotro.Web.PerformanceCounters
 {
     public class LaunchIcaPerformanceCounter : AverageRateTotalCounterStopWatch
     {
+        private const string ThisCounterName = "Get Ica file";
+
         public LaunchIcaPerformanceCounter()
             : base(PerformanceCountersInstaller.Category, "Get Ica file", true)
         {

@@ -5,6 +5,8 @@ namespace Obrotro.Web.PerformanceCounters
 {
     public class LaunchStatusPerformanceCounter : AverageRateTotalCounterStopWatch
     {
+        private const string ThisCounterName = "Get launch status";
+
         public LaunchStatusPerformanceCounter()
             : base(PerformanceCountersInstaller.Category, "Get launch status", true)
         {

@@ -5,6 +5,8 @@ namespace Obrotro.Web.PerformanceCounters
 {
     public class ListResourcesPerformanceCounter : AverageRateTotalCounterStopWatch
     {
+        private const string ThisCounterName = "List resources";
+
         public ListResourcesPerformanceCounter()
             : base(PerformanceCountersInstaller.Category, "List resources", true)
         {

@@ -5,6 +5,8 @@ namespace Obrotro.Web.PerformanceCounters
 {
     public class LoginAttemptPerformanceCounter : AverageRateTotalCounterStopWatch
     {
+        private const string ThisCounterName = "Login attempts";
+
         public LoginAttemptPerformanceCounter()
             : base(PerformanceCountersInstaller.Category, "Login attempts", true)
         {

@@ -18,7 +18,7 @@ namespace Obrotro.Velbelia.Detection
         {
             // Returns the product's version as the installer reports it, as a string; MsiSearch
             // parses it with DetectionVersion.
-            return Installer.GetProductInfo(productCode, ProductProperty.VERSIONSTRING);
+            return Installer.GetProductInfo(productCode, ProductProperty.VersionString);
         }
 
         public bool IsProductInstalled(string productCode)

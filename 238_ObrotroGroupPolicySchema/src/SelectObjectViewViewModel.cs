@@ -42,9 +42,9 @@ namespace Obrotro.GroupPolicy.Schema
 			// Default text substituted for "{computerName}" when the script contains that
 			// placeholder.
 			this.ComputerName = ".";
-			if (this.Mode == SelectObjectViewMode.NoValuePair)
+			if (this.Mode == SelectObjectViewMode.NameOnly)
 			{
-				// NoValuePair shows the stored value as it is and runs no script.
+				// NameOnly shows the stored value as it is and runs no script.
 				this.TextBlockContent = ValueProperty.GetValue(DataObject, null).ToString();
 			}
 			else

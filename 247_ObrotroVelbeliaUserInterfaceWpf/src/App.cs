@@ -3,6 +3,7 @@ using System.Windows;
 using Obrotro.Velbelia.Common;
 using Microsoft.Practices.Unity;
 using System.Collections.Generic;
+using MessageBox = System.Windows.MessageBox;
 
 namespace Obrotro.Velbelia.UserInterface.Wpf
 {

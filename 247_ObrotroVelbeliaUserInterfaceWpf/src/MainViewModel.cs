@@ -15,6 +15,7 @@ namespace Obrotro.Velbelia.UserInterface.Wpf
     using Obrotro.Windows.Controls.PropertyEditors;
     using System;
     using System.Windows.Controls;
+    using Expression = Obrotro.Velbelia.Common.Expression;
 
     /// <summary>
     /// View model behind the installation wizard: builds the pages from the manifest, tracks the

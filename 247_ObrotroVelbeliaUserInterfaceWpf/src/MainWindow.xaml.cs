@@ -4,6 +4,8 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using Obrotro.Velbelia.Common;
 using Microsoft.Practices.Unity;
+using MessageBox = System.Windows.MessageBox;
+using MessageBoxResult = System.Windows.MessageBoxResult;
 
 namespace Obrotro.Velbelia.UserInterface.Wpf
 {

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Linq.Expressions;
+using System.Runtime.CompilerServices;
 using System.Windows.Threading;
 using CIT = Obrotro.Collections;
 
@@ -41,12 +42,17 @@ namespace Obrotro.Velbelia.UserInterface.Wpf
 		{
 			return this.PropertyBag.Set<T>(name, value);
 		}
+		protected bool Set<T>(T value, [CallerMemberName] string name = null)
+		{
+			return this.PropertyBag.Set<T>(name, value);
+		}
+
 		public bool Set<T>(Expression<Func<T>> expr, T value)
 		{
 			return this.PropertyBag.Set(expr, value);
 		}
 
-		protected T Get<T>(string name)
+		protected T Get<T>([CallerMemberName] string name = null)
 		{
 			return this.PropertyBag.Get<T>(name);
 		}

@@ -324,8 +324,8 @@ namespace Obrotro.GroupPolicy.DataModel
         /// </summary>
         private static string CreateFilterExplanation(IEnumerable<FilterResult> results, out bool applied)
         {
-            var policyApplyingFilters = results.Where(r => r.Mode == Mode.Apply).ToArray();
-            var exludingFilters = results.Where(r => r.Mode == Mode.Exclude).ToArray();
+            var policyApplyingFilters = results.Where(r => r.Mode == Mode.Allow).ToArray();
+            var exludingFilters = results.Where(r => r.Mode == Mode.Deny).ToArray();
             var excludingFiltersMatched = policyApplyingFilters.Where(r => r.Matched).ToArray();
             var policyApplyingFiltersNotMatched = policyApplyingFilters.Where(r => !r.Matched).ToArray();
             // Exclude-mode results are keyed by FilterType, so the comparisons below are per
@@ -382,7 +382,7 @@ namespace Obrotro.GroupPolicy.DataModel
         {
             // Replaces each ctxgroup_NN_hex identifier with its decoded name, HTML-encoded so that
             // the result stays valid inside markup.
-            return _subgroupRegex.Replace(report, m => HttpUtility.HtmlEncode(m.Groups[1].Value.DecodeName()));
+            return _subgroupRegex.Replace(report, m => HttpUtility.HtmlEncode(SelbeVelExtensions.DecodeName(m.Groups[1].Value)));
         }
 
 		/// <summary>

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Collections.ObjectModel;
 using Obrotro.GroupPolicy.DataModel.ContainerData;
-using Obrotro.GroupPolicy.DataModel.ADMX.Detection;
 using Microsoft.Practices.Unity;
 using Obrotro.GroupPolicy.Utilities;
 

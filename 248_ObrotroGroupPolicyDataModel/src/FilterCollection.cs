@@ -9,7 +9,6 @@ using Obrotro.GroupPolicy.DataModel.Templates;
 using Obrotro.GroupPolicy.Filters;
 using Obrotro.GroupPolicy.Utilities;
 using Obrotro.GroupPolicy.Utilities.Transactions;
-using Microsoft.Practices.ObjectBuilder2;
 using Microsoft.Practices.Unity;
 
 
@@ -22,6 +21,11 @@ namespace Obrotro.GroupPolicy.DataModel
     public class FilterCollection : TransactionalCollection<FilterNode>
     {
         private readonly IUnityContainer _container;
+
+        internal FilterCollection(IUnityContainer container)
+        {
+            _container = container;
+        }
 
         public IEnumerable<FilterAttribute> AvailableFilters
         {
@@ -494,7 +498,7 @@ namespace Obrotro.GroupPolicy.DataModel
                 Exception x = e;
                 // Unity wrapping is peeled off so that callers see the filter's own exception. The
                 // throw restarts that exception's stack trace.
-                while (x is ResolutionFailedException || x is BuildFailedException)
+                while (x is ResolutionFailedException)
                 {
                     x = x.InnerException;
                 }

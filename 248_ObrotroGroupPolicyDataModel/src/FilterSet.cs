@@ -279,7 +279,7 @@ namespace Obrotro.GroupPolicy.DataModel
                 }
 
                 // The host is handed off, so this disposer does not release it.
-                SettingInstance.SaveDocument(com.Forget(settingsHost), this.Settings.Values, saveEmpty: true);
+                SettingInstance.SaveDocument(com.Forget(settingsHost), this.Settings.Values, keepComObjects: true);
 
                 // Priority is written last, after the group exists.
                 doc.EnsureGroupPriority(com, group, index);

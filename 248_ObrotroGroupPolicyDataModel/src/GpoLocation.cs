@@ -33,7 +33,7 @@ namespace Obrotro.GroupPolicy.DataModel
         {
             get
             {
-                using (var subKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Obrotro\\GroupPolicy", false))
+                using (var subKey = Microsoft.Win32.Registry.LocalMachine?.OpenSubKey("Software\\Obrotro\\GroupPolicy", false))
                 {
                     var registryValue = subKey?.GetValue("UseXml");
                     // A registry value, when present, overrides UseXml. Only an int above zero
@@ -55,7 +55,7 @@ namespace Obrotro.GroupPolicy.DataModel
             {
                 // The object returned by Load is released at once, so no reference to it is kept.
                 // A null doc is skipped.
-                Marshal.ReleaseComObject(doc.Load(Location, FileName, DocumentFlags));
+                Utilities.ComDisposer.Release(doc.Load(Location, FileName, DocumentFlags));
             }
         }
 
@@ -63,7 +63,7 @@ namespace Obrotro.GroupPolicy.DataModel
         {
             if (doc != null)
             {
-                Marshal.ReleaseComObject(doc.Save(Location, FileName, DocumentFlags));
+                Utilities.ComDisposer.Release(doc.Save(Location, FileName, DocumentFlags));
             }
         }
 

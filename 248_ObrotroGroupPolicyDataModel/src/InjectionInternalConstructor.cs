@@ -2,21 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Microsoft.Practices.ObjectBuilder2;
 using Microsoft.Practices.Unity;
-using Microsoft.Practices.Unity.ObjectBuilder;
 
 namespace Obrotro.GroupPolicy.DataModel
 {
     /// <summary>
     /// Lets Unity build types through their single internal constructor.
     /// </summary>
-    internal class InjectionInternalConstructor : InjectionMember
+    internal class InjectionInternalConstructor : InjectionConstructor
     {
         public static void ConfigureContainer(IUnityContainer rtn)
         {
             // Types with zero or several internal constructors are skipped, so Single in
-            // AddPolicies always finds exactly one.
+            // SelectMember always finds exactly one.
             var types = Assembly.GetExecutingAssembly().GetTypes()
                 .Where(type => GetInternalConstructors(type).Count() == 1);
             foreach (var type in types)
@@ -25,15 +23,19 @@ namespace Obrotro.GroupPolicy.DataModel
             }
         }
 
-        public override void AddPolicies(Type typeToCreate, string name, IPolicyList policies)
+        private Type[] _parameterTypes = Type.EmptyTypes;
+
+        protected override ConstructorInfo SelectMember(Type typeToCreate, InjectionMember member)
         {
             var constructor = GetInternalConstructors(typeToCreate).Single();
             // Each parameter is resolved from the container by its declared type.
-            var parameterValues = InjectionParameterValue.ToParameters(
-                (from p in constructor.GetParameters() select p.ParameterType).ToArray());
-            policies.Set<IConstructorSelectorPolicy>(
-                new SpecifiedConstructorSelectorPolicy(constructor, parameterValues.ToArray()),
-                new NamedTypeBuildKey(typeToCreate, name));
+            _parameterTypes = (from p in constructor.GetParameters() select p.ParameterType).ToArray();
+            return constructor;
+        }
+
+        public override object[] Data
+        {
+            get { return _parameterTypes; }
         }
 
         private static IEnumerable<ConstructorInfo> GetInternalConstructors(Type type)

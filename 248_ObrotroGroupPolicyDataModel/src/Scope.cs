@@ -72,7 +72,17 @@ namespace Obrotro.GroupPolicy.DataModel
             }
         }
 
-        public Dispatcher Dispatcher { get; set; }
+        /// <summary>
+        /// Held as an object, so that a scope with no dispatcher never loads the dispatcher's type
+        /// (hosts without WPF have none).
+        /// </summary>
+        private object _dispatcher;
+
+        public Dispatcher Dispatcher
+        {
+            get { return (Dispatcher)_dispatcher; }
+            set { _dispatcher = value; }
+        }
 
         public Filters.Phase Phase { get; private set; }
 
@@ -182,9 +192,8 @@ namespace Obrotro.GroupPolicy.DataModel
 
             // The collection is changed on the dispatcher thread. The call is passed on with force
             // set, because the reread check has already been made on this thread.
-            if (Dispatcher != null && !Dispatcher.CheckAccess())
+            if (_dispatcher != null && RefreshOnDispatcher())
             {
-                Dispatcher.Invoke((Action)delegate { Refresh(true); });
                 return;
             }
 
@@ -195,7 +204,7 @@ namespace Obrotro.GroupPolicy.DataModel
                     var doc = CreateDocument(true);
                     CheckVersion(doc);
 
-                    var groups = com.Unwrap(doc.Groups);
+                    var groups = com.Unwrap<IGPFGroup>(doc.Groups);
                     // Groups are stored in reverse order, so reversing gives collection order.
                     // Each index is a position in that order, keyed by decoded name. Two groups
                     // with the same decoded name make ToDictionary throw.
@@ -246,6 +255,20 @@ namespace Obrotro.GroupPolicy.DataModel
         }
 
         /// <summary>
+        /// Passes the refresh to the dispatcher's thread when called on another one.
+        /// </summary>
+        private bool RefreshOnDispatcher()
+        {
+            if (Dispatcher.CheckAccess())
+            {
+                return false;
+            }
+
+            Dispatcher.Invoke((Action)delegate { Refresh(true); });
+            return true;
+        }
+
+        /// <summary>
         /// Both locks are held. The IGPF instance comes from the shared container and is also
         /// locked in Save, so document creation and saving are serialized across scopes that share
         /// it.
@@ -289,11 +312,11 @@ namespace Obrotro.GroupPolicy.DataModel
             // kept.
             if (_gpfDocument != null)
             {
-                Marshal.ReleaseComObject(_gpfDocument);
+                ComDisposer.Release(_gpfDocument);
             }
             
             // Provide record of whether this GPO is user or computer at the time the policy gets updated
-            GPFDocumentTarget gpfDocumentTarget = (this.Phase == Filters.Phase.Baseline) ? 
+            GPFDocumentTarget gpfDocumentTarget = (this.Phase == Filters.Phase.User) ? 
                 GPFDocumentTarget.gpfUserTargeting : 
                 GPFDocumentTarget.gpfComputerTargeting;
             _gpfDocument = gpf.CreateDocument(gpfDocumentTarget); 
@@ -305,7 +328,7 @@ namespace Obrotro.GroupPolicy.DataModel
             {
                 // Groups are read last to first, so the group written with the highest number
                 // comes first. This matches the numbering used in Save.
-                foreach (var gpfGroup in com.Unwrap(doc.Groups).Reverse())
+                foreach (var gpfGroup in com.Unwrap<IGPFGroup>(doc.Groups).Reverse())
                 {
                     if (FilterSet.IsFilterSet(com, gpfGroup))
                     {
@@ -360,14 +383,14 @@ namespace Obrotro.GroupPolicy.DataModel
 
                     // Names are compared ignoring case, the same way CreateFilterSet checks for
                     // duplicates.
-                    var orphanedGroups = com.Unwrap(doc.Groups).Where(g => !FilterSets.Any(
+                    var orphanedGroups = com.Unwrap<IGPFGroup>(doc.Groups).Where(g => !FilterSets.Any(
                         fs => g.DecodeName().Equals(fs.Name, StringComparison.OrdinalIgnoreCase)));
                     // The query is copied to an array before deleting, so the group enumeration is
                     // not changed while it is being walked.
                     foreach (IGPFGroup group in orphanedGroups.ToArray())
                     {
                         // A group's settings are deleted before the group itself.
-                        foreach (var setting in com.Unwrap(group.Settings))
+                        foreach (var setting in com.Unwrap<IGPFSetting>(group.Settings))
                         {
                             setting.Delete();
                         }

@@ -21,7 +21,7 @@ namespace Obrotro.GroupPolicy.DataModel
             finally
             {
                 // The collection is released here because no disposer tracks it.
-                Marshal.ReleaseComObject(groups);
+                ComDisposer.Release(groups);
             }
         }
 

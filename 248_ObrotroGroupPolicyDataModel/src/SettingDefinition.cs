@@ -274,7 +274,7 @@ namespace Obrotro.GroupPolicy.DataModel
                             _phase = Phase.User;
                             break;
                         case "Machine":
-                            _phase = Phase.Machine;
+                            _phase = Phase.Computer;
                             break;
                         default:
                             throw new InvalidOperationException( "Could not determine phase for " + GpfObjectType.FullExternalName() );

@@ -552,7 +552,7 @@ namespace Obrotro.GroupPolicy.DataModel
 #pragma warning disable 612,618
 			if (_gpfSetting != null && _gpfSetting != setting)
 			{
-				Marshal.ReleaseComObject(_gpfSetting);
+				ComDisposer.Release(_gpfSetting);
 				_gpfSetting = null;
 			}
 

@@ -642,7 +642,7 @@ namespace Obrotro.GroupPolicy.DataModel
                     case "User":
                         return Phase.User;
                     case "Machine":
-                        return Phase.Machine;
+                        return Phase.Computer;
                     case "Session":
                         Trace.WriteLine("Encountered Phase.Session setting: " + objectType.ExternalName());
                         return Phase.Session;
@@ -825,7 +825,7 @@ namespace Obrotro.GroupPolicy.DataModel
                         throw new InvalidOperationException(settingType + ": " + e.Message, e);
                     }
                     var type = types.ValueOrDefault(settingType);
-                    var setting = group.EnsureSetting(com, key, type);
+                    var setting = com.Add(group.EnsureSetting(key, type));
                     setting.EnsureMetaData(com, CommentMetaData, _node.Comment ?? string.Empty);
                     // An administrator-defined type is used when registered; otherwise the inputs
                     // of the setting's own type are used.

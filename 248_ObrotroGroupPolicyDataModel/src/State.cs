@@ -7,6 +7,10 @@ namespace Obrotro.GroupPolicy.DataModel
     {
         NotConfigured = 0,
         Enabled = 1,
-        Disabled = 2
+        Disabled = 2,
+        /// <summary>
+        /// The state of a setting whose type is not installed.
+        /// </summary>
+        Uninstalled = 3
     }
 }

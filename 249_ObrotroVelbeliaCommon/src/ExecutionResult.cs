@@ -7,6 +7,12 @@ namespace Obrotro.Velbelia.Common
     {
         Completed,
         Canceled,
-        Error
+        Error,
+        // Names that other versions of the workflow items use for the results above.
+        Success = Completed,
+        Succeeded = Completed,
+        Abort = Canceled,
+        Failure = Error,
+        Failed = Error
     }
 }

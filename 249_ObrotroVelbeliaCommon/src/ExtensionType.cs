@@ -14,5 +14,16 @@ namespace Obrotro.Velbelia.Common
         General,
         Test,
         None,
+        StartupIndicator,
+        AnswerFile,
+        Location,
+        // Names that other versions of the extensions use for the kinds above.
+        ConfigurationProvider = Configuration,
+        Core = Configuration,
+        TaskProvider = Package,
+        PackageProvider = Package,
+        Ui = UserInterface,
+        RESOURCE = Resource,
+        Common = General,
     }
 }

@@ -19,7 +19,31 @@ namespace Obrotro.Velbelia.Common
         Suspended,
         Uninstalling,
         Upgradable,
-        Obsolete
+        Obsolete,
+        InstalledNewerVersion,
+        RebootRequired,
+        Broken,
+        Unknown,
+        InstallSuccess,
+        NotRequired,
+        UpdateAvailable,
+        PartiallyInstalled,
+        Missing,
+        NotNeeded,
+        Ineligible,
+        Excluded,
+        InstallPaused,
+        // Names that other versions of the packages and screens use for the states above.
+        AlreadyInstalled = Installed,
+        Successful = Installed,
+        Uninstalled = NotInstalled,
+        ReadyUpgrade = Upgradable,
+        LaterVersionInstalled = InstalledNewerVersion,
+        InstallFailed = Failed,
+        InstallationFailed = Failed,
+        RebootPending = SkippedForReboot,
+        InstallPending = Installing,
+        UninstallPending = Uninstalling
         // ReSharper restore InconsistentNaming
     }
 

@@ -18,7 +18,19 @@ namespace Obrotro.Velbelia.Common
         /// <summary>
         /// User is informed to install and install is suspended
         /// </summary>
-        UserTask
+        UserTask,
+        Auto,
+        Deployed,
+        EjectMediaDevice,
+        Ignore,
+        Install,
+        NeedManualIntervention,
+        Reboot,
+        RebootRequired,
+        RunScriptRequired,
+        Unknown,
+        UpdateRequired,
+        Warning
     }
 
     /// <summary>

@@ -8,6 +8,17 @@ namespace Obrotro.Velbelia.Common
         Debug,
         Error,
         Warning,
-        Information
+        Information,
+        ExtensionError,
+        EventInfo,
+        FlowControl,
+        General,
+        Info,
+        Installer,
+        Log,
+        Status,
+        Trace,
+        Verbose,
+        Warn
     }
 }

@@ -534,9 +534,9 @@ namespace Obrotro.Velbelia.Common
         /// </remarks>
         private static string GetSystemTempPath()
         {
-            // Depends on WINDIR being set. A null value makes Path.Combine throw during type
-            // initialization.
-            return Path.Combine(Environment.GetEnvironmentVariable("WINDIR"), "Temp");
+            // Without WINDIR (no Windows folder on this system) the system temp folder is used.
+            string windowsFolder = Environment.GetEnvironmentVariable("WINDIR");
+            return string.IsNullOrEmpty(windowsFolder) ? Path.GetTempPath() : Path.Combine(windowsFolder, "Temp");
         }
         private static string GetUserTempPath()
         {

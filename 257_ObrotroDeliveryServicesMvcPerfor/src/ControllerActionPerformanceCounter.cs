@@ -7,6 +7,8 @@ namespace Obrotro.DeliveryServices.Mvc.PerformanceCounters
 {
     public class ControllerActionPerformanceCounter : AverageRateTotalCounterStopWatch
     {
+        private const string ControllerAction = "Controller Action";
+
         /// <summary>
         /// Category and counter names must match the registered counter definitions, or
         /// System.Diagnostics cannot open the counter.

@@ -71,7 +71,7 @@ namespace Obrotro.Velbelia.Package
         {
             var isEnabledByDefault = IsEnabledByDefault(node.Clone());
             IsEnabled = isEnabledByDefault;
-            SelectMgr = new PackageSelectManager(this, isEnabledByDefault);
+            SelectMgr = new PackageSelectMgr(this, isEnabledByDefault);
 
             SelectMgr.Enabled += (sender, args) =>
                 {

@@ -7,12 +7,12 @@ namespace Obrotro.Velbelia.Package
 {
     /// <summary>
     /// Prerequisite that wraps a real installable package: enable/disable state is driven by a
-    /// PackageSelectManager, and the IBasicPackage members forward to the wrapped package built
+    /// PackageSelectMgr, and the IBasicPackage members forward to the wrapped package built
     /// from the nested &lt;Package&gt; element.
     /// </summary>
     internal class DeployablePrerequisite : PrerequisiteBase, IBasicPackage
     {
-        private PackageSelectManager _selector;
+        private PackageSelectMgr _selector;
         private List<IPackage> _dependents = new List<IPackage>();
 
         private IBasicPackage _internalPackage;
@@ -26,7 +26,7 @@ namespace Obrotro.Velbelia.Package
             // The selector's Enabled/Disabled events are the only path that changes IsEnabled
             // here, so toggling through Enable/Disable stays consistent with the selector's own
             // rules.
-            _selector = new PackageSelectManager(this, false);
+            _selector = new PackageSelectMgr(this, false);
             _selector.Enabled += (sender, args) => { this.IsEnabled = true; };
             _selector.Disabled += (sender, args) => { this.IsEnabled = false; };
 

@@ -84,6 +84,7 @@ namespace Obrotro.Velbelia.Package
 
             if (!PackagePathIsValid())
             {
+                ExitCode = ERROR_FILE_NOT_FOUND;
                 FailInstall();
                 return InstallResult.Failed;
             }

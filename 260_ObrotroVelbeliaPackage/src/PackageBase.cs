@@ -155,7 +155,7 @@ namespace Obrotro.Velbelia.Package
         public virtual void RefreshState()
         {
             //state is not selection-state in this case
-            InstallState = PackageStateEvaluator.GetNextState(_detectionString, InstallState);
+            InstallState = PackageStateManager.EvaluateState(_detectionString, InstallState);
 
             IsEnabled = Engine.PropertyStore.GetBool(PackagePropertyKeys.IsEnabled(Id));
         }
@@ -181,7 +181,7 @@ namespace Obrotro.Velbelia.Package
             get { return new Collection<string>(_knownElements); }
         }
 
-        protected PackageSelectManager SelectMgr { get; set; }
+        protected PackageSelectMgr SelectMgr { get; set; }
 
         protected XmlNamespaceManager Manager { get; set; }
 

@@ -94,7 +94,7 @@ namespace Obrotro.Velbelia.Package {
 
             // SelectMgr is created only after the child lists are filled, since it is handed this
             // group with its children parsed.
-            SelectMgr = new PackageSelectManager(this, IsEnabledByDefault(node.Clone()));
+            SelectMgr = new PackageSelectMgr(this, IsEnabledByDefault(node.Clone()));
             SelectMgr.Enabled += delegate(object sender, EventArgs args) { IsEnabled = true; };
             SelectMgr.Disabled += delegate(object sender, EventArgs args) { IsEnabled = false; };
 

@@ -92,5 +92,10 @@ namespace Obrotro.Velbelia.Package
 
             return InstallResult.Success;
         }
+
+        public override bool Validate()
+        {
+            return true;
+        }
     }
 }

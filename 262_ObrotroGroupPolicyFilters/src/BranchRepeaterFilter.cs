@@ -2,10 +2,9 @@ using System;
 using System.Collections.Generic;
 using Obrotro.GroupPolicy.Filters.AttributeTypes;
 using Obrotro.GroupPolicy.Filters.Resources;
-using Obrotro.GroupPolicy.Filters.TemplateHelpers;
 using Obrotro.GroupPolicy.Filters.Views;
 using Obrotro.GroupPolicy.Utilities.Transactions;
-using Expr = Obrotro.GroupPolicy.Filters.TemplateHelpers.Expression;
+using Expr = Obrotro.GroupPolicy.Filters.Expr;
 using Microsoft.Win32;
 
 namespace Obrotro.GroupPolicy.Filters

@@ -172,7 +172,7 @@ namespace Obrotro.GroupPolicy.Filters
             {
                 // The search text is parsed as a range through a throwaway filter. Any parse
                 // failure falls back to a plain substring match on the stored text.
-                Filter parsedSearch = new ClientIPFilter(new TransactionalPropertyBag(), new OptionalStringParameters());
+                ValueBasedFilter parsedSearch = new ClientIPFilter(new TransactionalPropertyBag(), new OptionalStringParameters());
                 parsedSearch.FilterValue = search;
                 return Overlaps(parsedSearch);
             }

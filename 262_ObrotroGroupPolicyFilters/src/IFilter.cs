@@ -20,7 +20,12 @@ namespace Obrotro.GroupPolicy.Filters
         /// </summary>
         None,
         Computer,
-        User
+        User,
+        /// <summary>
+        /// Settings that apply to a session; the schemas may declare them, the scopes are
+        /// Computer and User.
+        /// </summary>
+        Session = 4
     }
 
     public interface IFilter : INotifyPropertyChanged

@@ -30,7 +30,7 @@ namespace Obrotro.GroupPolicy.Utilities
         [System.Diagnostics.DebuggerStepThrough]
         public T Forget<T>(T comObject)
         {
-            _comObjects.Add(comObject);
+            _comObjects.Remove(comObject);
             return comObject;
         }
 
@@ -43,6 +43,18 @@ namespace Obrotro.GroupPolicy.Utilities
             return collections.SelectMany(
                 collection => Add(collection).Cast<T>(),
                 (collection, item) => Add(item));
+        }
+
+        /// <summary>
+        /// Releases one object that is not tracked by a disposer; an object that is not a COM
+        /// object has nothing to release.
+        /// </summary>
+        public static void Release(object comObject)
+        {
+            if (comObject != null && Marshal.IsComObject(comObject))
+            {
+                Marshal.ReleaseComObject(comObject);
+            }
         }
 
         protected virtual void Dispose(bool disposing)

@@ -1,9 +1,7 @@
 namespace Obrotro.GroupPolicy.Utilities
 {
     using System;
-    using Microsoft.Practices.ObjectBuilder2;
     using Microsoft.Practices.Unity;
-    using Microsoft.Practices.Unity.ObjectBuilder;
 
     public static class ContainerExtensions
     {
@@ -32,23 +30,28 @@ namespace Obrotro.GroupPolicy.Utilities
         /// <summary>
         /// Holds only a WeakReference, so GetValue returns null once the target has been collected.
         /// </summary>
-        class WeakLifetimeManager : LifetimeManager, IDisposable {
+        class WeakLifetimeManager : LifetimeManager, IInstanceLifetimeManager, IDisposable {
             WeakReference value = new WeakReference(null);
 
-            public override object GetValue()
+            public override object GetValue(ILifetimeContainer container = null)
             {
                 return value.Target;
             }
 
-            public override void SetValue(object newValue)
+            public override void SetValue(object newValue, ILifetimeContainer container = null)
             {
                 value = new WeakReference(newValue);
             }
 
-            public override void RemoveValue()
+            public override void RemoveValue(ILifetimeContainer container = null)
             {
                 // Removing the registration disposes the target if it is still alive.
                 Dispose();
+            }
+
+            protected override LifetimeManager OnCreateLifetimeManager()
+            {
+                return new WeakLifetimeManager();
             }
 
             public void Dispose()

@@ -1,8 +1,7 @@
 namespace Obrotro.GroupPolicy.Utilities
 {
-    using Microsoft.Practices.ObjectBuilder2;
     using Microsoft.Practices.Unity;
-    using Microsoft.Practices.Unity.ObjectBuilder;
+    using Unity.Extension;
 
     /// <summary>
     /// An extension to the container that exposes the container's extension context.

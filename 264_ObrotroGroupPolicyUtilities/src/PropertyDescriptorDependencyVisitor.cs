@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Linq.Expressions;
 using System.Reflection;
-using Microsoft.ExpressionHandling;
 
 namespace Obrotro.GroupPolicy.Utilities
 {
@@ -11,9 +10,8 @@ namespace Obrotro.GroupPolicy.Utilities
     /// </summary>
     /// 
     /// <remarks>
-    /// This class inherits the Microsoft Dynamic LINQ ExpressionVisitor because although the .NET framework supports visiting
-    /// ExpressionTrees via ExpressionVisitor, it doesn't support dynamic dispatching.  The Microsoft implementation adds the
-    /// dynamic dispatch functionality (http://code.msdn.microsoft.com/ExpressionTreeViz).
+    /// This class inherits the framework's ExpressionVisitor (public since .NET 4), which dispatches each node kind to its
+    /// own Visit method; member accesses arrive in VisitMember.
     /// </remarks>
     public class PropertyDescriptorDependencyVisitor : ExpressionVisitor
     {
@@ -38,7 +36,7 @@ namespace Obrotro.GroupPolicy.Utilities
         /// </summary>
         /// <param name="m"></param>
         /// <returns></returns>
-        protected override Expression VisitMemberAccess(MemberExpression m)
+        protected override Expression VisitMember(MemberExpression m)
         {
             // Only members read from a parameter or from another member access are kept, so in
             // x.A.B both A and B are recorded, while static members and members of constants are
@@ -53,7 +51,7 @@ namespace Obrotro.GroupPolicy.Utilities
 
             // Calls the base so that nested accesses (the inner parts of X.Y.Z) are visited too;
             // without it only the outermost member would be seen.
-            return base.VisitMemberAccess(m);
+            return base.VisitMember(m);
         }
 
         /// <summary>

@@ -1,9 +1,12 @@
 namespace Obrotro.GroupPolicy.Utilities
 {
     using System;
-    using Microsoft.Practices.ObjectBuilder2;
+    using System.Linq;
+    using System.Reflection;
     using Microsoft.Practices.Unity;
-    using Microsoft.Practices.Unity.ObjectBuilder;
+    using Unity.Builder;
+    using Unity.Extension;
+    using Unity.Strategies;
 
     /// <summary>
     /// An extension to the container that adds the required strategies to create a weak-child container.  This means that policy additions to the child 
@@ -123,10 +126,18 @@ namespace Obrotro.GroupPolicy.Utilities
         }
 
         /// <summary>
-        /// Setup strategy that adds policies to the builder context to
-        /// honour policies owned by the parents.
+        /// Finds the registration that a container holds itself for a type and name, or null.
         /// </summary>
-        private class SetupStrategy : IBuilderStrategy
+        private static IContainerRegistration FindOwnRegistration(IUnityContainer container, Type type, string name)
+        {
+            return container.Registrations.FirstOrDefault(r => r.RegisteredType == type && r.Name == name);
+        }
+
+        /// <summary>
+        /// Setup strategy that gives the build the registrations owned by the parents, when the
+        /// child has none of its own for the requested type and name.
+        /// </summary>
+        private class SetupStrategy : BuilderStrategy
         {
             /// <summary>
             /// Container that contains the policies that we will inherit.
@@ -143,123 +154,78 @@ namespace Obrotro.GroupPolicy.Utilities
             /// Pre-build up method of the strategy.
             /// </summary>
             /// <param name="context">The context for the operation.</param>
-            public void PreBuildUp(IBuilderContext context)
+            public override void PreBuildUp(ref BuilderContext context)
             {
-                // Build keys that are not NamedTypeBuildKey are left to the normal pipeline.
-                NamedTypeBuildKey? key = context.BuildKey as NamedTypeBuildKey?;
-                if (!key.HasValue)
+                // A registration the child already has overrides the parent's.
+                if (context.Container.IsRegistered(context.RegistrationType, context.Name))
                 {
                     return;
                 }
 
-                NamedTypeBuildKey currentKey = key.Value;
-
-                // The mapping is inherited and applied first, so the remaining policies are
-                // fetched for the mapped key. If the parent maps IFoo to Foo, the constructor
-                // selector is looked up under Foo.
-                IBuildKeyMappingPolicy mappingPolicy = InheritPolicy<IBuildKeyMappingPolicy>(context.Policies, this.Parent, currentKey);
-                if (mappingPolicy != null)
+                // The parent's registration (its mapping and injection members, such as the
+                // constructor to use) builds the object, while every constructor dependency comes
+                // from the child. A registration whose lifetime already holds an object is left to
+                // the PreCreation strategy, which shares it.
+                IUnityContainer owner;
+                var registration = FindRegistration(this.Parent, context.RegistrationType, context.Name, out owner);
+                if (registration == null || HasValue(registration))
                 {
-                    NamedTypeBuildKey? mappedKey = mappingPolicy.Map(currentKey) as NamedTypeBuildKey?;
-                    if (mappedKey.HasValue)
-                    {
-                        currentKey = mappedKey.Value;
-                    }
-                }              
-
-                // Return values are ignored; these calls are made for their side effect of copying
-                // the parent's policy into context.Policies.
-                InheritPolicy<IConstructorSelectorPolicy>(context.Policies, this.Parent, currentKey);
-                InheritPolicy<IMethodSelectorPolicy>(context.Policies, this.Parent, currentKey);
-                InheritPolicy<IPropertySelectorPolicy>(context.Policies, this.Parent, currentKey);
-                InheritPolicy<IDependencyResolverPolicy>(context.Policies, this.Parent, currentKey);
-                InheritPolicy<IDependencyResolverTrackerPolicy>(context.Policies, this.Parent, currentKey);
-            }
-
-            /// <summary>
-            /// Post buildup context do nothing.
-            /// </summary>
-            /// <param name="context">The context for the operation.</param>
-            public void PostBuildUp(IBuilderContext context)
-            {
-            }
-
-            /// <summary>
-            /// Pre teardown context do nothing.
-            /// </summary>
-            /// <param name="context">The context for the operation.</param>
-            public void PreTearDown(IBuilderContext context)
-            {
-            }
-
-            /// <summary>
-            /// Post teardown context do nothing.
-            /// </summary>
-            /// <param name="context">The context for the operation.</param>
-            public void PostTearDown(IBuilderContext context)
-            {
-            }
-
-            /// <summary>
-            /// Helper method to inherit a policy in to the policy list being used in a build operation.
-            /// </summary>
-            /// <typeparam name="T">Policy type to pull from the parent.</typeparam>
-            /// <param name="policies">Policies to update.</param>
-            /// <param name="container">Parent container containing the policy.</param>
-            /// <param name="key">The key for the policy set to pull from.</param>
-            /// <returns>The policy that was inherited.</returns>
-            private static T InheritPolicy<T>(IPolicyList policies, IUnityContainer container, NamedTypeBuildKey key) where T : IBuilderPolicy
-            {
-                // Passing false for localOnly searches the build's whole policy list chain, so a
-                // policy the child already has overrides the parent's.
-                T policy = policies.GetNoDefault<T>(key, false);
-                if (policy != null)
-                {
-                    return policy;
+                    return;
                 }
 
-                policy = FindPolicy<T>(container, key);
-                if (policy != null)
-                {
-                    // Stored under the key in the build's policy list, so the later stages of this
-                    // build find it there.
-                    policies.Set<T>(policy, key);
-                }
-
-                return policy;
+                var overrides = new ResolverOverride[] { new ChildDependencies(context.Container) }
+                    .Concat(context.Overrides ?? new ResolverOverride[0]).ToArray();
+                context.Existing = owner.Resolve(context.RegistrationType, context.Name, overrides);
+                context.BuildComplete = true;
             }
 
             /// <summary>
-            /// Find a policy in a container or one of the containers parents if
+            /// Find a registration in a container or one of the containers parents if
             /// the container is a child container.
             /// </summary>
-            /// <typeparam name="T">Policy type to find.</typeparam>
             /// <param name="container">Container to start searching in.</param>
-            /// <param name="key">The key for the policy set to find.</param>
-            /// <returns>Requested policy or null if it was not found.</returns>
-            private static T FindPolicy<T>(IUnityContainer container, NamedTypeBuildKey key) where T : IBuilderPolicy
+            /// <param name="type">The registered type.</param>
+            /// <param name="name">The registered name.</param>
+            /// <param name="owner">The container that holds the registration.</param>
+            /// <returns>Requested registration or null if it was not found.</returns>
+            private static IContainerRegistration FindRegistration(IUnityContainer container, Type type, string name, out IUnityContainer owner)
             {
-                // Get the extension from the Unity context and locate the own policies
-                var context = GetContainerContext(container);
-                // Passing true for localOnly searches only this container's own list; climbing to
-                // parents is done by GetParentContainer instead.
-                T policy = context.Policies.GetNoDefault<T>(key, true);
-                if (policy != null)
+                owner = container;
+                var registration = FindOwnRegistration(container, type, name);
+                if (registration != null)
                 {
-                    return policy;
+                    return registration;
                 }
 
                 // Recursion ends at a container with neither a weak-child parent nor a Unity
                 // parent, and then gives null.
                 var parent = GetParentContainer(container);
-                if (parent != null)
-                {
-                    return FindPolicy<T>(parent, key);
-                }
-                else
-                {
-                    return default(T);
-                }
+                return parent != null ? FindRegistration(parent, type, name, out owner) : null;
+            }
+        }
+
+        /// <summary>
+        /// Resolves every constructor parameter of an object that a parent builds from the child
+        /// instead. It comes first among the overrides, so any override given for the build wins.
+        /// </summary>
+        private class ChildDependencies : ResolverOverride, IEquatable<ParameterInfo>
+        {
+            private readonly IUnityContainer _child;
+
+            public ChildDependencies(IUnityContainer child)
+                : base(null)
+            {
+                _child = child;
+            }
+
+            public bool Equals(ParameterInfo other)
+            {
+                return true;
+            }
+
+            public override ResolveDelegate<TContext> GetResolver<TContext>(Type type)
+            {
+                return (ref TContext context) => _child.Resolve(type, null);
             }
         }
 
@@ -270,7 +236,7 @@ namespace Obrotro.GroupPolicy.Utilities
         /// policies since we just inherit the weak reference.  This allows for the given container 
         /// to be disposed.  By pushing up the search to the parent the lifetime policies will be honoured.
         /// </summary>
-        private class PreCreationStrategy : IBuilderStrategy
+        private class PreCreationStrategy : BuilderStrategy
         {
             /// <summary>
             /// The search starts here, never at the child itself, because the child does not
@@ -282,18 +248,10 @@ namespace Obrotro.GroupPolicy.Utilities
             /// Pre-build up method of the strategy.
             /// </summary>
             /// <param name="context">The context for the operation.</param>
-            public void PreBuildUp(IBuilderContext context)
+            public override void PreBuildUp(ref BuilderContext context)
             {
-                NamedTypeBuildKey? key = context.BuildKey as NamedTypeBuildKey?;
-                if (!key.HasValue)
-                {
-                    return;
-                }
-
-                NamedTypeBuildKey currentKey = key.Value;
-
                 // Look for an already created instance
-                object existing = QueryLifetimeStrategy(this.Parent, currentKey);
+                object existing = QueryLifetimeStrategy(this.Parent, context.RegistrationType, context.Name);
                 // A shared instance held by a parent's lifetime manager is reused instead of
                 // creating a new one in the child.
                 if (existing != null)
@@ -307,62 +265,21 @@ namespace Obrotro.GroupPolicy.Utilities
             }
 
             /// <summary>
-            /// Post buildup context do nothing.
-            /// </summary>
-            /// <param name="context">The context for the operation.</param>
-            public void PostBuildUp(IBuilderContext context)
-            {
-            }
-
-            /// <summary>
-            /// Pre teardown context do nothing.
-            /// </summary>
-            /// <param name="context">The context for the operation.</param>
-            public void PreTearDown(IBuilderContext context)
-            {
-            }
-
-            /// <summary>
-            /// Post teardown context do nothing.
-            /// </summary>
-            /// <param name="context">The context for the operation.</param>
-            public void PostTearDown(IBuilderContext context)
-            {
-            }
-
-            /// <summary>
             /// Private helper to search for a lifetime.  Mostly needed to map the type to an instance so we search the
             /// parent chain manually in hopes of doing that.  We cannot simply call IUnityContainer.Resolve since it would
             /// run into our type mapping strategy which would push it right back down the chain.
             /// </summary>
             /// <param name="container">The container to search.</param>
-            /// <param name="key">The key to search for.</param>
+            /// <param name="type">The registered type to search for.</param>
+            /// <param name="name">The registered name to search for.</param>
             /// <returns>Previously created instances, or null if it was not found.</returns>
-            private static object QueryLifetimeStrategy(IUnityContainer container, NamedTypeBuildKey key)
+            private static object QueryLifetimeStrategy(IUnityContainer container, Type type, string name)
             {
-                // Get the extension context of the container
-                var context = GetContainerContext(container);
-                
-                // Search in the parent unity container's lifetime strategy policy for a previously created value
-                IStrategyChain chain = new StrategyChain();
-                // This context is used only for a lookup. It wraps the searched container's
-                // locator, lifetime and policies with an empty strategy chain and a null existing
-                // object.
-                BuilderContext builderContext = new BuilderContext(
-                    chain,
-                    context.Locator,
-                    context.Lifetime,
-                    context.Policies,
-                    key,
-                    null);
-
-                LifetimeStrategy lifetimeStrategy = new LifetimeStrategy();
-                // Only LifetimeStrategy.PreBuildUp runs, and it marks BuildComplete when a
-                // lifetime manager for the key already holds a value.
-                lifetimeStrategy.PreBuildUp(builderContext);
-                if (builderContext.BuildComplete)
+                // Search in the parent unity container's lifetime managers for a previously created value
+                var registration = FindOwnRegistration(container, type, name);
+                if (registration != null && HasValue(registration))
                 {
-                    return builderContext.Existing;
+                    return registration.LifetimeManager.GetValue();
                 }
 
                 var parent = GetParentContainer(container);
@@ -370,11 +287,20 @@ namespace Obrotro.GroupPolicy.Utilities
                 {
                     // Continues up the chain. A null result leaves creation to the child's normal
                     // pipeline.
-                    return QueryLifetimeStrategy(parent, key);
+                    return QueryLifetimeStrategy(parent, type, name);
                 }
 
                 return null;
             }
+        }
+
+        /// <summary>
+        /// True when the registration's lifetime manager holds an object.
+        /// </summary>
+        private static bool HasValue(IContainerRegistration registration)
+        {
+            var value = registration.LifetimeManager?.GetValue();
+            return value != null && value != LifetimeManager.NoValue;
         }
     }
 }

@@ -26,12 +26,13 @@ namespace Obrotro.GroupPolicy.Utilities
             return (_versionStorage.Data & right._versionStorage.Data) != 0 && (_scopeStorage.Data & right._scopeStorage.Data) != 0;
         }
 
-        public void EnableAll()
+        public VersionToken EnableAll()
         {
             // -1 sets all 32 bits, so the token matches any token with at least one version bit
             // and one scope bit.
             _scopeStorage = new BitVector32(-1);
             _versionStorage = new BitVector32(-1);
+            return this;
         }
 
         public override bool Equals(object obj)

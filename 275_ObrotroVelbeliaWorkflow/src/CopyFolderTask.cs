@@ -38,7 +38,7 @@ namespace Obrotro.Velbelia.Workflow
             XPathNavigator conditionNav = navigator.Clone();
             // Condition is found only as a child in the velbelia namespace. The clone keeps the
             // caller's navigator on the CopyFolder element.
-            if (conditionNav.MoveToChild("Condition", "http://www.vendor.example/velbelia/velbelia-1.0"))
+            if (conditionNav.MoveToChild("Condition", "http://www.obrotro.com/velbelia/velbelia-1.0"))
             {
                 base.Condition = conditionNav.Value;
             }

@@ -27,7 +27,7 @@ namespace Obrotro.Velbelia.Workflow
         /// The exit code is stored as text under this property key, so later steps can read it.
         /// </summary>
         private const string LastExitCodeKey = "Tasks.LastExitCode";
-        private const string velbeliaNamespace = "http://www.vendor.example/velbelia/velbelia-1.0";
+        private const string velbeliaNamespace = "http://www.obrotro.com/velbelia/velbelia-1.0";
         private System.Xml.XmlNamespaceManager namespaceManager;
 
         #endregion
@@ -398,13 +398,13 @@ namespace Obrotro.Velbelia.Workflow
             switch (Return)
             {
                 case "asyncIgnore":
-                    runner.ReturnType = ReturnType.AsynchronousIgnore;
+                    runner.ReturnType = ReturnType.AsyncIgnore;
                     break;
                 case "syncCheck":
-                    runner.ReturnType = ReturnType.SynchronousCheck;
+                    runner.ReturnType = ReturnType.SyncCheck;
                     break;
                 case "syncIgnore":
-                    runner.ReturnType = ReturnType.SynchronousIgnore;
+                    runner.ReturnType = ReturnType.SyncIgnore;
                     break;
                 default:
                     throw new NotSupportedException("ExecuteTask:  Unsupported Return value '" + Return + "'.");

@@ -18,7 +18,7 @@ namespace Obrotro.Velbelia.Workflow
         public override void ParseConfiguration(System.Xml.XPath.XPathNavigator navigator)
         {
             // Moves the caller's navigator itself and restores it to the element afterwards.
-            if (navigator.MoveToChild("Condition", "http://www.vendor.example/velbelia/velbelia-1.0"))
+            if (navigator.MoveToChild("Condition", "http://www.obrotro.com/velbelia/velbelia-1.0"))
             {
                 this.Condition = navigator.Value;
                 navigator.MoveToParent();

@@ -128,7 +128,7 @@ namespace Obrotro.Velbelia.Workflow
         {
             string value = string.Empty;
 
-            if (navigator.MoveToChild(childName, "http://www.vendor.example/velbelia/velbelia-1.0"))
+            if (navigator.MoveToChild(childName, "http://www.obrotro.com/velbelia/velbelia-1.0"))
             {
                 string childValue = navigator.Value;
                 value = childValue == null ? string.Empty : childValue;

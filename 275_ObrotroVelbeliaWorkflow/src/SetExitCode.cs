@@ -43,7 +43,7 @@ namespace Obrotro.Velbelia.Workflow
                 throw new ArgumentException("The 'ExitCode' attribute of a <SetExitCode /> element must be a valid integer.");
             }
 
-            if (navigator.MoveToChild("Condition", "http://www.vendor.example/velbelia/velbelia-1.0"))
+            if (navigator.MoveToChild("Condition", "http://www.obrotro.com/velbelia/velbelia-1.0"))
             {
                 this.Condition = navigator.Value;
                 navigator.MoveToParent();

@@ -28,7 +28,7 @@ namespace Obrotro.Velbelia.Workflow
 
         #region Data Members
 
-        public const string VelbeliaNamespace = "http://velbelia.example/velbelia/velbelia-1.0";
+        public const string VelbeliaNamespace = "http://www.obrotro.com/velbelia/velbelia-1.0";
 
         private const string RebootPendingKey = "RebootPending";
         private const string RebootPendingReasonKey = "RebootPending.Reason";

@@ -113,7 +113,7 @@ namespace Obrotro.GroupPolicy.PowerShellProvider
             string[] split = SplitPath(path);
             // The first segment is the drive root (for example "Pol:"). For "Pol:\Scope\Set", the
             // queue holds "Scope" and "Set".
-            Model.ResolvePath(this.Name + ":\\", new Queue<string>(split.Skip(1)), visitor);
+            Model.ResolvePath(this.Name + ":" + Path.DirectorySeparatorChar, new Queue<string>(split.Skip(1)), visitor);
         }
 
         /// <summary>
@@ -157,9 +157,9 @@ namespace Obrotro.GroupPolicy.PowerShellProvider
             // The name check ignores case. Because the text after the last colon is taken, this
             // branch only skips the prefix when the name is empty, so for example "Pol" with "Foo"
             // gives "Pol:Foo".
-            if (!rtn.StartsWith(name + Path.VolumeSeparatorChar, System.StringComparison.OrdinalIgnoreCase))
+            if (!rtn.StartsWith(name + ':', System.StringComparison.OrdinalIgnoreCase))
             {
-                rtn = name + Path.VolumeSeparatorChar + rtn;
+                rtn = name + ':' + rtn;
             }
             return rtn;
         }

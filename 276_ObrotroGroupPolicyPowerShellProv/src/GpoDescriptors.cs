@@ -103,7 +103,7 @@ namespace Obrotro.GroupPolicy.PowerShellProvider
 
             // The user scope is built before the machine scope; either is dropped when its
             // descriptor returns no location.
-            IScope[] scopes = { CreateScope(descriptor, "GetUserType", "GetUserGpo", Phase.User), CreateScope(descriptor, "GetMachineType", "GetMachineGpo", Phase.Machine) };
+            IScope[] scopes = { CreateScope(descriptor, "GetUserType", "GetUserGpo", Phase.User), CreateScope(descriptor, "GetMachineType", "GetMachineGpo", Phase.Computer) };
 
             return scopes.Where(s => s != null);
         }
@@ -294,7 +294,7 @@ namespace Obrotro.GroupPolicy.PowerShellProvider
             // Names match without regard to case, and a listed name with no matching type is
             // skipped. The query is deferred, so the extension assemblies are scanned again each
             // time DescriptorTypes is enumerated, even though the query object itself is cached.
-            var types = from asm in ContainerData.ExtensionAssemblies.Assemblies
+            var types = from asm in DataModel.ContainerData.ExtensionAssemblies.Assemblies
                         from type in asm.GetTypes()
                         select new { asm, type }
                             into a

@@ -75,21 +75,21 @@ namespace Obrotro.GroupPolicy.PowerShellProvider
 
         /// <summary>
         /// Called for each name clash. NoClobber is checked first, so it wins when both switches
-        /// are given. With neither switch, the user is asked.
+        /// are given. With neither switch, the template is imported under a new name.
         /// </summary>
         private CollisionAction OnCollision(Template template)
         {
             if (NoClobber)
             {
-                return CollisionAction.Keep;
+                return CollisionAction.Stop;
             }
             else if (Force)
             {
-                return CollisionAction.Replace;
+                return CollisionAction.Overwrite;
             }
             else
             {
-                return CollisionAction.Prompt;
+                return CollisionAction.CreateNewName;
             }
         }
 

@@ -1505,7 +1505,7 @@ namespace Obrotro.GroupPolicy.PowerShellProvider
                 {
                     return iDrive;
                 }
-                if (!path.Contains(Path.VolumeSeparatorChar))
+                if (!path.Contains(':'))
                 {
                     return iDrive;
                 }
@@ -1517,7 +1517,7 @@ namespace Obrotro.GroupPolicy.PowerShellProvider
 
             // The text before the first volume separator is taken as the drive name, for example
             // "Site" from "Site:\Computer".
-            string drive = path.Split(new[] { Path.VolumeSeparatorChar }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
+            string drive = path.Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
             Collection<PSObject> result = InvokeCommand.InvokeScript(false, InvokeCommand.NewScriptBlock("Get-PSDrive -LiteralName $args[0]"), null, drive);
             iDrive = result.Select(p => p.BaseObject).FirstOrDefault() as DriveInfo;
             // A missing drive, or one from another provider, surfaces as

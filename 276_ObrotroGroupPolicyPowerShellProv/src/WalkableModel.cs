@@ -39,7 +39,7 @@ namespace Obrotro.GroupPolicy.PowerShellProvider
             // Phase.User.
             var elementToPhase = new Dictionary<string, Phase>(StringComparer.CurrentCultureIgnoreCase);
             phaseToElement[Phase.User] = User;
-            phaseToElement[Phase.Server] = Server;
+            phaseToElement[Phase.Computer] = Server;
             // ElementToPhase is built as the exact inverse of PhaseToElement, so adding a phase
             // needs only one line above.
             foreach (var pair in phaseToElement)

@@ -25,7 +25,7 @@ namespace Obrotro.Console.CommonControls.Spacers
         {
             // Standard is the default, so an unset spacer still gets the standard width from the
             // keyed style.
-            ObrotroColumnSpacer.SpacerTypeProperty = DependencyProperty.Register("SpacerType", typeof(ColumnSpacerType), typeof(ObrotroColumnSpacer), new UIPropertyMetadata(ColumnSpacerType.Standard));
+            ObrotroColumnSpacer.SpacerTypeProperty = DependencyProperty.Register("SpacerType", typeof(ColumnSpacerType), typeof(ObrotroColumnSpacer), new UIPropertyMetadata(ColumnSpacerType.IndentStandard));
             // Columns start visible; style triggers can use false to collapse the column.
             ObrotroColumnSpacer.IsVisibleProperty = DependencyProperty.Register("IsVisible", typeof(bool), typeof(ObrotroColumnSpacer), new UIPropertyMetadata(true));            
 

@@ -10,7 +10,9 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Controls
 		Warning,
 		Error,
 		Information,
-		Question
+		Question,
+		Stop = Error,
+		ExclamationMark = Warning
 	}
 
 	/// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox;
-using Obrotro.DeliveryServices.Admin.Presentation.Helper;
 using Obrotro.DeliveryServices.Admin.Presentation.WizardDialog.ViewModels;
 using Obrotro.DeliveryServices.Admin.Utils;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;

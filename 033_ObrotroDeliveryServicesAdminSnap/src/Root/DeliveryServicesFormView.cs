@@ -18,5 +18,21 @@ namespace Obrotro.DeliveryServices.Admin.SnapIn.Root
         {
             get { return this; }
         }
+
+        /// <summary>
+        /// The root view shows no object of its own.
+        /// </summary>
+        public object Context
+        {
+            get { return null; }
+        }
+
+        /// <summary>
+        /// Null: the root node is not a plug-in's node.
+        /// </summary>
+        public IPluggableScopeNode PluggableScopeNode
+        {
+            get { return ScopeNode as IPluggableScopeNode; }
+        }
     }
 }

@@ -1,5 +1,4 @@
 using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces;
-using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.Interactivity;
 using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.Plugin;
 using Microsoft.ManagementConsole;
 using System.Windows.Controls;

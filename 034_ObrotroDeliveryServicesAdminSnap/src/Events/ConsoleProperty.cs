@@ -6,6 +6,7 @@ namespace Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.Events
     public enum ConsoleProperty
     {
         IsEnabled,
-        Mode
+        Mode,
+        ConsoleEnabled = IsEnabled
     }
 }

@@ -19,6 +19,25 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Interfaces
 
         UnknownChangePasswordFailure,
         FailedPasswordComplexity,
-        FailedNewPasswordComplexity
+        FailedNewPasswordComplexity,
+
+        // Outcomes that only those callers name.
+        NotAllowed,
+        NewPasswordTooShort,
+        NewPasswordTooLong,
+
+        // The names that the callers written against the other versions of this enum use: the
+        // same outcomes, under those names.
+        OldPasswordIncorrect = OldInvalid,
+        OldPasswordMismatched = OldInvalid,
+        OldPasswordIsNotValid = OldInvalid,
+        InvalidOldPasswords = OldInvalid,
+        NewPasswordCannotBeEmpty = NewInvalid,
+        InvalidNewPasswords = NewInvalid,
+        NewPasswordNotValid = NewInvalid,
+        NewPasswordMustMeetComplexityRequirements = NewInvalidPasswordComplexity,
+        NewPasswordCannotRepeatPreviouslyValues = NewInvalidPasswordHistory,
+        NewPasswordTooWeak = FailedNewPasswordComplexity,
+        InternalError = UnknownChangePasswordFailure
     }
 }

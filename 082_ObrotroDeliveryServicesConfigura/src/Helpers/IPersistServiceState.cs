@@ -3,6 +3,7 @@ using System.Security;
 using System.Collections.Generic;
 
 using Obrotro.DeliveryServices.ConfigurationReplication.Contract;
+using ServiceStatus = Obrotro.DeliveryServices.ConfigurationReplication.Contract.ServiceStatus;
 
 namespace Obrotro.DeliveryServices.ConfigurationReplication.Helpers
 {

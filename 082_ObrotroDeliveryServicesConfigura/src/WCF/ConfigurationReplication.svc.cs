@@ -8,6 +8,7 @@ using System.Xml.Serialization;
 using Obrotro.DeliveryServices.ConfigurationReplication.BL;
 using Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation;
 using Obrotro.DeliveryServices.ConfigurationReplication.Contract;
+using ServiceStatus = Obrotro.DeliveryServices.ConfigurationReplication.Contract.ServiceStatus;
 using Obrotro.DeliveryServices.ConfigurationReplication.Exceptions;
 using Obrotro.DeliveryServices.ConfigurationReplication.Helpers;
 using Obrotro.DeliveryServices.ConfigurationReplication.PowerShell;

@@ -24,7 +24,35 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Contract.ServiceStat
         FrameworkProperties, 
         InstanceFiles, 
         AdhocFolderFiles, 
-        RestartServices
+        RestartServices,
+
+        // The states that the replication service and its clients report in this version.
+        ConfigurationSynchronised,
+        Error,
+        Failed,
+        Finished,
+        GettingFeatureConfigurationFile,
+        GettingFrameWorkProperties,
+        GettingFrameworkTenants,
+        GettingInstalledFeatureClasses,
+        GettingInstanceFile,
+        GettingInstantiatedFeatureClasses,
+        GettingReplicationFile,
+        GettingStoreCertificates,
+        None,
+        PerformingConsistencyChecks,
+        PerformingFileUpdates,
+        PerformingReplicatedFolderUpdates,
+        Preparing,
+        RestartingServices,
+        RetrievingCertificates,
+        RetrievingFeatureClassesInfo,
+        RetrievingFeatureConfiguration,
+        RetrievingFeatureInstancesInfo,
+        RetrievingFrameworkProperties,
+        RetrievingTenantList,
+        Succeeded,
+        Success
     }
         
 

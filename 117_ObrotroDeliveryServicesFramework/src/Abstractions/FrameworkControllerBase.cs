@@ -32,8 +32,6 @@ namespace Obrotro.DeliveryServices.Framework.Abstractions
     using Install.ZipPackage;
     using DSRegistry = Obrotro.DeliveryServices.Framework.Install.DSRegistry;
     using System.Globalization;
-    using Obrotro.DeliveryServices.Framework.Utilities.Guids;
-    using Obrotro.DeliveryServices.Framework.Install.Utilities;
     using Obrotro.DeliveryServices.Framework.Feature;
     using Obrotro.DeliveryServices.Framework.Deployment.Utilities;
     using Obrotro.DeliveryServices.Framework.Feature.Abstractions;

@@ -9,7 +9,7 @@ using Obrotro.DeliveryServices.Framework.Feature.Data;
 using Obrotro.DeliveryServices.Framework.Feature.Exceptions;
 using Obrotro.DeliveryServices.Framework.Feature.Interfaces;
 using Obrotro.DeliveryServices.Framework.Install;
-using Obrotro.DeliveryServices.Framework.Install.CodeLibraryUtilities;
+using static Obrotro.DeliveryServices.Framework.Install.CodeLibraryUtilities;
 using Obrotro.DeliveryServices.Framework.Install.Metadata;
 using Obrotro.DeliveryServices.Framework.Interfaces;
 

@@ -10,6 +10,15 @@ namespace Obrotro.DeliveryServices.Framework.Feature
         /// Used by the framework in the same role as IConfigurableFeatureInstance.ConfigTypeName.
         /// </summary>
         WebApplication, // facilitate the creation of a web (or other) application within the IIS Instance
-        Executable // call out to an executable, useful for an installer that is EXE shipped (dot net 4.0)
+        Executable, // call out to an executable, useful for an installer that is EXE shipped (dot net 4.0)
+        Web,
+        Dotnet,
+        DotNetLocalMachineConfiguration,
+        Agent,
+        Xml,
+        GeneralServiceConfig,
+        Global,
+        FileSystem,
+        Linking
     }
 }

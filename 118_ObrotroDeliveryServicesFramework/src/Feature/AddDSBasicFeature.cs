@@ -38,13 +38,13 @@ namespace Obrotro.DeliveryServices.Framework.Administration.Commands.Feature
                 try
                 {
                     IFrameworkController frameworkController = Install.DSRegistry.GetRegistry().FrameworkController;
-                    Framework.Feature.FeatureClass featureClass = frameworkController.GetClass(FeatureClassId);
+                    DeliveryServices.Framework.Feature.FeatureClass featureClass = frameworkController.GetClass(FeatureClassId);
                     if (featureClass == null)
                     {
                         TraceLine("AddDSBasicFeatureBase::ProcessRecord The feature class {0} could not be found!", FeatureClassId); 
                         // A missing class is thrown inside the try block, so it ends up as a
                         // warning plus a non-terminating error.
-                        throw new Framework.Feature.Exceptions.FeatureClassNotFoundException(FeatureClassId);
+                        throw new DeliveryServices.Framework.Feature.Exceptions.FeatureClassNotFoundException(FeatureClassId);
                     }
 
                     // The folder reaches the feature template as the DeployFolder value.

@@ -15,7 +15,7 @@ namespace Obrotro.DeliveryServices.Framework.Administration.Commands.Feature
     /// <remarks>
     /// PS> Install-DSFeatureClass SharedFile.dll
     /// </remarks>
-    [Cmdlet(VerbsData.Install, FEATURE_NOUN, SupportsShouldProcess = true, ConfirmImpact = ConfirmImpact.Low)]
+    [Cmdlet(VerbsLifecycle.Install, FEATURE_NOUN, SupportsShouldProcess = true, ConfirmImpact = ConfirmImpact.Low)]
     public class InstallDSFeatureClass : DSFeatureClassCmdletBase
     {
         /// <summary>

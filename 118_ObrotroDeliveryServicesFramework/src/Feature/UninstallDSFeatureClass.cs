@@ -19,7 +19,7 @@ namespace Obrotro.DeliveryServices.Framework.Administration.Commands.Feature
     /// <remarks>
     /// Uninstall-DSFeatureClass -Type 0e6afe31-5159-4302-ac54-638096169aca
     /// </remarks>
-    [Cmdlet(VerbsData.Uninstall, FEATURE_NOUN, SupportsShouldProcess = true, ConfirmImpact = ConfirmImpact.High)]
+    [Cmdlet(VerbsLifecycle.Uninstall, FEATURE_NOUN, SupportsShouldProcess = true, ConfirmImpact = ConfirmImpact.High)]
     public class UninstallDSFeatureClass : DSFeatureClassCmdletBase
     {
         /// <summary>

@@ -35,7 +35,7 @@ namespace Obrotro.DeliveryServices.Framework.Administration.Commands.Tracing
             // Configurable instances expose the path directly; any other instance falls back to
             // its "ConfigLocation" data entry, and the result is null when Data is null or has no
             // such entry.
-            var fi = featureInstance as Framework.Feature.Abstractions.ConfigurableFeatureInstanceBase;
+            var fi = featureInstance as DeliveryServices.Framework.Feature.Abstractions.ConfigurableFeatureInstanceBase;
             if (fi != null)
             {
                 return fi.ConfigLocation;
@@ -45,7 +45,7 @@ namespace Obrotro.DeliveryServices.Framework.Administration.Commands.Tracing
             return data?.GetOrDefault("ConfigLocation");
         }
 
-        public static string GetFeatureInstanceConfigShortFileName(Feature.Interfaces.IFeatureInstance featureInstance)
+        public static string GetFeatureInstanceConfigShortFileName(IFeatureInstance featureInstance)
         {
             var configFile = GetFeatureInstanceConfigFilePath(featureInstance);
             if (!string.IsNullOrEmpty(configFile))

@@ -5,7 +5,6 @@ using Obrotro.DeliveryServices.Framework.Feature;
 using Obrotro.DeliveryServices.Framework.FileBased.Helpers;
 using Obrotro.DeliveryServices.Framework.Tenant;
 using Obrotro.DeliveryServices.Framework.Tenant.Exceptions;
-using Obrotro.DeliveryServices.Framework.Utility;
 
 namespace Obrotro.DeliveryServices.Framework.FileBased.DataObjects
 {

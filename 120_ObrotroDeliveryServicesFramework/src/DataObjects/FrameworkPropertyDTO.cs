@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using Obrotro.DeliveryServices.Framework.Utility;
 
 namespace Obrotro.DeliveryServices.Framework.FileBased.DataObjects
 {

@@ -36,8 +36,11 @@ namespace Obrotro.DeliveryServices.Logging.Common
 		Success = SUCCESS,
 		Audit = SUCCESS,
 		Information = INFORMATION,
+		INFO = INFORMATION,
 		Warning = WARNING,
+		WARN = WARNING,
 		Error = ERROR,
-		Critical
+		Critical,
+		VeryImportant = Critical
 	}
 }

@@ -45,7 +45,7 @@ namespace Obrotro.DeliveryServices.Mvc.ModelBinders
                     // is on, since it costs a full serialization.
                     if (tracer.TraceVerbose)
                     {
-                        tracer.WriteVerbose("Parsed xml content of type '{0}':\r\n{1}", modelType.FullName, XmlFormatterUtilities.Format(parsedContent, null));
+                        tracer.WriteVerbose("Parsed xml content of type '{0}':\r\n{1}", modelType.FullName, XmlFormatterUtilities.Format(parsedContent));
                     }
 
                     // A root element that deserializes to something other than the model type is

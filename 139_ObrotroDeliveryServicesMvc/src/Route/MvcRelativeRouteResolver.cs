@@ -16,7 +16,7 @@ namespace Obrotro.DeliveryServices.Mvc.Route
         /// The first route found for a hint is kept and reused for every later call with that hint,
         /// even if the route values differ.
         /// </summary>
-        private readonly SetOnceCache<string, RouteBase> routeLookup = new SetOnceCache<string, RouteBase>();
+        private readonly ConcurrentCache<string, RouteBase> routeLookup = new ConcurrentCache<string, RouteBase>();
 
         /// <summary>
         /// Initialises a new instance of MvcRelativeRouteResolver

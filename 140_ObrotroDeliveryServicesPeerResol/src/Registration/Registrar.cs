@@ -7,7 +7,7 @@ using Obrotro.DeliveryServices.ServiceLocator;
 using Obrotro.DeliveryServices.PeerResolutionService.Helpers;
 using Obrotro.DeliveryServices.PeerResolutionService.Registration.Data;
 using Obrotro.DeliveryServices.PeerResolutionService.Registration.Data.Replication.Contract;
-using Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
+using static Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
 
 namespace Obrotro.DeliveryServices.PeerResolutionService.Registration
 {

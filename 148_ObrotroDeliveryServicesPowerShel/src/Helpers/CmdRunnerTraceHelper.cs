@@ -31,7 +31,7 @@ namespace Obrotro.DeliveryServices.PowerShell.Command.Runner.Helpers
             TracerName = TracerManager.OBROTRO_PREFIX + "CommandRunner";
             LoggingTracer = TracerManager.GetTracer(TracerName);
 
-            if (!File.Exists(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile))
+            if (!File.Exists(AppDomain.CurrentDomain.GetData("APP_CONFIG_FILE") as string))
             {
                 // When the host has no configuration file, the switch is forced to Verbose so all
                 // messages are traced.

@@ -105,6 +105,49 @@ namespace Obrotro.DeliveryServices.Security.Authentication
         /// <summary>
         /// Attempting to set password with invalid password.
         /// </summary>
-        FailedPasswordComplexity
+        FailedPasswordComplexity,
+
+        // Outcomes that only those callers name.
+        PasswordMustMeetComplexityRequirements,
+        AccountTemporarilyDisabled,
+        InvalidLocalAccount,
+        InvalidDomainAccount,
+        LogonScriptError,
+        PasswordNotMinimumAge,
+        AuthenticationTimeExpired,
+        UsernameAndPasswordAreEmpty,
+        InternalFailure,
+        Error = InternalFailure,
+        UnexpectedError = InternalFailure,
+
+        // The names that the callers written against the other versions of this enum use: the
+        // same outcomes, under those names.
+        PasswordExpiryWarning = SuccessInExpiryPeriod,
+        Failure = Failed,
+        InvalidCredentials = Failed,
+        BadUsernameOrPassword = Failed,
+        PasswordExpired = FailedSecretExpired,
+        AccountPasswordExpired = FailedSecretExpired,
+        PasswordExpiredAndUserCanChange = FailedChangeExpiredSecret,
+        UserMustChangePasswordAtNextLogon = FailedChangeExpiredSecret,
+        AccountMustChangePassword = FailedChangeExpiredSecret,
+        PasswordChangeRequired = FailedChangeExpiredSecret,
+        AccessTokenExpired = FailedChangeExpiredSecret,
+        AccountExpired = FailedAccountExpired,
+        AccountLockedOut = FailedAccountLockedOut,
+        AccountDisabled = FailedAccountDisabled,
+        UserAccountDisabled = FailedAccountDisabled,
+        AccountInvalidLogonHours = FailedOutsideLoginHours,
+        AccountLogonRestriction = FailedOutsideLoginHours,
+        WorkstationRestriction = FailedWrongWorkstation,
+        BlankUserName = FailedBlankUsername,
+        UsernameCanNotBeEmpty = FailedBlankUsername,
+        InvalidDomain = FailedInvalidDomain,
+        MissingDomain = FailedMissingDomain,
+        UsernameMissingDomain = FailedMissingDomain,
+        CredentialsFormatError = FailedInvalidCredentialFormat,
+        UsernameIllFormed = FailedInvalidCredentialFormat,
+        ComplexityError = FailedPasswordComplexity,
+        PasswordCanNotBeEmpty = FailedPasswordComplexity
     }
 }

@@ -220,6 +220,14 @@ namespace Obrotro.DeliveryServices.Security.Authentication
             return ui;
         }
 
+        /// <summary>
+        /// Parse without an expiry flag, which leaves PasswordExpired false.
+        /// </summary>
+        public static UserInfo Parse(string username, string domain, string defaultDomain, string password)
+        {
+            return Parse(username, domain, defaultDomain, password, null);
+        }
+
         #endregion
     }
 }

@@ -8,7 +8,7 @@ namespace Obrotro.DeliveryServices.Security.Claims.Specializations.CredentialWal
     using Obrotro.DeliveryServices.CredentialWallet.Contract;
     using Obrotro.DeliveryServices.Security.Claims.Specializations.Helpers;
     using Obrotro.DeliveryServices.Security.Claims.Specializations.Properties;
-    using Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
+    using static Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
     using Obrotro.DeliveryServices.ServiceLocator;
 
     [Localizable(false)]

@@ -29,7 +29,7 @@ namespace Obrotro.DeliveryServices.Web.IISInterfaces.Factory
         {
             IisTracer.Tracer.WriteVerbose(string.Format("IisManagerFactory::Create Typename: {0} from assembly: {1}", IisManagerType, AssemblyPath));
             var factory = new Factory<IIISManager> { AssemblyPath = AssemblyPath, Typename = IisManagerType };
-            var ret = factory.Create();
+            var ret = factory.Create(null);
             // A null result is passed back to the caller without Reload and without any error
             // raised here.
             if (ret != null)

@@ -436,9 +436,9 @@ namespace Obrotro.GroupPolicy.DataModel.ResultantSetOfPolicy
                 var reportDoc = disposer.Add(gpf.CreateReportingEngine());
                 // GpmcXml output goes through the instance translator; every other format uses the
                 // HTML translator.
-                var report = disposer.Add(reportDoc.GenerateRsopReport((uint)(format == RsopFormat.GpmcXml ? flags.ReportTypeGpmcXml : flags.ReportTypeHtml), doc));
+                var report = disposer.Add(reportDoc.GenerateRsopReport((uint)(format == RsopFormat.Xml ? flags.ReportTypeGpmcXml : flags.ReportTypeHtml), doc));
              
-                if (format == RsopFormat.GpmcXml)
+                if (format == RsopFormat.Xml)
                 {
                     var translator = new CGPReportTranslator();
                     return translator.TranslateRsopReport(report.Report);

@@ -23,14 +23,14 @@ namespace Obrotro.GroupPolicy.DataModel.Templates
         /// Passing an assembly makes the template read-only, because ReadOnly is true whenever
         /// _assembly is set.
         /// </summary>
-        internal Template(Microsoft.Practices.Unity.IUnityContainer container, IGPFGroup group, Assembly assembly)
+        internal Template(Unity.IUnityContainer container, IGPFGroup group, Assembly assembly)
             : this(container, group)
         {
             this._assembly = assembly;
             this.LoadDocument(group, true);
         }
 
-        internal Template(Microsoft.Practices.Unity.IUnityContainer container, IGPFGroup group, string file)
+        internal Template(Unity.IUnityContainer container, IGPFGroup group, string file)
             : this(container, group)
         {
             this.FileName = file;
@@ -41,14 +41,14 @@ namespace Obrotro.GroupPolicy.DataModel.Templates
         /// Creates an empty template for the shared templates file, as used by BeginEdit and by the
         /// scope's Create.
         /// </summary>
-        internal Template(Microsoft.Practices.Unity.IUnityContainer container, Phase phase)
+        internal Template(Unity.IUnityContainer container, Phase phase)
             : base(container, phase)
         {
             this.FileName = "templates.gpt";
             this.Container.RegisterInstance(Phase);
         }
 
-        private Template(Microsoft.Practices.Unity.IUnityContainer container, IGPFGroup group)
+        private Template(Unity.IUnityContainer container, IGPFGroup group)
             : base(container, group.GetPhase())
         {
             // Registers the phase in this template's container so that resolutions within it see

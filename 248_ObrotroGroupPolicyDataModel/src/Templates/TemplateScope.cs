@@ -31,7 +31,7 @@ namespace Obrotro.GroupPolicy.DataModel.Templates
         private readonly Dictionary<string, IGPFDocument> _documents = new Dictionary<string, IGPFDocument>();
 
         private FilterSetCollection<Template> _templates;
-        private readonly Microsoft.Practices.Unity.IUnityContainer _container;
+        private readonly Unity.IUnityContainer _container;
 
         internal TemplateScope()
         {
@@ -100,7 +100,7 @@ namespace Obrotro.GroupPolicy.DataModel.Templates
             // they are now on disk.
             foreach (var document in _documents.Values)
             {
-                Marshal.ReleaseComObject(document);
+                ComDisposer.Release(document);
             }
 
             _documents.Clear();
@@ -267,7 +267,7 @@ namespace Obrotro.GroupPolicy.DataModel.Templates
             foreach (string key in toDelete)
             {
 
-                Marshal.ReleaseComObject(_documents[key]);
+                ComDisposer.Release(_documents[key]);
                 _documents.Remove(key);
                 File.Delete(Path.Combine(TemplateDirectory, key));
             }

@@ -21,7 +21,7 @@ namespace Obrotro.Velbelia.Package.WindowsFeatureManagement
         /// </summary>
         public const string XpathSignature = "//x:" + XmlName;
         private const string XmlName = "WindowsFeaturePrerequisite";
-        private const string ManifestNamespace = "http://www.velbelia.example/velbelia/velbelia-1.0";
+        private const string ManifestNamespace = "http://www.obrotro.com/velbelia/velbelia-1.0";
         private readonly List<IPackage> _dependents = new List<IPackage>();
         private readonly List<IPackage> _excluders = new List<IPackage>();
         private PackageState _state;
@@ -36,7 +36,7 @@ namespace Obrotro.Velbelia.Package.WindowsFeatureManagement
         }
 
         // windows feature specific stuffs.
-        private IDetector Detector;
+        private IWindowsFeatureDetector Detector;
 
         #region IPrerequisite Required Properties
 

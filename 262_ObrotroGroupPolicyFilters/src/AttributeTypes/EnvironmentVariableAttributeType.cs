@@ -1,6 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using Obrotro.GroupPolicy.Filters.Resources;
-using Expr = Obrotro.GroupPolicy.Filters.TemplateHelpers.Expression;
+using Expr = Obrotro.GroupPolicy.Filters.Expr;
 
 namespace Obrotro.GroupPolicy.Filters.AttributeTypes
 {

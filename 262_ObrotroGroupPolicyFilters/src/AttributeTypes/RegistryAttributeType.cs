@@ -1,7 +1,7 @@
 using System;
 using Microsoft.Win32;
 using Obrotro.GroupPolicy.Filters.Resources;
-using Expr = Obrotro.GroupPolicy.Filters.TemplateHelpers.Expression;
+using Expr = Obrotro.GroupPolicy.Filters.Expr;
 
 namespace Obrotro.GroupPolicy.Filters.AttributeTypes
 {

@@ -174,14 +174,14 @@ namespace Obrotro.GroupPolicy.Utilities.Diagnostics
             {
             }
 
-            public void Log(Obrotro.Diagnostics.Trace.Category category, Obrotro.Diagnostics.Severity severity, string format, params object[] args)
+            public void Log(Obrotro.Diagnostics.Trace.Category category, Severity severity, string format, params object[] args)
             {
-                if (!IsEnabled(category, severity))
+                if (!IsEnabled(category, (Obrotro.Diagnostics.Severity)severity))
                 {
                     return;
                 }
 
-                RecordTrace(category, severity, format, args);
+                RecordTrace(category, (Obrotro.Diagnostics.Severity)severity, format, args);
             }
 
             public void LogEntryExit(bool entry, Obrotro.Diagnostics.Severity severity, string className, string methodName)

@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Interop;
 using Obrotro.Collections;
+using Obrotro.Console.Common;
 
 namespace Obrotro.Windows
 {
@@ -9,7 +10,7 @@ namespace Obrotro.Windows
     /// This class exposes a MessageBox to UX windows like the Launcher that
     /// prevents Windows from inadvertently losing the modal stack.
     /// </summary>
-    public class CtxMessageBox : IDialogHostComponent
+    public class GalretiaMessageBox : IDialogHostComponent
     {
         /// <summary>
         /// Wraps a raw window handle as the owner type the WinForms MessageBox accepts.
@@ -23,37 +24,37 @@ namespace Obrotro.Windows
             public IntPtr Handle { get; private set; }
         }
 
-        // Maps WinForms values to CtxMessageBox values
-        private static readonly TwoWayDictionary<System.Windows.Forms.DialogResult, CtxMessageBoxResult> WinFormsResultMap = new TwoWayDictionary<System.Windows.Forms.DialogResult, CtxMessageBoxResult>
+        // Maps WinForms values to GalretiaMessageBox values
+        private static readonly TwoWayDictionary<System.Windows.Forms.DialogResult, GalretiaMessageBoxResult> WinFormsResultMap = new TwoWayDictionary<System.Windows.Forms.DialogResult, GalretiaMessageBoxResult>
                                                                                                                                  {
-                                                                                                                                     {System.Windows.Forms.DialogResult.Cancel, CtxMessageBoxResult.Cancel},
-                                                                                                                                     {System.Windows.Forms.DialogResult.No, CtxMessageBoxResult.No},
-                                                                                                                                     {System.Windows.Forms.DialogResult.None, CtxMessageBoxResult.None},
-                                                                                                                                     {System.Windows.Forms.DialogResult.OK, CtxMessageBoxResult.OK},
-                                                                                                                                     {System.Windows.Forms.DialogResult.Yes, CtxMessageBoxResult.Yes}
+                                                                                                                                     {System.Windows.Forms.DialogResult.Cancel, GalretiaMessageBoxResult.Cancel},
+                                                                                                                                     {System.Windows.Forms.DialogResult.No, GalretiaMessageBoxResult.No},
+                                                                                                                                     {System.Windows.Forms.DialogResult.None, GalretiaMessageBoxResult.None},
+                                                                                                                                     {System.Windows.Forms.DialogResult.OK, GalretiaMessageBoxResult.OK},
+                                                                                                                                     {System.Windows.Forms.DialogResult.Yes, GalretiaMessageBoxResult.Yes}
                                                                                                                                  };
 
         /// <summary>
         /// Show indexes this map with Buttons, so every value assigned to Buttons needs an entry
         /// here.
         /// </summary>
-        private static readonly TwoWayDictionary<System.Windows.Forms.MessageBoxButtons, CtxMessageBoxButton> WinFormsButtonsMap = new TwoWayDictionary<System.Windows.Forms.MessageBoxButtons, CtxMessageBoxButton>
+        private static readonly TwoWayDictionary<System.Windows.Forms.MessageBoxButtons, GalretiaMessageBoxButton> WinFormsButtonsMap = new TwoWayDictionary<System.Windows.Forms.MessageBoxButtons, GalretiaMessageBoxButton>
                                                                                                                                       {
                                                                                                                                           {
                                                                                                                                               System.Windows.Forms.MessageBoxButtons.OK,
-                                                                                                                                              CtxMessageBoxButton.OK
+                                                                                                                                              GalretiaMessageBoxButton.OK
                                                                                                                                           },
                                                                                                                                           {
                                                                                                                                               System.Windows.Forms.MessageBoxButtons.OKCancel,
-                                                                                                                                              CtxMessageBoxButton.OKCancel
+                                                                                                                                              GalretiaMessageBoxButton.OKCancel
                                                                                                                                           },
                                                                                                                                           {
                                                                                                                                               System.Windows.Forms.MessageBoxButtons.YesNo,
-                                                                                                                                              CtxMessageBoxButton.YesNo
+                                                                                                                                              GalretiaMessageBoxButton.YesNo
                                                                                                                                           },
                                                                                                                                           {
                                                                                                                                               System.Windows.Forms.MessageBoxButtons.YesNoCancel,
-                                                                                                                                              CtxMessageBoxButton.YesNoCancel
+                                                                                                                                              GalretiaMessageBoxButton.YesNoCancel
                                                                                                                                           }
                                                                                                                                       };
 
@@ -61,40 +62,40 @@ namespace Obrotro.Windows
         /// WinForms gives Hand and Error, Exclamation and Warning, and Asterisk and Information the
         /// same underlying values, so only one name of each pair can be a key in this two-way map.
         /// </summary>
-        private static readonly TwoWayDictionary<System.Windows.Forms.MessageBoxIcon, CtxMessageBoxIcon> WinFormsIconMap = new TwoWayDictionary<System.Windows.Forms.MessageBoxIcon, CtxMessageBoxIcon>
+        private static readonly TwoWayDictionary<System.Windows.Forms.MessageBoxIcon, GalretiaMessageBoxIcon> WinFormsIconMap = new TwoWayDictionary<System.Windows.Forms.MessageBoxIcon, GalretiaMessageBoxIcon>
                                                                                                                                {
                                                                                                                                    {
                                                                                                                                        System.Windows.Forms.MessageBoxIcon.Hand,
-                                                                                                                                       CtxMessageBoxIcon.Error
+                                                                                                                                       GalretiaMessageBoxIcon.Error
                                                                                                                                    },
                                                                                                                                    {
                                                                                                                                        System.Windows.Forms.MessageBoxIcon.Exclamation,
-                                                                                                                                       CtxMessageBoxIcon.Warning
+                                                                                                                                       GalretiaMessageBoxIcon.Warning
                                                                                                                                    },
                                                                                                                                    {
                                                                                                                                        System.Windows.Forms.MessageBoxIcon.Asterisk,
-                                                                                                                                       CtxMessageBoxIcon.Information
+                                                                                                                                       GalretiaMessageBoxIcon.Information
                                                                                                                                    },
                                                                                                                                    {
                                                                                                                                        System.Windows.Forms.MessageBoxIcon.Question,
-                                                                                                                                       CtxMessageBoxIcon.Question
+                                                                                                                                       GalretiaMessageBoxIcon.Question
                                                                                                                                    }
                                                                                                                                };
 
         /// <summary>
-        /// Default-initializes an instance of the CtxMessageBox class.
+        /// Default-initializes an instance of the GalretiaMessageBox class.
         /// </summary>
-        public CtxMessageBox()
+        public GalretiaMessageBox()
         {
             Text = string.Empty;
             Caption = string.Empty;
-            Buttons = CtxMessageBoxButton.OK;
+            Buttons = GalretiaMessageBoxButton.OK;
             // Default icon is Error, and the default layout is OK only.
-            Icon = CtxMessageBoxIcon.Error;
-            DefaultButton = CtxMessageBoxResult.OK;
-            Options = CtxMessageBoxOptions.None;
+            Icon = GalretiaMessageBoxIcon.Error;
+            DefaultButton = GalretiaMessageBoxResult.OK;
+            Options = GalretiaMessageBoxOptions.None;
             // Result stays None until Show returns, so IsAccept is false before any Show.
-            Result = CtxMessageBoxResult.None;
+            Result = GalretiaMessageBoxResult.None;
         }
 
         /// <summary>
@@ -110,36 +111,36 @@ namespace Obrotro.Windows
         /// <summary>
         /// The buttons the message box should show.
         /// </summary>
-        public CtxMessageBoxButton Buttons { get; set; }
+        public GalretiaMessageBoxButton Buttons { get; set; }
 
         /// <summary>
         /// The icon to show on the message box.
         /// </summary>
-        public CtxMessageBoxIcon Icon { get; set; }
+        public GalretiaMessageBoxIcon Icon { get; set; }
 
         /// <summary>
         /// The default/accept button of the message box.
         /// </summary>
-        public CtxMessageBoxResult DefaultButton { get; set; }
+        public GalretiaMessageBoxResult DefaultButton { get; set; }
 
         /// <summary>
         /// Misc. options that the Message Box allows.
         /// </summary>
-        public CtxMessageBoxOptions Options { get; set; }
+        public GalretiaMessageBoxOptions Options { get; set; }
 
         /// <summary>
         /// The result of the message box dialog after Show has been called.
         /// </summary>
-        public CtxMessageBoxResult Result { get; private set; }
+        public GalretiaMessageBoxResult Result { get; private set; }
 
         /// <summary>
-        /// Checks whether the CtxMessageBox was dismissed by pressing an "accept" button
+        /// Checks whether the GalretiaMessageBox was dismissed by pressing an "accept" button
         /// such as OK or Yes.
         /// </summary>
         public bool IsAccept
         {
             // Only OK and Yes count as accept. Cancel, No and None do not.
-            get { return Result == CtxMessageBoxResult.OK || Result == CtxMessageBoxResult.Yes; }
+            get { return Result == GalretiaMessageBoxResult.OK || Result == GalretiaMessageBoxResult.Yes; }
         }
 
         /// <summary>
@@ -147,7 +148,7 @@ namespace Obrotro.Windows
         /// parented to the supplied window handle.
         /// </summary>
         /// <param name="parentHandle">A handle to the UX window that should be the parent of the MessageBox.</param>
-        /// <returns>True if the CtxMessageBox was dismissed by pressing an "accept" button, such as OK or Yes.</returns>
+        /// <returns>True if the GalretiaMessageBox was dismissed by pressing an "accept" button, such as OK or Yes.</returns>
         public bool Show(IntPtr parentHandle)
         {
             // Button1 is OK or Yes. It also stays the default when DefaultButton names a button
@@ -155,40 +156,40 @@ namespace Obrotro.Windows
             var default_button = System.Windows.Forms.MessageBoxDefaultButton.Button1;
             switch (Buttons)
             {
-                case CtxMessageBoxButton.OKCancel:
-                    if (DefaultButton == CtxMessageBoxResult.Cancel)
+                case GalretiaMessageBoxButton.OKCancel:
+                    if (DefaultButton == GalretiaMessageBoxResult.Cancel)
                         default_button = System.Windows.Forms.MessageBoxDefaultButton.Button2;
                     break;
 
                 // YesNo: No gives Button2; any other DefaultButton leaves Button1 (Yes).
-                case CtxMessageBoxButton.YesNo:
-                    if (DefaultButton == CtxMessageBoxResult.No)
+                case GalretiaMessageBoxButton.YesNo:
+                    if (DefaultButton == GalretiaMessageBoxResult.No)
                         default_button = System.Windows.Forms.MessageBoxDefaultButton.Button2;
                     break;
 
                 // YesNoCancel: No gives Button2, Yes keeps Button1, and any other value, including
                 // OK or None, gives Button3 (Cancel).
-                case CtxMessageBoxButton.YesNoCancel:
-                    if (DefaultButton == CtxMessageBoxResult.No)
+                case GalretiaMessageBoxButton.YesNoCancel:
+                    if (DefaultButton == GalretiaMessageBoxResult.No)
                         default_button = System.Windows.Forms.MessageBoxDefaultButton.Button2;
-                    else if (DefaultButton != CtxMessageBoxResult.Yes)
+                    else if (DefaultButton != GalretiaMessageBoxResult.Yes)
                         default_button = System.Windows.Forms.MessageBoxDefaultButton.Button3;
                     break;
             }
 
-            // Options are translated bit by bit, so the CtxMessageBoxOptions values need not match
+            // Options are translated bit by bit, so the GalretiaMessageBoxOptions values need not match
             // the WinForms numbers. Bits without a case here are dropped.
             System.Windows.Forms.MessageBoxOptions options = 0;
-            if (IsOptionSet(Options, CtxMessageBoxOptions.DefaultDesktopOnly))
+            if (IsOptionSet(Options, GalretiaMessageBoxOptions.DefaultDesktopOnly))
                 options |= System.Windows.Forms.MessageBoxOptions.DefaultDesktopOnly;
 
-            if (IsOptionSet(Options, CtxMessageBoxOptions.RightAlign))
+            if (IsOptionSet(Options, GalretiaMessageBoxOptions.RightAlign))
                 options |= System.Windows.Forms.MessageBoxOptions.RightAlign;
 
-            if (IsOptionSet(Options, CtxMessageBoxOptions.RtlReading))
+            if (IsOptionSet(Options, GalretiaMessageBoxOptions.RtlReading))
                 options |= System.Windows.Forms.MessageBoxOptions.RtlReading;
 
-            if (IsOptionSet(Options, CtxMessageBoxOptions.ServiceNotification))
+            if (IsOptionSet(Options, GalretiaMessageBoxOptions.ServiceNotification))
                 options |= System.Windows.Forms.MessageBoxOptions.ServiceNotification;
 
             // Passing the handle as owner parents the box to that window instead of to whichever
@@ -209,7 +210,7 @@ namespace Obrotro.Windows
             return IsAccept;
         }
 
-        private static bool IsOptionSet(CtxMessageBoxOptions value, CtxMessageBoxOptions flag)
+        private static bool IsOptionSet(GalretiaMessageBoxOptions value, GalretiaMessageBoxOptions flag)
         {
             // Every bit of flag must be present in value, not just one of them.
             return ((value & flag) == flag);

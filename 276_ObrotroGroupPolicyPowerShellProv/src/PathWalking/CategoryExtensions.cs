@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using Obrotro.GroupPolicy.Filters;
 using Obrotro.GroupPolicy.Utilities;
 using Obrotro.GroupPolicy.DataModel;
-using Obrotro.GroupPolicy.DataModel.GroupPolicy;
 
 #endregion
 

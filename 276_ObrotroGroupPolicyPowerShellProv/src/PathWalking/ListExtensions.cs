@@ -132,7 +132,7 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.PathWalking
                 };
         }
 
-        public static string ExternalIndex(int i)
+        public static string ExternalIndex(this int i)
         {
             return (i + 1).ToString(CultureInfo.CurrentUICulture);
         }
@@ -140,7 +140,7 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.PathWalking
         /// <summary>
         /// Inverse of ExternalIndex: "1" becomes 0.
         /// </summary>
-        public static int InternalIndex(string i)
+        public static int InternalIndex(this string i)
         {
             return Utilities.Convert<int>(i) - 1;
         }

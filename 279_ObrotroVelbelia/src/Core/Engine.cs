@@ -552,8 +552,8 @@ namespace Obrotro.Velbelia.Core
         /// </summary>
         public void Shutdown()
         {
-            // "shutdown" is broadcast with null arguments. Handlers must accept a null dictionary.
-            BroadcastEvent("shutdown", null);
+            // "velbelia_shutdown" is broadcast with null arguments. Handlers must accept a null dictionary.
+            BroadcastEvent("velbelia_shutdown", null);
         }
 
         #region Output

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using CommonLibrary;
 using com.obrotro.wing.config;
 using System.Security;
 using com.obrotro.wing.util;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using com.obrotro.wing.exceptions;
 using com.obrotro.wing.core.xmlclient.util;
 using com.obrotro.wing.core.xmlclient.types;
 using com.obrotro.wing.core.xmlclient;

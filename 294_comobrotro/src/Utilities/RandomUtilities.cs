@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
+using static Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
 
 namespace Utilities
 {

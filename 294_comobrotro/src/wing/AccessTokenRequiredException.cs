@@ -8,7 +8,7 @@ namespace com.obrotro.wing {
         public String sourceName;
         public AccessTokenValidator validator;
 
-        public AccessTokenRequiredException(String msg, String sourceName, AccessTokenValidator validator, Exception cause)
+        public AccessTokenRequiredException(String msg, String sourceName, AccessTokenValidator validator, Exception cause = null)
            : base(msg, cause) {
             this.sourceName = sourceName;
             this.validator = validator;

@@ -542,6 +542,12 @@ namespace com.obrotro.wing.core
   {
     HAS_VALUE,
     HAS_VALUE_STARTING,
+    // The names that other parts of the code give the same two operators.
+    EQUALS = HAS_VALUE,
+    Equals = HAS_VALUE,
+    EXACTLY_MATCHING = HAS_VALUE,
+    HAS_ANY_VALUE = HAS_VALUE_STARTING,
+    Contains = HAS_VALUE_STARTING,
   }
 }
 
@@ -581,6 +587,16 @@ namespace com.obrotro.wing.core
     /// </para>
     /// </summary>
     PARTIAL_TEMPORARY = 2,
+    // The names that other parts of the code give the same states: a complete answer, a partial
+    // one, and a source that failed or could not be reached.
+    NORMAL = FULL,
+    Success = FULL,
+    Successful = FULL,
+    ALL_SOURCES_COMPLETED = FULL,
+    PARTIAL = PARTIAL_PERSISTENT,
+    UNAVAILABLE = PARTIAL_TEMPORARY,
+    SEE_ART_FOR_FAILURES = PARTIAL_TEMPORARY,
+    Error = PARTIAL_TEMPORARY,
   }
 }
 

@@ -9,7 +9,7 @@ namespace com.obrotro.wing
         {
         }
 
-        public SourceIOException(string msg, Exception cause)
+        public SourceIOException(string msg, Exception cause = null)
             : base(msg, cause)
         {
         }
@@ -52,7 +52,7 @@ namespace com.obrotro.wing
 
     public class SourceUnavailableException : SourceIOException
     {
-        public SourceUnavailableException(string message, Exception cause)
+        public SourceUnavailableException(string message, Exception cause = null)
             : base(message, cause)
         {
         }

@@ -8,6 +8,7 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox
         Info,
         Warning,
         Error,
-        OK
+        OK,
+        Exclamation = Warning
     }
 }

@@ -95,7 +95,7 @@ namespace Obrotro.DeliveryServices.Admin.Utils.PowerShell.Commands.IIS
             var protocol = GetProtocol(psObject);
             // Only HTTP and HTTPS bindings are kept; the check runs first so no other member is
             // parsed for them.
-            if (protocol == Protocol.Undefined)
+            if (protocol == Protocol.Unsupported)
                 return null;
             
             var binding = new IISBinding
@@ -154,11 +154,11 @@ namespace Obrotro.DeliveryServices.Admin.Utils.PowerShell.Commands.IIS
             // Https.
             protocol = protocol.ToUpper();
             if (protocol.Equals("HTTP"))
-                return Protocol.Http;
+                return Protocol.HTTP;
             if (protocol.Equals("HTTPS"))
-                return Protocol.Https;
+                return Protocol.HTTPS;
 
-            return Protocol.Undefined;
+            return Protocol.Unsupported;
         }
 
         #endregion

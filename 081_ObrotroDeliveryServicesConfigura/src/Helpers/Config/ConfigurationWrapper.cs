@@ -7,8 +7,6 @@ using System.Web.Configuration;
 using Obrotro.DeliveryServices.Framework.Feature.Interfaces;
 using Obrotro.DeliveryServices.Framework.Settings;
 using Obrotro.DeliveryServices.Framework.Web.Feature.Web;
-using Obrotro.DeliveryServices.Configuration.Extensions;
-using Obrotro.DeliveryServices.Framework;
 
 namespace Obrotro.DeliveryServices.ConfigurationProvider.Helpers.Config
 {

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using Obrotro.DeliveryServices.Framework.Feature.Data;
 using Obrotro.DeliveryServices.Framework.Properties;
 using Obrotro.DeliveryServices.Framework.Feature.Exceptions;
-using Obrotro.DeliveryServices.Framework.Feature.Constants;
-using Obrotro.DeliveryServices.Framework.Deployment.Constants;
 
 #endregion
 

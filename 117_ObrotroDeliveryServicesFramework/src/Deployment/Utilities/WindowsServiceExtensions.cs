@@ -15,6 +15,27 @@ namespace Obrotro.DeliveryServices.Framework.Deployment.Utilities
     public static class WindowsServiceExtensions
     {
         /// <summary>
+        /// The controller of the service, or null if the service isnt registered on the system
+        /// </summary>
+        public static ServiceController GetService(this string serviceName)
+        {
+            ServiceController[] services = ServiceController.GetServices();
+            ServiceController found = null;
+            foreach (ServiceController service in services)
+            {
+                if (found == null && string.Equals(service.ServiceName, serviceName, StringComparison.OrdinalIgnoreCase))
+                {
+                    found = service;
+                }
+                else
+                {
+                    service.Dispose();
+                }
+            }
+            return found;
+        }
+
+        /// <summary>
         /// Gets the service status
         /// </summary>
         /// <param name="serviceName">The name of the service</param>

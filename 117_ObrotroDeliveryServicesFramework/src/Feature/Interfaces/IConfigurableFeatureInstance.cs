@@ -5,7 +5,6 @@ namespace Obrotro.DeliveryServices.Framework.Feature.Interfaces
     using System.Management.Automation.Runspaces;
     using System.Management.Automation;
 
-    using Obrotro.DeliveryServices.Framework.Feature.Constants;
 
     #endregion
 

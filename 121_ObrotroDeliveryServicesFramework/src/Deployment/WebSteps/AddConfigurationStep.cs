@@ -95,7 +95,7 @@ namespace Obrotro.DeliveryServices.Framework.Web.Deployment.WebSteps
             element.AppendChild(documentFragment);
 
             // Save the document to Config file.
-            configXmlDoc.SaveWithRetry(ConfigFilePath, retryCount:5, retryBackoffMilliseconds:100, retryIncrementPerAttempt:2);
+            configXmlDoc.SaveWithRetry(ConfigFilePath, 5, 100, 2);
 			
 			Trace.WriteLine("AddConfigurationStep:Execute ends");
         }

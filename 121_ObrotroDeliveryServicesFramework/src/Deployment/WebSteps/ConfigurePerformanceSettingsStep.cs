@@ -95,7 +95,7 @@ namespace Obrotro.DeliveryServices.Framework.Web.Deployment.WebSteps
             httpRuntimeElement.SetAttribute(MinLocalRequestFreeThreadsAttrbiuteName, minLocalRequestFreeThreadsValue);
 
             // Save the document to Config file.
-            configXmlDoc.SaveWithRetry(ConfigFilePath, retryCount: 5, retryBackoffMilliseconds: 100, retryIncrementPerAttempt: 2);
+            configXmlDoc.SaveWithRetry(ConfigFilePath, 5, 100, 2);
             Trace.WriteLine("ConfigurePerformanceSettingsStep:Install ends");
         }
 

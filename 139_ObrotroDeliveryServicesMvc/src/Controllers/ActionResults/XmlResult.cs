@@ -53,7 +53,7 @@ namespace Obrotro.DeliveryServices.Mvc.Controllers.ActionResults
                 {
                     // Only under verbose tracing is the data serialized a second time, purely for
                     // the trace, so the cost applies only then.
-                    tracer.WriteVerbose("Response XML content:\r\n{0}", XmlFormatterUtilities.Format(Data, null));
+                    tracer.WriteVerbose("Response XML content:\r\n{0}", XmlFormatterUtilities.Format(Data));
                 }
             }
         }

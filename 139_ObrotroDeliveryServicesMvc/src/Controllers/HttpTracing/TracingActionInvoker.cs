@@ -88,7 +88,7 @@ namespace Obrotro.DeliveryServices.Mvc.Controllers.HttpTracing
         {
             // The data is serialized again just for the trace. Null data is passed through
             // unchanged.
-            tracer.WriteVerbose("  HTTP Request Response: Status {0} XML:\r\n{1}", xmlResult.StatusCode, XmlFormatterUtilities.Format(xmlResult.Data, null));
+            tracer.WriteVerbose("  HTTP Request Response: Status {0} XML:\r\n{1}", xmlResult.StatusCode, XmlFormatterUtilities.Format(xmlResult.Data));
         }
 
         private static void ReportFileContentResult(FileContentResult fileContentResult)

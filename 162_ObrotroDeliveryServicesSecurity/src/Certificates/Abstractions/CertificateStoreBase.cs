@@ -39,7 +39,7 @@ namespace Obrotro.DeliveryServices.Security.Certificates.Abstractions
             {
                 // The store name comes from settings, but the location is always LocalMachine,
                 // matching DSStoreLocation.
-                string certificateStoreName = Settings.CertificateStoreName.Name;
+                string certificateStoreName = Framework.Settings.CertificateStoreName.Name;
 
                 Trace.Tracer.WriteInformation("Opening Delivery Service certificate store: {0} at {1}", certificateStoreName, StoreLocation.LocalMachine);
 

@@ -6,7 +6,7 @@ namespace Obrotro.DeliveryServices.Security.Claims.Xml
   using System.Text;
   using System.Xml;
   using System.Xml.Serialization;
-  using Diagnostics.Trace;
+  using static Diagnostics.Trace;
   using Interfaces;
   using Properties;
 

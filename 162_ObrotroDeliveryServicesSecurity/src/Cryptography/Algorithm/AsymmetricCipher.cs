@@ -1,4 +1,4 @@
-using Obrotro.DeliveryServices.Security.Diagnostics.Trace;
+using static Obrotro.DeliveryServices.Security.Diagnostics.Trace;
 using Obrotro.DeliveryServices.Security.Properties;
 using System;
 using System.Security.Cryptography;

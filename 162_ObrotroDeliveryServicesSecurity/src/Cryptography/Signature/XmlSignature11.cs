@@ -59,8 +59,10 @@ namespace Obrotro.DeliveryServices.Security.Cryptography.Signature
             XmlElement signature;
 
             // Keys held in a provider of another type are reopened by container name under the RSA
-            // and AES provider; keys already in that provider type are used as they are.
-            if (privateKey.CspKeyContainerInfo.ProviderType != requiredProviderType)
+            // and AES provider; keys already in that provider type, or in no named container (a
+            // reopened empty name would be a new key), are used as they are.
+            if (privateKey.CspKeyContainerInfo.ProviderType != requiredProviderType &&
+                !string.IsNullOrEmpty(privateKey.CspKeyContainerInfo.KeyContainerName))
             {
                 signature = SignInRequiredProvider(document, privateKey, SignatureUri, DigestMethod);
             }

@@ -7,7 +7,7 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Abstractions
     using Obrotro.DeliveryServices.Security.Tokens.Interfaces;
     using Obrotro.DeliveryServices.Security.Messages;
 
-    public class TokenBase : IToken
+    public abstract class TokenBase : IToken
     {
         /// <summary>
         /// Only owner and principal are required; relyingParty and issuer may be null.
@@ -94,5 +94,9 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Abstractions
         /// server. The client should make its own arrangements for this.
         /// </summary>
         public string RequiredTokenTemplate { get; protected set; }
+
+        public abstract bool IsValid();
+
+        public abstract string Serialize();
     }
 }

@@ -5,7 +5,7 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Abstractions
     using System.Configuration;
 
     using Obrotro.DeliveryServices.Security.Claims.Interfaces;
-    using Obrotro.DeliveryServices.Security.Diagnostics.Trace;
+    using static Obrotro.DeliveryServices.Security.Diagnostics.Trace;
     using Obrotro.DeliveryServices.Security.Messages;
     using Obrotro.DeliveryServices.Security.Properties;
     using Obrotro.DeliveryServices.Security.Tokens.Exceptions;

@@ -9,7 +9,7 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Abstractions
     /// <summary>
     /// Token service base class.
     /// </summary>
-    public class TokenServicesBase : Dictionary<string, ITokenService>, ITokenServices
+    public abstract class TokenServicesBase : Dictionary<string, ITokenService>, ITokenServices
     {
         /// <summary>
         /// Starts with an empty collection. Only this constructor sets ClaimsPrincipalFactory.
@@ -40,5 +40,7 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Abstractions
         /// Gets a reference to the claims principal factory.
         /// </summary>
         public IClaimsPrincipalFactory ClaimsPrincipalFactory { get; protected set; }
+
+        public abstract ITokenService ServiceForToken(string serializedToken);
     }
 }

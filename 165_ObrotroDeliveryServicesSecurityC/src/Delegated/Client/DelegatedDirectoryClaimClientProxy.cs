@@ -11,8 +11,16 @@ namespace Obrotro.DeliveryServices.Security.Claims.Specializations.Directory.Del
     /// <summary>
     /// Client proxy for contacting the Delegated DirectoryClaimFactory service
     /// </summary>
-    public class DelegatedDirectoryClaimClientProxy : ClientBase<IDelegatedDirectoryClaimFactory>
+    public class DelegatedDirectoryClaimClientProxy : ClientBase<IDelegatedDirectoryClaimFactory>, IDelegatedDirectoryClaimFactory
     {
+        /// <summary>
+        /// Initialises a new instance of the <see cref="DelegatedDirectoryClaimClientProxy"/> class
+        /// from the client endpoint in the application configuration.
+        /// </summary>
+        public DelegatedDirectoryClaimClientProxy()
+        {
+        }
+
         /// <summary>
         /// Initialises a new instance of the <see cref="DelegatedDirectoryClaimClientProxy"/> class
         /// </summary>

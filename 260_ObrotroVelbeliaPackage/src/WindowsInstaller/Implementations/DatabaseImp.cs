@@ -31,7 +31,7 @@ namespace Obrotro.Velbelia.Package.WindowsInstaller.Implementations
             }
             // The database is opened read-only and closed by the using block even if the query
             // throws.
-            using (Database msi = Database.Open(packagePath, DatabaseOpenMode.ReadOnly))
+            using (Database msi = Database.Open(packagePath, DatabaseOpenMode.OpenRead))
             {
                 string query = string.Format(DatabaseImp.PropertyQuery, propertyName);
                 using (View view = msi.OpenView(query))

@@ -111,5 +111,42 @@ namespace Obrotro.Velbelia.Package.WindowsInstaller.Implementations
             // product, which is how an uninstall is done here.
             Installer.ConfigureProduct(productCode, InstallLevel.Maximum, InstallState.Absent, commandLine);
         }
+
+        public void Configure(string productCode, MsiState newState)
+        {
+            Installer.ConfigureProduct(productCode, InstallLevel.Default, ToInstallState(newState), null);
+        }
+
+        public MsiState GetProductState(string productCode)
+        {
+            switch (Product.GetProductState(productCode))
+            {
+                case InstallState.Absent:
+                    return MsiState.Absent;
+                case InstallState.Advertised:
+                    return MsiState.Advertised;
+                case InstallState.Default:
+                case InstallState.Local:
+                case InstallState.Source:
+                    return MsiState.Default;
+                case InstallState.InvalidArgument:
+                    return MsiState.Invalid;
+                default:
+                    return MsiState.Unknown;
+            }
+        }
+
+        private static InstallState ToInstallState(MsiState state)
+        {
+            switch (state)
+            {
+                case MsiState.Absent:
+                    return InstallState.Absent;
+                case MsiState.Advertised:
+                    return InstallState.Advertised;
+                default:
+                    return InstallState.Default;
+            }
+        }
     }
 }

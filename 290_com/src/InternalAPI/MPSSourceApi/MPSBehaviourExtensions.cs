@@ -1,10 +1,6 @@
 using com.obrotro.wing.core.mpssource;
 using com.obrotro.wing.core;
-using com.obrotro.wing.condition;
-using InternalAPI.SourceInfoSystemApi;
 using com.obrotro.wing;
-using com.obrotro.wing.conditioncollections;
-using InternalAPI.ResourceManagementApi;
 using com.obrotro.authentication.tokens;
 using com.obrotro.wing.types;
 

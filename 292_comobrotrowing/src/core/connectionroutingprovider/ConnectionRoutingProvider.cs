@@ -6,7 +6,6 @@ using com.obrotro.wing;
 using com.obrotro.wing.config;
 using com.obrotro.wing.types;
 using System.CodeDom.Compiler;
-using com.obrotro.wing.diagnostics;
 using com.obrotro.wing.core.xmlclient;
 using Obrotro.DeliveryServices.Diagnostics;
 using Obrotro.DeliveryServices.Logging;

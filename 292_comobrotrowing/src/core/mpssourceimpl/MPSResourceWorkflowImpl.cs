@@ -4,7 +4,7 @@ using com.obrotro.wing.core.xmlclient.util;
 using com.obrotro.wing.types;
 using System.Collections.Generic;
 using com.obrotro.wing.core.mpssource;
-using com.obrotro.wing.coreapi;
+using PublicAPI.coreapi;
 
 namespace com.obrotro.wing.core.mpssourceimpl
 {

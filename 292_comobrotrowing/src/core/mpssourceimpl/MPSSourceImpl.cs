@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Collections.Concurrent;
 using com.obrotro.authentication.tokens;
 using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.WingImpl.Adaptors;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 
 using com.obrotro.wing.core.xmlclient.util;
-using com.obrotro.wing.core.xmlclient.xml2;
 using com.obrotro.wing.util;
 using com.obrotro.wing.types;
 using com.obrotro.wing.config;

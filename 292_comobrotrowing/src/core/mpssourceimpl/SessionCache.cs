@@ -1,5 +1,4 @@
 using System.Threading;
-using com.obrotro.wing.core.xmlclient.xml2;
 
 namespace com.obrotro.wing.core.mpssourceimpl
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using com.obrotro.wing.coreapi;
+using PublicAPI.coreapi;
 using Obrotro.DeliveryServices.CoreUtilities;
 
 namespace com.obrotro.wing.core.resourceconverters

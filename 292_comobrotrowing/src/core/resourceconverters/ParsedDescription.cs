@@ -1,4 +1,4 @@
-using com.obrotro.wing.coreapi;
+using PublicAPI.coreapi;
 
 namespace com.obrotro.wing.core.resourceconverters
 {

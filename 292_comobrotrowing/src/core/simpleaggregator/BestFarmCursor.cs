@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using com.obrotro.wing.coreapi;
+using PublicAPI.coreapi;
 using Obrotro.DeliveryServices.CoreUtilities;
-using Query = Obrotro.DeliveryServices.AggregationFramework.PublicAPI.Query;
+using Query = com.obrotro.wing.core.Query;
 
 namespace com.obrotro.wing.core.simpleaggregator
 {

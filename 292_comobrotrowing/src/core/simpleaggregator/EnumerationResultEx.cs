@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using com.obrotro.wing.coreapi;
+using PublicAPI.coreapi;
 
 namespace com.obrotro.wing.core.simpleaggregator
 {
@@ -23,7 +23,7 @@ namespace com.obrotro.wing.core.simpleaggregator
             return enumResult;
         }
 
-        public static EnumerationResultEx CreateSourceErrorResult(SourceIOException error, QueryStatus status)
+        public static EnumerationResultEx CreateSourceErrorResult(SourceIOException error, QueryStatus status = QueryStatus.Error)
         {
             // IsUnavailable is set only when the error is a SourceUnavailableException.
             var enumResult = new EnumerationResultEx
@@ -39,7 +39,7 @@ namespace com.obrotro.wing.core.simpleaggregator
             return enumResult;
         }
 
-        public static EnumerationResultEx CreateFatalErrorResult(System.Exception error, QueryStatus status)
+        public static EnumerationResultEx CreateFatalErrorResult(System.Exception error, QueryStatus status = QueryStatus.Error)
         {
             // A fatal error counts as a bound farm only when it is an access token exception.
             var enumResult = new EnumerationResultEx

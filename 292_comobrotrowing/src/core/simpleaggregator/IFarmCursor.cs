@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using com.obrotro.wing.coreapi;
+using PublicAPI.coreapi;
 
 namespace com.obrotro.wing.core.simpleaggregator
 {

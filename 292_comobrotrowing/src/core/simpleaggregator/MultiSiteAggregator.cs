@@ -5,7 +5,6 @@ using com.obrotro.wing.util;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using v1.common.simpleaggregatorservice;
 using PublicAPI.coreapi;
 using Obrotro.DeliveryServices.CoreUtilities;
 

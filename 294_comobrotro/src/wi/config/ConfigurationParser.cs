@@ -1,5 +1,6 @@
 using com.obrotro.wi.config.auth;
 using com.obrotro.wi.types;
+using com.obrotro.wingmgmt.api.site;
 using com.obrotro.wing.config;
 using com.obrotro.wing.types;
 using com.obrotro.wing.util;
@@ -9,12 +10,9 @@ namespace com.obrotro.wi.config
 	using System;
 	using System.Collections.Generic;
 	using System.Linq;
-    using ConfigurationException = com.obrotro.wing.config.ConfigurationException;
-    using DiagnosticLoggerConfigurationException = Obrotro.DeliveryServices.Logging.Interfaces.DiagnosticLoggerConfigurationException;
 
     using CommonStringsLocaliser = global::config.config.CommonStringsLocaliser;
 	using Obrotro.DeliveryServices.CoreUtilities;
-	using Obrotro.DeliveryServices.Security.Domain;
 
 
 	/// <summary>
@@ -104,7 +102,7 @@ namespace com.obrotro.wi.config
         /// MultiFarmAuthenticationMode, SuppressDuplicateResources, RequireLaunchReference,
         /// AdvanceRadeRequestValidation
         /// </summary>
-        public static void buildGlobalConfiguration(com.obrotro.wing.config.Configuration config, Dictionary<string, string> settings)
+        public static void buildGlobalConfiguration(Configuration config, Dictionary<string, string> settings)
         {
             var cfg = config.GlobalConfig;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using com.obrotro.wing;
 using com.obrotro.wing.core;
-using com.obrotro.wing.utils;
 
 
 namespace com.obrotro.wing.core {

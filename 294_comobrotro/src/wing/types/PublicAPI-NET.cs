@@ -4,7 +4,6 @@ using System.Net.Sockets;
 using System.Globalization;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using Obrotro.DeliveryServices.CoreUtilities.Logging;
 using Obrotro.DeliveryServices.Diagnostics;
 using com.obrotro.wing;
 using com.obrotro.wing.config;
@@ -279,6 +278,9 @@ namespace PublicAPI.coreapi
     /// Attempt to balance addresses used within a server array.
     /// </summary>
     LoadBalanced,
+    // The names that the aggregator gives the same two modes.
+    SerialSequential = Failover,
+    ParallelRandom = LoadBalanced,
   }
 }
 

@@ -36,5 +36,7 @@ namespace com.obrotro.wing.types
   {
     Unsubscribe,
     Subscribe,
+    UNSUBSCRIBE_APP = Unsubscribe,
+    SUBSCRIBE_APP = Subscribe,
   }
 }

@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Xml.Serialization;
 using com.obrotro.authentication.tokens;
-using Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
+using static Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
 
 namespace com.obrotro.wing.util
 {

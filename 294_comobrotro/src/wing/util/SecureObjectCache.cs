@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Threading;
 using Obrotro.DeliveryServices.CoreUtilities;
-using Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
+using static Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
 
 namespace com.obrotro.wing.util
 {

@@ -51,7 +51,7 @@ namespace com.obrotro.wing.util {
         /// <param name="obj">any object</param>
         /// <param name="valueIfNull">returned if obj is null</param>
         /// <returns>obj.ToString() if obj isn't null, valueIfNull otherwise</returns>
-        public static string toStringWithDefault(object obj, string valueIfNull) {
+        public static string toStringWithDefault(this object obj, string valueIfNull) {
             if (obj == null)
                 return valueIfNull;
             else

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
-using Obrotro.DeliveryServices.Interface.Wing.Tracing;
 using Obrotro.DeliveryServices.WingImpl.Adaptors;
 
 namespace com.obrotro.wing.core.xmlclient.io

@@ -1,5 +1,4 @@
 using System;
-using Obrotro.DeliveryServices.Interface.Wing.Tracing;
 using Obrotro.DeliveryServices.WingImpl.Adaptors;
 
 namespace com.obrotro.wing.core.xmlclient.io

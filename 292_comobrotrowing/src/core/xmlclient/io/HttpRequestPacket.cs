@@ -1,5 +1,4 @@
 using System.Text;
-using Obrotro.DeliveryServices.Interface.Wing.Tracing;
 using Obrotro.DeliveryServices.WingImpl.Adaptors;
 using com.obrotro.wing.util;
 using Encoding = System.Text.Encoding;

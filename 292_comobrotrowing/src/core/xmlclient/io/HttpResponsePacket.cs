@@ -1,4 +1,3 @@
-using Obrotro.DeliveryServices.Interface.Wing.Tracing;
 using Obrotro.DeliveryServices.WingImpl.Adaptors;
 using com.obrotro.wing.util;
 

@@ -1,5 +1,3 @@
-using Obrotro.DeliveryServices.Interface.Wing.Tracing;
-using Obrotro.NetAPI.Wing;
 using Obrotro.DeliveryServices.WingImpl.Adaptors;
 using Private.Logging;
 

@@ -1,7 +1,7 @@
 using System.IO;
 using System.Net.Sockets;
 using Obrotro.DeliveryServices.WingImpl.Adaptors;
-using com.obrotro.wing.core.xmlclient.utilities;
+using Utilities;
 
 namespace com.obrotro.wing.core.xmlclient.socketpool
 {

@@ -3,7 +3,7 @@ using System.IO;
 using System.Net.Sockets;
 using com.obrotro.sdk.security;
 using com.obrotro.sdk.security.ssl;
-using com.obrotro.wing.core.xmlclient.utilities;
+using Utilities;
 using Obrotro.DeliveryServices.WingImpl.Adaptors;
 
 

@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using Obrotro.DeliveryServices.WingImpl.Adaptors;
-using com.obrotro.wing.core.xmlclient.utilities;
+using Utilities;
 
 namespace com.obrotro.wing.core.xmlclient.socketpool
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using com.obrotro.wing.core.xmlclient.utilities;
+using Utilities;
 using Obrotro.DeliveryServices.WingImpl.Adaptors;
 
 namespace com.obrotro.wing.core.xmlclient.socketpool

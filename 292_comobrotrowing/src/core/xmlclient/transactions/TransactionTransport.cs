@@ -5,15 +5,11 @@ using System.Text;
 using System.Xml;
 
 using com.obrotro.xml.rt;
-using com.obrotro.wing.util.httpclient;
 using com.obrotro.wing.core.xmlclient.io;
-using com.obrotro.wing.core.xmlclient.service;
 using com.obrotro.wing.core.xmlclient.types;
 using com.obrotro.wing.core.xmlclient.util;
-using com.obrotro.wing.core.spclient.control.spi;
 using Obrotro.DeliveryServices.WingImpl.Adaptors;
 using com.obrotro.wing.util;
-using Obrotro.DeliveryServices.CoreUtilities.DataContracts.ObrotroXmlClient;
 using Private.Logging;
 
 using com.obrotro.authentication.tokens;
@@ -357,7 +353,7 @@ namespace com.obrotro.wing.core.xmlclient.transactions {
                     setRequestURL(creds != null);
                     WingTraceHelper.NetworkTracer.WriteVerbose("sendRequestPacket: creating HttpWebRequest for: " + RequestUrl);
                     request = (HttpWebRequest)WebRequest.Create(RequestUrl);
-                    request.ProtocolVersion = new Version(1, 1);
+                    request.ProtocolVersion = new System.Version(1, 1);
                     request.Method = "POST";
                     request.ContentType = HTTP_CONTENTTYPE_CHARLOTTE;
                     request.KeepAlive = true; // Http 1.1 requires a persistent connection

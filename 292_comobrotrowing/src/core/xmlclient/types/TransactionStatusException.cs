@@ -211,7 +211,7 @@ namespace com.obrotro.wing.core.xmlclient.types
         /// <summary>
         /// 把此异常写到事件日志中
         /// </summary>
-        public override void logException(ParsedTransaction transaction, string xmlServiceStatus)
+        public override void logException(ParsedTransaction transaction, string xmlServiceStatus = null)
         {
             if (!IsLoggable())
             {

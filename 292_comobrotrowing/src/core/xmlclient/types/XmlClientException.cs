@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 
 using com.obrotro.wing.core.xmlclient.transactions;
-using com.obrotro.wing.transactions;
 
 using Obrotro.DeliveryServices.Diagnostics;
 using Obrotro.DeliveryServices.ServiceLocator;

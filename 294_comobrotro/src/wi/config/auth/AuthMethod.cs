@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using com.obrotro.wing.util;
 using com.obrotro.wi.types;
+using com.obrotro.wingmgmt.api.site;
 using System.Linq;
 using Obrotro.DeliveryServices.CoreUtilities;
 

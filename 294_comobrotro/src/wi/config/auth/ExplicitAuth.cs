@@ -1,5 +1,6 @@
 using System;
 using com.obrotro.wi.types;
+using com.obrotro.wingmgmt.api.site;
 
 namespace com.obrotro.wi.config.auth
 {

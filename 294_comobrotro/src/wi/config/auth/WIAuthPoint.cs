@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using com.obrotro.wi.types;
+using com.obrotro.wingmgmt.api.site;
 using System.Linq;
 using Obrotro.DeliveryServices.CoreUtilities;
 

@@ -12,6 +12,13 @@ namespace com.obrotro.wing.util.serviceselector
     /// </summary>
     Failover,
     LoadBalancer,
+    // The names that other parts of the code give the same two modes.
+    ORDERED = Failover,
+    NEXT_LOCATION = Failover,
+    First = Failover,
+    LOADBALANCED = LoadBalancer,
+    ROUND_ROBIN = LoadBalancer,
+    Iterate = LoadBalancer,
   }
 
   /// <summary>

@@ -34,7 +34,7 @@ namespace Obrotro.DeliveryServices.PeerResolutionService.Registration.Data.Repli
             var registrationReplicationClientProxy = new RegistrationReplicationClientProxy(ClientEndpoint.GetBinding(), new EndpointAddress(ClientEndpoint.Uri, EndpointIdentity.CreateDnsIdentity(Dns.GetHostName())));
             // A client certificate is attached only in mutual authentication. In other modes, the
             // credentials come from the binding alone.
-            if (ClientEndpoint.AuthenticationMode == AuthenticationMode.MutualAuthentication)
+            if (ClientEndpoint.AuthenticationMode == AuthenticationMode.certificate)
             {
                 // In mutual mode, a null ClientCertificate throws ArgumentNullException before any
                 // call is made.

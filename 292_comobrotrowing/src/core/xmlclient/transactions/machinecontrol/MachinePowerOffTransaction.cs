@@ -1,8 +1,5 @@
 using System;
 using com.obrotro.authentication.tokens;
-using com.obrotro.wing.core.transport;
-using com.obrotro.wing.core.trust;
-using com.obrotro.wing.core.xmlclient.transactions.exceptions;
 using com.obrotro.wing.core.xmlclient.types;
 using com.obrotro.wing.core.xmlclient.util;
 using com.obrotro.wing.util;

@@ -4,23 +4,18 @@ using System.Linq;
 using Obrotro.DeliveryServices.CoreUtilities;
 using com.obrotro.authentication.tokens;
 using com.obrotro.wing.core.mpssource;
-using com.obrotro.wing.core.transport;
-using com.obrotro.wing.core.trust;
 using com.obrotro.wing.core.xmlclient.transactions;
-using com.obrotro.wing.core.xmlclient.transactions.exceptions;
 using com.obrotro.wing.core.xmlclient.types;
 using com.obrotro.wing.core.xmlclient.util;
-using com.obrotro.wing.core.xmlclient.xsite;
 using com.obrotro.wing.util;
 using com.obrotro.wing.types;
 using com.obrotro.xml.rt;
-using Trace = Obrotro.DeliveryServices.Diagnostics.Trace;
-using TraceLevel = Obrotro.DeliveryServices.Diagnostics.TraceLevel;
 using com.obrotro.wing.config;
+using SupportsSidEnumeration = com.obrotro.authentication.tokens.SIDBasedToken;
 
 namespace com.obrotro.wing.core.xmlclient.transactions.nfuse
 {
-    using NFuseProtocolMarshaller = com.obrotro.wing.core.xmlclient.transactions.nfuse.NFuseProtocol.NFuseProtocolMarshaller;
+    using NFuseProtocolMarshaller = NFuseProtocol.NFuseProtocolMarshaller;
 
     /// <summary>
     /// Base for NFuse protocol requests; every exchange must carry an access token so integrated

@@ -14,7 +14,7 @@ namespace com.obrotro.xml.rt {
     /// </summary>
     public XmlBuilder(XmlMarshall marshaller, System.Nullable<int> sendVersionMajor, System.Nullable<int> sendVersionMinor) {
       this.marshaller = marshaller;
-      this.versionString = ((sendVersionMajor??DefaultMajorVersion)) + ((!System.ReferenceEquals(sendVersionMinor, null)) ? "." + sendVersionMinor : "");
+      this.versionString = ((sendVersionMajor??DefaultMajorVersion)) + ((!object.ReferenceEquals(sendVersionMinor, null)) ? "." + sendVersionMinor : "");
     }
     private const int DefaultMajorVersion = 1;
     private const string Newline = "\n";

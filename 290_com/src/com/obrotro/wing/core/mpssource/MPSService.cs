@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using com.obrotro.wing;
-using com.obrotro.plugin.servicemanager.structure;
 using com.obrotro.wing.config;
 using com.obrotro.wing.types;
-using com.obrotro.wing.ssonsservice;
 
 
 namespace com.obrotro.wing.core.mpssource

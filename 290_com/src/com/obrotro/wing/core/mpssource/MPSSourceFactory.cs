@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using com.obrotro.wing;
-using com.obrotro.plugin.servicemanager.structure;
 using com.obrotro.wing.config;
 
 namespace com.obrotro.wing.core.mpssource

@@ -1,0 +1,10 @@
+namespace Obrotro.DeliveryServices.Admin.Presentation.Controls
+{
+    /// <summary>
+    /// Size of the icon that IconAndText draws.
+    /// </summary>
+    public enum IconSize
+    {
+        Small
+    }
+}

@@ -1,0 +1,23 @@
+namespace Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox
+{
+    /// <summary>
+    /// The button that closed a custom message box.
+    /// </summary>
+    public enum CustomMessageBoxResult
+    {
+        /// <summary>
+        /// Closed another way.
+        /// </summary>
+        None,
+
+        /// <summary>
+        /// The OK button.
+        /// </summary>
+        OK,
+
+        /// <summary>
+        /// The Cancel button.
+        /// </summary>
+        Cancel
+    }
+}

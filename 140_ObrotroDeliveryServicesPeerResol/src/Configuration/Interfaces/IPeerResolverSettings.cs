@@ -1,0 +1,7 @@
+namespace Obrotro.DeliveryServices.PeerResolutionService.Configuration.Interfaces
+{
+    public interface IPeerResolverSettings
+    {
+        IReplicationSettings ReplicationSettings { get; }
+    }
+}

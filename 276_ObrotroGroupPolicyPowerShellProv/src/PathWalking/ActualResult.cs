@@ -1,0 +1,23 @@
+namespace Obrotro.GroupPolicy.PowerShellProvider.PathWalking
+{
+    /// <summary>
+    /// What the shell is shown for a list node: its name and the list.
+    /// </summary>
+    public class ActualResult<TName, TObject>
+    {
+        public ActualResult(TName name, TObject value)
+        {
+            Name = name;
+            Value = value;
+        }
+
+        public TName Name { get; private set; }
+
+        public TObject Value { get; private set; }
+
+        public override string ToString()
+        {
+            return Name == null ? string.Empty : Name.ToString();
+        }
+    }
+}

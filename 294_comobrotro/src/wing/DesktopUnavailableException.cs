@@ -1,0 +1,19 @@
+using System;
+using com.obrotro.wing.types;
+
+namespace com.obrotro.wing
+{
+    /// <summary>
+    /// The farm could not give the user a desktop; ErrorType says why.
+    /// </summary>
+    public class DesktopUnavailableException : Exception
+    {
+        public DesktopUnavailableException(DesktopUnavailableErrorType errorType, Exception cause)
+            : base("Desktop unavailable: " + errorType, cause)
+        {
+            ErrorType = errorType;
+        }
+
+        public DesktopUnavailableErrorType ErrorType { get; private set; }
+    }
+}

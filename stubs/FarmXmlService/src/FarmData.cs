@@ -1,0 +1,76 @@
+// Stand-in for the data of a farm's XML service (stubs/FarmXmlService): the users and published
+// resources that the stand-in answers from, read from a small XML file such as farm.xml.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+
+namespace FarmXmlService
+{
+    public class FarmUser
+    {
+        public string Name;
+        public string Domain;
+        public string Password;
+    }
+
+    public class FarmResource
+    {
+        public string Name;
+        public string Title;
+        public string Folder;
+        public string Description;
+        public bool IsDesktop;
+        public string Server;
+        public string Machine;
+        public string IconColour;
+        public HashSet<string> Users;
+    }
+
+    public class FarmData
+    {
+        public string Name;
+        public List<FarmUser> Users = new List<FarmUser>();
+        public List<FarmResource> Resources = new List<FarmResource>();
+
+        public static FarmData Load(string path)
+        {
+            XElement farm = XDocument.Load(path).Root;
+            var data = new FarmData { Name = (string)farm.Attribute("name") };
+            foreach (XElement user in farm.Elements("User"))
+            {
+                data.Users.Add(new FarmUser { Name = (string)user.Attribute("name"), Domain = (string)user.Attribute("domain"), Password = (string)user.Attribute("password") });
+            }
+            foreach (XElement resource in farm.Elements().Where(e => e.Name == "Application" || e.Name == "Desktop"))
+            {
+                data.Resources.Add(new FarmResource
+                {
+                    Name = (string)resource.Attribute("name"),
+                    Title = (string)resource.Attribute("title") ?? (string)resource.Attribute("name"),
+                    Folder = (string)resource.Attribute("folder") ?? "",
+                    Description = (string)resource.Attribute("description") ?? "",
+                    IsDesktop = resource.Name == "Desktop",
+                    Server = (string)resource.Attribute("server"),
+                    Machine = (string)resource.Attribute("machine"),
+                    IconColour = (string)resource.Attribute("icon") ?? "#808080",
+                    Users = new HashSet<string>(((string)resource.Attribute("users") ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries), StringComparer.OrdinalIgnoreCase)
+                });
+            }
+            return data;
+        }
+
+        /// <summary>
+        /// The user with that name (and domain, when one is given), or null.
+        /// </summary>
+        public FarmUser FindUser(string name, string domain)
+        {
+            return Users.FirstOrDefault(u => string.Equals(u.Name, name, StringComparison.OrdinalIgnoreCase)
+                                             && (string.IsNullOrEmpty(domain) || string.Equals(u.Domain, domain, StringComparison.OrdinalIgnoreCase)));
+        }
+
+        public FarmResource FindResource(string name)
+        {
+            return Resources.FirstOrDefault(r => string.Equals(r.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
+    }
+}

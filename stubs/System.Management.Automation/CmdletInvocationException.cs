@@ -1,0 +1,11 @@
+// Stand-in for the Windows PowerShell hosting API: the error that ends a pipeline whose command
+// PowerShell reports as CmdletInvocationException.
+namespace System.Management.Automation
+{
+    public class CmdletInvocationException : Exception
+    {
+        public CmdletInvocationException(string message) : base(message)
+        {
+        }
+    }
+}

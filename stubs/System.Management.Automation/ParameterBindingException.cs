@@ -1,0 +1,11 @@
+// Stand-in for the Windows PowerShell hosting API: the error that ends a pipeline whose command
+// PowerShell reports as ParameterBindingException.
+namespace System.Management.Automation
+{
+    public class ParameterBindingException : Exception
+    {
+        public ParameterBindingException(string message) : base(message)
+        {
+        }
+    }
+}
