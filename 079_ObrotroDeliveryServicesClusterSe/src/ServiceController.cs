@@ -7,7 +7,6 @@ namespace Obrotro.DeliveryServices.ClusterService.Service
 
     using Obrotro.DeliveryServices.Admin.Utils;
     using Obrotro.DeliveryServices.Admin.Utils.Certificates;
-    using Obrotro.DeliveryServices.Admin.Utils.Interfaces;
     using Obrotro.DeliveryServices.ClusterService.ClientProxy;
     using Obrotro.DeliveryServices.ClusterService.Contract;
     using Obrotro.DeliveryServices.ClusterService.PowerShell.DeploymentSteps;

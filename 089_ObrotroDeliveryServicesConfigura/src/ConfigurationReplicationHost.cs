@@ -66,6 +66,21 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.ServiceHost
             ConfigurationReplicationTracer.Tracer.WriteInformation(string.Format("{0} Service stopped", Resources.ServiceDisplayName));
         }
 
+        /// <summary>
+        /// Mono's ServiceBase, under mono-service, has no service control manager waiting on the
+        /// start and throws NotImplementedException here; there nothing needs the extra time.
+        /// </summary>
+        private new void RequestAdditionalTime(int milliseconds)
+        {
+            try
+            {
+                base.RequestAdditionalTime(milliseconds);
+            }
+            catch (System.NotImplementedException)
+            {
+            }
+        }
+
         private void InitializeComponent()
         {
             ServiceName = Resources.ServiceDisplayName;

@@ -8,14 +8,14 @@ namespace Obrotro.DeliveryServices.CoreUtilities
     /// Static helpers whose methods all return null for null input instead of throwing, so optional
     /// members can be copied without a null check first.
     /// </summary>
-    public class CopyUtilities
+    public static class CopyUtilities
     {
         /// <summary>
         /// Clones a value if it is not null. Otherwise it just returns the value as-is.
         /// </summary>
         /// <typeparam name="T">The type of thing to clone.</typeparam>
         /// <param name="value">The thing to clone. Can be null.</param>
-        public static T Clone<T>(T value) where T : ICloneable
+        public static T Clone<T>(this T value) where T : ICloneable
         {
             // The null test is on the value, so a value type implementing ICloneable is always
             // cloned and never gives default. If Clone returns an object that is not a T, the cast
@@ -29,7 +29,7 @@ namespace Obrotro.DeliveryServices.CoreUtilities
         /// </summary>
         /// <typeparam name="T">The type of list to clone.</typeparam>
         /// <param name="values">The list to clone. Can be null.</param>
-        public static List<T> CloneList<T>(IEnumerable<T> values) where T : ICloneable
+        public static List<T> CloneList<T>(this IEnumerable<T> values) where T : ICloneable
         {
             // Uses the single-item Clone for each element, so null elements stay null in the copy
             // instead of throwing.

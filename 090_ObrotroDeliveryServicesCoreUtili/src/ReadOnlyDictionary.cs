@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Obrotro.DeliveryServices.CoreUtilities
 {
     /// <summary>
-    /// A read-only view of a dictionary; the parameterless form wraps an empty one.
+    /// A read-only view of a dictionary; the parameterless form, and a null dictionary, wrap an empty one.
     /// </summary>
     public class ReadOnlyDictionary<TKey, TValue> : System.Collections.ObjectModel.ReadOnlyDictionary<TKey, TValue>
     {
@@ -13,7 +13,7 @@ namespace Obrotro.DeliveryServices.CoreUtilities
         }
 
         public ReadOnlyDictionary(IDictionary<TKey, TValue> dictionary)
-            : base(dictionary)
+            : base(dictionary ?? new Dictionary<TKey, TValue>())
         {
         }
     }

@@ -11,6 +11,7 @@ using Obrotro.DeliveryServices.Framework.Deployment.Steps.Service;
 using Obrotro.DeliveryServices.Framework.Deployment.Steps.Utilities;
 using Obrotro.DeliveryServices.Framework.Deployment.Utilities;
 using Obrotro.DeliveryServices.Framework.Feature;
+using Obrotro.DeliveryServices.Framework.Feature.Abstractions;
 using Obrotro.DeliveryServices.Framework.Utilities;
 
 

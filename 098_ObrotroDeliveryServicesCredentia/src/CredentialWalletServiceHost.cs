@@ -66,6 +66,21 @@ namespace Obrotro.DeliveryServices.CredentialWallet.ServiceHost
         private Obrotro.DeliveryServices.CredentialWallet.BL.CredentialWalletServiceController manager;
         private Obrotro.DeliveryServices.CredentialWallet.PerformanceCounters.CredentialWalletMetrics metrics;
 
+        /// <summary>
+        /// Mono's ServiceBase, under mono-service, has no service control manager waiting on the
+        /// start and throws NotImplementedException here; there nothing needs the extra time.
+        /// </summary>
+        private new void RequestAdditionalTime(int milliseconds)
+        {
+            try
+            {
+                base.RequestAdditionalTime(milliseconds);
+            }
+            catch (System.NotImplementedException)
+            {
+            }
+        }
+
         private void InitializeComponent()
         {
             ServiceName = Resources.ServiceDisplayName;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Text;
-using Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
+using static Obrotro.DeliveryServices.Security.Cryptography.Algorithms;
 
 namespace Obrotro.DeliveryServices.DazzleResources.Subscription.Interfaces
 {

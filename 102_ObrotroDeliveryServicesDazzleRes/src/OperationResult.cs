@@ -7,6 +7,13 @@ namespace Obrotro.DeliveryServices.DazzleResources.Subscription.Interfaces
     {
         Success,
         Missing,
-        AlreadyExists
+        AlreadyExists,
+        Conflict,
+
+        // The names the managers and controllers of other versions use for the same outcomes.
+        OperationSuccessful = Success,
+        Successful = Success,
+        InstanceDoesNotExist = Missing,
+        NotFound = Missing
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using Obrotro.DeliveryServices.DazzleResources.Common;
 using Obrotro.DeliveryServices.DazzleResources.Subscription.Interfaces;
 
 namespace Obrotro.DeliveryServices.DazzleResources.Workflow

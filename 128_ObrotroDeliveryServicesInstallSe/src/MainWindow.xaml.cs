@@ -95,9 +95,9 @@ namespace Obrotro.DeliveryServices.Install.ServerSetup
 		{
 			switch (messageType)
 			{
-				case VelbeliaMessageBoxType.Ok:
+				case VelbeliaMessageBoxType.OK:
 					return MessageBoxButton.OK;
-				case VelbeliaMessageBoxType.OkCancel:
+				case VelbeliaMessageBoxType.OKCancel:
 					return MessageBoxButton.OKCancel;
 				case VelbeliaMessageBoxType.YesNo:
 					return MessageBoxButton.YesNo;
@@ -117,7 +117,7 @@ namespace Obrotro.DeliveryServices.Install.ServerSetup
 					return MessageBoxImage.Hand;
 				case VelbeliaMessageBoxIcon.Warning:
 					return MessageBoxImage.Exclamation;
-				case VelbeliaMessageBoxIcon.Info:
+				case VelbeliaMessageBoxIcon.Information:
 				default:
 					// Info and any unknown icon both show the information icon.
 					return MessageBoxImage.Asterisk;
@@ -135,7 +135,7 @@ namespace Obrotro.DeliveryServices.Install.ServerSetup
 				case MessageBoxResult.None:
 					return VelbeliaMessageBoxResult.None;
 				case MessageBoxResult.OK:
-					return VelbeliaMessageBoxResult.Ok;
+					return VelbeliaMessageBoxResult.OK;
 				case MessageBoxResult.Yes:
 					return VelbeliaMessageBoxResult.Yes;
 				default:

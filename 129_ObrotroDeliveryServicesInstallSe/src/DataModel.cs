@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq.Expressions;
+using System.Runtime.CompilerServices;
 using System.Windows.Threading;
 using Obrotro.DeliveryServices.Install.Tools.Shared.PresentationModel.Collections;
 
@@ -145,12 +146,23 @@ namespace Obrotro.DeliveryServices.Install.ServerSetup.Core
             return _propertyBag.Set(name, value);
         }
 
+        /// <summary>
+        /// Sets the value of the calling property.
+        /// </summary>
+        protected bool Set<T>(T value, [CallerMemberName] string name = null)
+        {
+            return _propertyBag.Set(name, value);
+        }
+
         public bool Set<T>(Expression<System.Func<T>> expr, T value)
         {
             return _propertyBag.Set(expr, value);
         }
 
-        protected T Get<T>(string name)
+        /// <summary>
+        /// Without a name, the value of the calling property.
+        /// </summary>
+        protected T Get<T>([CallerMemberName] string name = null)
         {
             return _propertyBag.Get<T>(name);
         }

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using Obrotro.Velbelia.XenApp.Interfaces;
-using Obrotro.Velbelia.XenApp.Interfaces.Providers;
 
 namespace Obrotro.DeliveryServices.Install.ServerSetup.Core
 {

@@ -10,6 +10,10 @@ namespace Obrotro.DeliveryServices.Install.ServerSetup.Core
         RoleBased = 2,
         Resumed = 3,
         SingleUpgrade = 4,
-        Uninstall = 5
+        Uninstall = 5,
+        UninstallRoles = 6,
+        Configure = 7,
+        // The name another version of the screens uses for the mode above.
+        ManageServer = RoleBased
     }
 }

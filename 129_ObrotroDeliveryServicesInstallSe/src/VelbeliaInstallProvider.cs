@@ -2,7 +2,6 @@ using System;
 using Obrotro.Velbelia.Common;
 using Obrotro.Velbelia.XenApp.Interfaces;
 using System.Collections.ObjectModel;
-using Obrotro.Velbelia.XenApp.Interfaces.Providers;
 
 namespace Obrotro.DeliveryServices.Install.ServerSetup.Core
 {

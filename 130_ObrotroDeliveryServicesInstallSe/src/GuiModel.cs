@@ -15,6 +15,8 @@ namespace Obrotro.DeliveryServices.Install.ServerSetup.UserInterface
     using System.Windows.Controls;
     using System.Windows.Documents;
     using System.Windows.Threading;
+    using MessageBox = System.Windows.MessageBox;
+    using MessageBoxResult = System.Windows.MessageBoxResult;
 
     public class GuiModel : DataModel
     {
@@ -631,7 +633,7 @@ namespace Obrotro.DeliveryServices.Install.ServerSetup.UserInterface
             AutoDeployablePrerequisites.Clear();
             // Only prerequisites whose required action is Auto are installed by this wizard and
             // counted in the progress total.
-            AutoDeployablePrerequisites.AddWhereEnum(Prerequisites, prerequisite => prerequisite.Item.RequiredAction == PrerequisiteType.Auto);
+            AutoDeployablePrerequisites.AddWhereEnum(Prerequisites, prerequisite => ((IPrerequisite)prerequisite.Item).RequiredAction == PrerequisiteType.Auto);
             HasAutoDeployPrerequisites = AutoDeployablePrerequisites.Count > 0;
 
             PrerequisitesSection = new SummaryPageSection

@@ -85,7 +85,7 @@ namespace Obrotro.DeliveryServices.Install.Trolley.Tasks
 
 			try
 			{
-				object regValue = velbeliaRegistry.GetValue(keyName, valueName);
+				object regValue = velbeliaRegistry.GetValue(keyName, valueName, null);
 				// A value that is absent (null) gives a null result and a null failure, so callers
 				// cannot tell it apart from an unread value without checking the result.
 				if (regValue != null)

@@ -74,9 +74,24 @@ namespace Obrotro.DeliveryServices.ServiceHosting.WindowsServiceHost
             Stop();
         }
 
+        /// <summary>
+        /// Mono's ServiceBase, under mono-service, has no service control manager waiting on the
+        /// start and throws NotImplementedException here; there nothing needs the extra time.
+        /// </summary>
+        private new void RequestAdditionalTime(int milliseconds)
+        {
+            try
+            {
+                base.RequestAdditionalTime(milliseconds);
+            }
+            catch (System.NotImplementedException)
+            {
+            }
+        }
+
         private void RequestAdditionalTime()
         {
-            RequestAdditionalTime(2.Minutes().Milliseconds);
+            RequestAdditionalTime((int)2.Minutes().TotalMilliseconds);
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using Obrotro.Velbelia.Common;
 using Microsoft.Practices.Unity;
+using MessageBox = System.Windows.MessageBox;
 
 namespace Obrotro.XenApp.SdkSetup.UserInterface
 {

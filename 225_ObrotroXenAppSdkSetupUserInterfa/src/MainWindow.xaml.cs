@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using Obrotro.Velbelia.Common;
 using Microsoft.Practices.Unity;
+using Obrotro.DeliveryServices.Install.ServerSetup.UserInterface;
 
 namespace Obrotro.XenApp.SdkSetup.UserInterface
 {

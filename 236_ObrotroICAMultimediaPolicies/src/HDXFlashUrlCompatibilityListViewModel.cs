@@ -3,6 +3,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Obrotro.Windows.Input;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 

@@ -387,7 +387,7 @@ namespace Obrotro.GroupPolicy.Schema
             {
                 var caption = SimpleMultiStringEditStrings.DeleteCaption;
                 var deleteMessage = SimpleMultiStringEditStrings.DeleteMessage(this.SelectedItem.Item);
-                var msgBox = new GalretiaMessageBox() { Caption = caption, Text = deleteMessage, Icon = GalretiaMessageBoxIcon.Warning, Buttons = GalretiaMessageBoxButton.OKCancel };
+                var msgBox = new CtxMessageBox() { Caption = caption, Text = deleteMessage, Icon = GalretiaMessageBoxIcon.Warning, Buttons = GalretiaMessageBoxButton.OKCancel };
 
                 // Only an explicit true removes the item; Cancel, closing or null leave the list
                 // as it is.

@@ -104,6 +104,56 @@ namespace Obrotro.DeliveryServices.ClusterService.Contract
         /// when Authorizer will give success message back to CDF server.
         /// </summary>
         [EnumMember]
-        Success
+        Success,
+
+        // The states that the cluster service and its clients report in this version.
+
+        [EnumMember]
+        AuthPasscodeMismatch,
+
+        [EnumMember]
+        AuthPasscodeProvided,
+
+        [EnumMember]
+        AuthorizerAuthorized,
+
+        [EnumMember]
+        AuthorizerConfigurationBegun,
+
+        [EnumMember]
+        AuthorizerDetailsProvided,
+
+        [EnumMember]
+        Error,
+
+        [EnumMember]
+        JoinAborted,
+
+        [EnumMember]
+        JoinerAuthorizing,
+
+        [EnumMember]
+        JoinerConfigurationFailedCleaningUp,
+
+        [EnumMember]
+        JoinerConfiguring,
+
+        [EnumMember]
+        JoinerConfirming,
+
+        [EnumMember]
+        JoinerJoinInitiated,
+
+        [EnumMember]
+        JoinerRetrievingDetails,
+
+        [EnumMember]
+        JoinerSetupConfigurationSucceeded,
+
+        [EnumMember]
+        Rejected,
+
+        [EnumMember]
+        ServiceIdle
     }
 }

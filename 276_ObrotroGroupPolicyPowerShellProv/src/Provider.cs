@@ -1303,7 +1303,23 @@ namespace Obrotro.GroupPolicy.PowerShellProvider
                     // Only the first converted value is used for a writable property, so passing
                     // an array to a scalar property silently drops the rest; First throws if the
                     // conversion yields nothing.
-                    prop.SetValue(item, ConvertPSObjects(prop.PropertyType, match.Value).First());
+                    var converted = ConvertPSObjects(prop.PropertyType, match.Value).First();
+                    if (converted == null && prop.PropertyType.IsValueType)
+                    {
+                        // A value that does not convert (an unknown enumeration name) is refused with
+                        // the shell's reason, not stored as the type's default.
+                        try
+                        {
+                            LanguagePrimitives.ConvertTo(match.Value, prop.PropertyType, CultureInfo.InvariantCulture);
+                        }
+                        catch (PSInvalidCastException e)
+                        {
+                            WriteError(new ErrorRecord(e, "InvalidValue", ErrorCategory.InvalidArgument, item));
+                        }
+                        continue;
+                    }
+
+                    prop.SetValue(item, converted);
                     changed = true;
                     continue;
                 }

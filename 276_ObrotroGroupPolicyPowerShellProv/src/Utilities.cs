@@ -1,8 +1,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Management.Automation;
+using Obrotro.GroupPolicy.DataModel;
 using Obrotro.GroupPolicy.PowerShellProvider.PathWalking;
 
 namespace Obrotro.GroupPolicy.PowerShellProvider
@@ -132,22 +134,74 @@ namespace Obrotro.GroupPolicy.PowerShellProvider
         }
 
         /// <summary>
-        /// Converts a value from the shell to the given type; with no type the value stays as it is.
+        /// Converts a value from the shell to the given type; with no type the value stays as it
+        /// is. An item of a drive of this provider (an object that carries its PSDrive and PSPath)
+        /// converts to the model object at that path (a filter node to its filter). A value that
+        /// does not convert gives null.
         /// </summary>
         public static object Convert(Type type, object value)
         {
-            var baseObject = value is PSObject ? ((PSObject)value).BaseObject : value;
-            if (type == null || (baseObject != null && type.IsInstanceOfType(baseObject)))
+            var item = value as PSObject;
+            if (item != null)
             {
-                return baseObject;
+                var model = ModelObjectOf(item);
+                if (model != null && (type == null || type.IsInstanceOfType(model)))
+                {
+                    return model;
+                }
+
+                value = item.BaseObject;
             }
 
-            return LanguagePrimitives.ConvertTo(baseObject, type);
+            if (type == null || (value != null && type.IsInstanceOfType(value)))
+            {
+                return value;
+            }
+
+            object result;
+            return LanguagePrimitives.TryConvertTo(value, type, CultureInfo.InvariantCulture, out result) ? result : null;
         }
 
         public static T Convert<T>(object value)
         {
-            return (T)Convert(typeof(T), value);
+            var result = Convert(typeof(T), value);
+            if (result == null && typeof(T).IsValueType)
+            {
+                // Reports why the value does not convert.
+                return (T)LanguagePrimitives.ConvertTo(value is PSObject ? ((PSObject)value).BaseObject : value, typeof(T), CultureInfo.InvariantCulture);
+            }
+
+            return (T)result;
+        }
+
+        /// <summary>
+        /// The model object at the path of an item that this provider wrote, or null.
+        /// </summary>
+        private static object ModelObjectOf(PSObject item)
+        {
+            var drive = item.Properties["PSDrive"] == null ? null : item.Properties["PSDrive"].Value as DriveInfo;
+            var path = item.Properties["PSPath"] == null ? null : item.Properties["PSPath"].Value as string;
+            if (drive == null || path == null)
+            {
+                return null;
+            }
+
+            object model = null;
+            var visitor = new ModelVisitor(ResolvePathTarget.ModelObject)
+            {
+                ReadOnly = true,
+                FilterItems = false,
+                DefaultHandler = (o, s) =>
+                {
+                    model = o;
+                    return true;
+                }
+            };
+            var providerPath = path.Substring(path.IndexOf("::", StringComparison.Ordinal) + 2);
+            drive.ResolvePath(providerPath, visitor);
+
+            var node = model as FilterNode;
+            return node != null ? node.Filter : model;
         }
     }
 }

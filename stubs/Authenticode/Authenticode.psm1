@@ -39,7 +39,9 @@ function Split-SignedText([string]$Text) {
         $end = $lines.Length
     }
     $base64 = ($lines[1..($end - 1)] | ForEach-Object { $_.TrimStart('#').Trim() }) -join ''
-    @{ Content = $Text.Substring(0, $start + 1); Cms = [Convert]::FromBase64String($base64) }
+    # Text after the block is content too, so adding any breaks the signature.
+    $after = ($lines | Select-Object -Skip ($end + 1)) -join "`n"
+    @{ Content = $Text.Substring(0, $start + 1) + $after; Cms = [Convert]::FromBase64String($base64) }
 }
 
 function Test-Signature([string]$Path) {

@@ -79,8 +79,6 @@ namespace Microsoft.ManagementConsole
 
         public bool IsModified { get; set; }
 
-        public ScopeNode SelectedNode { get; internal set; }
-
         public IAsyncResult BeginInvoke(Delegate method, params object[] args)
         {
             object result = method.DynamicInvoke(args);
@@ -90,11 +88,6 @@ namespace Microsoft.ManagementConsole
         public object EndInvoke(IAsyncResult result)
         {
             return ((CompletedResult)result).Result;
-        }
-
-        public byte[] SaveCustomData()
-        {
-            return OnSaveCustomData(new SyncStatus());
         }
 
         protected virtual void OnLoadCustomData(AsyncStatus status, byte[] persistenceData)

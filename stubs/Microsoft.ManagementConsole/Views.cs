@@ -90,10 +90,7 @@ namespace Microsoft.ManagementConsole
             {
                 throw new ArgumentNullException("node");
             }
-            if (node.SnapIn != null)
-            {
-                node.SnapIn.SelectedNode = node;
-            }
+            ScopeNode = node;
         }
 
         protected virtual void OnInitialize(AsyncStatus status)
@@ -112,6 +109,5 @@ namespace Microsoft.ManagementConsole
 
     public class FormView : View
     {
-        public object Control { get; private set; }
     }
 }

@@ -2,7 +2,7 @@
 // project's views, so their types load. Views are not shown there.
 namespace System.Windows.Controls
 {
-    public class UserControl
+    public class UserControl : FrameworkElement
     {
     }
 }

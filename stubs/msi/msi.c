@@ -274,6 +274,27 @@ int MsiEnumRelatedProducts(const char *upgrade_code, int reserved, int index, ch
     return ERROR_SUCCESS;
 }
 
+int MsiEnumProducts(int index, char *product_buffer)
+{
+    char path[LINE], line[LINE];
+    store_path(path, sizeof path);
+    FILE *f = fopen(path, "r");
+    if (!f) return ERROR_NO_MORE_ITEMS;
+    int found = 0;
+    while (fgets(line, sizeof line, f)) {
+        if (index-- == 0) {
+            char *tab = strchr(line, '\t');
+            if (tab) *tab = 0;
+            chomp(line);
+            snprintf(product_buffer, 39, "%s", line);
+            found = 1;
+            break;
+        }
+    }
+    fclose(f);
+    return found ? ERROR_SUCCESS : ERROR_NO_MORE_ITEMS;
+}
+
 INSTALLUI_HANDLER MsiSetExternalUI(INSTALLUI_HANDLER handler, int message_filter, void *context)
 {
     INSTALLUI_HANDLER previous = ui_handler;

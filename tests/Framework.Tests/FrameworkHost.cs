@@ -13,6 +13,18 @@ namespace Framework.Tests
     {
         public const string ModuleName = "Obrotro.DeliveryServices.Framework.Commands.dll";
 
+        /// <summary>
+        /// Mono keeps the registry in files, in the folder MONO_REGISTRY_PATH names when the process
+        /// first opens it: the in-process tests get one of their own.
+        /// </summary>
+        public static readonly string MonoRegistry = Path.Combine(Path.GetTempPath(), "ds-registry-" + Guid.NewGuid().ToString("N"));
+
+        static FrameworkHost()
+        {
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", MonoRegistry);
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => { if (Directory.Exists(MonoRegistry)) Directory.Delete(MonoRegistry, true); };
+        }
+
         public FrameworkHost()
         {
             Root = Path.Combine(Path.GetTempPath(), "ds-" + Guid.NewGuid().ToString("N"));

@@ -11,26 +11,28 @@ namespace WebApplication.Tests
 {
     /// <summary>
     /// Serves a web application of the project on a free loopback port, as the README does: 196's
-    /// serve.sh lays out a site folder from a web folder (Web.config, Global.asax, …) and this
-    /// test's bin folder (which holds the build), points the routing section's hostBaseUrl at the
-    /// port, and starts fastcgi-mono-server4 and nginx; Dispose stops both. Other test areas can
-    /// compile this file in and pass their own web folder.
+    /// serve.sh lays out a site folder from a web folder (Web.config, Global.asax, …) and a build
+    /// output folder (by default 196's, in this test's configuration), points the routing
+    /// section's hostBaseUrl at the port, and starts fastcgi-mono-server4 and nginx; Dispose stops
+    /// both. Other test areas can compile this file in and pass their own web and bin folders.
     /// </summary>
     internal sealed class WebServer : IDisposable
     {
         public static readonly string RepositoryRoot = FindRepositoryRoot();
-        public static readonly string WebApplicationFolder = Path.Combine(
-            Directory.GetDirectories(RepositoryRoot, "196_*").Single(), "web");
+        public static readonly string WebApplicationProject = Directory.GetDirectories(RepositoryRoot, "196_*").Single();
+        public static readonly string WebApplicationFolder = Path.Combine(WebApplicationProject, "web");
+        public static readonly string WebApplicationBin = Path.Combine(WebApplicationProject, "bin",
+            new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name, "net48");
 
         private readonly string serveScript = Path.Combine(WebApplicationFolder, "serve.sh");
         private readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
 
-        public WebServer(string webFolder = null)
+        public WebServer(string webFolder = null, string binFolder = null)
         {
             Site = Path.Combine(Path.GetTempPath(), "webapp-" + Guid.NewGuid().ToString("N"));
             Port = FreePort();
             BaseUrl = "http://127.0.0.1:" + Port;
-            Run("layout", Site, AppDomain.CurrentDomain.BaseDirectory, webFolder ?? WebApplicationFolder);
+            Run("layout", Site, binFolder ?? WebApplicationBin, webFolder ?? WebApplicationFolder);
 
             var webConfig = Path.Combine(Site, "Web.config");
             var document = XDocument.Load(webConfig);

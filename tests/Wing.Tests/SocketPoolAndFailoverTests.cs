@@ -11,21 +11,14 @@ namespace Wing.Tests
 {
     public class SocketPoolAndFailoverTests
     {
-        private static readonly Query Applications = new Query
-        {
-            Rules = { new QueryRule(AttributeName.RESOURCE_TYPE, QueryOperator.EQUALS, "Obrotro.MPS.Application") }
-        };
-
         [Fact]
         public void FailsOverToTheNextXmlServiceWhenOneDoesNotAnswer()
         {
             using (var farm = new StandInFarm())
             {
-                var configuration = farm.Configuration("127.0.0.1:" + StandInFarm.FreePort(), farm.Address);
-                configuration.MPSFarmConfigs[0].UseLoadBalancing = false;
-                ISource source = new MPSSourceImplFactory().createMPSSource(new Site(), configuration.MPSFarmConfigs[0], configuration, new Dictionary<string, object>());
+                ISource source = StandInFarm.Source(StandInFarm.Configuration("127.0.0.1:" + StandInFarm.FreePort() + "," + farm.Address + ",LoadBalance:Off"));
 
-                QueryResult result = source.findResources(Applications, new UserContext(StandInFarm.Alice()));
+                QueryResult result = source.findResources(StandInFarm.Applications, new UserContext(StandInFarm.Alice()));
 
                 Assert.Equal(new[] { "Calculator", "Notepad" }, result.Resources.Select(r => r.GetDisplayName()).OrderBy(n => n));
             }
@@ -36,10 +29,9 @@ namespace Wing.Tests
         {
             using (var farm = new StandInFarm())
             {
-                var configuration = farm.Configuration("127.0.0.1:" + StandInFarm.FreePort());
-                ISource source = new MPSSourceImplFactory().createMPSSource(new Site(), configuration.MPSFarmConfigs[0], configuration, new Dictionary<string, object>());
+                ISource source = StandInFarm.Source(StandInFarm.Configuration("127.0.0.1:" + StandInFarm.FreePort()));
 
-                Assert.ThrowsAny<SourceIOException>(() => source.findResources(Applications, new UserContext(StandInFarm.Alice())));
+                Assert.ThrowsAny<SourceIOException>(() => source.findResources(StandInFarm.Applications, new UserContext(StandInFarm.Alice())));
             }
         }
 

@@ -8,9 +8,15 @@ using com.obrotro.wi.config;
 using com.obrotro.wing;
 using com.obrotro.wing.config;
 using com.obrotro.wing.core;
+using com.obrotro.wing.core.mpssourceimpl;
 using com.obrotro.wing.facadesupport;
 using com.obrotro.wing.types;
+using Castle.MicroKernel.Registration;
 using FarmXmlService;
+using Obrotro.DeliveryServices.Logging;
+using Obrotro.DeliveryServices.Logging.Common;
+using Obrotro.DeliveryServices.Logging.Interfaces;
+using Obrotro.DeliveryServices.WindsorServiceLocator;
 
 namespace Wing.Tests
 {
@@ -21,6 +27,34 @@ namespace Wing.Tests
     public sealed class StandInFarm : IDisposable
     {
         public static readonly string DataFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "farm.xml");
+
+        public static readonly Query Applications = new Query
+        {
+            Rules = { new QueryRule(AttributeName.RESOURCE_TYPE, QueryOperator.EQUALS, "Obrotro.MPS.Application") }
+        };
+
+        /// <summary>
+        /// The events that the WING code logged, through the logger the store registers.
+        /// </summary>
+        public static readonly List<LogEvent> Events = new List<LogEvent>();
+
+        static StandInFarm()
+        {
+            WindsorServiceLocatorInitializer.Locator.Container.Register(
+                Component.For<ILogger>().Instance(new LoggerImpl(new[] { new EventList() }, TimeSpan.FromMinutes(1), 10)));
+            WindsorServiceLocatorInitializer.Initialize();
+        }
+
+        private class EventList : ILogConsumer
+        {
+            public void LogMessageReceived(object sender, LogEvent e)
+            {
+                lock (Events)
+                {
+                    Events.Add(e);
+                }
+            }
+        }
 
         public StandInFarm()
         {
@@ -38,27 +72,45 @@ namespace Wing.Tests
             return port;
         }
 
-        /// <summary>
-        /// The site's settings with Farm1 served by the given XML services ("host:port").
-        /// </summary>
-        public static Dictionary<string, string> Settings(params string[] xmlServices)
-        {
-            return new Dictionary<string, string>
-            {
-                { "AUTHENTICATIONPOINT", "WebInterface" },
-                { "FARM1", string.Join(",", xmlServices) + ",Name:Farm1,BypassDuration:5" }
-            };
-        }
-
         public string Address
         {
             get { return "127.0.0.1:" + Server.Port; }
         }
 
-        public com.obrotro.wing.config.Configuration Configuration(params string[] xmlServices)
+        /// <summary>
+        /// The WING configuration that the site's settings give, with farm N (Farm1, Farm2, ...)
+        /// served by the XML services ("host:port,...") of the Nth argument.
+        /// </summary>
+        public static com.obrotro.wing.config.Configuration Configuration(params string[] farms)
         {
-            WIConfiguration site = ConfigurationParser.buildWIConfiguration(Settings(xmlServices.Length == 0 ? new[] { Address } : xmlServices));
-            return new com.obrotro.wing.config.Configuration { GlobalConfig = site.GlobalConfig, MPSFarmConfigs = site.MPSFarmConfigs };
+            return Configuration(new Dictionary<string, string>(), farms);
+        }
+
+        public static com.obrotro.wing.config.Configuration Configuration(Dictionary<string, string> settings, params string[] farms)
+        {
+            settings["AUTHENTICATIONPOINT"] = "WebInterface";
+            for (int i = 0; i < farms.Length; i++)
+            {
+                settings["FARM" + (i + 1)] = farms[i] + ",Name:Farm" + (i + 1) + ",BypassDuration:5";
+            }
+            WIConfiguration site = ConfigurationParser.buildWIConfiguration(settings);
+            return new com.obrotro.wing.config.Configuration
+            {
+                GlobalConfig = site.GlobalConfig, MPSFarmConfigs = site.MPSFarmConfigs, ClientProxyPolicy = site.ClientProxyPolicy, DMZRoutingPolicy = site.DMZRoutingPolicy
+            };
+        }
+
+        /// <summary>
+        /// The source of farm N of the configuration, as the store's source factory builds it.
+        /// </summary>
+        public static ISource Source(com.obrotro.wing.config.Configuration configuration, int farm = 1)
+        {
+            return new MPSSourceImplFactory().createMPSSource(new Site(), configuration.MPSFarmConfigs[farm - 1], configuration, new Dictionary<string, object>());
+        }
+
+        public ISource Source()
+        {
+            return Source(Configuration(Address));
         }
 
         public static AccessToken Alice(string password = "alice-secret")

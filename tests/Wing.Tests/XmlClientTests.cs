@@ -23,9 +23,7 @@ namespace Wing.Tests
         {
             using (var farm = new StandInFarm())
             {
-                var configuration = farm.Configuration();
-                ISource source = new MPSSourceImplFactory().createMPSSource(new Site(), configuration.MPSFarmConfigs[0], configuration, new Dictionary<string, object>());
-                QueryResult result = source.findResources(AppsAndDesktops, new UserContext(StandInFarm.Alice()));
+                QueryResult result = farm.Source().findResources(AppsAndDesktops, new UserContext(StandInFarm.Alice()));
 
                 Assert.Equal(new[] { "Alice's Desktop", "Calculator", "Notepad" }, result.Resources.Select(r => r.GetDisplayName()).OrderBy(n => n));
                 Resource desktop = result.Resources.Single(r => r.GetResourceTypes().Contains("Obrotro.MPS.Desktop"));
@@ -57,7 +55,7 @@ namespace Wing.Tests
         {
             using (var farm = new StandInFarm())
             {
-                ISource source = Source(farm);
+                ISource source = farm.Source();
 
                 Assert.Equal(AccessTokenValidationResult.SUCCESS, source.checkAccessTokenWithExpiry(StandInFarm.Alice()).ValidationResult);
                 Assert.Equal(AccessTokenValidationResult.FAILED, source.checkAccessTokenWithExpiry(StandInFarm.Alice("wrong")).ValidationResult);
@@ -91,15 +89,9 @@ namespace Wing.Tests
             }
         }
 
-        private static ISource Source(StandInFarm farm)
-        {
-            var configuration = farm.Configuration();
-            return new MPSSourceImplFactory().createMPSSource(new Site(), configuration.MPSFarmConfigs[0], configuration, new Dictionary<string, object>());
-        }
-
         private static List<Resource> FindResources(StandInFarm farm, UserContext context)
         {
-            return Source(farm).findResources(AppsAndDesktops, context).Resources;
+            return farm.Source().findResources(AppsAndDesktops, context).Resources;
         }
     }
 }

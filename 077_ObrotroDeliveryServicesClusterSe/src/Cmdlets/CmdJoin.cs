@@ -6,6 +6,7 @@ namespace Obrotro.DeliveryServices.ClusterService.Installer.Cmdlets
     using Obrotro.DeliveryServices.ClusterService.ClientProxy;
     using Obrotro.DeliveryServices.ClusterService.Contract;
     using Obrotro.DeliveryServices.ClusterService.FeatureInstance;
+    using Constants = Obrotro.DeliveryServices.ClusterService.FeatureInstance.Constants;
     using Obrotro.DeliveryServices.ClusterService.Installer.Properties;
     using Obrotro.DeliveryServices.Framework.Commands.Abstractions;
     using Obrotro.DeliveryServices.Framework.Diagnostics;
@@ -107,7 +108,7 @@ namespace Obrotro.DeliveryServices.ClusterService.Installer.Cmdlets
                     // the authorizer is reached only through the request it carries.
                     var endpoint = new ClientEndpointBase
                                    {
-                                       AuthenticationMode = AuthenticationMode.None,
+                                       AuthenticationMode = AuthenticationMode.none,
                                        WsSecurityEnabled = true,
                                        OpenTimeout = Constants.OpenTimeout,
                                        CloseTimeout = Constants.CloseTimeout,
@@ -172,7 +173,7 @@ namespace Obrotro.DeliveryServices.ClusterService.Installer.Cmdlets
                 // cmdlets; a change to the service address has to be made in all three.
                 var endpoint = new ClientEndpointBase
                                {
-                                   AuthenticationMode = AuthenticationMode.None,
+                                   AuthenticationMode = AuthenticationMode.none,
                                    WsSecurityEnabled = true,
                                    OpenTimeout = Constants.OpenTimeout,
                                    CloseTimeout = Constants.CloseTimeout,
@@ -219,7 +220,7 @@ namespace Obrotro.DeliveryServices.ClusterService.Installer.Cmdlets
 
                 var endpoint = new ClientEndpointBase
                                {
-                                   AuthenticationMode = AuthenticationMode.None,
+                                   AuthenticationMode = AuthenticationMode.none,
                                    WsSecurityEnabled = true,
                                    OpenTimeout = Constants.OpenTimeout,
                                    CloseTimeout = Constants.CloseTimeout,

@@ -4,6 +4,7 @@ using Obrotro.DeliveryServices.ConfigurationReplication.ClientProxy;
 using Obrotro.DeliveryServices.ConfigurationReplication.ClientProxy.Configuration.Abstractions;
 using Obrotro.DeliveryServices.ConfigurationReplication.Contract;
 using Obrotro.DeliveryServices.ConfigurationReplication.FeatureInstance;
+using Constants = Obrotro.DeliveryServices.ConfigurationReplication.FeatureInstance.Constants;
 using Obrotro.DeliveryServices.Framework.Commands.Abstractions;
 using Obrotro.DeliveryServices.Wcf.Configuration.Abstractions;
 using Obrotro.DeliveryServices.Wcf.Configuration.Interfaces;
@@ -53,7 +54,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Installer.Cmdlets
                        Endpoint =
                         new ClientEndpointBase
                         {
-                          AuthenticationMode = AuthenticationMode.ActiveDirectory,
+                          AuthenticationMode = AuthenticationMode.windows,
                           WsSecurityEnabled = true,
                           OpenTimeout = Constants.OpenTimeout,
                           CloseTimeout = Constants.CloseTimeout,

@@ -99,7 +99,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Installer.Cmdlets
                     Endpoint =
                         new ClientEndpointBase
                         {
-                            AuthenticationMode = AuthenticationMode.ActiveDirectory,
+                            AuthenticationMode = AuthenticationMode.windows,
                             OpenTimeout = this.openTimeout,
                             CloseTimeout = this.closeTimeout,
                             SendTimeout = this.sendTimeout,
@@ -141,7 +141,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Installer.Cmdlets
                     Endpoint =
                         new ClientEndpointBase
                         {
-                            AuthenticationMode = AuthenticationMode.ActiveDirectory,
+                            AuthenticationMode = AuthenticationMode.windows,
                             WsSecurityEnabled = true,
                             OpenTimeout = this.openTimeout,
                             CloseTimeout = this.closeTimeout,

@@ -51,7 +51,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Installer.Cmdlets
                             Endpoint =
                                 new ClientEndpointBase
                                     {
-                                        AuthenticationMode = AuthenticationMode.ActiveDirectory,
+                                        AuthenticationMode = AuthenticationMode.windows,
                                         WsSecurityEnabled = true,
                                         OpenTimeout = Constants.OpenTimeout,
                                         CloseTimeout = Constants.CloseTimeout,

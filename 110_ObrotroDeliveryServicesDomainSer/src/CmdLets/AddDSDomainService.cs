@@ -87,7 +87,9 @@ namespace Obrotro.DeliveryServices.DomainService.Installer.CmdLets
                     {
                         { "DeployFolder", this.Folder },
                         { "EventSource", this.EventSource },
-                        { "StartService", this.StartService.ToBool().ToString(CultureInfo.InvariantCulture) }
+                        { "StartService", this.StartService.ToBool().ToString(CultureInfo.InvariantCulture) },
+                        { "ServiceName", this.ServiceName },
+                        { "ServiceDisplayName", this.ServiceDisplayName }
                     };
 
                     // Without -ServiceName the Windows service is always named

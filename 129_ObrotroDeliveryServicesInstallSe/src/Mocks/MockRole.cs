@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using Obrotro.Velbelia.Common;
 using Obrotro.Velbelia.XenApp.Interfaces;
-using Obrotro.Velbelia.XenApp.Interfaces.Providers;
 
 namespace Obrotro.DeliveryServices.Install.ServerSetup.Core.Mocks
 {

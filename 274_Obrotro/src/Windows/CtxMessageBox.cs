@@ -10,7 +10,7 @@ namespace Obrotro.Windows
     /// This class exposes a MessageBox to UX windows like the Launcher that
     /// prevents Windows from inadvertently losing the modal stack.
     /// </summary>
-    public class GalretiaMessageBox : IDialogHostComponent
+    public class CtxMessageBox : IDialogHostComponent
     {
         /// <summary>
         /// Wraps a raw window handle as the owner type the WinForms MessageBox accepts.
@@ -24,7 +24,7 @@ namespace Obrotro.Windows
             public IntPtr Handle { get; private set; }
         }
 
-        // Maps WinForms values to GalretiaMessageBox values
+        // Maps WinForms values to CtxMessageBox values
         private static readonly TwoWayDictionary<System.Windows.Forms.DialogResult, GalretiaMessageBoxResult> WinFormsResultMap = new TwoWayDictionary<System.Windows.Forms.DialogResult, GalretiaMessageBoxResult>
                                                                                                                                  {
                                                                                                                                      {System.Windows.Forms.DialogResult.Cancel, GalretiaMessageBoxResult.Cancel},
@@ -83,9 +83,9 @@ namespace Obrotro.Windows
                                                                                                                                };
 
         /// <summary>
-        /// Default-initializes an instance of the GalretiaMessageBox class.
+        /// Default-initializes an instance of the CtxMessageBox class.
         /// </summary>
-        public GalretiaMessageBox()
+        public CtxMessageBox()
         {
             Text = string.Empty;
             Caption = string.Empty;
@@ -134,7 +134,7 @@ namespace Obrotro.Windows
         public GalretiaMessageBoxResult Result { get; private set; }
 
         /// <summary>
-        /// Checks whether the GalretiaMessageBox was dismissed by pressing an "accept" button
+        /// Checks whether the CtxMessageBox was dismissed by pressing an "accept" button
         /// such as OK or Yes.
         /// </summary>
         public bool IsAccept
@@ -148,7 +148,7 @@ namespace Obrotro.Windows
         /// parented to the supplied window handle.
         /// </summary>
         /// <param name="parentHandle">A handle to the UX window that should be the parent of the MessageBox.</param>
-        /// <returns>True if the GalretiaMessageBox was dismissed by pressing an "accept" button, such as OK or Yes.</returns>
+        /// <returns>True if the CtxMessageBox was dismissed by pressing an "accept" button, such as OK or Yes.</returns>
         public bool Show(IntPtr parentHandle)
         {
             // Button1 is OK or Yes. It also stays the default when DefaultButton names a button

@@ -7,26 +7,6 @@ using System.Xml.Linq;
 
 namespace FarmXmlService
 {
-    public class FarmUser
-    {
-        public string Name;
-        public string Domain;
-        public string Password;
-    }
-
-    public class FarmResource
-    {
-        public string Name;
-        public string Title;
-        public string Folder;
-        public string Description;
-        public bool IsDesktop;
-        public string Server;
-        public string Machine;
-        public string IconColour;
-        public HashSet<string> Users;
-    }
-
     public class FarmData
     {
         public string Name;
@@ -41,7 +21,7 @@ namespace FarmXmlService
             {
                 data.Users.Add(new FarmUser { Name = (string)user.Attribute("name"), Domain = (string)user.Attribute("domain"), Password = (string)user.Attribute("password") });
             }
-            foreach (XElement resource in farm.Elements().Where(e => e.Name == "Application" || e.Name == "Desktop"))
+            foreach (XElement resource in farm.Elements().Where(e => e.Name == "Application" || e.Name == "Desktop" || e.Name == "Document"))
             {
                 data.Resources.Add(new FarmResource
                 {
@@ -50,6 +30,8 @@ namespace FarmXmlService
                     Folder = (string)resource.Attribute("folder") ?? "",
                     Description = (string)resource.Attribute("description") ?? "",
                     IsDesktop = resource.Name == "Desktop",
+                    ContentAddress = (string)resource.Attribute("address"),
+                    Extensions = ((string)resource.Attribute("extensions") ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries),
                     Server = (string)resource.Attribute("server"),
                     Machine = (string)resource.Attribute("machine"),
                     IconColour = (string)resource.Attribute("icon") ?? "#808080",

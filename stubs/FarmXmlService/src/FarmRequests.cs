@@ -129,16 +129,29 @@ namespace FarmXmlService
         private XElement AppElement(FarmResource resource, int sequence, HashSet<string> details, List<XElement> icons)
         {
             var app = new XElement("AppData", new XElement("InName", resource.Name), new XElement("FName", resource.Title));
-            if (details.Contains("defaults") || details.Contains("full-icon-hash") || details.Contains("desktop-info"))
+            if (details.Overlaps(new[] { "defaults", "file-type", "full-icon-hash", "desktop-info" }))
             {
                 var detail = new XElement("Details");
-                if (details.Contains("defaults"))
+                if (details.Contains("defaults") && resource.ContentAddress != null)
+                {
+                    detail.Add(new XElement("ContentSettings",
+                        new XAttribute("appisdisabled", "false"),
+                        new XElement("ContentAddress", resource.ContentAddress),
+                        new XElement("Folder", resource.Folder),
+                        new XElement("Description", resource.Description)));
+                }
+                else if (details.Contains("defaults"))
                 {
                     detail.Add(new XElement("Settings",
                         new XAttribute("appisdisabled", "false"),
                         new XAttribute("appisdesktop", resource.IsDesktop ? "true" : "false"),
                         new XElement("Folder", resource.Folder),
                         new XElement("Description", resource.Description)));
+                }
+                if (details.Contains("file-type") && resource.Extensions.Length > 0)
+                {
+                    detail.Add(new XElement("FileType", new XAttribute("name", resource.Name + " files"), new XAttribute("isdefault", "true"), new XAttribute("overwrite", "false"),
+                        resource.Extensions.Select(e => new XElement("FileExtension", e))));
                 }
                 if (details.Contains("full-icon-hash"))
                 {
@@ -159,7 +172,7 @@ namespace FarmXmlService
                         Convert.ToBase64String(IconPixels(resource, size))));
                 }
             }
-            app.Add(new XElement("SeqNo", sequence), new XElement("ServerType", "win32"), new XElement("ClientType", "ica30"));
+            app.Add(new XElement("SeqNo", sequence), new XElement("ServerType", "win32"), new XElement("ClientType", resource.ContentAddress != null ? "content" : "ica30"));
             if (details.Contains("permissions") && resource.Machine != null)
             {
                 // The user of a desktop with its own machine may power that machine off.

@@ -45,7 +45,7 @@ namespace Obrotro.DeliveryServices.PerformanceCounters.Interfaces
 
         /// <summary>
         /// Opens a writable counter of this category and instance; null when the category or the
-        /// counter is not installed.
+        /// counter is not installed, or the platform has no performance counters.
         /// </summary>
         protected PerformanceCounter OpenCounter(string counterName)
         {
@@ -61,7 +61,7 @@ namespace Obrotro.DeliveryServices.PerformanceCounters.Interfaces
                 counters.Add(counter);
                 return counter;
             }
-            catch (InvalidOperationException ex)
+            catch (Exception ex) when (ex is InvalidOperationException || ex is PlatformNotSupportedException)
             {
                 Trace.WriteLine(string.Format("Performance counter '{0}\\{1}' is not installed: {2}", CategoryName, counterName, ex.Message));
                 return null;

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using Obrotro.DeliveryServices.CoreUtilities;
-using Obrotro.DeliveryServices.CoreUtilities.Direct;
 using Obrotro.DeliveryServices.InstallController.Configuration;
 using Microsoft.Win32;
 

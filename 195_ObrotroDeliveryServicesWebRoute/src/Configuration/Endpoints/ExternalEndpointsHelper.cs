@@ -11,11 +11,6 @@ namespace Obrotro.DeliveryServices.Web.Route.Configuration.Endpoints
     {
         public static IEnumerable<EndpointRoute> GetExternalEndpoints(RoutingSection routingSection)
         {
-            if (routingSection.Endpoints == null)
-            {
-                return Enumerable.Empty<EndpointRoute>();
-            }
-
             return routingSection.Endpoints.Entries()
                 .Select(endpoint => new EndpointRoute { Id = endpoint.Id, Url = endpoint.Url, Capabilities = endpoint.GetCapabilities() })
                 .ToList();

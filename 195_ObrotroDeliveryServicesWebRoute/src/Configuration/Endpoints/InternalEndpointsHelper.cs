@@ -17,9 +17,7 @@ namespace Obrotro.DeliveryServices.Web.Route.Configuration.Endpoints
             state = new InvalidEndpointsState();
             var endpoints = new List<EndpointRoute>();
 
-            var routes = RouteTableHelper.GetAllRouteTableElements()
-                .Where(routeTable => routeTable.Routes != null)
-                .SelectMany(routeTable => routeTable.Routes.Entries());
+            var routes = RouteTableHelper.GetAllRouteTableElements().SelectMany(routeTable => routeTable.Routes.Entries());
             foreach (var route in routes)
             {
                 var capabilities = route.GetCapabilities();

@@ -969,7 +969,7 @@ namespace PublicAPI.Properties {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to No xml service is configured..
+        ///   Looks up a localized string similar to No XML service is configured..
         /// </summary>
         internal static string NoXmlService {
             get {

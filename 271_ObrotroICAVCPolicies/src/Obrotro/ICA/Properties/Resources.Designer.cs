@@ -212,6 +212,11 @@ namespace Obrotro.ICA.Properties {
                 return ResourceManager.GetString("Category_USBDevices", resourceCulture);
             }
         }
+        public static string IcaRoundTripCheckPeriod_ValidationMessage {
+            get {
+                return ResourceManager.GetString("IcaRoundTripCheckPeriod_ValidationMessage", resourceCulture);
+            }
+        }
         public static string LimitAudioBw_Explanation {
             get {
                 return ResourceManager.GetString("LimitAudioBw_Explanation", resourceCulture);

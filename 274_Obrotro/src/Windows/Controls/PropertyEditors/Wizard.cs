@@ -1,5 +1,4 @@
 using System;
-using Obrotro.Base;
 using Obrotro.Properties;
 
 namespace Obrotro.Windows.Controls.PropertyEditors

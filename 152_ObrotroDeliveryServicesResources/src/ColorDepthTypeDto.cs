@@ -1,0 +1,19 @@
+using System;
+using System.Xml.Serialization;
+
+namespace Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects
+{
+    /// <summary>
+    /// The colour depth a launch asks for.
+    /// </summary>
+    [Serializable]
+    public enum ColorDepthTypeDto
+    {
+        [XmlEnum(Name = "color")]
+        Color,
+        [XmlEnum(Name = "high")]
+        High,
+        [XmlEnum(Name = "true")]
+        True
+    }
+}

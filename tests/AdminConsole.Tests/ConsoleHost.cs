@@ -1,0 +1,137 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace AdminConsole.Tests
+{
+    /// <summary>
+    /// The admin console's assemblies and modules in a temporary folder, with a framework
+    /// installation beside them (registry, IIS and Windows feature stand-ins keep their state
+    /// there). Pwsh runs a script that drives the business-logic classes through the command
+    /// runner, after signing the console's modules with a throwaway code signing certificate that
+    /// is trusted for the run only.
+    /// </summary>
+    public sealed class ConsoleHost : IDisposable
+    {
+        public ConsoleHost()
+        {
+            Root = Path.Combine(Path.GetTempPath(), "console-" + Guid.NewGuid().ToString("N"));
+            Console = Path.Combine(Root, "console");
+            Directory.CreateDirectory(Path.Combine(Console, "Cmdlets"));
+            foreach (string file in Directory.GetFiles(BinDirectory))
+            {
+                File.Copy(file, Path.Combine(Console, Path.GetFileName(file)));
+            }
+            foreach (string module in Directory.GetFiles(Path.Combine(BinDirectory, "Cmdlets")))
+            {
+                File.Copy(module, Path.Combine(Console, "Cmdlets", Path.GetFileName(module)));
+            }
+            InstallFramework();
+        }
+
+        public string Root { get; private set; }
+
+        public string Console { get; private set; }
+
+        public string Registry
+        {
+            get { return Path.Combine(Root, "registry"); }
+        }
+
+        /// <summary>
+        /// Runs the script with $factory (a CommandRunnerFactory on the console's folder) and
+        /// returns what it wrote; errors stop it and fail the test.
+        /// </summary>
+        public string Pwsh(string script)
+        {
+            string scriptFile = Path.Combine(Root, Guid.NewGuid().ToString("N") + ".ps1");
+            File.WriteAllText(scriptFile, Prologue + script + Epilogue);
+            var startInfo = new ProcessStartInfo(Path.Combine(RepositoryRoot, ".tools", "pwsh"))
+            {
+                Arguments = "-NoProfile -NonInteractive -File \"" + scriptFile + "\"",
+                WorkingDirectory = Console,
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            };
+            startInfo.EnvironmentVariables["WINDOWS_REGISTRY_ROOT"] = Registry;
+            startInfo.EnvironmentVariables["IIS_ROOT"] = Path.Combine(Root, "iis");
+            startInfo.EnvironmentVariables["WINDOWS_FEATURES"] = Path.Combine(Root, "features.txt");
+            startInfo.EnvironmentVariables["CONSOLE_FOLDER"] = Console;
+            // The Authenticode stand-in and the ServerManager stand-in come in by module autoloading.
+            startInfo.EnvironmentVariables["PSModulePath"] = Path.Combine(RepositoryRoot, "stubs") + Path.PathSeparator
+                + Path.Combine(RepositoryRoot, "stubs", "System.Management.Automation", "Modules");
+            startInfo.EnvironmentVariables["NO_COLOR"] = "1";
+
+            using (Process pwsh = Process.Start(startInfo))
+            {
+                var error = pwsh.StandardError.ReadToEndAsync();
+                string output = pwsh.StandardOutput.ReadToEnd();
+                Assert.True(pwsh.WaitForExit(120000), "pwsh did not end");
+                Assert.True(pwsh.ExitCode == 0 && error.Result.Length == 0, "pwsh failed: " + error.Result + output);
+                return output.Trim();
+            }
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(Root))
+            {
+                Directory.Delete(Root, true);
+            }
+        }
+
+        private const string Prologue = @"$ErrorActionPreference = 'Stop'; $ProgressPreference = 'SilentlyContinue'
+$key = [System.Security.Cryptography.RSA]::Create(2048)
+$request = [System.Security.Cryptography.X509Certificates.CertificateRequest]::new('CN=Admin Console Tests', $key, 'SHA256', [System.Security.Cryptography.RSASignaturePadding]::Pkcs1)
+$usages = [System.Security.Cryptography.OidCollection]::new(); $null = $usages.Add([System.Security.Cryptography.Oid]::new('1.3.6.1.5.5.7.3.3'))
+$request.CertificateExtensions.Add([System.Security.Cryptography.X509Certificates.X509EnhancedKeyUsageExtension]::new($usages, $false))
+$signer = $request.CreateSelfSigned([DateTimeOffset]::Now.AddMinutes(-5), [DateTimeOffset]::Now.AddHours(1))
+Get-ChildItem ""$env:CONSOLE_FOLDER/Cmdlets/*.psm1"" | ForEach-Object { $null = Set-AuthenticodeSignature $_.FullName $signer }
+$trusted = [System.Security.Cryptography.X509Certificates.X509Certificate2]::new($signer.Export('Cert'))
+$roots = [System.Security.Cryptography.X509Certificates.X509Store]::new('Root', 'CurrentUser'); $roots.Open('ReadWrite'); $roots.Add($trusted)
+try {
+Add-Type -Path ""$env:CONSOLE_FOLDER/Obrotro.DeliveryServices.PowerShell.Command.Runner.dll""
+Add-Type -Path ""$env:CONSOLE_FOLDER/Obrotro.DeliveryServices.Admin.Framework.PowerShell.dll""
+Add-Type -Path ""$env:CONSOLE_FOLDER/Obrotro.DeliveryServices.Admin.Utils.PowerShell.dll""
+$factory = [Obrotro.DeliveryServices.PowerShell.Command.Runner.CommandRunnerFactory]::new()
+$factory.Folder = $env:CONSOLE_FOLDER
+";
+
+        private const string Epilogue = @"
+} finally { $roots.Remove($trusted); $roots.Close() }
+";
+
+        private void InstallFramework()
+        {
+            string platformKey = Path.Combine(Registry, "SOFTWARE", "Obrotro", "DeliveryServices");
+            Directory.CreateDirectory(Path.Combine(platformKey, "FrameworkControllerData"));
+            File.WriteAllText(Path.Combine(platformKey, "InstallDir"), Path.Combine(Root, "install"));
+            File.WriteAllText(Path.Combine(platformKey, "FrameworkControllerType"), "Obrotro.DeliveryServices.Framework.FileBased.FrameworkController");
+            File.WriteAllText(Path.Combine(platformKey, "FrameworkControllerAssemblyPath"), Path.Combine(Console, "Obrotro.DeliveryServices.Framework.FileBased.dll"));
+            File.WriteAllText(Path.Combine(platformKey, "FrameworkControllerData", "DirectoryPath"), Path.Combine(Root, "repository"));
+            File.WriteAllText(Path.Combine(platformKey, "IISAssemblyPath"), Path.Combine(Console, "Obrotro.DeliveryServices.Web.IIS8.dll"));
+            File.WriteAllText(Path.Combine(platformKey, "IISManagerType"), "Obrotro.DeliveryServices.Web.IIS8.Impl.WebManager8");
+        }
+
+        private static string BinDirectory
+        {
+            get { return AppDomain.CurrentDomain.BaseDirectory; }
+        }
+
+        private static string RepositoryRoot
+        {
+            get
+            {
+                var directory = new DirectoryInfo(BinDirectory);
+                while (directory != null && !File.Exists(Path.Combine(directory.FullName, ".tools", "pwsh")))
+                {
+                    directory = directory.Parent;
+                }
+                Assert.True(directory != null, "no .tools/pwsh above " + BinDirectory);
+                return directory.FullName;
+            }
+        }
+    }
+}

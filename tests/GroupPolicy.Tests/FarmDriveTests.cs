@@ -1,0 +1,47 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace GroupPolicy.Tests
+{
+    /// <summary>
+    /// A drive on a farm's policies, reached through the broker snap-in's policy cmdlets, with the
+    /// farm descriptor registered beside the file descriptor as an installation registers it.
+    /// </summary>
+    public class FarmDriveTests : IDisposable
+    {
+        private const string Mount = "New-PSDrive -Name Farm -PSProvider ObrotroGroupPolicy -Root '' -Controller ddc1 | Out-Null\n";
+        private readonly GroupPolicyHost host = new GroupPolicyHost();
+
+        public FarmDriveTests()
+        {
+            string key = Path.Combine(host.Root, "registry", "Software", "Obrotro", "GroupPolicy");
+            Directory.CreateDirectory(key);
+            File.WriteAllText(Path.Combine(key, "GpoDescriptors"), "Obrotro.GroupPolicy.Schema.GpoDescriptors.FileGpo\nObrotro.GroupPolicy.Schema.GpoDescriptors.XDFarm\n");
+        }
+
+        public void Dispose()
+        {
+            host.Dispose();
+        }
+
+        [Fact]
+        public void PolicySetOnTheFarmIsReadBackInANewSession()
+        {
+            host.Pwsh(Mount + @"
+New-Item Farm:/Computer/Sales | Out-Null
+$setting = 'Farm:/Computer/Sales/Settings/VirtualDesktopAgent/ControllerRegistrationPort'
+Set-ItemProperty $setting -Name State -Value Enabled
+Set-ItemProperty $setting -Name Value -Value 8080");
+
+            string output = host.Pwsh(Mount + @"
+'policies:' + ((Get-ChildItem Farm:/Computer | ForEach-Object Name) -join ',')
+$port = Get-ItemProperty Farm:/Computer/Sales/Settings/VirtualDesktopAgent/ControllerRegistrationPort
+'port:' + $port.State + ',' + $port.Value");
+
+            Assert.True(File.Exists(Path.Combine(host.Root, "farm", "ddc1.policy")));
+            Assert.Contains("policies:Unfiltered,Sales" + Environment.NewLine, output);
+            Assert.Contains("port:Enabled,8080", output);
+        }
+    }
+}
