@@ -13,7 +13,6 @@ using Obrotro.DeliveryServices.Admin.Utils;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;
 
 using Microsoft.ManagementConsole;
-using Microsoft.ManagementConsole.SyncAction;
 
 #endregion
 

@@ -34,7 +34,6 @@ using Obrotro.DeliveryServices.Admin.Wing.PowerShell;
 using Obrotro.DeliveryServices.PowerShell.Command.RunnerInterfaces;
 
 using Microsoft.ManagementConsole;
-using Microsoft.ManagementConsole.SyncAction;
 using Microsoft.Practices.Unity;
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Composite.Presentation.Events;

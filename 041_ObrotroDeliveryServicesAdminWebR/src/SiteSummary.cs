@@ -13,7 +13,15 @@ namespace Obrotro.DeliveryServices.Admin.WebReceiver.Model
     public enum LogonMethod
     {
         Auto,
-        AtAccessGateway
+        AtAccessGateway,
+
+        // The names the web receiver's commands and views use: the site's "Auto" mode passes the
+        // user's logon through, "AGSSO" switches context at the access gateway.
+        PassThrough = Auto,
+        ContextSwitch = AtAccessGateway,
+        DomainPass,
+        ExplicitForms,
+        ReferToWebConfig
     }
 
     public class SiteSummary : SiteSummaryBase

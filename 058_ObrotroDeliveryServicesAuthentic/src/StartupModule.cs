@@ -7,6 +7,7 @@ using Obrotro.DeliveryServices.ServiceLocator;
 using Obrotro.DeliveryServices.WindsorServiceLocator;
 using Castle.MicroKernel.Registration;
 using Castle.Windsor;
+using Component = Castle.MicroKernel.Registration.Component;
 using Obrotro.DeliveryServices.Authentication.Explicit.Interfaces;
 using Obrotro.DeliveryServices.Security.Authentication.Configuration;
 using Obrotro.DeliveryServices.Authentication.Services.Framework.TokenServices;

@@ -4,6 +4,7 @@ namespace Obrotro.DeliveryServices.Authentication.Services.DefaultStartupModule
 
     using Castle.MicroKernel.Registration;
     using Castle.Windsor;
+    using Component = Castle.MicroKernel.Registration.Component;
 
     using Obrotro.DeliveryServices.Authentication.Kerberos;
     using Obrotro.DeliveryServices.Authentication.Kerberos.Delegated.Client;
@@ -16,8 +17,6 @@ namespace Obrotro.DeliveryServices.Authentication.Services.DefaultStartupModule
     using Obrotro.DeliveryServices.Authentication.Services.Configuration.TokenServices;
     using Obrotro.DeliveryServices.Authentication.Services.Configuration.TokenValidation;
     using Obrotro.DeliveryServices.Authentication.Services.Framework.ProtocolChoices.Interfaces;
-    using Obrotro.DeliveryServices.Authentication.Services.Framework.TokenServices.Interfaces;
-    using Obrotro.DeliveryServices.Authentication.Services.Framework.TokenValidation.Interfaces;
     using Obrotro.DeliveryServices.Authentication.Services.Helpers;
     using Obrotro.DeliveryServices.Mvc;
     using Obrotro.DeliveryServices.Security.Claims.Interfaces;

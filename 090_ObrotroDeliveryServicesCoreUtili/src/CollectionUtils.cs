@@ -204,5 +204,26 @@ namespace Obrotro.DeliveryServices.CoreUtilities
                 }
             }
         }
+
+        /// <summary>
+        /// The values in consecutive chunks of the given size (the last one may be smaller).
+        /// </summary>
+        public static IEnumerable<IEnumerable<T>> Chunk<T>(this IEnumerable<T> values, int size)
+        {
+            var chunk = new List<T>(size);
+            foreach (var value in values)
+            {
+                chunk.Add(value);
+                if (chunk.Count == size)
+                {
+                    yield return chunk;
+                    chunk = new List<T>(size);
+                }
+            }
+            if (chunk.Count > 0)
+            {
+                yield return chunk;
+            }
+        }
     }
 }

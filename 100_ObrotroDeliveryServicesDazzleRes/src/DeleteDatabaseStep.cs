@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using Obrotro.DeliveryServices.DazzleResources.Installer.DatabaseSetup;
 using Obrotro.DeliveryServices.Framework.Deployment;
+using Obrotro.DeliveryServices.Framework.Administration.Commands.Database;
 
 namespace Obrotro.DeliveryServices.DazzleResources.Installer
 {

@@ -182,12 +182,12 @@ namespace Obrotro.DeliveryServices.SubscriptionsStore
         /// <returns>
         /// The properties that has been encoded.
         /// </returns>
-        public static string ToDbProperties(SubscriptionProperties properties)
+        public static string ToDbProperties(this SubscriptionProperties properties)
         {
             
             // Properties are stored as XML text and read back by FromDbProperties, so both must
             // use the same SubscriptionProperties shape.
-            return XmlFormatter<SubscriptionProperties>.Format(properties, null);
+            return XmlFormatter<SubscriptionProperties>.Format(properties);
         }
     }
 }

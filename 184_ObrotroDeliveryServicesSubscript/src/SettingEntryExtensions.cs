@@ -27,7 +27,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsSynchroniser
         /// <summary>
         /// Sequence is left at its default; only Update advances it.
         /// </summary>
-        public static SettingEntry CreateDbSetting(SettingInfo setting)
+        public static SettingEntry CreateDbSetting(this SettingInfo setting)
         {
             var returnValue = new SettingEntry { PayloadData = setting.PayloadData, PayloadSerializer = setting.PayloadSerializer };
             return returnValue;

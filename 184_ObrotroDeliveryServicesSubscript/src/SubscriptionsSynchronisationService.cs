@@ -432,7 +432,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsSynchroniser
                         var deduped =
                             combinedStoreUpdates.GroupBy(
                                 sub => new { sub.UserName, sub.ResourceId },
-                                (grp) => grp.OrderByDescending(ord => ord.UpdatedDate).FirstOrDefault()).ToList();
+                                (key, grp) => grp.OrderByDescending(ord => ord.UpdatedDate).FirstOrDefault()).ToList();
 
                             // get local store to update
                             var manager = GetSubscriptionsManager(GetStoreServiceName(storeName));

@@ -31,7 +31,7 @@ namespace Obrotro.GroupPolicy.DataModel
         private const string EnumMetaData = "ENUMERATIONTYPE";
         private const string DefaultMetaData = "DEFAULT";
         private const string PhaseMetaData = "PHASE";
-        private const string CategoryMetaData = "CITRIXCATEGORY";
+        private const string CategoryMetaData = "CATEGORY";
         private const string DisplayNameResxToken = "Name";
         private const string ExplanationResxToken = "Explanation";
         private const string StateParameterName = "STATE";
@@ -90,7 +90,7 @@ namespace Obrotro.GroupPolicy.DataModel
             {
                 foreach( var metaData in com.Unwrap<IGPFMetaDataString>( objectType.MetaData ) )
                 {
-                    // Only the first CITRIXCATEGORY entry counts. The category is left empty when
+                    // Only the first CATEGORY entry counts. The category is left empty when
                     // none exists.
                     if( metaData.Name.Equals( CategoryMetaData, StringComparison.OrdinalIgnoreCase ) )
                     {

@@ -30,7 +30,7 @@ namespace Obrotro.GroupPolicy.DataModel
         private const string DefaultMetaData = "DEFAULT";
         private const string TemplatePrefix = "TEMPLATE.";
         private const string TemplateParameterPrefix = TemplatePrefix + "PARAMETER.";
-        private const string CategoryMetaData = "CITRIXCATEGORY";
+        private const string CategoryMetaData = "CATEGORY";
         private const string ViewUIMetaData = "VIEWUI";
         private const string EditUIMetaData = "EDITUI";
         private const string PhaseMetaData = "PHASE";

@@ -17,7 +17,13 @@ namespace Obrotro.DeliveryServices.SubscriptionsSynchroniser.Contract
             /// <summary>
             /// Indicates that the synchronisation has started.
             /// </summary>
-            SynchronisationStarted = 1
+            SynchronisationStarted = 1,
+
+            /// <summary>
+            /// The name the synchroniser uses for the same notification: a server has started the
+            /// scheduled run, so the others skip their next one.
+            /// </summary>
+            HandleNextSynchronisationRun = SynchronisationStarted
         }
 
         /// <summary>

@@ -2,7 +2,7 @@
 // PowerShell reports as CmdletInvocationException.
 namespace System.Management.Automation
 {
-    public class CmdletInvocationException : Exception
+    public class CmdletInvocationException : RuntimeException
     {
         public CmdletInvocationException(string message) : base(message)
         {

@@ -2,7 +2,7 @@
 // PowerShell reports as CommandNotFoundException.
 namespace System.Management.Automation
 {
-    public class CommandNotFoundException : Exception
+    public class CommandNotFoundException : RuntimeException
     {
         public CommandNotFoundException(string message) : base(message)
         {

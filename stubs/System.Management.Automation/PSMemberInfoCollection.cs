@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace System.Management.Automation
 {
-    public class PSMemberInfoCollection<T> where T : PSPropertyInfo
+    public class PSMemberInfoCollection<T> where T : PSMemberInfo
     {
         private readonly List<T> members = new List<T>();
 

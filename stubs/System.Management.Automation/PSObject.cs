@@ -10,12 +10,15 @@ namespace System.Management.Automation
         {
             BaseObject = baseObject;
             Properties = new PSMemberInfoCollection<PSPropertyInfo>();
+            Members = new PSMemberInfoCollection<PSMemberInfo>();
             var values = baseObject as IDictionary<string, object>;
             if (values != null)
             {
                 foreach (var pair in values)
                 {
-                    Properties.Add(new PSPropertyInfo(pair.Key, pair.Value));
+                    var property = new PSPropertyInfo(pair.Key, pair.Value);
+                    Properties.Add(property);
+                    Members.Add(property);
                 }
             }
         }
@@ -23,6 +26,8 @@ namespace System.Management.Automation
         public object BaseObject { get; private set; }
 
         public PSMemberInfoCollection<PSPropertyInfo> Properties { get; private set; }
+
+        public PSMemberInfoCollection<PSMemberInfo> Members { get; private set; }
 
         public override string ToString()
         {

@@ -1,17 +1,11 @@
 // Stand-in for the Windows PowerShell hosting API: one property of a PSObject.
 namespace System.Management.Automation
 {
-    public class PSPropertyInfo
+    public class PSPropertyInfo : PSMemberInfo
     {
-        public PSPropertyInfo(string name, object value)
+        public PSPropertyInfo(string name, object value) : base(name, value)
         {
-            Name = name;
-            Value = value;
         }
-
-        public string Name { get; private set; }
-
-        public object Value { get; set; }
 
         public bool IsGettable
         {

@@ -2,7 +2,7 @@
 // PowerShell reports as ParameterBindingException.
 namespace System.Management.Automation
 {
-    public class ParameterBindingException : Exception
+    public class ParameterBindingException : RuntimeException
     {
         public ParameterBindingException(string message) : base(message)
         {

@@ -18,7 +18,8 @@ namespace RegEdit
 
         public static int Main(string[] args)
         {
-            string[] files = args.Where(arg => !arg.StartsWith("/", StringComparison.Ordinal)).ToArray();
+            string[] switches = { "/e", "/s", "/c" };
+            string[] files = args.Where(arg => !switches.Contains(arg, StringComparer.OrdinalIgnoreCase)).ToArray();
             try
             {
                 if (args.Length == 3 && args[0].Equals("/e", StringComparison.OrdinalIgnoreCase))

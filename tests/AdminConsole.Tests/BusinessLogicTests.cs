@@ -35,13 +35,13 @@ $framework.SetAdminConsoleIsEnabled($false)
 $utilities = [Obrotro.DeliveryServices.Admin.Utils.PowerShell.UtilitiesBL]::new($factory)
 $null = [Obrotro.DeliveryServices.Admin.Utils.PowerShell.UtilsPowerShellModule]::new($factory)
 $before = $utilities.IsSiteConfigured()
-$utilities.SetBaseHostUri('https://storefront.example.test/', 3)
+$utilities.SetBaseHostUri('https://store.example.test/', 3)
 $url = $null; $site = 0; $utilities.GetBaseHostUri([ref]$url, [ref]$site)
 $configured = $utilities.IsSiteConfigured()
 $utilities.RemoveBaseHostUri()
 '{0} {1} {2} {3} {4}' -f $before, $url, $site, $configured, $utilities.IsSiteConfigured()");
 
-            Assert.Equal("False https://storefront.example.test/ 3 True False", output);
+            Assert.Equal("False https://store.example.test/ 3 True False", output);
         }
 
         [Fact]

@@ -15,14 +15,16 @@ namespace Framework.Tests
 
         /// <summary>
         /// Mono keeps the registry in files, in the folder MONO_REGISTRY_PATH names when the process
-        /// first opens it: the in-process tests get one of their own.
+        /// first opens it: the in-process tests get one of their own beside them, emptied at start.
         /// </summary>
-        public static readonly string MonoRegistry = Path.Combine(Path.GetTempPath(), "ds-registry-" + Guid.NewGuid().ToString("N"));
-
         static FrameworkHost()
         {
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", MonoRegistry);
-            AppDomain.CurrentDomain.ProcessExit += (sender, e) => { if (Directory.Exists(MonoRegistry)) Directory.Delete(MonoRegistry, true); };
+            string monoRegistry = Path.Combine(BinDirectory, "mono-registry");
+            if (Directory.Exists(monoRegistry))
+            {
+                Directory.Delete(monoRegistry, true);
+            }
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", monoRegistry);
         }
 
         public FrameworkHost()

@@ -32,10 +32,11 @@ namespace Framework.Tests
         private readonly string backupRoot;
         private readonly string repository;
         private readonly ConfigurationController controller;
+        private readonly string path = Environment.GetEnvironmentVariable("PATH");
 
         public InstallControllerTests()
         {
-            backupRoot = Path.Combine(host.Root, "Storefront Install");
+            backupRoot = Path.Combine(host.Root, "Store Install");
             repository = Path.Combine(host.Root, "repository");
             using (RegistryKey platform = Registry.LocalMachine.CreateSubKey(StoreFrontRegistry.PlatformRegistryKeyPath))
             {
@@ -43,15 +44,19 @@ namespace Framework.Tests
                 platform.CreateSubKey("FrameworkControllerData").SetValue("DirectoryPath", repository);
             }
             DSRegistry.Close();
+            // regedit.exe (the stand-in, copied beside the tests) is found on the PATH.
+            Environment.SetEnvironmentVariable("PATH", FrameworkHost.BinDirectory + Path.PathSeparator + path);
             controller = new ConfigurationController(backupRoot, new Session(new Dictionary<string, string>()));
         }
 
         public void Dispose()
         {
             Registry.LocalMachine.DeleteSubKeyTree(StoreFrontRegistry.PlatformRegistryKeyPath, false);
+            Registry.LocalMachine.DeleteSubKeyTree(StoreFrontRegistry.AdminRegistryKeyPath, false);
             Environment.SetEnvironmentVariable("LOCAL_GROUPS_ROOT", null);
             Environment.SetEnvironmentVariable("IIS_ROOT", null);
             DSRegistry.Close();
+            Environment.SetEnvironmentVariable("PATH", path);
             host.Dispose();
         }
 
@@ -78,6 +83,8 @@ namespace Framework.Tests
             WriteEncrypted(Path.Combine(snapshot, "Framework", "Framework.xml"), File.ReadAllText(Path.Combine(repository, "Framework.xml")));
             WriteEncrypted(Path.Combine(snapshot, "Accounts", "FeatureGroupMembership.grps"), @"StoreUsers|HOST\StoreUsers||HOST\alice");
             WriteEncrypted(Path.Combine(snapshot, "Accounts", instanceId + ".apppool"), @"StorePool|IIS APPPOOL\StorePool");
+            WriteEncrypted(Path.Combine(snapshot, "Registry", "DeliveryServicesManagement.reg"),
+                "Windows Registry Editor Version 5.00\r\n\r\n[HKEY_LOCAL_MACHINE\\" + StoreFrontRegistry.AdminRegistryKeyPath + "]\r\n\"InstallDir\"=\"/opt/admin\"\r\n");
             Directory.CreateDirectory(Path.Combine(backupRoot, "2.0.0.0", "Framework"));
             framework.DeleteInstance(instanceId, false);
 
@@ -90,6 +97,7 @@ namespace Framework.Tests
             Assert.Equal("/Store", restored.GetInstance(instanceId).Data["VirtualPath"]);
             Assert.Equal(new[] { "Store users", @"HOST\alice" }, File.ReadAllLines(Path.Combine(host.Root, "groups", "StoreUsers")));
             Assert.Equal("StorePool", IisManagerFactory.Create().FindApplication(1, "/Store").AppPool);
+            Assert.Equal("/opt/admin", Registry.LocalMachine.OpenSubKey(StoreFrontRegistry.AdminRegistryKeyPath).GetValue("InstallDir"));
             Assert.Equal(new[] { 0, 1, 2, 3, 4, 5, 6 }, progress);
         }
 
@@ -114,23 +122,16 @@ namespace Framework.Tests
         public void PreservedRegistryValuesSurviveAsSerializedText()
         {
             const string plugin = @"SOFTWARE\Obrotro\DeliveryServicesManagement\Plugins\OneTimeConfiguration";
-            try
-            {
-                Registry.LocalMachine.CreateSubKey(plugin).SetValue("IsEnabled", "False");
-                var lookup = new PreserveRegistryLookup { new PreserveRegistryLookupEntry(plugin, "IsEnabled") };
-                controller.PopulateRegistryValuesToPreserve(lookup);
-                string serialized = lookup.GetSerializedList();
+            Registry.LocalMachine.CreateSubKey(plugin).SetValue("IsEnabled", "False");
+            var lookup = new PreserveRegistryLookup { new PreserveRegistryLookupEntry(plugin, "IsEnabled") };
+            controller.PopulateRegistryValuesToPreserve(lookup);
+            string serialized = lookup.GetSerializedList();
 
-                Registry.LocalMachine.CreateSubKey(plugin).SetValue("IsEnabled", "True");
-                var values = (PreserveRegistryLookup)new XmlSerializer(typeof(PreserveRegistryLookup)).Deserialize(XmlReader.Create(new StringReader(serialized)));
-                controller.WriteRegistryValuesToPreserve(values);
+            Registry.LocalMachine.CreateSubKey(plugin).SetValue("IsEnabled", "True");
+            var values = (PreserveRegistryLookup)new XmlSerializer(typeof(PreserveRegistryLookup)).Deserialize(XmlReader.Create(new StringReader(serialized)));
+            controller.WriteRegistryValuesToPreserve(values);
 
-                Assert.Equal("False", Registry.LocalMachine.OpenSubKey(plugin).GetValue("IsEnabled"));
-            }
-            finally
-            {
-                Registry.LocalMachine.DeleteSubKeyTree(StoreFrontRegistry.AdminRegistryKeyPath, false);
-            }
+            Assert.Equal("False", Registry.LocalMachine.OpenSubKey(plugin).GetValue("IsEnabled"));
         }
 
         private FeatureClass StoreClass()

@@ -15,18 +15,18 @@ namespace Security.Tests
         public void RequestTokenWrittenByAClientIsReadBack()
         {
             var stream = new MemoryStream();
-            new RequestToken { ServiceId = "storefront", ServiceUrl = "https://localhost:8443/Citrix/Store/", RequestedLifetime = "01:00:00", RequestTokenTemplate = string.Empty }.Write(stream);
+            new RequestToken { ServiceId = "store", ServiceUrl = "https://localhost:8443/Obrotro/Store/", RequestedLifetime = "01:00:00", RequestTokenTemplate = string.Empty }.Write(stream);
             stream.Position = 0;
 
             var read = RequestToken.Read(stream);
-            Assert.Equal("storefront", read.ServiceId);
-            Assert.Equal("https://localhost:8443/Citrix/Store/", read.ServiceUrl);
+            Assert.Equal("store", read.ServiceId);
+            Assert.Equal("https://localhost:8443/Obrotro/Store/", read.ServiceUrl);
             Assert.Equal("01:00:00", read.RequestedLifetime);
         }
 
         [Theory]
-        [InlineData("<requesttoken xmlns=\"http://obrotro.com/delivery-services/1-0/auth/requesttoken\"><for-service>storefront</for-service><request-token-template /></requesttoken>")]
-        [InlineData("<requesttoken xmlns=\"http://obrotro.com/delivery-services/1-0/auth/requesttoken\"><for-service>storefront</for-service><for-service-url>https://localhost/</for-service-url><reqlifetime>soon</reqlifetime><request-token-template /></requesttoken>")]
+        [InlineData("<requesttoken xmlns=\"http://obrotro.com/delivery-services/1-0/auth/requesttoken\"><for-service>store</for-service><request-token-template /></requesttoken>")]
+        [InlineData("<requesttoken xmlns=\"http://obrotro.com/delivery-services/1-0/auth/requesttoken\"><for-service>store</for-service><for-service-url>https://localhost/</for-service-url><reqlifetime>soon</reqlifetime><request-token-template /></requesttoken>")]
         [InlineData("<destroytoken xmlns=\"http://obrotro.com/delivery-services/1-0/auth/destroytoken\"><token>x</token></destroytoken>")]
         public void MalformedRequestTokenIsRefused(string xml)
         {

@@ -26,7 +26,7 @@ namespace Security.Tests
     /// </summary>
     public class TokenServiceTests
     {
-        private const string ServiceUrl = "https://localhost:8443/Citrix/Store";
+        private const string ServiceUrl = "https://localhost:8443/Obrotro/Store";
 
         private readonly ITokenManager manager;
 
@@ -41,7 +41,7 @@ namespace Security.Tests
                 "<obrotro.deliveryservices><tokenManager><tokenServices>" +
                 "<add id=\"authsvc\" displayName=\"Authentication Service\">" +
                 "<relyingParties signingId=\"token\" defaultLifetime=\"00:20:00\" maxLifetime=\"08:00:00\"><add id=\"authsvc\" encipherId=\"token\" /></relyingParties>" +
-                "<trustedIssuers decipherId=\"token\"><add id=\"authsvc\" location=\"https://localhost:8443/Citrix/Authentication\" verifyId=\"token\" /></trustedIssuers>" +
+                "<trustedIssuers decipherId=\"token\"><add id=\"authsvc\" location=\"https://localhost:8443/Obrotro/Authentication\" verifyId=\"token\" /></trustedIssuers>" +
                 "<audiences><add url=\"https://localhost:8443/\" /></audiences>" +
                 "</add></tokenServices></tokenManager></obrotro.deliveryservices>");
 

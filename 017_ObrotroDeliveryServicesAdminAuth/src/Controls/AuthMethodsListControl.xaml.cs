@@ -1,8 +1,6 @@
 using System.Windows.Controls;
 using Obrotro.DeliveryServices.Admin.Authentication.Model;
-using Obrotro.DeliveryServices.Admin.Authentication.Privileges;
 using Obrotro.DeliveryServices.Admin.Utils;
-using Obrotro.DeliveryServices.Admin.Wing.Privileges;
 
 namespace Obrotro.DeliveryServices.Admin.Authentication.Controls
 {

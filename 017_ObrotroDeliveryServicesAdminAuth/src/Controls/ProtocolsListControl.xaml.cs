@@ -1,9 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Obrotro.Console.CommonControls.ListControls;
-using Obrotro.DeliveryServices.Admin.Authentication.Controller;
 using Obrotro.DeliveryServices.Admin.Authentication.Extensions.Interfaces;
-using Obrotro.DeliveryServices.Admin.Utils.Diagnostics;
 
 namespace Obrotro.DeliveryServices.Admin.Authentication.Controls
 {

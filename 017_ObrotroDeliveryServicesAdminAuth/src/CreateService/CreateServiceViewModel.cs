@@ -6,7 +6,6 @@ using Obrotro.DeliveryServices.Admin.Presentation.WizardDialog;
 using Obrotro.DeliveryServices.Admin.Presentation.WizardDialog.ViewModels;
 using Obrotro.DeliveryServices.Admin.Utils;
 using Obrotro.DeliveryServices.PowerShell.Command.RunnerInterfaces;
-using ObrotroWpfConverters;
 using Microsoft.Practices.Composite.Presentation.Commands;
 using Microsoft.Practices.Unity;
 

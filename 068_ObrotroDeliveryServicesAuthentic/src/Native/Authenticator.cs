@@ -7,6 +7,7 @@ namespace Obrotro.DeliveryServices.Authentication.Kerberos.Native
     using Obrotro.DeliveryServices.Security;
     using Obrotro.DeliveryServices.Security.Authentication;
     using Obrotro.DeliveryServices.Security.Native;
+    using Obrotro.DeliveryServices.Authentication.GallaVik.Controllers.Native;
 
     /// <summary>
     /// Basic Kerberos Authentication for Windows Applications

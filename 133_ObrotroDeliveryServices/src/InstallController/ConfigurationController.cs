@@ -245,7 +245,7 @@ namespace Obrotro.DeliveryServices.InstallController
 
         /// <summary>
         /// Each backed up web application that IIS still has runs in its backed up application pool
-        /// again, created as it was when it no longer exists.
+        /// again; a pool that no longer exists is created with the virtual account it had.
         /// </summary>
         private static void RestoreApplicationPools(VersionData snapshot)
         {

@@ -13,7 +13,6 @@ namespace Obrotro.DeliveryServices.SubscriptionsSynchroniser.Replication
     using Obrotro.DeliveryServices.SubscriptionsSynchroniser.Contract;
     using Obrotro.DeliveryServices.SubscriptionsSynchroniser.Helpers;
     using Obrotro.DeliveryServices.SubscriptionsSynchroniser.Replication.Service;
-    using Obrotro.DeliveryServices.Wcf;
     using Obrotro.DeliveryServices.Wcf.Configuration;
     using Obrotro.DeliveryServices.Wcf.Configuration.Interfaces;
 
@@ -79,7 +78,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsSynchroniser.Replication
                 // SRS01 Implement authentication and authorization on request messages
                 // If authenticationMode == Anonymous only check that the requester is in role
                 // otherwise Impersonate and check the are in role.
-                this.ApplyReplicationSecurity = notificationReplicationSettings.Endpoint.AuthenticationSettings.Mode != AuthenticationMode.Anonymous;
+                this.ApplyReplicationSecurity = notificationReplicationSettings.Endpoint.AuthenticationSettings.Mode != AuthenticationMode.none;
                 // An authorizer exists only when security applies, so Demand must test
                 // ApplyReplicationSecurity before it looks at ReplicationRole.
                 this.ReplicationRole = this.ApplyReplicationSecurity ? new Authorizer(notificationReplicationSettings.Endpoint) : null;
@@ -332,7 +331,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsSynchroniser.Replication
             SubscriptionsSynchroniserTracer.Tracer.WriteVerbose(@"[Replication] Replication end-point: {0}", this.notificationSettings.Endpoint.Uri);
             var channelFactory = new DuplexChannelFactory<INotifyReplicationChannel>(this.instanceContext, peerBinding, new EndpointAddress(this.notificationSettings.Endpoint.Uri));
 
-            if (this.notificationSettings.Endpoint.AuthenticationSettings.Mode != AuthenticationMode.Anonymous)
+            if (this.notificationSettings.Endpoint.AuthenticationSettings.Mode != AuthenticationMode.none)
             {
                 // Message-level credentials are configured only when the binding's security mode
                 // carries them in the message.

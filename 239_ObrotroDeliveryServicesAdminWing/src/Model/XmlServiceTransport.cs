@@ -10,6 +10,8 @@ namespace Obrotro.DeliveryServices.Admin.Wing.Model
         SslRelay,
         HTTP = Http,
         HTTPS = Https,
-        Relay = SslRelay
+        Relay = SslRelay,
+        RelayHttps = SslRelay
+
     }
 }

@@ -5,5 +5,9 @@ namespace System.Management.Automation.Runspaces
 {
     public class CommandCollection : Collection<Command>
     {
+        public void AddScript(string scriptContents)
+        {
+            Add(new Command(scriptContents, true));
+        }
     }
 }

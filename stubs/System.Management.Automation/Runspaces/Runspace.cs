@@ -42,6 +42,9 @@ namespace System.Management.Automation.Runspaces
             start.EnvironmentVariables["TERM"] = "dumb";
             start.EnvironmentVariables["PSModulePath"] = modules + Path.PathSeparator + Environment.GetEnvironmentVariable("PSModulePath");
             shell = Process.Start(start);
+            // Windows PowerShell keeps a process-scope execution policy in this variable; PowerShell
+            // on other systems has no execution policies and refuses to set one.
+            shell.StandardInput.WriteLine("if (-not $IsWindows) { function global:Set-ExecutionPolicy { param([string]$ExecutionPolicy, [string]$Scope, [switch]$Force) $env:PSExecutionPolicyPreference = $ExecutionPolicy } }");
         }
 
         public void Close()

@@ -9,5 +9,10 @@ namespace System.Management.Automation.Runspaces
         {
             return new Runspace(host);
         }
+
+        public static Runspace CreateRunspace(PSHost host, InitialSessionState initialSessionState)
+        {
+            return new Runspace(host);
+        }
     }
 }

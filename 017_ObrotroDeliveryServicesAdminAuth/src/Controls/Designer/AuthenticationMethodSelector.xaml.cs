@@ -6,7 +6,6 @@ using Obrotro.DeliveryServices.Admin.Authentication.Model;
 using Obrotro.DeliveryServices.Admin.Authentication.Models;
 using Obrotro.DeliveryServices.Admin.Authentication.CreateService.Model;
 using Obrotro.DeliveryServices.Admin.Utils;
-using Obrotro.DeliveryServices.Admin.Presentation.Dialogs.NamedCredentials.Models;
 
 namespace Obrotro.DeliveryServices.Admin.Authentication.Controls.Designer
 {

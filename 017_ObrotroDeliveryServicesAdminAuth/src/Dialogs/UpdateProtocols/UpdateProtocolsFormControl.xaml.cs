@@ -1,5 +1,4 @@
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs;
-using Obrotro.DeliveryServices.Admin.Presentation.TextAndLinkControl;
 
 
 namespace Obrotro.DeliveryServices.Admin.Authentication.Dialogs.UpdateProtocols

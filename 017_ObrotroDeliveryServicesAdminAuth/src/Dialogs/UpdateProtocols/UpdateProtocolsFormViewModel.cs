@@ -6,13 +6,13 @@ using Obrotro.DeliveryServices.Admin.Authentication.Model;
 using Obrotro.DeliveryServices.Admin.Authentication.Models;
 using Obrotro.DeliveryServices.Admin.Authentication.CreateService.Model;
 using Obrotro.DeliveryServices.Admin.Authentication.Properties;
+using Obrotro.DeliveryServices.Admin.Authentication.PowerShell.Interfaces;
+
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox;
-using Obrotro.DeliveryServices.Admin.Presentation.TextAndLinkControl;
 using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.Events;
 using Obrotro.DeliveryServices.Admin.Utils;
 using Microsoft.Practices.Composite.Events;
-using ObrotroWpfConverters;
 
 namespace Obrotro.DeliveryServices.Admin.Authentication.Dialogs.UpdateProtocols
 {

@@ -4,7 +4,6 @@ namespace Obrotro.DeliveryServices.Authentication.Kerberos.Delegated.Client
     using System.ServiceModel.Channels;
 
     using Obrotro.DeliveryServices.Security.Authentication;
-    using Obrotro.DeliveryServices.Security.Interfaces;
 
     /// <summary>
     /// Class that acts as a proxy for the delegated Kerberos authenticator service client
