@@ -194,15 +194,15 @@ namespace Obrotro.DeliveryServices.AccountsService
         {
             switch (trustValue)
             {
-                case TrustValue.Required:
-                    return TrustValueDto.Required;
-                case TrustValue.Requested:
-                    return TrustValueDto.Requested;
-                case TrustValue.Optional:
-                // Optional and any unlisted enum value both map to Optional, so a new TrustValue
-                // member is reported as Optional until a case is added.
+                case TrustValue.Yes:
+                    return TrustValueDto.Yes;
+                case TrustValue.Ask:
+                    return TrustValueDto.Ask;
+                case TrustValue.No:
+                // No and any unlisted enum value both map to No, so a new TrustValue
+                // member is reported as No until a case is added.
                 default:
-                    return TrustValueDto.Optional;
+                    return TrustValueDto.No;
             }
         }
 
@@ -221,10 +221,10 @@ namespace Obrotro.DeliveryServices.AccountsService
         {
             switch (updaterType)
             {
-                case UpdaterType.General:
-                    return UpdaterTypeDto.General;
-                case UpdaterType.Google:
-                    return UpdaterTypeDto.Google;
+                case UpdaterType.MerchandisingServer:
+                    return UpdaterTypeDto.MerchandisingServer;
+                case UpdaterType.Obrotro:
+                    return UpdaterTypeDto.Obrotro;
                 case UpdaterType.None:
                 // None and any unlisted enum value both map to None.
                 default:

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Obrotro.DeliveryServices.Admin.Authentication.Extensions.GallaVikExtension.Actions;
 using Obrotro.DeliveryServices.Admin.Authentication.Extensions.ExplicitCommonExtension.Actions;
 using Obrotro.DeliveryServices.Admin.Authentication.Models;
-using Obrotro.DeliveryServices.Admin.Authentication.PowerShell.Model.Enums;
 using Obrotro.DeliveryServices.Admin.Presentation;
 using Obrotro.DeliveryServices.Admin.Presentation.Controls;
 using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.Plugin;

@@ -53,11 +53,11 @@ namespace Obrotro.DeliveryServices.Admin.Authentication.Extensions.ExplicitAuthe
             
             List<ActionsPaneItemWrapper> items = new List<ActionsPaneItemWrapper>();
 
-            items.Add(ManageDomainsActionHandler.CreateItem("EnableProtocol", true));
-            items.Add(PasswordOptionsActionHandler.CreateItem("EnableProtocol", true));
+            items.Add(ManageDomainsActionHandler.CreateItem("EnableProtocol", true, null));
+            items.Add(PasswordOptionsActionHandler.CreateItem("EnableProtocol", true, null));
             // Only the credential store item is checked for null before adding; the other two
             // items are added as returned.
-            ActionsPaneItemWrapper startCredentialItem = StartCredentialWalletHandler.CreateItem("EnableProtocol", true);
+            ActionsPaneItemWrapper startCredentialItem = StartCredentialWalletHandler.CreateItem("EnableProtocol", true, null);
             if (startCredentialItem != null)
             {
                 items.Add(startCredentialItem);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Obrotro.DeliveryServices.Admin.Authentication.Extensions.Interfaces;
 using Obrotro.DeliveryServices.Admin.Authentication.Model;
-using Obrotro.DeliveryServices.Admin.Authentication.ScopeNode;
 using Obrotro.DeliveryServices.Admin.Presentation;
 using Obrotro.DeliveryServices.Admin.Presentation.Model;
 using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.Plugin;

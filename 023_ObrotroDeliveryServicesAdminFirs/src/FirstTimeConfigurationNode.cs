@@ -9,7 +9,9 @@ using Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode.Dialogs.Jo
 using Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode.Properties;
 using Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode.Wizard;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs;
+using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces;
 using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.Events;
+
 using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.Plugin.Abstractions;
 using Obrotro.DeliveryServices.Admin.Utils;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;
@@ -76,7 +78,7 @@ namespace Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode
 
             // The welcome screen is returned only to the root plugin while in scope-node mode;
             // every other request gets null.
-            if (PluginName.Root.Equals(requestingPluginName) && Mode == OperationMode.ScopeNode)
+            if (AdminConsoleRegistry.AdminConsoleRootNodeName.Equals(requestingPluginName) && Mode == OperationMode.ScopeNode)
             {
                 // do not include these "configuration wizard" views when in snapin view
 
@@ -138,7 +140,7 @@ namespace Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode
                             case ClusterJoinStatus.Joined:
                                 Logger.TraceInfo("FirstTimeConfiguration.OnJoinClusterDeployment: Join completed successfully");
                                 dialogClosed = true;
-                                var args1 = new SetupCompleteEventArgs (PluginName.FirstTimeConfiguration);
+                                var args1 = new SetupCompleteEventArgs (AdminConsoleServices.FirstTimeConfigurationServiceName);
                                 // Only Joined publishes SetupCompleteEvent; failures end the loop
                                 // without signalling completion.
                                 EventAggregator.GetEvent<SetupCompleteEvent>().Publish(args1);
@@ -218,7 +220,7 @@ namespace Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode
             // loaded
             IAsyncResult result = SnapIn.BeginInvoke(new Action<object>(_ =>
             {
-                var args = new SetupCompleteEventArgs(PluginName.FirstTimeConfiguration);
+                var args = new SetupCompleteEventArgs(AdminConsoleServices.FirstTimeConfigurationServiceName);
                 EventAggregator.GetEvent<SetupCompleteEvent>().Publish(args);
             }), this);
             SnapIn.EndInvoke(result);

@@ -20,7 +20,7 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.CreateRoamingServiceExtension
 
             // The business object is registered as a container-controlled singleton, so the wizard
             // thread and the certificate event resolve this same instance.
-            IoC.RegisterType<IRoamingBL, RoamingModel.Powershell.RoamingBL>(new Microsoft.Practices.Unity.ContainerControlledLifetimeManager());
+            IoC.RegisterType<IRoamingBL, RoamingModel.Powershell.RoamingBL>(new Unity.Lifetime.ContainerControlledLifetimeManager());
             // Resolving once here builds the singleton while the extension initializes, rather
             // than first on the wizard's background thread.
             IoC.Resolve<IRoamingBL>();

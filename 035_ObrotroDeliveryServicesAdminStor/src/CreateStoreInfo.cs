@@ -15,7 +15,8 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Model
         /// members are reordered.
         /// </summary>
         Disabled = 0,
-        Enabled = 1
+        Enabled = 1,
+        Mandatory = Enabled
     }
 
     public enum GoToMeetingOption
@@ -25,8 +26,10 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Model
         /// </summary>
         FreeTrial = 0,
         Corporate = 1,
-        None = 2
+        None = 2,
+        WithPlugin = 3
     }
+
 
     public class CreateStoreInfo : CreateSiteInfoBase
     {

@@ -10,5 +10,22 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Model
         public GenericApplicationOptions GoToTraining { get; set; }
 
         public GenericApplicationOptions GoToWebinar { get; set; }
+
+        /// <summary>
+        /// Whether the store offers any of the three applications.
+        /// </summary>
+        public bool HasEnabledApplications
+        {
+            get
+            {
+                return IsEnabled(GoToMeeting) || IsEnabled(GoToTraining) || IsEnabled(GoToWebinar);
+            }
+        }
+
+        private static bool IsEnabled(GenericApplicationOptions options)
+        {
+            return options != null && options.Enabled;
+        }
+
     }
 }

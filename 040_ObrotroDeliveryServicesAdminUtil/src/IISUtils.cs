@@ -13,7 +13,7 @@ namespace Obrotro.DeliveryServices.Admin.Utils.PowerShell.Interfaces
         /// <summary>
         /// Converts the given PowerShell object to .Net an IIS Site Details.
         /// </summary>
-        public static IISSiteDetails GetIISSiteDetails(System.Management.Automation.PSObject psObject)
+        public static IISSiteDetails GetIISSiteDetails(this System.Management.Automation.PSObject psObject)
         {
             // Fields are read one at a time by property name, so a shell object missing a property
             // still yields a details object with only the found fields set. Renaming a shell

@@ -2,6 +2,7 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using Castle.MicroKernel.Registration;
 using Castle.Windsor;
+using Component = Castle.MicroKernel.Registration.Component;
 using Obrotro.DeliveryServices.Authentication.GallaVik.Client;
 using Obrotro.DeliveryServices.Authentication.GallaVik.Configuration.Interfaces;
 using Obrotro.DeliveryServices.Authentication.GallaVik.Configuration.Parsers;

@@ -5,6 +5,8 @@ namespace Obrotro.DeliveryServices.Authentication.GallaVik.PerformanceCounters
 {
     public partial class AGCallbackCounter : AverageRateTotalCounterStopWatch
     {
+        public const string AGCallbackName = "AG Callback";
+
         /// <summary>
         /// Keep this category name identical to the one CountersInstaller registers.
         /// </summary>

@@ -9,7 +9,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core.Configuration
     /// <summary>
     /// Enum representing the possible custom values for the AllowUserPasswordChange Setting.
     /// </summary>
-    public enum AllowPasswordChangeValue { Always, Never, ExpiredOnly, OnlyWhenPasswordExpired = ExpiredOnly }
+    public enum AllowPasswordChangeValue { Always, Never, ExpiredOnly, OnlyWhenPasswordExpired = ExpiredOnly, Allow = Always, Partial = Always }
 
     /// <summary>
     /// Enum representing the possible custom values for the PasswordExpiryWarning Setting.

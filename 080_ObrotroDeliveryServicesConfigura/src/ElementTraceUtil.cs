@@ -9,7 +9,7 @@ namespace Obrotro.DeliveryServices.Configuration.Helpers
     public static class ElementTraceUtil
     {
         [Localizable(false)]
-        public static string ElementDescription(ConfigurationElement element)
+        public static string ElementDescription(this ConfigurationElement element)
         {
             string result;
             if (element == null)

@@ -22,6 +22,32 @@ namespace Obrotro.DeliveryServices.CoreUtilities
         }
 
         /// <summary>
+        /// Parses a member name, ignoring case; text that names no member throws.
+        /// </summary>
+        public static TEnum Parse(string text)
+        {
+            TEnum value;
+            if (!TryParse(text, out value))
+            {
+                throw new ArgumentException(string.Format("'{0}' is not a member of {1}", text, typeof(TEnum).Name), "text");
+            }
+            return value;
+        }
+
+        /// <summary>
+        /// Parses a member name, ignoring case; false when the text names no member.
+        /// </summary>
+        public static bool TryParse(string text, out TEnum value)
+        {
+            if (text != null && Enum.TryParse(text.Trim(), true, out value) && Enum.IsDefined(typeof(TEnum), value))
+            {
+                return true;
+            }
+            value = default(TEnum);
+            return false;
+        }
+
+        /// <summary>
         /// The member's name.
         /// </summary>
         public static string Format(TEnum value)

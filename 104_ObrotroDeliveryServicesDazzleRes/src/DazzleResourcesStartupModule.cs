@@ -15,6 +15,7 @@ using Obrotro.DeliveryServices.DazzleResources.SubscriptionStore;
 using Obrotro.DeliveryServices.DazzleResources.Web.Controllers;
 using Obrotro.DeliveryServices.WindsorServiceLocator;
 using Castle.Windsor;
+using Component = Castle.MicroKernel.Registration.Component;
 
 namespace Obrotro.DeliveryServices.DazzleResources.Web
 {

@@ -53,7 +53,7 @@ namespace Obrotro.DeliveryServices.GenericApplications
                 {
                     // Constructing an Icon alone may not parse the data; reading Size forces it so
                     // bad files fail here instead of later.
-                    using (var test = new Icon(stream))
+                    using (var test = new System.Drawing.Icon(stream))
                     {
                         // Force evaluation of icon
                         var size = test.Size;

@@ -9,9 +9,9 @@ namespace Obrotro.DeliveryServices.Install.ServerSetup
     /// The server setup's user interface extension of the installer engine, and the context that
     /// its screens run the install through. Unless the command line is silent, Run shows the setup
     /// window and returns when it closes. BeginInstall runs the workflow sequence that the
-    /// InstallMode property names ("Install" once the install model has a mode) on a worker
-    /// thread; progress, errors, reboot requests, message boxes and the end of the run are raised
-    /// as the context's events.
+    /// InstallMode property names ("Install" when it is not set) on a worker thread; progress,
+    /// errors, reboot requests, message boxes and the end of the run are raised as the context's
+    /// events.
     /// </summary>
     [ExtensionInfo(ExtensionType.UserInterface)]
     public class SetupUserInterface : VelbeliaExtension, IUserInterface, IRunnableExtension, IVelbeliaContext
@@ -127,7 +127,10 @@ namespace Obrotro.DeliveryServices.Install.ServerSetup
         private void RunInstall()
         {
             string sequence;
-            Engine.PropertyStore.TryGetValue(InstallModeKey, out sequence);
+            if (!Engine.PropertyStore.TryGetValue(InstallModeKey, out sequence))
+            {
+                sequence = "Install";
+            }
             try
             {
                 ReportOverallProgress(this, sequence, 0, 1);

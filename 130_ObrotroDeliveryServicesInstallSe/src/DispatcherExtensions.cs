@@ -17,7 +17,7 @@ namespace Obrotro.DeliveryServices.Install.ServerSetup.UserInterface
             }
             else if (!dispatcher.HasShutdownStarted)
             {
-                dispatcher.Invoke(action);
+                dispatcher.Invoke(DispatcherPriority.Normal, action);
             }
         }
 

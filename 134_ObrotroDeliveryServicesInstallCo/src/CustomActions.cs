@@ -39,7 +39,7 @@ namespace Obrotro.DeliveryServices.InstallControllerCustomAction
         /// Backup root under the machine-wide application data folder, so data written by one
         /// installer run can still be read by a later one, after files are replaced.
         /// </summary>
-        private static readonly string backupLocationRoot = string.Concat(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "\\Obrotro\\Storefront Install");
+        private static readonly string backupLocationRoot = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Obrotro", "Storefront Install");
         /// <summary>
         /// The dictionary file lives inside the backup root; it is what carries data from
         /// ConfigurePreInstallConfiguration to ConfigurePostInstallConfiguration.

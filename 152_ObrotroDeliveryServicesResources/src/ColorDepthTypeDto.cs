@@ -9,8 +9,10 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects
     [Serializable]
     public enum ColorDepthTypeDto
     {
-        [XmlEnum(Name = "color")]
-        Color,
+        [XmlEnum(Name = "color16")]
+        Color16,
+        [XmlEnum(Name = "color256")]
+        Color256,
         [XmlEnum(Name = "high")]
         High,
         [XmlEnum(Name = "true")]

@@ -8,5 +8,9 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Models
         Success,
         Unavailable,
         Failed,
+
+        // The names other versions of the callers use for the same members.
+        NoReservation = Unavailable,
+        Error = Failed,
     }
 }

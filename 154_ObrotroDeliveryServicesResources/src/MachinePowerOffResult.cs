@@ -12,7 +12,11 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Models
         {
             Success,
             Unavailable,
-            Failed
+            Failed,
+
+            // The names other versions of the callers use for the same members.
+            NotSupported = Unavailable,
+            Failure = Failed
         }
 
         public static MachinePowerOffResult CreateSuccessful()

@@ -9,5 +9,11 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Models
         Offline = 2,
         OnlineStreaming = 3,
         OfflineStreaming = 4,
+
+        // Licence types that only some callers name.
+        LicenseOrder = 5,
+        NamedUser = 6,
+        PendingLicense = 7,
+        TokenPool = 8,
     }
 }

@@ -16,5 +16,11 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Models
         Immediate = 2,
         [XmlEnum(Name = "launch")]
         Launch = 3,
+
+        // Modes that only some callers name.
+        [XmlEnum(Name = "always")]
+        Always = 4,
+        [XmlEnum(Name = "trial")]
+        Trial = 5,
     }
 }

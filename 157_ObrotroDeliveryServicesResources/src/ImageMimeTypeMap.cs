@@ -52,7 +52,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Web
         /// <param name="format">The image format.</param>
         /// <returns>An internet mime type.</returns>
         /// <exception cref="KeyNotFoundException">When the mime type for the image format cannot be found.</exception>
-        public static string ToMimeType(ImageFormat format)
+        public static string ToMimeType(this ImageFormat format)
         {
             // A format with no registered mime type throws KeyNotFoundException.
             return enumToMimeType[format];

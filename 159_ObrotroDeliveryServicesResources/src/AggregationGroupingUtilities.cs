@@ -188,7 +188,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.WingWeb.WingAdaptors
         {
             // The name of the one source in the chain serves as the farm name that farm refs are
             // matched against.
-            var sources = sourceChain.FindProvidersByType<ISource>();
+            var sources = ProviderUtilities.FindProvidersByType<ISource>(sourceChain);
             if (sources.Count != 1)
             {
                 var exceptionMessage = String.Format(Resources.MultipleSourceChainMessage, sources.ToArrayString());

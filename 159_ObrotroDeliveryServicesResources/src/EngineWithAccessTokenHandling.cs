@@ -1,6 +1,5 @@
 using System;
 using System.Net;
-using com.obrotro.authentication.spi.type;
 using com.obrotro.wing;
 using com.obrotro.wing.core;
 using com.obrotro.wing.types;

@@ -7,6 +7,7 @@ using Obrotro.DeliveryServices.ResourcesCommon.Configuration;
 using Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors;
 using Obrotro.DeliveryServices.WING.Adaptors;
 using Utilities;
+using PublicAPI.coreapi;
 
 namespace Obrotro.DeliveryServices.ResourcesCommon.WingWeb.WingAdaptors
 {
@@ -95,7 +96,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.WingWeb.WingAdaptors
             {
                 // Any mode other than Prioritise shuffles the order on each call, so two calls can
                 // return different orders. ToList fixes one order per call.
-                return farms.GetInRandomOrder().ToList();
+                return RandomUtilities.GetInRandomOrder(farms).ToList();
             }
 
             return farms;

@@ -4,7 +4,6 @@ using System.Linq;
 using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.ResourcesCommon.Models;
 using Obrotro.DeliveryServices.ResourcesCommon.Wing;
-using Obrotro.DeliveryServices.ResourcesCommon.Wing.Enums;
 using Obrotro.DeliveryServices.Security.Claims;
 using Obrotro.DeliveryServices.Security.Claims.Interfaces;
 using Obrotro.DeliveryServices.Security.Claims.Specializations.AccessGateway;
@@ -17,6 +16,7 @@ using com.obrotro.wing.core;
 using com.obrotro.wing.facadesupport;
 using com.obrotro.wing.types;
 using ISource = com.obrotro.wing.core.ISource;
+using ServiceLocation = Obrotro.DeliveryServices.ServiceLocator.ServiceLocation;
 
 namespace Obrotro.DeliveryServices.ResourcesCommon.WingWeb.WingAdaptors
 {

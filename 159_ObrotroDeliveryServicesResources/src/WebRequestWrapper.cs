@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Obrotro.DeliveryServices.ResourcesCommon.Models;
 using Obrotro.DeliveryServices.ResourcesCommon.Wing;
-using Obrotro.DeliveryServices.ResourcesCommon.Wing.Enums;
+using Obrotro.DeliveryServices.ResourcesCommon.Configuration;
 using Obrotro.DeliveryServices.Security.Claims;
 using Obrotro.DeliveryServices.Security.Claims.Interfaces;
 using Obrotro.DeliveryServices.Security.Claims.Specializations;
@@ -18,6 +18,14 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.WingWeb.WingAdaptors
 {
     public class WebRequestWrapper : RequestWrapperBase
     {
+        public WebRequestWrapper(WingAuthenticationConfiguration authConfig, IProvider engine,
+                                 IClaimsPrincipal claimsPrincipal, IEnumerable<ISource> farms,
+                                 List<EquivalentFarmSetElement> equivalentFarmSetElements, string radeSessionUrl)
+            : base(authConfig, CreateContext(authConfig, claimsPrincipal, farms), engine, farms, equivalentFarmSetElements, radeSessionUrl)
+        {
+            IsPassthrough = IsPassthroughPrincipal(claimsPrincipal);
+        }
+
         /// <summary>
         /// Builds the per-request context; the access token and gateway conditions are read from
         /// the principal once, here.

@@ -24,6 +24,7 @@ using com.obrotro.wing.core;
 using com.obrotro.wing.radeimpl;
 using com.obrotro.wing.rade;
 using com.obrotro.wing.types;
+using com.obrotro.wingmgmt.api.site;
 using EquivalentFarmSetElement = Obrotro.DeliveryServices.ResourcesCommon.Configuration.EquivalentFarmSetElement;
 using UserSiteMappingElement = Obrotro.DeliveryServices.ResourcesCommon.Configuration.UserSiteMappingElement;
 using PublicAPI.coreapi;

@@ -1,7 +1,6 @@
 using Obrotro.DeliveryServices.Configuration;
 using Obrotro.DeliveryServices.Configuration.Abstractions;
 using Obrotro.DeliveryServices.Configuration.Helpers;
-using Obrotro.DeliveryServices.Configuration.Helpers.Extensions;
 using System.Configuration;
 
 namespace Obrotro.DeliveryServices.RoamingRecords.Configuration

@@ -133,13 +133,13 @@ namespace Obrotro.DeliveryServices.Wcf.Configuration
             // allowed.
             if (AuthorizationManager != null)
             {
-                // Requires a current service security context; outside a WCF operation
-                // ServiceSecurityContext.Current is null and this throws.
+                // Requires the operation's service security context (what ServiceSecurityContext.Current
+                // returns on .NET, and the one Mono fills); outside a WCF operation this throws.
                 WcfConfigurationTracer.Tracer.WriteVerbose(
                     "Authorizer::Demand: Demand role {0} of {1}", 
                     Role, 
-                    ServiceSecurityContext.Current.PrimaryIdentity.Name);
-                AuthorizationManager.DemandRole(Role, ServiceSecurityContext.Current.AuthorizationContext.ClaimSets);
+                    OperationContext.Current.ServiceSecurityContext.PrimaryIdentity.Name);
+                AuthorizationManager.DemandRole(Role, OperationContext.Current.ServiceSecurityContext.AuthorizationContext.ClaimSets);
             }
         }
         #endregion

@@ -21,6 +21,7 @@ layout)
     web=${4:-$(cd "$(dirname "$0")" && pwd)}
     mkdir -p "$site/bin" "$site/App_Data"
     find "$web" -maxdepth 1 -type f ! -name serve.sh -exec cp {} "$site/" \;
+    find "$web" -mindepth 1 -maxdepth 1 -type d -exec cp -r {} "$site/" \;
     cp -r "$bin"/. "$site/bin/"
     ;;
 start)

@@ -275,7 +275,7 @@ namespace Obrotro.DeliveryServices.WING
             var password = HasPasswordClaim.GetPassword(claim);
             // Passing null for both domain and defaultDomain means the account name itself must
             // hold the domain. A bare user name fails with InvalidDomainException.
-            var wingNtlmToken = GetAccessToken(accountName, null, password, null, authConfig);
+            var wingNtlmToken = GetAccessToken(accountName, null, password, (string)null, authConfig);
             return wingNtlmToken;
         }
 

@@ -13,6 +13,11 @@ namespace Obrotro.DeliveryServices.Workflow
         TransitionDisallowed,
         SubscriptionNotFound,
         SecurityDataMismatch,
-        NoChange
+        NoChange,
+
+        // The names the NFuse workflow uses for the same outcomes.
+        Success = Updated,
+        Failed = UpdateFailed,
+        Complete = NoChange
     }
 }

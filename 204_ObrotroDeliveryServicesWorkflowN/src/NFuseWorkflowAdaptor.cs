@@ -3,7 +3,6 @@ namespace Obrotro.DeliveryServices.Workflow.NFuse
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Obrotro.DeliveryServices.DazzleResources.Common;
     using Obrotro.DeliveryServices.DazzleResources.Subscription.Interfaces;
     using Obrotro.DeliveryServices.DazzleResources.Workflow;
     using Obrotro.DeliveryServices.Workflow.Abstractions;

@@ -11,6 +11,7 @@ using Obrotro.DeliveryServices.DazzleResources.Subscription.Models;
 using Obrotro.DeliveryServices.ServiceLocator;
 
 using WorkflowAPI = Obrotro.DeliveryServices.DazzleResources.Workflow;
+using ServiceLocation = Obrotro.DeliveryServices.ServiceLocator.ServiceLocation;
 
 #endregion
 

@@ -24,10 +24,10 @@ namespace Obrotro.DeliveryServicesClients.Resources
         public static ResourcesInfo ConvertResources(ResourcesDto resourcesDto)
         {
 
-            // When the document gives no subscriptions status, it counts as Subscribable.
+            // When the document gives no subscriptions status, subscriptions count as enabled.
             var resourcesInfo = new ResourcesInfo
                                 {
-                                    SubscriptionsStatus = resourcesDto.GetSubscriptionsStatus() ?? SubscriptionsStatusDto.Subscribable
+                                    SubscriptionsStatus = resourcesDto.GetSubscriptionsStatus() ?? SubscriptionsStatusDto.Enabled
                                 };
 
             // Presized to the count of the source so that adding the results does not make the

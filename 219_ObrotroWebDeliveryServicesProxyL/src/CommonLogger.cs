@@ -24,8 +24,6 @@ namespace Obrotro.Web.DeliveryServicesProxy.Logging
             // Only the trace output gets the exception text appended after a newline; the central
             // logger receives the message and exception separately.
             var trace = message + ((exception != null) ? "\n" + exception : "");
-			// A severity missing from the table makes the indexer throw KeyNotFoundException
-			// before the central log is written.
 			_traceSource.TraceEvent(TraceMessageType[severity],(int)eventId,trace);
             Obrotro.DeliveryServices.Logging.Common.Logger.LogMessage(eventId,categoryId,severity,exception,message);
         }
@@ -37,6 +35,7 @@ namespace Obrotro.Web.DeliveryServicesProxy.Logging
         private static readonly IDictionary<MessageType, TraceEventType> TraceMessageType = new Dictionary<MessageType, TraceEventType>
                                                                                                 {
                                                                                                     {MessageType.Critical,TraceEventType.Error},
+                                                                                                    {MessageType.Error,TraceEventType.Error},
                                                                                                     {MessageType.Informational,TraceEventType.Information},
                                                                                                     {MessageType.Debug,TraceEventType.Information},
                                                                                                     {MessageType.Warning,TraceEventType.Warning}

@@ -1,4 +1,5 @@
 using Obrotro.Web.DeliveryServicesProxy;
+using ConfigLoader = Obrotro.Web.DeliveryServicesProxy.ConfigLoader;
 using System;
 using System.Diagnostics;
 using System.Web;

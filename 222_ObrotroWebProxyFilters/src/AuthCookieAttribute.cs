@@ -4,6 +4,7 @@ namespace Obrotro.Web.Proxy.Filters {
     using System.Web;
     using System.Web.Mvc;
 
+    using Obrotro.DeliveryServices.Mvc.Controllers.ActionResults;
     using Obrotro.Web.Proxy.Utilities;
 
     /// <summary>

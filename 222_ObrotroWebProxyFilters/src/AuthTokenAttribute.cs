@@ -5,6 +5,7 @@ namespace Obrotro.Web.Proxy.Filters {
     using System.Web.Mvc;
 
     using Obrotro.DeliveryServices.Security.Messages;
+    using Obrotro.DeliveryServices.Mvc.Controllers.ActionResults;
     using Obrotro.Web.Proxy.Utilities;
 
     /// <summary>

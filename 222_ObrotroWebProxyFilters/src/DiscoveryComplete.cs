@@ -6,6 +6,7 @@ namespace Obrotro.Web.Proxy.Filters {
 
     using Obrotro.Web.DeliveryServicesProxy.ConfigLoader;
     using Obrotro.Web.DeliveryServicesProxy.Logging;
+    using Obrotro.DeliveryServices.Mvc.Controllers.ActionResults;
     using Obrotro.Web.Proxy.Utilities;
 
     /// <summary>

@@ -6,6 +6,7 @@ namespace Obrotro.Web.Proxy.Filters {
 
     using Obrotro.DeliveryServices.Security.Messages;
     using Obrotro.DeliveryServicesClients.Utilities;
+    using Obrotro.DeliveryServices.Mvc.Controllers.ActionResults;
     using Obrotro.Web.Proxy.Utilities;
 
     /// <summary>

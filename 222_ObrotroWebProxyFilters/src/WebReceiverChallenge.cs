@@ -16,6 +16,11 @@ namespace Obrotro.Web.Proxy.Filters {
         /// Token-Expired challenge type
         /// </summary>
         TokenExpired,
+
+        // The names the store and authentication controllers set for the same challenges.
+        AuthChallenge = TokenRequired,
+        Http = TokenRequired,
+        TknExp = TokenExpired,
     }
 
     /// <summary>

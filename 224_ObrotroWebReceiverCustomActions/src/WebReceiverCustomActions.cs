@@ -15,7 +15,7 @@ namespace Obrotro.WebReceiver.CustomActions
     public class WebReceiverCustomActions
     {
         /// <summary>
-        /// The placeholder gets the DeliveryServices install directory with its outer slashes
+        /// The placeholder gets the DeliveryServices install directory with its trailing slashes
         /// trimmed, so "C:\Program Files\DS\" becomes "C:\Program Files\DS\Receiver Clients".
         /// </summary>
         public const string TARGET_CLIENTS_FOLDER_FORMATTER = @"{0}\Receiver Clients";
@@ -175,7 +175,7 @@ namespace Obrotro.WebReceiver.CustomActions
 
                 // Backslashes are trimmed first and forward slashes second, so a value ending in
                 // "/\" keeps its backslash.
-                installDir = installDir.Trim(new char[] {'\\'}).Trim(new char[] {'/'});
+                installDir = installDir.TrimEnd(new char[] {'\\'}).TrimEnd(new char[] {'/'});
 
                 return String.Format(TARGET_CLIENTS_FOLDER_FORMATTER, installDir);
             }

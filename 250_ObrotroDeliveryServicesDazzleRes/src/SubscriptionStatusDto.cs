@@ -22,6 +22,9 @@ namespace Obrotro.DeliveryServices.DazzleResources.Contract
         [XmlEnum(Name = "pendingUnsubscribe")]
         PendingUnsubscribe,
         [XmlEnum(Name = "subscribedPendingUnsubscribe")]
-        SubscribedPendingUnsubscribe
+        SubscribedPendingUnsubscribe,
+        // A status only some callers name: a subscribed resource that is also installed.
+        [XmlEnum(Name = "installed")]
+        Installed
     }
 }

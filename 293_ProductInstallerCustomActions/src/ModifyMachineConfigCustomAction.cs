@@ -21,7 +21,7 @@ namespace ProductInstallerCustomActions
         private const string MachineUnmergeConfig = "ProductInstallerCustomActions.machine.unmerge.config";
         
         /// <summary>.NET install location</summary>
-        private const string MicrosoftDotNetFolder = "%systemroot%\\Microsoft.NET";
+        private static readonly string MicrosoftDotNetFolder = Path.Combine("%systemroot%", "Microsoft.NET");
         
         /// <summary>Subfolder for 64 bit .NET</summary>
         private const string Framework64 = "Framework64";
@@ -36,7 +36,7 @@ namespace ProductInstallerCustomActions
         private const string Bit32 = "32-bit";
 
         /// <summary>Config file location relative to .NET folder</summary>
-        private const string ConfigMachineConfig = "Config\\machine.config";
+        private static readonly string ConfigMachineConfig = Path.Combine("Config", "machine.config");
 
         /// <summary>Failed to load .NET merge / unmerge file</summary>
         private const string InstructionsNotFoundError = "Error occured updating .NET machine.config, unable to read embedded instructions";

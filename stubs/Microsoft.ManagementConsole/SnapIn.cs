@@ -32,6 +32,12 @@ namespace Microsoft.ManagementConsole
         {
             return form.ShowDialog();
         }
+
+        public DialogResult ShowDialog(CommonDialog dialog)
+        {
+            return dialog.ShowDialog();
+        }
+
     }
 
     public abstract class NamespaceSnapInBase

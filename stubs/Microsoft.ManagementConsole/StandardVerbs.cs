@@ -8,5 +8,6 @@ namespace Microsoft.ManagementConsole
     {
         None = 0,
         Refresh = 0x10,
+        Print = 0x20,
     }
 }

@@ -79,6 +79,13 @@ namespace Microsoft.ManagementConsole
 
         public ScopeNode ScopeNode { get; internal set; }
 
+        // The snap-in of the node that the view shows.
+        public NamespaceSnapInBase SnapIn
+        {
+            get { return ScopeNode == null ? null : ScopeNode.SnapIn; }
+        }
+
+
         public SelectionData SelectionData
         {
             get { return selectionData; }

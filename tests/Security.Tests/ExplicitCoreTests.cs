@@ -1,13 +1,9 @@
 using System;
-using System.IO;
-using Castle.MicroKernel.Registration;
 using Obrotro.DeliveryServices.Authentication.Explicit.Core;
 using Obrotro.DeliveryServices.Authentication.Explicit.Core.Configuration;
 using Obrotro.DeliveryServices.Authentication.Explicit.Core.Interfaces;
 using Obrotro.DeliveryServices.Authentication.Explicit.Interfaces;
 using Obrotro.DeliveryServices.Security.Authentication;
-using Obrotro.DeliveryServices.WindsorServiceLocator;
-using WindowsDomain;
 using Xunit;
 
 namespace Security.Tests
@@ -19,24 +15,9 @@ namespace Security.Tests
     /// </summary>
     public class ExplicitCoreTests
     {
-        private static readonly string UsersFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "explicit-users.txt");
-
-        static ExplicitCoreTests()
-        {
-            WindsorServiceLocatorInitializer.Locator.Container.Register(
-                Component.For<IExplicitAuthenticator>().Named("windowsDomain").Instance(new WindowsDomainAuthenticator(UsersFile)));
-            WindsorServiceLocatorInitializer.Initialize();
-        }
-
         private static IExplicit CreateExplicit(string allowPasswordChange = "ExpiredOnly", bool hideAccountErrors = false)
         {
-            File.WriteAllLines(UsersFile, new[]
-            {
-                @"CORP\alice:Secret1",
-                @"CORP\bob:Old1:expired",
-                @"CORP\carol:Secret1:disabled",
-                @"CORP\erin:Secret1:expiresin=3",
-            });
+            TestDomain.WriteUsers(@"CORP\alice:Secret1", @"CORP\bob:Old1:expired", @"CORP\carol:Secret1:disabled", @"CORP\erin:Secret1:expiresin=3");
             TestConfiguration.Load("explicit",
                 "<sectionGroup name=\"obrotro.deliveryservices\"><section name=\"explicitBL\" type=\"Obrotro.DeliveryServices.Authentication.Explicit.Core.Configuration.ExplicitSectionHandler, Obrotro.DeliveryServices.Authentication.Explicit.Core.Configuration\" /></sectionGroup>",
                 "<obrotro.deliveryservices><explicitBL authenticator=\"windowsDomain\" allowUserPasswordChange=\"" + allowPasswordChange + "\" showPasswordExpiryWarning=\"Custom\" passwordExpiryWarningPeriod=\"5\">" +

@@ -27,10 +27,10 @@ namespace WebApplication.Tests
         private readonly string serveScript = Path.Combine(WebApplicationFolder, "serve.sh");
         private readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
 
-        public WebServer(string webFolder = null, string binFolder = null)
+        public WebServer(string webFolder = null, string binFolder = null, int port = 0)
         {
             Site = Path.Combine(Path.GetTempPath(), "webapp-" + Guid.NewGuid().ToString("N"));
-            Port = FreePort();
+            Port = port != 0 ? port : FreePort();
             BaseUrl = "http://127.0.0.1:" + Port;
             Run("layout", Site, binFolder ?? WebApplicationBin, webFolder ?? WebApplicationFolder);
 
@@ -88,7 +88,7 @@ namespace WebApplication.Tests
             }
         }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

@@ -5,7 +5,6 @@ using Obrotro.DeliveryServices.Admin.Authentication.Extensions.Interfaces.Events
 using Obrotro.DeliveryServices.Admin.Presentation;
 using Obrotro.DeliveryServices.Admin.Utils;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;
-using Obrotro.DeliveryServices.Admin.Utils.Resources;
 using Microsoft.ManagementConsole;
 using Microsoft.Practices.Composite.Events;
 using Microsoft.Practices.Unity;

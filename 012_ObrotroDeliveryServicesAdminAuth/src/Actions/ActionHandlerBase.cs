@@ -6,7 +6,6 @@ using Obrotro.DeliveryServices.Admin.Utils;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;
 using Obrotro.DeliveryServices.Admin.Authentication.Extensions.Interfaces.Events;
 using Obrotro.DeliveryServices.Admin.Presentation;
-using Obrotro.DeliveryServices.Admin.Authentication.Extensions.Actions;
 using Obrotro.DeliveryServices.Admin.Authentication.Extensions.ExplicitCommonExtension.Models;
 
 namespace Obrotro.DeliveryServices.Admin.Authentication.Extensions.ExplicitCommonExtension.Actions

@@ -1,7 +1,6 @@
 using Obrotro.DeliveryServices.Admin.Utils.Logging;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox;
-using Obrotro.DeliveryServices.Admin.Presentation.Property;
 using Obrotro.DeliveryServices.Admin.Authentication.Extensions.ExplicitCommonExtension.BL;
 using Obrotro.DeliveryServices.Admin.Authentication.Extensions.ExplicitCommonExtension.Models;
 

@@ -12,6 +12,8 @@ namespace Obrotro.DeliveryServices.Admin.Cluster.ScopeNode.Models
         NotStarted,
         InProgress,
         Completed,
-        Errored
+        Errored,
+        Unknown
+
     }
 }

@@ -12,8 +12,16 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Controls
 		Information,
 		Question,
 		Stop = Error,
-		ExclamationMark = Warning
+		ExclamationMark = Warning,
+
+		// The names that the feature plug-ins show results and synchronization states with.
+		StopError = Error,
+		Success = OK,
+		SynchronizationOk = OK,
+		SynchronizationError = Error,
+		SynchronizationInProgress = Information
 	}
+
 
 	/// <summary>
 	/// Same members in the same order as Icon, plus Security.

@@ -51,6 +51,12 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Controls
         /// <summary>
         /// Stays null until a template that contains a ListBox named PART_ListBox has been applied.
         /// </summary>
+        public static readonly DependencyProperty DisplayMemberPathProperty = DependencyProperty.Register(
+            "DisplayMemberPath",
+            typeof(string),
+            typeof(RadioButtonList),
+            new UIPropertyMetadata(null));
+
         private ListBox listBox;
 
         /// <summary>
@@ -121,7 +127,21 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Controls
         /// <summary>
         /// Gets or sets the content template for the <see cref="RadioButton"/> items.
         /// </summary>
+        public string DisplayMemberPath
+        {
+            get
+            {
+                return (string)GetValue(DisplayMemberPathProperty);
+            }
+
+            set
+            {
+                SetValue(DisplayMemberPathProperty, value);
+            }
+        }
+
         public DataTemplate RadioButtonContentTemplate
+
         {
             get
             {

@@ -10,7 +10,7 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Dialogs
     /// </summary>
     /// <typeparam name="TControl">The dialog body.</typeparam>
     /// <typeparam name="TViewModel">The body's view model.</typeparam>
-    public class MMCDialogHost<TControl, TViewModel> : Form, IMmcDialogView
+    public class MMCDialogHost<TControl, TViewModel> : MMCDialogFormBase, IMmcDialogView
         where TControl : MMCOkCancelDialog<TViewModel>, new()
         where TViewModel : DialogViewModelBase
     {

@@ -1,6 +1,5 @@
 using Obrotro.DeliveryServices.Admin.Presentation.WizardDialog;
 using Obrotro.DeliveryServices.Admin.Roaming.Gateways.ViewModels;
-using Obrotro.DeliveryServices.CoreUtilities.Core;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -84,7 +84,7 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.Extensions
             IoC.RegisterType<StoreCfgExportProvFileViewModel>();
             // Registered as a container-controlled singleton so every Resolve returns the same
             // controller, and with it the same event aggregator and snap-in reference set below.
-            IoC.RegisterType<StoreConfigRemoteAccessController>(new Microsoft.Practices.Unity.ContainerControlledLifetimeManager());
+            IoC.RegisterType<StoreConfigRemoteAccessController>(new Unity.Lifetime.ContainerControlledLifetimeManager());
             Controller = IoC.Resolve<StoreConfigRemoteAccessController>();
             // The snap-in is assigned before any subscription, so handlers that reach the
             // controller already see it.

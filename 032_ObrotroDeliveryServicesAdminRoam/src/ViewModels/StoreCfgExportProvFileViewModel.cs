@@ -5,7 +5,6 @@ using Obrotro.DeliveryServices.Admin.Roaming.Common.ViewModels;
 using Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.Model;
 using Obrotro.DeliveryServices.Admin.Stores.Model;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;
-using Obrotro.DeliveryServices.CoreUtilities.Logging;
 
 namespace Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.ViewModels
 {   

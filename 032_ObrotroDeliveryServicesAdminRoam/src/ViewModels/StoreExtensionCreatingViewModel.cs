@@ -12,7 +12,6 @@ using Obrotro.DeliveryServices.Admin.RoamingModel.DTO;
 using Obrotro.DeliveryServices.Admin.RoamingModel.Events;
 using Obrotro.DeliveryServices.Admin.RoamingModel.Interfaces;
 using Obrotro.DeliveryServices.Admin.RoamingModel.Utilities;
-using Obrotro.DeliveryServices.Admin.ServiceRecords.Model;
 using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces;
 using Obrotro.DeliveryServices.Admin.Stores.CreateStore.ViewModels;
 using Obrotro.DeliveryServices.Admin.Utils;

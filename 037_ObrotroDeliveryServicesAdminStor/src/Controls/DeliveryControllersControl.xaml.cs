@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Obrotro.DeliveryServices.Admin.Presentation.Controls;
-using Obrotro.DeliveryServices.Admin.Stores.ViewModel;
 
 namespace Obrotro.DeliveryServices.Admin.Stores.Controls
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Obrotro.DeliveryServices.Admin.Presentation.Controls;
-using Obrotro.DeliveryServices.Admin.Stores.ViewModel;
 using Obrotro.DeliveryServices.Admin.Utils;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;
 

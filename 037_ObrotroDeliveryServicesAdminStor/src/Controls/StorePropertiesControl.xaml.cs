@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Obrotro.DeliveryServices.Admin.Stores.ViewModel;
 
 namespace Obrotro.DeliveryServices.Admin.Stores.Controls
 {

@@ -4,16 +4,13 @@ using System.Linq;
 using Obrotro.DeliveryServices.Authentication.GallaVik.Controllers.Attributes;
 using Obrotro.DeliveryServices.Authentication.GallaVik.Controllers.Native;
 using Obrotro.DeliveryServices.CoreUtilities;
-using Obrotro.DeliveryServices.Mvc.Claims;
 using Obrotro.DeliveryServices.Security.Authentication;
-using Obrotro.DeliveryServices.Security.Authentication.Interfaces;
 using Obrotro.DeliveryServices.Security.Claims;
 using Obrotro.DeliveryServices.Security.Claims.Specializations;
 using Obrotro.DeliveryServices.Security.Claims.Specializations.AccessGateway;
 using Obrotro.DeliveryServices.Security.Claims.Specializations.Directory;
 using Obrotro.DeliveryServices.Security.Messages;
 using Obrotro.DeliveryServices.Security.Messages.Extensions;
-using Obrotro.DeliveryServices.Security.Messages.Serialization;
 using Obrotro.DeliveryServices.Security.Tokens.Interfaces;
 using Obrotro.DeliveryServices.ServiceLocator;
 

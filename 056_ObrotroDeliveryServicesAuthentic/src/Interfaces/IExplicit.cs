@@ -1,6 +1,7 @@
 using Obrotro.DeliveryServices.Authentication.Explicit.Core.Configuration;
 using Obrotro.DeliveryServices.Authentication.Explicit.Interfaces;
 using Obrotro.DeliveryServices.Security.Authentication;
+using Obrotro.DeliveryServices.Security.Claims.Interfaces;
 
 namespace Obrotro.DeliveryServices.Authentication.Explicit.Core.Interfaces
 {
@@ -19,5 +20,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core.Interfaces
         void PerformDomainRestriction(UserInfo UserInfo);
 
         ChangePasswordResult ChangeExpiredPassword(string oldPassword, string newPassword);
+
+        ChangePasswordResult ChangePassword(IClaimsPrincipal principal, string oldPassword, string newPassword);
     }
 }

@@ -11,7 +11,6 @@ using Obrotro.DeliveryServices.Authentication.Explicit.Interfaces;
 using Obrotro.DeliveryServices.Authentication.FormsProtocol;
 using Obrotro.DeliveryServices.Authentication.FormsProtocol.Controllers;
 using Obrotro.DeliveryServices.Authentication.FormsProtocol.Controllers.Attributes;
-using Obrotro.DeliveryServices.Authentication.FormsProtocol.Controllers.Results;
 using Obrotro.DeliveryServices.Authentication.FormsProtocol.Views;
 using Obrotro.DeliveryServices.Mvc;
 using Obrotro.DeliveryServices.Mvc.Controllers.Attributes;
@@ -19,6 +18,7 @@ using Obrotro.DeliveryServices.Security.Authentication;
 using Obrotro.DeliveryServices.Security.Claims.Interfaces;
 using Obrotro.DeliveryServices.Security.Messages;
 using Obrotro.DeliveryServices.Security.Messages.Attributes;
+using Obrotro.DeliveryServices.Security.Messages.Extensions;
 
 namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Controllers
 {
@@ -329,6 +329,35 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Controlle
             }
 
             return this.FailureView();
+        }
+
+        /// <summary>
+        /// Ends the sign-in sequence with the token response for the authenticated user; the
+        /// credential update information carries the password expiry and, where the user may
+        /// change the password, the address of the change password action.
+        /// </summary>
+        protected ActionResult AuthenticationSuccessView(AuthenticationResult authResult)
+        {
+            var updateInfo = new CredentialUpdateInfo();
+            if (authResult.PasswordInfo != null)
+            {
+                if (authResult.PasswordInfo.PasswordExpiryWarning != null)
+                {
+                    updateInfo.SetExpirationTime(authResult.PasswordInfo.PasswordExpiryWarning.ExpiryTime);
+                }
+
+                if (authResult.PasswordInfo.CanChangePassword && this.ExplicitLogic.Settings.AllowUserPasswordChange == AllowPasswordChangeValue.Always)
+                {
+                    updateInfo.UpdateServiceUrl = this.ResolveActionAbsoluteUrl(ChangePasswordActionName);
+                }
+            }
+
+            var response = new RequestTokenResponseFactory(this.TokenIssuingService, this.RequestToken, authResult.UserInfo, updateInfo).Create();
+
+            this.Session.Clear();
+            this.Session.Abandon();
+
+            return Xml(response, "application/vnd.obrotro.requesttokenresponse+xml");
         }
 
         protected ActionResult ParamsNotExpectedFailureView(string logMessage)

@@ -1,6 +1,5 @@
 using System;
 using Obrotro.DeliveryServices.Authentication.FormsProtocol.Views.Base;
-using Obrotro.DeliveryServices.Authentication.FormsProtocol.Views.Controls;
 
 namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Views
 {

@@ -1,5 +1,4 @@
 using Obrotro.DeliveryServices.Authentication.FormsProtocol.Views.Base;
-using Obrotro.DeliveryServices.Authentication.FormsProtocol.Views.Controls;
 
 namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Views
 {

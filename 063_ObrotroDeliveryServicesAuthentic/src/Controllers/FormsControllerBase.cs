@@ -419,7 +419,7 @@ namespace Obrotro.DeliveryServices.Authentication.FormsProtocol.Controllers
         /// </summary>
         /// <param name="key">Message key.</param>
         /// <param name="fieldIds">Array of fields with this error. Null unless field specified.</param>
-        protected void AddErrorMessage(string key, string[] fieldIds)
+        protected void AddErrorMessage(string key, params string[] fieldIds)
         {
             AddMessage(key, fieldIds, ErrorMessageKeys, "error");
         }

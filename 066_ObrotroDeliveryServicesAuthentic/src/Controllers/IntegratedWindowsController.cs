@@ -79,8 +79,8 @@ namespace Obrotro.DeliveryServices.Authentication.IntegratedWindows.Controllers
 		/// An XML request token response, or a HttpStatusCodeResult on failure
 		/// </returns>
 		[ProtocolEnabledAttribute(Order = 4, ProtocolName = AuthenticationProtocolName)]
-		[AcceptResponseContentTypesAttribute(new string[] { MimeTypes.Security.XmlRequestTokenResponse }, ClientMustAcceptAllTypes = true, Order = 3)]
-		[AcceptRequestContentTypesAttribute(new string[] { MimeTypes.Security.XmlRequestToken }, Order = 2)]
+		[AcceptResponseContentTypesAttribute(new string[] { RequestTokenResponse.ContentType }, ClientMustAcceptAllTypes = true, Order = 3)]
+		[AcceptRequestContentTypesAttribute(new string[] { RequestToken.ContentType }, Order = 2)]
 		[AcceptVerbs(HttpVerbs.Post)]
 		[RequestTokenConsumer(UseSession = false, Order = 4)]
 		[LocalIntegratedWindowsAuthenticationRequired(Order = 1)]
@@ -108,7 +108,7 @@ namespace Obrotro.DeliveryServices.Authentication.IntegratedWindows.Controllers
 			}
 			
 			// The cast to object picks the Xml overload that takes a content type.
-			return Xml((object)CreateResponseToken(tokenIssuingService), MimeTypes.Security.XmlRequestTokenResponse);
+			return Xml((object)CreateResponseToken(tokenIssuingService), RequestTokenResponse.ContentType);
 		}
 
 

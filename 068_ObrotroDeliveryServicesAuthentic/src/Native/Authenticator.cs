@@ -444,7 +444,7 @@ namespace Obrotro.DeliveryServices.Authentication.Kerberos.Native
                 {
                     // The LSA logon call will return a handle to a "Impersonate" groups by default.
                     // Using win32 function DuplicateHandle will result in a "Primary" groups being returned.
-                    return new System.Security.Principal.WindowsIdentity(safeCloseHandle.DangerousGetHandle()).GetSuccessAuthenticationResult();
+                    return safeCloseHandle.GetSuccessAuthenticationResult();
                 }
 
                 // Logon Failed

@@ -3,6 +3,8 @@ namespace Obrotro.DeliveryServices.Authentication.Kerberos.Native
     using System;
     using System.Runtime.InteropServices;
 
+    using Obrotro.DeliveryServices.Security.Native;
+
     /// <summary>
     /// The logon information for a Kerberos service-for-user logon by user principal name
     /// (KERB_S4U_LOGON) in one block of unmanaged memory: the structure, then the user principal
@@ -60,25 +62,6 @@ namespace Obrotro.DeliveryServices.Authentication.Kerberos.Native
         public void Dispose()
         {
             this.buffer.Dispose();
-        }
-
-        private sealed class HGlobalHandle : SafeHandle
-        {
-            public HGlobalHandle(IntPtr memory) : base(IntPtr.Zero, true)
-            {
-                this.SetHandle(memory);
-            }
-
-            public override bool IsInvalid
-            {
-                get { return this.handle == IntPtr.Zero; }
-            }
-
-            protected override bool ReleaseHandle()
-            {
-                Marshal.FreeHGlobal(this.handle);
-                return true;
-            }
         }
     }
 }

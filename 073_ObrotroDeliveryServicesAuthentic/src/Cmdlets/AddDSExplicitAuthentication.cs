@@ -2,7 +2,6 @@ using System.Management.Automation;
 using Obrotro.DeliveryServices.Framework.Diagnostics;
 using System;
 using Obrotro.DeliveryServices.Authentication.Services.Framework.Admin.Cmdlets;
-using Obrotro.DeliveryServices.Framework.Exceptions;
 
 
 namespace Obrotro.DeliveryServices.Authentication.Services.Installer.Cmdlets

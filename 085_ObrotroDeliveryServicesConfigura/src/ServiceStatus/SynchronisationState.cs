@@ -52,8 +52,26 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Contract.ServiceStat
         RetrievingFrameworkProperties,
         RetrievingTenantList,
         Succeeded,
-        Success
+        Success,
+
+        // The stages of an update as the admin console names them.
+        Synchronising,
+        ValidatingReplicationFile,
+        CreatingReplicationFile,
+        ProcessingReplicationFile,
+        ValidatingReplicationArchive,
+        ExtractingReplicationArchive,
+        ProcessingReplicationArchive,
+        Initializing,
+        Requested,
+        Verifying,
+        Waiting,
+        BackingUpDatabase,
+        LoadingDatabase,
+        UpdatingDatabase,
+        DisablingAutoUpgrade
     }
+
         
 
     public class ServerSynchronisationState

@@ -12,8 +12,7 @@ using Obrotro.DeliveryServices.Mvc.Controllers.ActionResults;
 using Obrotro.DeliveryServices.Mvc.Controllers.Attributes;
 using Obrotro.DeliveryServices.Mvc.ModelBinders;
 using Obrotro.DeliveryServices.Mvc.Route;
-using Obrotro.DeliveryServices.DazzleResources.Web.Attributes;
-using Obrotro.DeliveryServices.DazzleResources.Web.Helpers;
+using Obrotro.DeliveryServices.ResourcesCommon.Web;
 using Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects;
 using Obrotro.DeliveryServices.ResourcesCommon.Models;
 using Obrotro.DeliveryServices.ResourcesCommon.Models.Images;
@@ -27,12 +26,10 @@ using Obrotro.DeliveryServices.DazzleResources.Web.PerformanceCounters;
 using Obrotro.DeliveryServices.ServiceLocator;
 using Obrotro.DeliveryServices.DazzleResources.Workflow;
 using Obrotro.DeliveryServices.Security.ObneZo;
-using Obrotro.DeliveryServices.DazzleResources.DataAdaptors;
 using Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors;
 using Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors.Icons;
 using com.obrotro.wing.core;
 using com.obrotro.wing.util;
-using Obrotro.DeliveryServices.DazzleResources.Web.Utilities;
 using Obrotro.DeliveryServices.ResourcesCommon.Models.Groups;
 using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.DazzleResources.Contract;
@@ -131,7 +128,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
         {
             var populators = new IResourcePopulator[]
             {
-                new DazzleResourcesPopulator(new ResourceImageManager("icon", "thumb"), ControllerName, routeResolver, imageManager),
+                new DazzleResourcesPopulator(ControllerName, routeResolver, imageManager),
                 new DazzleSubscriptionsPopulator(ControllerName, routeResolver),
                 new VirtualPropertiesPopulator(ControllerName, routeResolver),
                 new RequestScopePopulator(ControllerName, routeResolver)
@@ -721,9 +718,9 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
                 case EnumerationType.Empty:
                     return EnumerationResultTypeDto.Empty;
                 case EnumerationType.Comprehensive:
-                    return EnumerationResultTypeDto.Partial;
-                case EnumerationType.Partial:
                     return EnumerationResultTypeDto.Complete;
+                case EnumerationType.Partial:
+                    return EnumerationResultTypeDto.Partial;
                 default:
                     return EnumerationResultTypeDto.Empty;
             }

@@ -23,7 +23,6 @@ using Obrotro.DeliveryServices.ResourcesCommon.Web.ControllerAspects;
 using Obrotro.DeliveryServices.ResourcesCommon.Web.Helpers;
 using Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors;
 using Obrotro.DeliveryServices.Security.ObneZo;
-using Obrotro.DeliveryServices.Security.ObneZo.ClaimsAuthenticationFilters;
 using com.obrotro.wing.core;
 
 namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers {
@@ -176,7 +175,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers {
                 };
                 // Resolves to the LaunchSession action of this controller, with the sanitised id
                 // as the sessionId route value.
-                session.LaunchIcaUrl = RouteResolver.ResolveRoute(routeValues);
+                session.LaunchIcaUrl = RouteResolver.ResolveRoute(routeValues, null);
             }
 
             return session;

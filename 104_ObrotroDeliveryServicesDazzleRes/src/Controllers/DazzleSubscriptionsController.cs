@@ -105,13 +105,13 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
                 {
                     switch (subscriptionUpdate.UpdateType)
                     {
-                        case SubscriptionUpdateTypeDto.subscribe:
+                        case SubscriptionUpdateTypeDto.Subscribe:
                             return SubscribeInternal(subscriptionsManager, resource, subscriptionUpdate);
 
-                        case SubscriptionUpdateTypeDto.unsubscribe:
+                        case SubscriptionUpdateTypeDto.Unsubscribe:
                             return UnsubscribeInternal(subscriptionsManager, resource, subscriptionUpdate);
 
-                        case SubscriptionUpdateTypeDto.update:
+                        case SubscriptionUpdateTypeDto.Update:
                             return UpdateSubscriptionInternal(subscriptionsManager, resource, subscriptionUpdate);
 
                         default:
@@ -229,14 +229,14 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
             {
                 switch (mode)
                 {
-                    case DataUpdateModeDto.merge:
+                    case DataUpdateModeDto.Merge:
                         var initialProperties = ToDictionary(subscription.Properties);
                         var mergeProperties = ToDictionary(properties);
                         MergeProperties(initialProperties, mergeProperties);
                         subscription.Properties = new SubscriptionProperties(initialProperties);
                         break;
 
-                    case DataUpdateModeDto.replace:
+                    case DataUpdateModeDto.Replace:
                         subscription.Properties = SubscriptionDataUtilities.ConvertToModel(properties);
                         break;
 
@@ -493,7 +493,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
         /// </summary>
         private static bool IsMerge(SubscriptionUpdateDto subscriptionUpdate)
         {
-            return DataUpdateModeDto.merge.Equals(subscriptionUpdate.UpdateDataMode);
+            return DataUpdateModeDto.Merge.Equals(subscriptionUpdate.UpdateDataMode);
         }
 
         /// <summary>

@@ -139,7 +139,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
                 Tracer.WriteWarning("Subscriptions database unavailable: {0}", e);
 
                 // Set SubscriptionsStatus to failure - will not be set, otherwise
-                resourcesDto.SetSubscriptionsStatus(SubscriptionsStatusDto.Failure);
+                resourcesDto.SetSubscriptionsStatus(SubscriptionsStatusDto.Unavailable);
             }
         }
 

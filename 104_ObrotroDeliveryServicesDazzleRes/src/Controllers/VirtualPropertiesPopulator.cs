@@ -9,7 +9,6 @@ using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.ResourcesCommon.Web.Helpers;
 using Obrotro.DeliveryServices.Mvc.Route;
 using Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects;
-using Obrotro.DeliveryServices.ResourcesCommon.Web.Extensions;
 using Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors;
 using PublicAPI.coreapi;
 

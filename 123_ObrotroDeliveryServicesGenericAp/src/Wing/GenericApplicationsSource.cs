@@ -14,7 +14,7 @@ namespace Obrotro.DeliveryServices.GenericApplications.Wing
     /// <summary>
     /// Integration source which provides Generic Applications.
     /// </summary>
-    public class GenericApplicationsSource : BaseProvider, AccessTokenValidator, AccountFormatConverter, IdentityInfoRequester, PasswordChanger
+    public class GenericApplicationsSource : BaseProvider, AccessTokenValidator, AccountFormatConverter, IdentityInfoRequester, PasswordChanger, ISource
     {
         /// <summary>
         /// Fixed name returned by Name for this source.

@@ -5,7 +5,6 @@ using Obrotro.DeliveryServices.Kerberos.Delegated.Server.Properties;
 using Obrotro.DeliveryServices.Logging.Attributes;
 using Obrotro.DeliveryServices.Logging.Common;
 using Obrotro.DeliveryServices.Security.Authentication;
-using Obrotro.DeliveryServices.Security.Utilities.Logging;
 
 namespace Obrotro.DeliveryServices.Kerberos.Delegated.Server.Diagnostics
 {

@@ -37,10 +37,13 @@ namespace Obrotro.DeliveryServices.Logging.Common
 		Audit = SUCCESS,
 		Information = INFORMATION,
 		INFO = INFORMATION,
+		Informational = INFORMATION,
 		Warning = WARNING,
 		WARN = WARNING,
 		Error = ERROR,
 		Critical,
-		VeryImportant = Critical
+		VeryImportant = Critical,
+		// Named only by the web proxy's trace table; nothing logs under it.
+		Debug
 	}
 }

@@ -20,5 +20,10 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Models.Images
     {
         XP,
         Vista,
+
+        // The names other versions of the callers use for the same members.
+        Win32 = XP,
+        Large32Bpp = XP,
+        Unified = Vista,
     }
 }

@@ -129,6 +129,9 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Models.Launch
         Percentage = 1,
         FullScreen = 2,
         Seamless = 3,
+
+        // The name other versions of the callers use for the same member.
+        Pixel = Absolute,
     }
 
     public enum ColorDepth
@@ -136,7 +139,17 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Models.Launch
         Bpp4 = 0,
         Bpp8 = 1,
         Bpp16 = 2,
-        Bpp24 = 3
+        Bpp24 = 3,
+
+        // The names other versions of the callers use for the same members.
+        Color16 = Bpp4,
+        Colors2 = Bpp4,
+        Color256 = Bpp8,
+        Colors256 = Bpp8,
+        High = Bpp16,
+        ColorsHigh = Bpp16,
+        True = Bpp24,
+        ColorsTrue = Bpp24
     }
 
     public enum KeyPassthrough
@@ -144,6 +157,11 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Models.Launch
         Local = 0,
         Remote = 1,
         FullScreenOnly = 2,
+
+        // The names other versions of the callers use for the same members.
+        Off = Local,
+        Full = FullScreenOnly,
+        FullScreen = FullScreenOnly,
     }
 
     public enum AudioQuality
@@ -151,7 +169,10 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Models.Launch
         Off = 0,
         Low = 1,
         Medium = 2,
-        High = 3
+        High = 3,
+
+        // The names other versions of the callers use for the same members.
+        Med = Medium
     }
 
     /// <summary>

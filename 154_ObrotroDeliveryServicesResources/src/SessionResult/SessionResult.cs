@@ -8,7 +8,16 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Models.SessionResult
     {
         Failure,
         Partial,
-        Success
+        Success,
+
+        // The names other versions of the callers use for the same members.
+        Failed = Failure,
+        CompleteFailure = Failure,
+        PartialFailure = Partial,
+
+        // Outcomes that only some callers name.
+        RetryNeeded = 3,
+        Timeout = 4
     }
 
     public class SessionResult

@@ -7,6 +7,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Web.ControllerAspects
     using Obrotro.DeliveryServices.ResourcesCommon.Web.Helpers;
     using Obrotro.DeliveryServices.WING.Adaptors;
     using Obrotro.DeliveryServices.Diagnostics;
+    using TraceHelper = Obrotro.DeliveryServices.ResourcesCommon.Web.Helpers.TraceHelper;
 
     /// <summary>
     /// Injects a static wrapper into the controller

@@ -366,12 +366,12 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Web.Helpers
                 var ticketIntegrityHelper = new TicketIntegrityHelper();
                 resultDetail.LogonTickets = ticketIntegrityHelper.CreateProtectedTicketValues(logonTickets);
             }
-            return new LaunchResultDto {Status = LaunchResultDto.LaunchStatus.Succeeded, ResultDetail = resultDetail};
+            return new LaunchResultDto {Status = LaunchResultDto.LaunchStatus.Success, ResultDetail = resultDetail};
         }
 
         private static LaunchResultDto CreateSuccessfulRadeResult(RadeLaunchSuccessful radeLaunchSuccessful)
         {
-            return new LaunchResultDto {Status = LaunchResultDto.LaunchStatus.Succeeded, ResultDetail = new LaunchResultDetailDto {Rade = radeLaunchSuccessful.RadFile}};
+            return new LaunchResultDto {Status = LaunchResultDto.LaunchStatus.Success, ResultDetail = new LaunchResultDetailDto {Rade = radeLaunchSuccessful.RadFile}};
         }
 
         private static LaunchResultDto CreateErrorResult(LaunchFailed failed)
@@ -386,7 +386,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Web.Helpers
                                     RemedyHints = failed.RemedyHints
                                 };
 
-            return new LaunchResultDto {Status = LaunchResultDto.LaunchStatus.Error, ResultDetail = resultDetail};
+            return new LaunchResultDto {Status = LaunchResultDto.LaunchStatus.Failure, ResultDetail = resultDetail};
         }
 
         private static LaunchResultDto CreateRetryResult(LaunchDelayed delayed, IRouteResolver routeResolver, string controllerName)

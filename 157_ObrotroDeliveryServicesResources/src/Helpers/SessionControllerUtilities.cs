@@ -12,6 +12,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Web.Helpers
 	using Obrotro.DeliveryServices.ResourcesCommon.Models;
 	using Obrotro.DeliveryServices.ResourcesCommon.Models.SessionResult;
 	using Obrotro.DeliveryServices.ResourcesCommon.Models.SessionState;
+	using LaunchIcaDto = Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects.SessionState.LaunchIcaDto;
 
 	/// <summary>
 	///     Utility methods for controllers related to sessions.

@@ -13,6 +13,8 @@ using TraceHelper = Obrotro.DeliveryServices.WING.Adaptors.TraceHelper;
 
 namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
 {
+    using Configuration = com.obrotro.wing.config.Configuration;
+
     /// <summary>
     /// This transformer overrides the ICA file of each launch with the default.ica file from the App_Data folder.
     /// </summary>

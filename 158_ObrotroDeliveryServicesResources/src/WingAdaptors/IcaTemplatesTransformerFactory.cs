@@ -15,6 +15,8 @@ using TraceHelper = Obrotro.DeliveryServices.WING.Adaptors.TraceHelper;
 
 namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
 {
+    using Configuration = com.obrotro.wing.config.Configuration;
+
     /// <summary>
     /// This transformer overrides the ICA file of each launch with an ICA file from the App_Data folder.
     /// Named ICA templates are also supported:

@@ -5,6 +5,8 @@ using com.obrotro.wing.core;
 
 namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
 {
+    using Configuration = com.obrotro.wing.config.Configuration;
+
     /// <summary>
     /// A factory for the Image Data transform.
     /// </summary>

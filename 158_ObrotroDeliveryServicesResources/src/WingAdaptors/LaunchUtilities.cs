@@ -4,7 +4,6 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using com.obrotro.authentication;
-using com.obrotro.authentication.core;
 using com.obrotro.authentication.tokens;
 using com.obrotro.wi.config;
 using com.obrotro.wing;
@@ -12,10 +11,8 @@ using com.obrotro.wing.core;
 using com.obrotro.wing.core.mpssource;
 using com.obrotro.wing.core.mpssourceimpl;
 using com.obrotro.wing.core.xmlclient.types;
-using com.obrotro.wing.exceptions;
 using com.obrotro.wing.types;
 using com.obrotro.wing.util;
-using com.obrotro.wing.web;
 using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.Diagnostics;
 using Obrotro.DeliveryServices.ResourcesCommon.Models.Launch;
@@ -26,6 +23,7 @@ using Obrotro.DeliveryServices.ResourcesCommon.Models.IcaFileSigning;
 using InternalAPI.MPSSourceApi;
 using ColorDepth = com.obrotro.wing.types.ColorDepth;
 using AudioQuality = com.obrotro.wing.types.AudioQuality;
+using ServiceLocation = Obrotro.DeliveryServices.ServiceLocator.ServiceLocation;
 
 namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
 {
@@ -147,7 +145,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
         /// <param name="metricsStartTime">The time at which launch started</param>
         /// <param name="retryKey">The key used to uniquely identify parallel launch attempts.</param>
         public static LaunchResult IcaLaunch(IRequestWrapper request, Resource resource,
-            LaunchSettings launchSettings, DateTime metricsStartTime, string retryKey)
+            LaunchSettings launchSettings, DateTime metricsStartTime, string retryKey = null)
         {
             using (var perfCounter = new IcaLaunchCounter())
             {
@@ -189,7 +187,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
 
                     metrics.SetMetricDuration(Metrics.NAME_RESOLUTION_DURATION, TimeSpan.FromMilliseconds(launchInfo.NameResolutionDuration));
                     metrics.SetMetricDuration(Metrics.TICKET_REQUEST_DURATION, TimeSpan.FromMilliseconds(launchInfo.TicketRequestDuration));
-                    var ticketCache = request.Context.GetTicketCacheForOperation();
+                    var ticketCache = TicketCacheUtilities.GetTicketCacheForOperation(request.Context);
 
                     // The ticket cache is read after Launch, so it holds any logon tickets issued
                     // during this launch.
@@ -1293,6 +1291,12 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
             NotLaunchable,
             NotFound,
             NotEnabled,
+
+            // The names the store's sessions controller uses for the same outcomes.
+            Success = LaunchResult,
+            SubscriptionStatusInvalid = NotLaunchable,
+            ResourceNotFound = NotFound,
+            ResourceDisabled = NotEnabled,
         };
         /// <summary>
         /// Failure keys that let IcaLaunchBestResult try the next copy of a resource instead of

@@ -106,7 +106,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
 		/// True only when the resource is enabled, allows power-off and yields a non-null desktop
 		/// control. A null resource gives false rather than throwing.
 		/// </summary>
-		public static Boolean SupportsMachinePowerOff(Resource resource)
+		public static Boolean SupportsMachinePowerOff(this Resource resource)
 		{
 			return (GetDesktopControlForPowerOff(resource) != null);
 		}
@@ -217,7 +217,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
 		/// <summary>
 		/// True only for enabled resources whose assignment type is ASSIGN_ON_FIRST_USE.
 		/// </summary>
-		public static Boolean SupportsAssign(Resource resource)
+		public static Boolean SupportsAssign(this Resource resource)
 		{
 			return (GetDesktopControlForAssign(resource) != null);
 		}

@@ -13,10 +13,8 @@ using PublicAPI.coreapi;
 using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.Diagnostics;
 using Obrotro.DeliveryServices.ResourcesCommon.Configuration;
-using Obrotro.DeliveryServices.ResourcesCommon.Configuration.Composer;
 using Obrotro.DeliveryServices.ResourcesCommon.Models;
 using Obrotro.DeliveryServices.ResourcesCommon.Parsers;
-using ModelIcon = Obrotro.DeliveryServices.ResourcesCommon.Models.Resources.Icon;
 using WingIcon = com.obrotro.wing.Icon;
 using WingIcoData = com.obrotro.wing.IcoData;
 
@@ -546,19 +544,19 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
             
             if (StreamingLicenseType.ONLINE.Equals(value))
             {
-                return RadeLicenseType.Online;
+                return Models.RadeLicenseType.Online;
             }
             if (StreamingLicenseType.OFFLINE.Equals(value))
             {
-                return RadeLicenseType.Offline;
+                return Models.RadeLicenseType.Offline;
             }
             if (StreamingLicenseType.ONLINE_STREAMING.Equals(value))
             {
-                return RadeLicenseType.OnlineStreaming;
+                return Models.RadeLicenseType.OnlineStreaming;
             }
             if (StreamingLicenseType.OFFLINE_STREAMING.Equals(value))
             {
-                return RadeLicenseType.OfflineStreaming;
+                return Models.RadeLicenseType.OfflineStreaming;
             }
             
             return null;

@@ -10,7 +10,6 @@ using InternalAPI.MPSSourceApi;
 
 using Obrotro.DeliveryServices.Diagnostics;
 using Obrotro.DeliveryServices.ResourcesCommon.Models;
-using Obrotro.DeliveryServices.ResourcesCommon.Configuration.Composer;
 using Obrotro.DeliveryServices.ResourcesCommon.Models.SessionParameters;
 using Obrotro.DeliveryServices.ResourcesCommon.Models.SessionState;
 using Obrotro.DeliveryServices.ResourcesCommon.Models.SessionResult;

@@ -80,24 +80,5 @@ namespace Obrotro.DeliveryServices.Security.Native
         {
             this.buffer.Dispose();
         }
-
-        private sealed class HGlobalHandle : SafeHandle
-        {
-            public HGlobalHandle(IntPtr memory) : base(IntPtr.Zero, true)
-            {
-                this.SetHandle(memory);
-            }
-
-            public override bool IsInvalid
-            {
-                get { return this.handle == IntPtr.Zero; }
-            }
-
-            protected override bool ReleaseHandle()
-            {
-                Marshal.FreeHGlobal(this.handle);
-                return true;
-            }
-        }
     }
 }

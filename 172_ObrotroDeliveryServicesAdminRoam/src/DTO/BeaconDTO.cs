@@ -13,6 +13,18 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.DTO
         /// </summary>
         [DataMember(Name = "host")]
         public string Host { get; set; }
+
+        public string ID { get; set; }
+
+        /// <summary>
+        /// The beacon's address, as the roaming configuration names it: the same as Host.
+        /// </summary>
+        public string Address
+        {
+            get { return Host; }
+            set { Host = value; }
+        }
+
     }
 
     /// <summary>

@@ -10,7 +10,7 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.DTO
     /// Base class for all Access Gateway Specific DTO objects
     /// </summary>
     [DataContract]
-    public class GatewayDTO
+    public class GatewayDTO : ICloneable
     {
         [DataMember(Name = "IsTicketing")]
         public bool IsTicketing { get; set; }
@@ -32,6 +32,38 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.DTO
         public bool HasPassiveHeaders { get; set; } //only for V10.0 gateways
         [DataMember(Name = "Beacons")]
         public List<BeaconDTO> Beacons { get; set; }
+
+        // The gateway as the roaming configuration keeps it and the console edits it.
+        public string ID { get; set; }
+        public string Name { get; set; }
+        public string Address { get; set; }
+        public bool Default { get; set; }
+        public RewriteMode RWMode { get; set; }
+
+        // The same settings under the names that the roaming configuration gives them.
+        public AccessGateway Edition
+        {
+            get { return GatewayVersion; }
+            set { GatewayVersion = value; }
+        }
+
+        public AccessGatewayVersion AccessGatewayVersion
+        {
+            get { return Version; }
+            set { Version = value; }
+        }
+
+        public DeploymentMode DeploymentType { get; set; }
+
+        public LogonType SmartCardFallback { get; set; }
+        public string CallbackURL { get; set; }
+        public bool SessionReliability { get; set; }
+        public bool RequestTicketTwoSTA { get; set; }
+        public string IPAddress { get; set; }
+        public List<string> ClusterNodes { get; set; }
+        public List<string> SilentAuthenticationURLs { get; set; }
+        public List<string> SecureTicketAuthorityURLs { get; set; }
+
 
         /// <summary>
         /// Beacons is created on first use, and a null host is silently skipped. Returns this cast
@@ -87,10 +119,26 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.DTO
         }
 
         /// <summary>
+        /// A copy of the gateway with copies of its lists, so changing the copy leaves this one
+        /// as it is.
+        /// </summary>
+        object ICloneable.Clone()
+        {
+            var copy = (GatewayDTO)MemberwiseClone();
+            copy.Beacons = Beacons == null ? null : new List<BeaconDTO>(Beacons);
+            copy.ClusterNodes = ClusterNodes == null ? null : new List<string>(ClusterNodes);
+            copy.SilentAuthenticationURLs = SilentAuthenticationURLs == null ? null : new List<string>(SilentAuthenticationURLs);
+            copy.SecureTicketAuthorityURLs = SecureTicketAuthorityURLs == null ? null : new List<string>(SecureTicketAuthorityURLs);
+            return copy;
+        }
+
+        /// <summary>
         /// First host in the Beacon List is the gateway itself.
         /// </summary>
         /// <returns></returns>
         public string GetFqdnBeaconHost()
+
+
         {
             // Throws when Beacons is non-null but empty, because FirstOrDefault then returns null.
             return this.Beacons.IsNotNull() ? this.Beacons.FirstOrDefault().Host : null;
@@ -100,16 +148,34 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.DTO
 
     public enum AccessGateway { Standard, Advanced, Enterprise }
 
-    public enum LogonType { Domain, RSA, DomainAndRSA, SMS, None, GatewayKnows, SmartCard }
+    public enum LogonType
+    {
+        Domain, RSA, DomainAndRSA, SMS, None, GatewayKnows, SmartCard,
+
+        // The names the console's gateway pages use: a user name and password is a domain logon,
+        // a choice left to the user is left to the gateway, and a prompt is no fallback.
+        UserNameAndPassword = Domain,
+        UserChoice = GatewayKnows,
+        Undefined = None,
+        Prompt = None
+    }
 
     public enum AccessGatewayVersion
     {
         Version10_0_69_4,
         Version9x,
         Version5x,
+
+        // The names the console's gateway pages use for the same versions.
+        Classic = Version5x,
+        Version5 = Version5x,
+        Enterprise = Version5x,
+        Advanced = Version9x,
+        Standard = Version10_0_69_4
     }
 
-    public enum DeploymentMode { Appliance, AccessController }
+    public enum DeploymentMode { Appliance, AccessController, SmartCentral = AccessController }
+
 
     [DataContract(Name = "PulseV5")]
     public class AGVersion5 : GatewayDTO

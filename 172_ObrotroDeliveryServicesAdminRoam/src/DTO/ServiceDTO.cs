@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using Obrotro.DeliveryServices.Admin.Utils;
 using Obrotro.DeliveryServices.Framework.Feature;
-using Obrotro.DeliveryServices.Framework.Feature.ACO;
 using Obrotro.DeliveryServices.Framework.Feature.Interfaces;
 
 namespace Obrotro.DeliveryServices.Admin.RoamingModel.DTO
@@ -31,7 +30,12 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.DTO
         /// </summary>
         [DataMember(Name = "GatewayRefs")]
         public List<GatewayRefDto> GatewayRefs { get; set; }
+        [DataMember(Name = "InternalBeacons")]
+        public List<BeaconDTO> InternalBeacons { get; set; }
+        [DataMember(Name = "ExternalBeacons")]
+        public List<BeaconDTO> ExternalBeacons { get; set; }
     }
+
 
     public enum ServiceType
     {

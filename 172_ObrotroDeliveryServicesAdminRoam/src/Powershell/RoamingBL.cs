@@ -616,11 +616,11 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.Powershell
             switch (rwMode)
             {
                 case RewriteMode.NONE:
-                    return rewriteModeType.None;
+                    return rewriteModeType.NONE;
                 case RewriteMode.ENTCVPN_RW:
-                    return rewriteModeType.Enterprise;
+                    return rewriteModeType.ENTCVPN_RW;
                 case RewriteMode.SG_RW:
-                    return rewriteModeType.Secure;
+                    return rewriteModeType.SG_RW;
                 default:
                     throw new ArgumentException("Unexpected rewrite mode: " + rwMode, "rwMode");
             }
@@ -641,10 +641,10 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.Powershell
                     return authType.Domain;
                 case LogonType.DomainAndRSA:
                     return authType.DomainAndRSA;
-                // GatewayKnows is exported as Unknown, so the choice of authentication is left to
+                // GatewayKnows is exported as it is, so the choice of authentication is left to
                 // the gateway.
                 case LogonType.GatewayKnows:
-                    return authType.Unknown;
+                    return authType.GatewayKnows;
                 case LogonType.None:
                     return authType.None;
                 case LogonType.RSA:

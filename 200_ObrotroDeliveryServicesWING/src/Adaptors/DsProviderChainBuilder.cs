@@ -9,11 +9,12 @@ using com.obrotro.wing.core;
 using com.obrotro.wing.platform;
 using com.obrotro.xml.rt;
 using Obrotro.DeliveryServices.CoreUtilities;
-using Obrotro.DeliveryServices.WING.Factories;
 using Obrotro.DeliveryServices.Diagnostics;
 
 namespace Obrotro.DeliveryServices.WING.Adaptors
 {
+    using Configuration = com.obrotro.wing.config.Configuration;
+
     /// <summary>
     /// 
     /// Very simplified version of the Wing.ProviderChainBuilder2 class.

@@ -2,7 +2,6 @@ using System.Xml.Schema;
 using System.Xml.XPath;
 using com.obrotro.wing.core;
 using com.obrotro.wing.config;
-using com.obrotro.common.validation;
 
 namespace Obrotro.DeliveryServices.WING.Adaptors
 {

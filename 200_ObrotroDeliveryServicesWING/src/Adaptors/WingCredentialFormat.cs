@@ -9,6 +9,10 @@ namespace Obrotro.DeliveryServices.WING.Adaptors
     {
         All,
         UPN,
-        DomainUsername
+        DomainUsername,
+
+        // The names the resources web request wrappers use for the same formats.
+        None = All,
+        Upn = UPN
     }
 }

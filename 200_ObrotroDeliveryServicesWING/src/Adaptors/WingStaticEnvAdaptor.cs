@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Web;
-using com.obrotro.util;
 using com.obrotro.wing;
 using Obrotro.DeliveryServices.Diagnostics;
 using Obrotro.DeliveryServices.Web.Helpers;

@@ -9,6 +9,7 @@ using com.obrotro.wing.config;
 using com.obrotro.wing.core;
 using com.obrotro.wing.core.mpssourceimpl;
 using com.obrotro.wing.types;
+using com.obrotro.wingmgmt.api.site;
 using Obrotro.DeliveryServices.WING.Helpers;
 
 namespace Obrotro.DeliveryServices.WING.Adaptors

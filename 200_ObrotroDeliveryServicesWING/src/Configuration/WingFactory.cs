@@ -5,7 +5,6 @@ using System.Text;
 
 using Obrotro.DeliveryServices.Configuration.Helpers;
 using Obrotro.DeliveryServices.Configuration.Interfaces;
-using Obrotro.DeliveryServices.Configuration.Sections;
 using Obrotro.DeliveryServices.Configuration.WING;
 using Obrotro.DeliveryServices.Configuration.WING.Authentication;
 using Obrotro.DeliveryServices.Configuration.WING.Farms;

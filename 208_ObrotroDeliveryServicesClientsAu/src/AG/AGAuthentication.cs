@@ -9,7 +9,11 @@ namespace Obrotro.DeliveryServicesClients.Authentication.AG
     public enum AGAuthenticationResultState
     {
         TokenResponseReceived,
-        ChallengeReceived
+        ChallengeReceived,
+
+        // The names the web proxy's authentication controller reads for the same outcomes.
+        Allow = TokenResponseReceived,
+        Challenge = ChallengeReceived
     }
 
     public interface IAGAuthenticator

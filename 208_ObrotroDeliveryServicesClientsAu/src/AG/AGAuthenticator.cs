@@ -165,7 +165,7 @@ namespace Obrotro.DeliveryServicesClients.Authentication.AG {
         private static RequestTokenResponse ProcessRequestToken(HttpWebResponse response)
         {
             //First try to deserialize the response into a response with credential update
-            var result = RequestTokenResponseFactory<RequestTokenResponseWithCredentialUpdate>.Read(response.GetResponseStream());
+            RequestTokenResponse result = RequestTokenResponseFactory<RequestTokenResponseWithCredentialUpdate>.Read(response.GetResponseStream());
             if (result == null) {
                 //If it fails then we try to read it as a request token response
                result = RequestTokenResponseFactory<RequestTokenResponse>.Read(response.GetResponseStream());

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using Obrotro.DeliveryServices.Security.Messages;
-using Obrotro.DeliveryServices.Security.Messages.Constants;
 using Obrotro.DeliveryServices.Security.Messages.Exceptions;
 using Obrotro.DeliveryServicesClients.Authentication.Exceptions;
 using Obrotro.DeliveryServicesClients.Authentication.ProtocolEnumerator;
-using Obrotro.DeliveryServicesClients.Logging;
 using Obrotro.DeliveryServicesClients.Utilities;
 using Obrotro.Web.Proxy.Utilities;
 
@@ -41,7 +39,19 @@ namespace Obrotro.DeliveryServicesClients.Authentication.Explicit
         GenericForm,
         Failed,
         Error,
-        ActionCancelled
+        ActionCancelled,
+
+        // The names the web proxy's authentication controller reads for the same states.
+        AuthenticationSucceeded = TokenReceived,
+        LoginForm = Authenticate,
+        ChangePasswordForm = ChangePassword,
+        ChangePasswordCancelled = ActionCancelled,
+
+        // States only the controller names; this authenticator never reports them.
+        CredentialMismatch,
+        ChangePasswordRequired,
+        VerificationRequired,
+        ReusedToken
     }
 
     /// <summary>

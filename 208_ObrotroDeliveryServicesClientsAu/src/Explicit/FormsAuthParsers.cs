@@ -26,7 +26,7 @@ namespace Obrotro.DeliveryServicesClients.Authentication.Explicit
         /// Bound to the "ag" prefix in CreateNsManager. A reply in any other namespace matches none
         /// of the XPath paths, and the parser constructor throws.
         /// </summary>
-        public const string FormsProtocolXmlNamespaceV1 = "http://authprovider.example/authentication/response/1";
+        public const string FormsProtocolXmlNamespaceV1 = "http://obrotro.com/authentication/response/1";
         /// <summary>
         /// Sent in the Accept header of the login POST. IsFormsProtocolResponse tests it as a
         /// prefix, so a trailing "; charset=..." still matches.

@@ -2,7 +2,6 @@ using System;
 using Obrotro.DeliveryServices.Security.Messages;
 using Obrotro.DeliveryServices.Security.Messages.Exceptions;
 using Obrotro.DeliveryServicesClients.Authentication.ProtocolEnumerator;
-using Obrotro.DeliveryServicesClients.Logging;
 using Obrotro.DeliveryServicesClients.Utilities;
 using Obrotro.Web.Proxy.Utilities;
 

@@ -26,6 +26,9 @@ namespace Obrotro.DeliveryServicesClients.Authentication.ProtocolEnumerator
             // setup general request details
             webReq.Method = "POST";
             webReq.ContentType = "application/vnd.obrotro.requesttoken+xml";
+            // The choices come back as 300 Multiple Choices, which Mono would try to follow as a
+            // redirect; HttpHelpers hands a 300 back as the response.
+            webReq.AllowAutoRedirect = false;
 
             string headers = null;
             if (acceptHeaders != null)
@@ -86,7 +89,7 @@ namespace Obrotro.DeliveryServicesClients.Authentication.ProtocolEnumerator
         /// </summary>
         public static RequestTokenResponse ParseResponseForTokenResponse(HttpWebResponse response)
         {
-            RequestTokenResponse tokenResponse = RequestTokenResponse.Read(response.GetResponseStream());
+            RequestTokenResponse tokenResponse = RequestTokenResponseFactory<RequestTokenResponse>.Read(response.GetResponseStream());
             if (tokenResponse == null)
             {
                 throw new RequestTokenResponseException();

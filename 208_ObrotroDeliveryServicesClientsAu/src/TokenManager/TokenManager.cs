@@ -7,7 +7,6 @@ using Obrotro.DeliveryServices.Security.Messages;
 using Obrotro.DeliveryServices.Security.Messages.Exceptions;
 using Obrotro.DeliveryServicesClients.Authentication.Exceptions;
 using Obrotro.DeliveryServicesClients.Authentication.ProtocolEnumerator;
-using Obrotro.DeliveryServicesClients.Logging;
 using Obrotro.DeliveryServicesClients.Utilities;
 using Obrotro.Web.Proxy.Utilities;
 

@@ -23,9 +23,11 @@ using Obrotro.DeliveryServices.Security.Claims.Xml;
 using Obrotro.Web.AuthControllers.Properties;
 using Obrotro.Web.AuthControllers.Helpers;
 using Obrotro.Web.DeliveryServicesProxy;
+using ConfigLoader = Obrotro.Web.DeliveryServicesProxy.ConfigLoader;
 using Obrotro.Web.DeliveryServicesProxy.Config;
 using Obrotro.Web.DeliveryServicesProxy.Config.Server;
 using Obrotro.Web.Proxy.Filters;
+using Obrotro.DeliveryServices.Mvc.Controllers.ActionResults;
 using Obrotro.Web.Proxy.Utilities;
 using Obrotro.Web.StoreProxy.Attributes;
 using Obrotro.Web.StoreProxy.Models;
@@ -599,6 +601,8 @@ namespace Obrotro.Web.AuthControllers.Controllers
                case ExplicitState.ChangePasswordRequired:
                case ExplicitState.ChangePasswordCancelled:
                case ExplicitState.VerificationRequired:
+               case ExplicitState.FailureMessage:
+               case ExplicitState.GenericForm:
                   SetExplicitAuthProtocolHeader(ExplicitAuthenticator);
                   return CreateExplicitFormResponse(explicitResult);
 

@@ -7,6 +7,9 @@ namespace Obrotro.Web.DeliveryServicesProxy.Config.Server
     {
         Auto,
         Explicit,
-        AGSSO
+        AGSSO,
+
+        // The name the authentication controller reads for a mode left to the protocols offered.
+        None = Auto
     }
 }

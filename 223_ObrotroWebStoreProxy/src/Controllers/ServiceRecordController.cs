@@ -2,8 +2,10 @@ using System.Diagnostics;
 using System.Net;
 using System.Web.Mvc;
 using Obrotro.Web.Proxy.Filters;
+using Obrotro.DeliveryServices.Mvc.Controllers.ActionResults;
 using Obrotro.Web.Proxy.Utilities;
 using Obrotro.Web.DeliveryServicesProxy;
+using ConfigLoader = Obrotro.Web.DeliveryServicesProxy.ConfigLoader;
 using Obrotro.Web.StoreProxy.Logging;
 
 namespace Obrotro.Web.StoreProxy.Controllers

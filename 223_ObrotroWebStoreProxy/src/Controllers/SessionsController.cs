@@ -8,6 +8,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Web.Mvc;
 using Obrotro.Web.Proxy.Filters;
+using Obrotro.DeliveryServices.Mvc.Controllers.ActionResults;
 using Obrotro.Web.Proxy.Utilities;
 using Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects;
 using Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects.SessionParameters;

@@ -9,6 +9,7 @@ using Obrotro.Web.AuthenticationManager;
 using Obrotro.Web.Proxy.Filters;
 using Obrotro.Web.Proxy.Utilities;
 using Obrotro.Web.DeliveryServicesProxy;
+using ConfigLoader = Obrotro.Web.DeliveryServicesProxy.ConfigLoader;
 using Obrotro.Web.DeliveryServicesProxy.Config.Server;
 using Obrotro.Web.StoreProxy.Attributes;
 using Obrotro.Web.StoreProxy.Logging;

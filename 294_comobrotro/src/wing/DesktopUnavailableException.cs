@@ -6,10 +6,10 @@ namespace com.obrotro.wing
     /// <summary>
     /// The farm could not give the user a desktop; ErrorType says why.
     /// </summary>
-    public class DesktopUnavailableException : Exception
+    public class DesktopUnavailableException : ResourceUnavailableException
     {
         public DesktopUnavailableException(DesktopUnavailableErrorType errorType, Exception cause)
-            : base("Desktop unavailable: " + errorType, cause)
+            : base("Desktop unavailable: " + errorType, null, cause)
         {
             ErrorType = errorType;
         }

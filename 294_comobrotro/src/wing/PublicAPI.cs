@@ -597,6 +597,10 @@ namespace com.obrotro.wing.core
     UNAVAILABLE = PARTIAL_TEMPORARY,
     SEE_ART_FOR_FAILURES = PARTIAL_TEMPORARY,
     Error = PARTIAL_TEMPORARY,
+    Completed = FULL,
+    NoResults = FULL,
+    Waiting = PARTIAL_PERSISTENT,
+    Retry = PARTIAL_TEMPORARY,
   }
 }
 

@@ -8,6 +8,7 @@ using Obrotro.Web.DeliveryServicesProxy.Config.Client;
 using Obrotro.Web.DeliveryServicesProxy.Config.Server;
 using Obrotro.Web.DeliveryServicesProxy.Logging;
 using Obrotro.Web.Proxy.Utilities;
+using Obrotro.DeliveryServices.Web.Helpers;
 using ConfigurationManager = System.Configuration.ConfigurationManager;
 using System.Web.Configuration;
 

@@ -10,13 +10,14 @@ namespace FarmXmlService
     public class FarmData
     {
         public string Name;
+        public bool TrustRequests;
         public List<FarmUser> Users = new List<FarmUser>();
         public List<FarmResource> Resources = new List<FarmResource>();
 
         public static FarmData Load(string path)
         {
             XElement farm = XDocument.Load(path).Root;
-            var data = new FarmData { Name = (string)farm.Attribute("name") };
+            var data = new FarmData { Name = (string)farm.Attribute("name"), TrustRequests = (bool?)farm.Attribute("trustRequests") ?? false };
             foreach (XElement user in farm.Elements("User"))
             {
                 data.Users.Add(new FarmUser { Name = (string)user.Attribute("name"), Domain = (string)user.Attribute("domain"), Password = (string)user.Attribute("password") });

@@ -303,11 +303,20 @@ namespace FarmXmlService
 
         /// <summary>
         /// The farm user whose name, domain and password the request's credentials give, or null.
-        /// Passwords come as clear text or "ctx1": XOR with 0xA5 in the "A to P" letters.
+        /// Passwords come as clear text or "ctx1": XOR with 0xA5 in the "A to P" letters. A farm that
+        /// trusts the requests sent to its XML service (trustRequests="true") also takes, without a
+        /// password, the user that the caller vouches for by the SAM id of its credentials
+        /// ("DOMAIN\name", sent with the user's SIDs for pass-through logons).
         /// </summary>
         private FarmUser UserOf(XElement request)
         {
             XElement credentials = request.Element("Credentials");
+            if (credentials != null && credentials.Element("Password") == null && farm.TrustRequests)
+            {
+                XElement sam = credentials.Elements("ID").FirstOrDefault(id => (string)id.Attribute("type") == "SAM");
+                string[] account = sam != null ? sam.Value.Split('\\') : new string[0];
+                return account.Length == 2 ? farm.FindUser(account[1], account[0]) : null;
+            }
             if (credentials == null || credentials.Element("UserName") == null || credentials.Element("Password") == null)
             {
                 return null;

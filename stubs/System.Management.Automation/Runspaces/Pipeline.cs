@@ -1,16 +1,18 @@
 // Stand-in for the Windows PowerShell hosting API: runs its commands, piped first to last, in the
 // runspace's PowerShell 7 process, through that process's own PowerShell class, so that commands,
 // scopes and errors behave there as they do in a host's runspace. Each output object comes back
-// as JSON and becomes a PSObject (objects within it too; a signature as a Signature); the errors
-// that do not end the run go to Error as error records; an error that ends it is thrown as the
-// exception PowerShell ended it with. Parameter values go over as PowerShell values; an object
-// that is neither a value, a list nor a dictionary goes as an object with its public properties.
+// as JSON and becomes a PSObject (objects within it too; a signature as a Signature, a certificate
+// as an X509Certificate2 of its public part); the errors that do not end the run go to Error as
+// error records; an error that ends it is thrown as the exception PowerShell ended it with.
+// Parameter values go over as PowerShell values (a certificate as its public part); an object that
+// is neither a value, a list nor a dictionary goes as an object with its public properties.
 // Write-Progress calls of script commands reach the host's user interface.
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Reflection;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Web.Script.Serialization;
 
@@ -67,9 +69,13 @@ namespace System.Management.Automation.Runspaces
             switch (kind)
             {
                 case "!O":
+                    // A line that the host wrote (Write-Host) can hold a marker too; an output line has its type.
                     string[] parts = text.Split(new[] { '|' }, 2);
-                    object value = ToValue(Json().DeserializeObject(parts[1]));
-                    output.Add(value == null ? null : ToPSObject(parts[0], value));
+                    if (parts.Length == 2)
+                    {
+                        object value = ToValue(Json().DeserializeObject(parts[1]));
+                        output.Add(value == null ? null : ToPSObject(parts[0], value));
+                    }
                     break;
                 case "!P":
                     ReportProgress(text);
@@ -103,6 +109,10 @@ namespace System.Management.Automation.Runspaces
                 return new PSObject(new Signature(
                     (SignatureStatus)Enum.Parse(typeof(SignatureStatus), Convert.ToString(properties["Status"])),
                     Convert.ToString(properties["StatusMessage"])));
+            }
+            if (typeName == typeof(X509Certificate2).FullName && value is string)
+            {
+                return new PSObject(new X509Certificate2(Convert.FromBase64String((string)value)));
             }
             return value as PSObject ?? new PSObject(value);
         }
@@ -192,6 +202,7 @@ namespace System.Management.Automation.Runspaces
             script.AppendLine("  }");
             script.AppendLine("  foreach ($item in $output) {");
             script.AppendLine("    $type = if ($null -eq $item) { '' } else { $item.GetType().FullName }");
+            script.AppendLine("    if ($item -is [System.Security.Cryptography.X509Certificates.X509Certificate2]) { $item = [Convert]::ToBase64String($item.RawData) }");
             script.AppendLine("    $json = try { ConvertTo-Json -InputObject $item -Compress -Depth " + ObjectDepth + " -EnumsAsStrings -WarningAction SilentlyContinue -ErrorAction Stop } catch { ConvertTo-Json -InputObject $item.ToString() -Compress }");
             script.AppendLine("    [Console]::Out.WriteLine('!O' + $type + '|' + $json)");
             script.AppendLine("  }");
@@ -235,6 +246,10 @@ namespace System.Management.Automation.Runspaces
             if (value is string || value is Enum || value.GetType().IsValueType || value is Uri || value is Type)
             {
                 return Quote(Convert.ToString(value, CultureInfo.InvariantCulture));
+            }
+            if (value is X509Certificate2)
+            {
+                return "[System.Security.Cryptography.X509Certificates.X509Certificate2]::new([Convert]::FromBase64String('" + Convert.ToBase64String(((X509Certificate2)value).RawData) + "'))";
             }
             var items = new List<string>();
             var dictionary = value as IDictionary;

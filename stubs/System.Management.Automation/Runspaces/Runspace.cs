@@ -68,7 +68,7 @@ namespace System.Management.Automation.Runspaces
         internal IEnumerable<string> Run(string script)
         {
             string encoded = Convert.ToBase64String(Encoding.UTF8.GetBytes(script));
-            shell.StandardInput.WriteLine(". ([ScriptBlock]::Create([Text.Encoding]::UTF8.GetString([Convert]::FromBase64String('" + encoded + "')))); [Console]::Out.WriteLine('" + EndOfOutput + "')");
+            shell.StandardInput.WriteLine("try { . ([ScriptBlock]::Create([Text.Encoding]::UTF8.GetString([Convert]::FromBase64String('" + encoded + "')))) } finally { [Console]::Out.WriteLine('" + EndOfOutput + "') }");
             shell.StandardInput.Flush();
             string line;
             while ((line = shell.StandardOutput.ReadLine()) != null)

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox;
-using Obrotro.DeliveryServices.Admin.Utils.Serialization;
 using Obrotro.DeliveryServices.CoreUtilities;
 
 namespace Obrotro.DeliveryServices.Admin.Authentication.Extensions.ExplicitCommonExtension.Dialogs.Domains

@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using Obrotro.DeliveryServices.Admin.Authentication.Extensions.Interfaces;
-using Obrotro.DeliveryServices.Admin.Utils.Logging.Interfaces;
 using Obrotro.DeliveryServices.CoreUtilities;
 
 namespace Obrotro.DeliveryServices.Admin.Authentication.Extensions.ExplicitCommonExtension.Dialogs.PasswordOptions

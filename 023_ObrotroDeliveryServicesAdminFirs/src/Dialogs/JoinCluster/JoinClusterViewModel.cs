@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Obrotro.DeliveryServices.Admin.Cluster.PowerShell.ModuleCore;
 using Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode.Properties;
 using Obrotro.DeliveryServices.Admin.Presentation.Controls;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox;

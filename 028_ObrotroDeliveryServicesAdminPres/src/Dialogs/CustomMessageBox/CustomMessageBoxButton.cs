@@ -6,6 +6,13 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox
 	public enum CustomMessageBoxButton
 	{
 		OK,
-		OKCancel
+		OKCancel,
+
+		// The names that the feature plug-ins ask for these button sets under; a yes/no question
+		// is asked with OK and Cancel.
+		OkCancel = OKCancel,
+		OKCancelButton = OKCancel,
+		YesNo = OKCancel
 	}
+
 }

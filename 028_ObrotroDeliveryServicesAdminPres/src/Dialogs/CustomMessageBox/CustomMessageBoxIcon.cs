@@ -9,6 +9,9 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox
         Warning,
         Error,
         OK,
-        Exclamation = Warning
+        Exclamation = Warning,
+        Information = Info,
+        Question = Info
     }
+
 }

@@ -18,6 +18,14 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Dialogs.CustomMessageBox
         /// <summary>
         /// The Cancel button.
         /// </summary>
-        Cancel
+        Cancel,
+
+        /// <summary>
+        /// The same buttons under the names the feature plug-ins read them by: a yes/no question
+        /// is answered with OK.
+        /// </summary>
+        Ok = OK,
+        Yes = OK
     }
+
 }

@@ -1,7 +1,6 @@
 using System;
 using Obrotro.DeliveryServices.Admin.Exceptions;
 using Obrotro.DeliveryServices.Admin.Presentation.WizardDialog.ViewModels;
-using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.CreateService;
 using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.Events;
 using Obrotro.DeliveryServices.Admin.Stores.Model;
 using Obrotro.DeliveryServices.Admin.Stores.Model.Events;
@@ -14,7 +13,7 @@ using Obrotro.DeliveryServices.Admin.Wing.Common.Dialogs;
 using Obrotro.DeliveryServices.Admin.Wing.Model;
 using Microsoft.ManagementConsole.Advanced;
 using Microsoft.Practices.Composite.Events;
-using IoCContainer = Microsoft.Practices.Unity.IUnityContainer;
+using IoCContainer = Unity.IUnityContainer;
 
 namespace Obrotro.DeliveryServices.Admin.Stores.CreateStore.ViewModels
 {

@@ -1,6 +1,5 @@
 using Obrotro.DeliveryServices.Admin.Presentation.Commands;
 using Obrotro.DeliveryServices.Admin.Presentation.Dialogs;
-using Obrotro.DeliveryServices.Admin.Presentation.Model.ObjectOperaton;
 using Obrotro.DeliveryServices.Admin.Utils;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;
 using Obrotro.DeliveryServices.Admin.WebReceiver.ScopeNode.Properties;

@@ -1,4 +1,3 @@
-using Obrotro.DeliveryServices.Admin.Stores.ScopeNode.Model;
 using Obrotro.DeliveryServices.Admin.Utils.Logging;
 using Obrotro.DeliveryServices.Admin.WebReceiver.PowerShell;
 using Obrotro.DeliveryServices.Admin.WebReceiver.ScopeNode.Model;
@@ -17,9 +16,9 @@ namespace Obrotro.DeliveryServices.Admin.WebReceiver.ScopeNode.Dialogs.Configure
         private static readonly List<HTML5SettingType> settingsTypes =
             new List<HTML5SettingType>
                 {
-                    new HTML5SettingType { Caption = Properties.Resources.ConfigureHTML5_DeployOptions_InstallLocally, Type = HTML5Settings.DoNotUse },
-                    new HTML5SettingType { Caption = Properties.Resources.ConfigureHTML5_DeployOptions_UseIfLocalFails, Type = HTML5Settings.UseIfLocalFails, InfoText = Properties.Resources.ConfigureHTML5_DeployOptions_UseIfLocalFails_InfoText},
-                    new HTML5SettingType { Caption = Properties.Resources.ConfigureHTML5_DeployOptions_UseOnlyHTML5, Type = HTML5Settings.AlwaysUse }
+                    new HTML5SettingType { Caption = Properties.Resources.ConfigureHTML5_DeployOptions_InstallLocally, Type = HTML5Settings.Off },
+                    new HTML5SettingType { Caption = Properties.Resources.ConfigureHTML5_DeployOptions_UseIfLocalFails, Type = HTML5Settings.Fallback, InfoText = Properties.Resources.ConfigureHTML5_DeployOptions_UseIfLocalFails_InfoText},
+                    new HTML5SettingType { Caption = Properties.Resources.ConfigureHTML5_DeployOptions_UseOnlyHTML5, Type = HTML5Settings.Always }
                 };
 
         private HTML5SettingType settingType;
@@ -93,7 +92,7 @@ namespace Obrotro.DeliveryServices.Admin.WebReceiver.ScopeNode.Dialogs.Configure
             }
         }
 
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         protected IWebReceiversBL WebReceiversBL { get; set; }
 
         protected override void SaveChangesInternal()

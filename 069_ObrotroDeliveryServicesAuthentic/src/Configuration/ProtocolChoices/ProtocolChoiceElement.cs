@@ -53,7 +53,7 @@ namespace Obrotro.DeliveryServices.Authentication.Services.Configuration.Protoco
                 {
                     IsEnabled = Enabled,
                     RelativeUrl = RelativeUrl,
-                    Properties = ChoiceProperties.AllKeys.ToDictionary(key => key, key => ChoiceProperties[key].Value)
+                    Properties = ChoiceProperties.Cast<NameValueConfigurationElement>().ToDictionary(property => property.Name, property => property.Value)
                 };
             }
         }

@@ -5,8 +5,6 @@ using Obrotro.DeliveryServices.Diagnostics;
 using Obrotro.DeliveryServices.Mvc.Utilities;
 using Obrotro.DeliveryServices.ResourcesCommon.Models;
 using Obrotro.DeliveryServices.ResourcesCommon.Models.Images;
-using Obrotro.DeliveryServices.ResourcesCommon.Parsers.Images;
-using Obrotro.DeliveryServices.ResourcesCommon.Parsers.Utilities;
 
 namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors.Icons
 {

@@ -34,6 +34,14 @@ namespace Obrotro.DeliveryServices.Security.Authentication.Configuration
             /// Instructs logger to log all, including successful logins
             /// </summary>
             All = 2,
+
+            // The names other versions' callers use for the same levels.
+            Off = None,
+            Failure = Failures,
+            Success = All,
+            Info = All,
+            Verbose = All,
+            Full = All,
         }
     }
 }

@@ -43,6 +43,11 @@ namespace com.obrotro.wing.core
             Rules = new List<QueryRule>(rules);
         }
 
+        public Query(QuerySelectType selectType, QuerySourceSelectorType sourceSelectorType, params QueryRule[] rules)
+            : this(selectType, sourceSelectorType, (IEnumerable<QueryRule>)rules)
+        {
+        }
+
         public Query(Query query)
             : this(query.SelectType, query.SourceSelectorType, query.Rules)
         {

@@ -76,6 +76,11 @@ namespace com.obrotro.wing.core
             this[name] = values == null ? null : values.Cast<Object>().ToList();
         }
 
+        public bool hasAttribute(string name)
+        {
+            return getAttributesForRead().ContainsKey(name);
+        }
+
         public Behavior getBehavior(string name)
         {
             Behavior behavior;
@@ -167,6 +172,14 @@ namespace com.obrotro.wing.core
         {
             string[] keywords = GetKeywords();
             return keywords != null && keywords.Any(k => string.Equals(k, keyword, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// Whether the resource has any of the keywords (compared without regard to case).
+        /// </summary>
+        public bool HasAnyKeyword(IEnumerable<string> keywords)
+        {
+            return keywords.Any(HasKeyword);
         }
 
         public PropertyValues GetProperties() { return GetAttributeValue<PropertyValues>(AttributeName.PROPERTIES, null); }

@@ -281,6 +281,8 @@ namespace PublicAPI.coreapi
     // The names that the aggregator gives the same two modes.
     SerialSequential = Failover,
     ParallelRandom = LoadBalanced,
+    // The name the store's farm sets give the ordered mode.
+    Prioritise = Failover,
   }
 }
 

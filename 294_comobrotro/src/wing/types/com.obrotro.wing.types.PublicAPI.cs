@@ -38,5 +38,7 @@ namespace com.obrotro.wing.types
     Subscribe,
     UNSUBSCRIBE_APP = Unsubscribe,
     SUBSCRIBE_APP = Subscribe,
+    UNSUBSCRIBE = Unsubscribe,
+    SUBSCRIBE = Subscribe,
   }
 }

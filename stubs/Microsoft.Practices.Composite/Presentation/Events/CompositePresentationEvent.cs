@@ -1,5 +1,5 @@
 // Replacement for the Composite Application Library: an event with a payload; Publish calls every
-// subscriber, in subscription order, on the publishing thread.
+// subscriber whose filter accepts the payload, in subscription order, on the publishing thread.
 using System;
 using System.Collections.Generic;
 using Microsoft.Practices.Composite.Events;
@@ -8,9 +8,31 @@ namespace Microsoft.Practices.Composite.Presentation.Events
 {
     public class CompositePresentationEvent<TPayload> : EventBase
     {
-        private readonly List<Action<TPayload>> subscribers = new List<Action<TPayload>>();
+        private readonly List<KeyValuePair<Action<TPayload>, Predicate<TPayload>>> subscribers = new List<KeyValuePair<Action<TPayload>, Predicate<TPayload>>>();
 
         public void Subscribe(Action<TPayload> action)
+        {
+            Subscribe(action, ThreadOption.PublisherThread, true, null);
+        }
+
+        public void Subscribe(Action<TPayload> action, bool keepSubscriberReferenceAlive)
+        {
+            Subscribe(action, ThreadOption.PublisherThread, keepSubscriberReferenceAlive, null);
+        }
+
+        public void Subscribe(Action<TPayload> action, ThreadOption threadOption)
+
+        {
+            Subscribe(action, threadOption, true, null);
+        }
+
+        public void Subscribe(Action<TPayload> action, ThreadOption threadOption, bool keepSubscriberReferenceAlive)
+        {
+            Subscribe(action, threadOption, keepSubscriberReferenceAlive, null);
+        }
+
+        // Subscribers are always held strongly; a null filter accepts every payload.
+        public void Subscribe(Action<TPayload> action, ThreadOption threadOption, bool keepSubscriberReferenceAlive, Predicate<TPayload> filter)
         {
             if (action == null)
             {
@@ -18,20 +40,23 @@ namespace Microsoft.Practices.Composite.Presentation.Events
             }
             lock (subscribers)
             {
-                subscribers.Add(action);
+                subscribers.Add(new KeyValuePair<Action<TPayload>, Predicate<TPayload>>(action, filter));
             }
         }
 
         public virtual void Publish(TPayload payload)
         {
-            Action<TPayload>[] current;
+            KeyValuePair<Action<TPayload>, Predicate<TPayload>>[] current;
             lock (subscribers)
             {
                 current = subscribers.ToArray();
             }
-            foreach (Action<TPayload> subscriber in current)
+            foreach (KeyValuePair<Action<TPayload>, Predicate<TPayload>> subscriber in current)
             {
-                subscriber(payload);
+                if (subscriber.Value == null || subscriber.Value(payload))
+                {
+                    subscriber.Key(payload);
+                }
             }
         }
     }

@@ -1,0 +1,1 @@
+<%@ Application Inherits="Obrotro.Web.DeliveryServicesProxy.MvcApplication" Language="C#" %>

@@ -1,0 +1,74 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+
+namespace AuthProtocols.Tests
+{
+    /// <summary>
+    /// A delegated server as its part ships it: the service hosting exe with the part's
+    /// configuration under mono-service, on a free loopback port, with the test's users file.
+    /// </summary>
+    internal sealed class DelegatedServer : IDisposable
+    {
+        private const string Host = "Obrotro.DeliveryServices.ServiceHosting.WindowsServiceHost.exe";
+
+        private readonly string lockFile;
+
+        public DelegatedServer(string part, string log)
+        {
+            Folder = Parts.Copy(part);
+            Port = Parts.FreePort();
+            Parts.SetPorts(Path.Combine(Folder, Host + ".config"), old => Port);
+
+            lockFile = Path.Combine(Folder, "service.lock");
+            var start = new ProcessStartInfo("mono-service", string.Format("-l:\"{0}\" -d:\"{1}\" \"{2}\"", lockFile, Folder, Path.Combine(Folder, Host)))
+            {
+                UseShellExecute = false,
+                WorkingDirectory = Folder
+            };
+            start.EnvironmentVariables["WINDOWS_DOMAIN_USERS"] = Path.Combine(Folder, "users");
+            using (var process = Process.Start(start))
+            {
+                process.WaitForExit();
+            }
+
+            for (var i = 0; i < 100 && !Log(log).Contains("opened endpoint"); i++)
+            {
+                Thread.Sleep(100);
+            }
+        }
+
+        public string Folder { get; private set; }
+
+        public int Port { get; private set; }
+
+        public string Log(string name)
+        {
+            var file = Path.Combine(Folder, name);
+            return File.Exists(file) ? File.ReadAllText(file) : string.Empty;
+        }
+
+        public void Dispose()
+        {
+            int pid;
+            if (File.Exists(lockFile) && int.TryParse(File.ReadAllText(lockFile).Trim(), out pid))
+            {
+                try
+                {
+                    var process = Process.GetProcessById(pid);
+                    Process.Start("kill", pid.ToString()).WaitForExit();
+                    if (!process.WaitForExit(10000))
+                    {
+                        process.Kill();
+                    }
+                }
+                catch (ArgumentException)
+                {
+                }
+            }
+
+            Parts.Delete(Folder);
+        }
+    }
+}

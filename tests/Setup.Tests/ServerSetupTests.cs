@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Microsoft.Practices.Unity;
+using Obrotro.DeliveryServices.Install.ServerSetup;
+using Obrotro.DeliveryServices.Install.ServerSetup.Core;
+using Obrotro.DeliveryServices.Install.ServerSetup.UserInterface;
+using Obrotro.Velbelia.Common;
+using Obrotro.Velbelia.Config;
+using Obrotro.Velbelia.Core;
+using Obrotro.Velbelia.Detection;
+using Obrotro.Velbelia.MediaLocator;
+using Obrotro.Velbelia.Registration;
+using Obrotro.Velbelia.Resource;
+using Obrotro.Velbelia.Workflow;
+using Obrotro.Velbelia.XenApp.Interfaces;
+using Xunit;
+
+namespace Setup.Tests
+{
+    /// <summary>
+    /// The installer engine in this process with the server setup's extensions (as its program
+    /// folder's configuration lists them), and the setup screens' models on it, registered as the
+    /// setup's Main registers them for its window.
+    /// </summary>
+    public class ServerSetupTests : IDisposable
+    {
+        private readonly string _folder = TestEnvironment.NewFolder();
+
+        public void Dispose()
+        {
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void ModelsShowTheEnginesRolesAndInstallTheSelectedRoleThroughIt()
+        {
+            SetupUserInterface setup;
+            Engine engine = CreateEngine("install", out setup);
+            var provider = new VelbeliaInstallProvider(setup);
+            var progress = new List<double>();
+            int completed = 0;
+            provider.InstallStatusChanged += (sender, e) => progress.Add(e.Value / e.Total);
+            provider.Completed += (sender, e) => completed++;
+
+            // The silent install of the edition's default roles reports through the setup's context.
+            engine.Run();
+
+            Assert.Equal(0, engine.ExitCode);
+            Assert.True(completed > 0);
+            Assert.NotEmpty(progress);
+            Assert.Equal("Registry key 'HKEY_LOCAL_MACHINE\\SOFTWARE\\Obrotro\\DeliveryServices' not found", engine.PropertyStore["RegistryHelper.Failure"]);
+            Assert.Equal("False", engine.PropertyStore["UpgradeTasks.SubscriptionsRequireMigration"]);
+            Assert.Equal("1", engine.PropertyStore["FilesystemFolder.Result"]);
+
+            var container = new UnityContainer();
+            IVelbeliaContext context = setup;
+            container.RegisterInstance(context);
+            container.RegisterInstance(context.Engine);
+            container.RegisterInstance(context.GetRoleProvider());
+            container.RegisterInstance(typeof(VelbeliaCommandLine), new VelbeliaCommandLine(container));
+            container.RegisterInstance<IInstallProvider>(provider);
+            var model = new InstallModel(container);
+            var commandLine = container.Resolve<VelbeliaCommandLine>();
+
+            Assert.True(commandLine.IsParameterSet("Silent"));
+            Assert.Equal(string.Empty, commandLine.GetParameter("install"));
+            Assert.False(commandLine.IsParameterSet("noconsole"));
+            Assert.Equal(InstallMode.RoleBased, model.Mode);
+            Assert.Equal("Install", engine.PropertyStore["InstallMode"]);
+            Assert.Equal("Standard", model.Editions.Single().Id);
+
+            model.SelectEdition(model.Editions[0]);
+            Assert.Equal("ServerRoles", model.RoleGroups.Single().Id);
+            Assert.Equal(new[] { "DeliveryServicesRole", "ReceiverRole", "MonitoringRole" }, model.Roles.Select(role => role.Id));
+
+            // The commit page: the role selected is installed by the engine's install sequence. (The
+            // screens' models are made after it: Mono's dispatcher runs only the first call that
+            // another thread hands it, so they would wait on the install's worker thread.)
+            IRole receiver = model.Roles.Single(role => role.Id == "ReceiverRole");
+            Assert.True(receiver.Enable());
+            var done = new ManualResetEvent(false);
+            provider.Completed += (sender, e) => done.Set();
+            provider.BeginInstall(model.Roles);
+            Assert.True(done.WaitOne(60000));
+
+            Assert.True(provider.InstallSucceeded);
+            Assert.Contains("Obrotro Receiver Client Packages", File.ReadAllText(Path.Combine(_folder, "msi", "products")));
+            var roles = model.Roles.ToDictionary(role => role.Id, role => new RoleViewModel(role, model));
+            Assert.True(roles["DeliveryServicesRole"].IsInstalled && roles["ReceiverRole"].IsInstalled && roles["ReceiverRole"].IsSelected);
+            Assert.Equal(new[] { "Delivery Services core", "Management console" }, roles["DeliveryServicesRole"].SelectedFeatures.Select(feature => feature.DisplayName));
+            Assert.Empty(roles["DeliveryServicesRole"].MissingPrerequisites);
+            Assert.False(roles["MonitoringRole"].IsSelected || roles["MonitoringRole"].IsFullyIntegrated);
+            engine.Shutdown();
+        }
+
+        [Fact]
+        public void SdkSetupModelInstallsTheEnabledPackagesThroughTheContext()
+        {
+            SetupUserInterface setup;
+            Engine engine = CreateEngine("ReceiverRole", out setup);
+            engine.Run();
+            // As the SDK setup's start registers them for its window.
+            var container = new UnityContainer();
+            IVelbeliaContext context = setup;
+            container.RegisterInstance(context);
+            container.RegisterInstance<IPackageProvider>(context.GetPackageProvider());
+            var model = new Obrotro.XenApp.SdkSetup.UserInterface.InstallModel(container);
+            var done = new ManualResetEvent(false);
+            bool succeeded = false;
+            model.InstallCompleted += (sender, e) => { succeeded = true; done.Set(); };
+            model.InstallFailed += (sender, e) => done.Set();
+
+            model.SelectPackages();
+            Assert.Contains(model.Packages, package => package.Id == "ReceiverRole");
+            Assert.DoesNotContain(model.Packages, package => package.Id == "MonitoringRole");
+            model.InstallAsync();
+            Assert.True(done.WaitOne(60000));
+
+            Assert.True(succeeded);
+            Assert.False(model.Installing);
+            engine.Shutdown();
+        }
+
+        /// <summary>
+        /// The engine with the extensions of the setup's program folder, on a copy of the media, as
+        /// a silent install starts it (/install, or /install:role adds that role to the defaults).
+        /// </summary>
+        private Engine CreateEngine(string install, out SetupUserInterface setup)
+        {
+            string media = TestEnvironment.CopyMedia(_folder);
+            Environment.SetEnvironmentVariable("WINDOWS_INSTALLER_ROOT", Path.Combine(_folder, "msi"));
+            var engine = new Engine();
+            engine.PropertyStore["DVDRoot"] = media;
+            engine.PropertyStore["CommandLineArgs.silent"] = "silent";
+            engine.PropertyStore["CommandLineArgs.install"] = install;
+            engine.PropertyStore["CommandLineArgs.Properties.INSTALLDIR"] = engine.PropertyStore["INSTALLDIR"] = Path.Combine(_folder, "DeliveryServices");
+            setup = new SetupUserInterface();
+            foreach (VelbeliaExtension extension in new VelbeliaExtension[] { new ConfigExtension(), new ResourceExtension(), new MediaLocatorExtension(), new SetupPackageExtension(), new DetectionExtension(), new RegistrationExtension(), new WorkflowExtension(), setup })
+            {
+                engine.AddExtension(extension);
+            }
+            engine.AddConfigFile(Path.Combine(media, "Velbelia", "Setup.xml"));
+            return engine;
+        }
+    }
+}
