@@ -326,12 +326,12 @@ namespace Obrotro.DeliveryServices.Admin.Authentication.PowerShell
         /// </summary>
         private static Func<FarmSettings, bool> FarmDoesNotUseSsl()
         {
-            return farm => farm.TransportType != XmlServiceTransport.RelayHttps;
+            return farm => farm.TransportType != XmlServiceTransport.SslRelay;
         }
 
         private static Func<FarmSettings, bool> FarmUsesSsl()
         {
-            return farmSetting => farmSetting.TransportType == XmlServiceTransport.RelayHttps;
+            return farmSetting => farmSetting.TransportType == XmlServiceTransport.SslRelay;
         }
 
         #endregion

@@ -107,7 +107,7 @@ namespace Obrotro.DeliveryServices.Admin.Authentication
 
             // In Standard mode none of these subscriptions exist. Protocol, extension and farmset
             // changes and requested actions are then ignored, and Refresh does nothing.
-            if (this.AdminConsoleMode != OperationMode.Standard)
+            if (this.AdminConsoleMode != OperationMode.FirstUse)
             {
                 EventAggregator.GetEvent<DeployedProtocolsChangedEvent>().Subscribe(OnDeployedProtocolsChanged);           
                 EventAggregator.GetEvent<ExtensionChangedEvent>().Subscribe(OnExtensionChanged);
@@ -129,7 +129,7 @@ namespace Obrotro.DeliveryServices.Admin.Authentication
 
         public override void Refresh(AsyncStatus status)
         {
-            if (this.AdminConsoleMode != OperationMode.Standard)
+            if (this.AdminConsoleMode != OperationMode.FirstUse)
             {
                 AuthenticationController.RefreshAuthenticationSites();
             }
@@ -185,7 +185,7 @@ namespace Obrotro.DeliveryServices.Admin.Authentication
         private void OnCertificateCreated(ServiceCertificateCreatedEventArgs eventArgs)
         {
             Logger.TraceInfo("Authentication: certificate created with usage: {0}", eventArgs.CertificateUsage);
-            if (eventArgs.CertificateUsage == CertificateUsage.RelyingPartyCertificate)
+            if (eventArgs.CertificateUsage == CertificateUsage.RelyingPartyServiceCertificate)
             {
                 Logger.TraceInfo("Authentication: Relying party certificate created");
                 // Adds the new relying-party certificate to the current site. Throws if no site
@@ -200,7 +200,7 @@ namespace Obrotro.DeliveryServices.Admin.Authentication
         private void OnCertificateChanged(ServiceCertificateChangedEventArgs eventArgs)
         {
             Logger.TraceInfo("Authentication: certificate changed with usage: {0}", eventArgs.CertificateUsage);
-            if (eventArgs.CertificateUsage == CertificateUsage.RelyingPartyCertificate)
+            if (eventArgs.CertificateUsage == CertificateUsage.RelyingPartyServiceCertificate)
             {
                 Logger.TraceInfo("Authentication: Relying party certificate changed service cert id: {0}", eventArgs.ServiceCertificateId);
                 AuthenticationBL.UpdateRelyingPartyCertificate(AuthenticationSiteSummary.IISSiteDetails, eventArgs.ServiceCertificateId, eventArgs.Certificate);
@@ -239,7 +239,7 @@ namespace Obrotro.DeliveryServices.Admin.Authentication
 
                 // Reads the certificate id from the summary loaded before the update. The refresh
                 // that follows replaces the summary.
-                EventAggregator.GetEvent<ServiceCertificateChangedEvent>().Publish(new ServiceCertificateChangedEventArgs("Authentication", CertificateUsage.AuthenticationServiceTokenCertificate, AuthenticationSiteSummary.ServiceTokenCertificateId, certificate));
+                EventAggregator.GetEvent<ServiceCertificateChangedEvent>().Publish(new ServiceCertificateChangedEventArgs("Authentication", CertificateUsage.TrustedIssuerServiceCertificate, AuthenticationSiteSummary.ServiceTokenCertificateId, certificate));
                 AuthenticationController.RefreshAuthenticationSites();
             }
         }
@@ -273,9 +273,9 @@ namespace Obrotro.DeliveryServices.Admin.Authentication
 
             // Outside Standard mode, mode follows whether a site exists: Update when none is
             // present, Deployed when one is.
-            if (this.Mode != OperationMode.Standard)
+            if (this.Mode != OperationMode.FirstUse)
             {
-                this.Mode = this.Context == null ? OperationMode.Update : OperationMode.Deployed;
+                this.Mode = this.Context == null ? OperationMode.InitialConfiguration : OperationMode.Full;
             }
         }
 

@@ -89,7 +89,7 @@ namespace Obrotro.DeliveryServices.Admin.Cluster.ScopeNode
                 // A passcode response counts as success only when its status is None; any other
                 // status is copied to JoinStatus and the add stops before the dialog shows a
                 // passcode.
-                if (passCodeResponse.Status != ClusterJoinStatus.None)
+                if (passCodeResponse.Status != ClusterJoinStatus.AuthPasscodeProvided)
                 {
                     JoinStatus.Status = passCodeResponse.Status;
                     JoinStatus.StatusMessage = passCodeResponse.StatusMessage;
@@ -110,7 +110,7 @@ namespace Obrotro.DeliveryServices.Admin.Cluster.ScopeNode
 
                 // The join service is already stopped at this point because MonitorJoinProgress
                 // always stops it in its finally block, so propagation runs without it.
-                if (JoinStatus.Status == ClusterJoinStatus.Complete)
+                if (JoinStatus.Status == ClusterJoinStatus.Success)
                 {
                     // Synchronize configuration if new cluster member has been successfully added
                     ViewModel.ShowFooterContent = true;
@@ -296,7 +296,7 @@ namespace Obrotro.DeliveryServices.Admin.Cluster.ScopeNode
                 case ClusterJoinStatus.Error:
                     return false;
 
-                case ClusterJoinStatus.Complete:
+                case ClusterJoinStatus.Success:
                     return false;
             }
 
@@ -314,7 +314,7 @@ namespace Obrotro.DeliveryServices.Admin.Cluster.ScopeNode
         /// </returns>
         private bool JoinWaitingToStart(ClusterJoinStatus status)
         {
-            if (status == ClusterJoinStatus.Listening || status == ClusterJoinStatus.Polling)
+            if (status == ClusterJoinStatus.ServiceIdle || status == ClusterJoinStatus.ServiceIdle)
             {
                 return true;
             }
@@ -331,9 +331,9 @@ namespace Obrotro.DeliveryServices.Admin.Cluster.ScopeNode
         {
             switch (response.Status)
             {
-                case ClusterJoinStatus.Preparing:
+                case ClusterJoinStatus.AuthorizerAuthorized:
                     return Admin.Cluster.ScopeNode.Properties.Resources.AddClusterMemberDialog_StatusMessage_Preparing;
-                case ClusterJoinStatus.Complete:
+                case ClusterJoinStatus.Success:
                     return string.Format(Admin.Cluster.ScopeNode.Properties.Resources.AddClusterMemberDialog_StatusMessage_AddedServer, response.RemoteServer);
             }
 
@@ -360,10 +360,10 @@ namespace Obrotro.DeliveryServices.Admin.Cluster.ScopeNode
             switch (status)
             {
                 // In progress - move the progress slowly toward 30%
-                case ClusterJoinStatus.Preparing:
+                case ClusterJoinStatus.AuthorizerAuthorized:
                     return Math.Min(currentPercent, 30);
                 // In progress - move the progress slowly toward 49%
-                case ClusterJoinStatus.Joining:
+                case ClusterJoinStatus.AuthorizerConfigurationBegun:
                     if (currentPercent < 31)
                     {
                         // Entering Joining jumps to at least 31, so with polls every half second
@@ -373,7 +373,7 @@ namespace Obrotro.DeliveryServices.Admin.Cluster.ScopeNode
                     }
                     return Math.Min(currentPercent, 49);
                 // Complete - we're done so move progress to 50% - the maximum percentage for adding
-                case ClusterJoinStatus.Complete:
+                case ClusterJoinStatus.Success:
                     // Complete is the only status that reaches 50; for Preparing, the current
                     // percent is clamped to 30.
                     return 50;

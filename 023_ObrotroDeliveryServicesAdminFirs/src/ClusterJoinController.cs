@@ -77,7 +77,7 @@ namespace Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode
 
                         // The configuration copy is only watched after the join finished as
                         // Completed; an error or rejection ends here.
-                        if (JoinResponse.Status == ClusterJoinStatus.Completed)
+                        if (JoinResponse.Status == ClusterJoinStatus.Success)
                         {
                             MonitorReceiveConfiguration();
                         }                        
@@ -140,7 +140,7 @@ namespace Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode
 
                 // Any reply other than InProgress counts as a failure to start, even a final
                 // status.
-                if (response.Status != ClusterJoinStatus.InProgress)
+                if (response.Status != ClusterJoinStatus.JoinerJoinInitiated)
                 {
                     Logger.TraceError("[ClusterJoinController::InitiateJoin] Unable to initiate join");
                     StopService();
@@ -170,7 +170,7 @@ namespace Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode
             
             // Polls every half second with no timeout; it blocks the calling thread until the
             // status leaves AwaitingAuthorization.
-            while (response.Status == ClusterJoinStatus.AwaitingAuthorization) {
+            while (response.Status == ClusterJoinStatus.JoinerAuthorizing) {
                 Thread.Sleep(TimeSpan.FromSeconds(0.5));
                 response = ClusterBL.GetLocalJoinServiceStatus();
             }
@@ -194,7 +194,7 @@ namespace Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode
                 {
                     Thread.Sleep(TimeSpan.FromSeconds(0.5));
                     response = ClusterBL.GetLocalJoinServiceStatus();
-                } while (response.Status == ClusterJoinStatus.Update);
+                } while (response.Status == ClusterJoinStatus.JoinerRetrievingDetails);
 
                 if (IsInProgress(response.Status))
                 {
@@ -247,10 +247,10 @@ namespace Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode
         {
             switch (status)
             {
-                case ClusterJoinStatus.None:
+                case ClusterJoinStatus.AuthPasscodeProvided:
                 case ClusterJoinStatus.Rejected:
                 case ClusterJoinStatus.Error:
-                case ClusterJoinStatus.Completed:
+                case ClusterJoinStatus.Success:
                     return false;
             }
 
@@ -271,7 +271,7 @@ namespace Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode
 
             switch (status)
             {
-                case ClusterJoinStatus.DownloadingConfiguration:
+                case ClusterJoinStatus.JoinerConfiguring:
                     {
                         if (currentPercent < 31)
                         {
@@ -280,7 +280,7 @@ namespace Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode
 
                         return Math.Min(currentPercent, 49);
                     }
-                case ClusterJoinStatus.Completed:
+                case ClusterJoinStatus.Success:
                     return 50;
 
                 default:

@@ -78,7 +78,7 @@ namespace Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode
 
             // The welcome screen is returned only to the root plugin while in scope-node mode;
             // every other request gets null.
-            if (AdminConsoleRegistry.AdminConsoleRootNodeName.Equals(requestingPluginName) && Mode == OperationMode.ScopeNode)
+            if (AdminConsoleRegistry.AdminConsoleRootNodeName.Equals(requestingPluginName) && Mode == OperationMode.FirstUse)
             {
                 // do not include these "configuration wizard" views when in snapin view
 
@@ -133,11 +133,11 @@ namespace Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode
                     {
                         switch (dlg.ViewModel.Controller.JoinResponse.Status)
                         {
-                            case ClusterJoinStatus.InvalidConnectionDetail:
+                            case ClusterJoinStatus.AuthPasscodeMismatch:
                                 msgText = dlg.ViewModel.Controller.JoinResponse.StatusMessage;
                                 authorizerHostname = dlg.ViewModel.AuthorizerHostname;
                                 break;
-                            case ClusterJoinStatus.Joined:
+                            case ClusterJoinStatus.Success:
                                 Logger.TraceInfo("FirstTimeConfiguration.OnJoinClusterDeployment: Join completed successfully");
                                 dialogClosed = true;
                                 var args1 = new SetupCompleteEventArgs (AdminConsoleServices.FirstTimeConfigurationServiceName);

@@ -56,8 +56,8 @@ namespace Obrotro.DeliveryServices.Admin.LegacySupportExtension
                     return false;
                 }
 
-                // Any option other than Disallow counts as allowed.
-                return passwordOptions.AllowUserToChangePassword != PasswordChangeOption.Disallow;
+                // Any option other than Never counts as allowed.
+                return passwordOptions.AllowUserToChangePassword != PasswordChangeOption.Never;
             }
             catch (Exception exception)
             {

@@ -119,7 +119,7 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.Gateways
                 // Managing clustered appliances and silent sign-on are offered only for an
                 // Enterprise gateway deployed in SmartCentral mode; every other combination gets
                 // only the general settings, ticket authority and remove actions.
-                if ((Gateway.DeploymentType == DeploymentMode.SmartCentral) && (Gateway.AccessGatewayVersion == AccessGatewayVersion.Enterprise))
+                if ((Gateway.DeploymentType == DeploymentMode.AccessController) && (Gateway.Edition == AccessGateway.Enterprise))
                 {
                     #region Cluster Nodes
 

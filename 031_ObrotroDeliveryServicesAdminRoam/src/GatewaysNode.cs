@@ -133,7 +133,7 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.Gateways
         {
             // The list is loaded only in service mode; otherwise OnStoresServiceChanged switches
             // the mode once a store site exists.
-            if (AdminConsoleMode == OperationMode.ServiceMode)
+            if (AdminConsoleMode == OperationMode.Full)
             {
                 Logger.TraceInfo("GatewaysNode.InitializeData");
                 GatewaysController.RefreshGatewaysList();
@@ -161,7 +161,7 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.Gateways
         /// </summary>
         private void OnStoresServiceChanged(ServiceChangedEventArgs eventArgs)
         {
-            if (Mode == OperationMode.ServiceMode)
+            if (Mode == OperationMode.Full)
             {
                 GatewaysController.RefreshGatewaysList();
             } else {
@@ -169,7 +169,7 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.Gateways
 
                 if (stores != null && stores.Count > 0)
                 {
-                    Mode = OperationMode.ServiceMode;                    
+                    Mode = OperationMode.Full;                    
                 }
             }            
         }

@@ -46,20 +46,8 @@ namespace Obrotro.DeliveryServices.Admin.SnapIn.Interfaces
         SoloRun = Full,
         FullConfig = Full,
 
-        // The same modes under the names that the feature plug-ins give their nodes: a node
-        // that is passive in first-time configuration, one that still waits for its initial
-        // configuration (no site yet), and one whose service is deployed.
-        Standard = FirstUse,
-        ScopeNode = FirstUse,
-        None = Unknown,
-        Update = InitialConfiguration,
-        NonSiteMode = InitialConfiguration,
-        Deployed = Full,
-        FullAdminMode = Full,
-        ServiceMode = Full,
-        Stack = Full,
-
         // The create-site wizard's own modes: created from the node, previewed, on its own.
+
         Create = Unknown + 1,
         Preview = Unknown + 2,
         Standalone = Unknown + 3

@@ -15,9 +15,9 @@ namespace Obrotro.DeliveryServices.Admin.Stores.Model
         /// members are reordered.
         /// </summary>
         Disabled = 0,
-        Enabled = 1,
-        Mandatory = Enabled
+        Enabled = 1
     }
+
 
     public enum GoToMeetingOption
     {

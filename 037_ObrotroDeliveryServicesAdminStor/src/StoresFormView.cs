@@ -168,7 +168,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores
                 tokenCertificateBL.UpdateServiceTokenCertificate(this.StoreSummary.IISSiteDetails, serviceCertificate);
 
                 // Step 3: Notify that the service certificate has changed
-                this.EventAggregator.GetEvent<ServiceCertificateChangedEvent>().Publish(new ServiceCertificateChangedEventArgs("Stores", CertificateUsage.ServiceCertificate, this.StoreSummary.ServiceTokenCertificateId, serviceCertificate));
+                this.EventAggregator.GetEvent<ServiceCertificateChangedEvent>().Publish(new ServiceCertificateChangedEventArgs("Stores", CertificateUsage.RelyingPartyServiceCertificate, this.StoreSummary.ServiceTokenCertificateId, serviceCertificate));
 
                 // Step 4: Refresh store data
 

@@ -183,7 +183,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores
         public override void Refresh(AsyncStatus status)
         {
             // Nothing to list until the console has entered a mode.
-            if (AdminConsoleMode != OperationMode.None)
+            if (AdminConsoleMode != OperationMode.Unknown)
             {
                 StoresController.RefreshStoreList();
             }
@@ -205,13 +205,13 @@ namespace Obrotro.DeliveryServices.Admin.Stores
             // mode; anything else gets null.
             if ("Root".Equals(requestingPluginName))
             {
-                if (Mode == OperationMode.NonSiteMode)
+                if (Mode == OperationMode.InitialConfiguration)
                 {
                     InitialConfigViewControl viewControl = new InitialConfigViewControl();
                     viewControl.Initialize();
                     return viewControl;
                 }
-                if (Mode == OperationMode.FullAdminMode)
+                if (Mode == OperationMode.Full)
                 {
                     FullConfigControl view2 = new FullConfigControl();
                     view2.Initialize(this, view);
@@ -248,7 +248,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores
                 // Propagate the event to other Nodes that may have registered an interest. Additionally broadcast a ServiceCertificateCreatedEvent
                 // for the Stores
                 EventAggregator.GetEvent<ServiceCertificateCreatedEvent>()
-                    .Publish(new ServiceCertificateCreatedEventArgs("Stores", CertificateUsage.ServiceTokenSigning, store.ServiceId, store.ServiceTokenCertificateId, store.ServiceTokenCertificate));
+                    .Publish(new ServiceCertificateCreatedEventArgs("Stores", CertificateUsage.RelyingPartyServiceCertificate, store.ServiceId, store.ServiceTokenCertificateId, store.ServiceTokenCertificate));
             }
             // The list is refreshed once after all stores are updated, not per store.
             StoresController.RefreshStoreList();
@@ -283,7 +283,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores
             if (stores.Count > 0)
             {
                 Logger.TraceInfo("StoresNode.OnServiceChanged: Setting Mode to Full");
-                Mode = OperationMode.FullAdminMode;
+                Mode = OperationMode.Full;
             }
         }
 
@@ -361,7 +361,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores
             // Mode arrives as an object and is parsed by name, so a value that does not name an
             // OperationMode member throws here.
             OperationMode mode = (OperationMode)Enum.Parse(typeof(OperationMode), args.NewValue.ToString());
-            if (mode != OperationMode.NonSiteMode)
+            if (mode != OperationMode.InitialConfiguration)
             {
                 return;
             }
@@ -375,20 +375,20 @@ namespace Obrotro.DeliveryServices.Admin.Stores
         {
             Logger.TraceInfo("StoresNode.OnSetupComplete: Mode={0}", Mode);
             // Full admin mode is never downgraded by a late setup-complete notification.
-            if (Mode == OperationMode.FullAdminMode)
+            if (Mode == OperationMode.Full)
             {
                 return;
             }
             if (args == null)
             {
-                Mode = OperationMode.NonSiteMode;
+                Mode = OperationMode.InitialConfiguration;
                 // A null payload means setup ended without a site, so the wizard is held back
                 // until the console reports NonSiteMode.
                 showCreateWizardOnConsoleModeChange = true;
             }
             else
             {
-                Mode = OperationMode.FullAdminMode;
+                Mode = OperationMode.Full;
             }
         }
 

@@ -111,11 +111,11 @@ namespace Obrotro.DeliveryServices.Admin.WebReceiver.ScopeNode
 
             // The node starts in full mode whenever at least one site already exists; with zero
             // sites it keeps its current mode.
-            if (Mode != OperationMode.Stack 
+            if (Mode != OperationMode.Full 
                 && IoC.Resolve<IWebReceiversBL>().GetSites().Count > 0)
             {
                 //Switch the node modes to full mode.
-                Mode = OperationMode.Stack;
+                Mode = OperationMode.Full;
             }
 
             //Register the node to Navigator.
@@ -207,7 +207,7 @@ namespace Obrotro.DeliveryServices.Admin.WebReceiver.ScopeNode
             if (DialogResult.OK == ShowCreateSiteWizard())
             {
                 //Switch the node modes to full mode.
-                Mode = OperationMode.Stack;
+                Mode = OperationMode.Full;
             }
         }
 
@@ -224,7 +224,7 @@ namespace Obrotro.DeliveryServices.Admin.WebReceiver.ScopeNode
             if (stores != null && stores.Count > 0)
             {
                 Logger.TraceInfo("Receiver Node: Initial config completed. Switching the config mode to full");
-                Mode = OperationMode.Stack;
+                Mode = OperationMode.Full;
             }
             // Refresh runs for every store change, whatever the payload.
             WebReceiversController.RefreshSiteList();

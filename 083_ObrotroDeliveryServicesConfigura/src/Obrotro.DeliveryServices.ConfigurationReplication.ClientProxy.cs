@@ -486,8 +486,8 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.ClientProxy
                 this.BeginUpdateConfiguration(synchronisationVersion, serverEndPoint, delegate(IAsyncResult asResult)
                 {
                     Tracer.WriteVerbose("ExecuteConfigurationUpdate: executing callback");
-                    // Overwritten by End's result, or by Error if End throws. The completion event
-                    // is raised in every case.
+                    // Overwritten by End's result, or by Failed (the name the update controller
+                    // reads) if End throws. The completion event is raised in every case.
                     UpdateStatus updateStatus = UpdateStatus.Success;
                     Exception exception = null;
                     try
@@ -497,7 +497,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.ClientProxy
                     catch (Exception ex)
                     {
                         exception = ex;
-                        updateStatus = UpdateStatus.Error;
+                        updateStatus = UpdateStatus.Failed;
                         Tracer.WriteError("ExecuteConfigurationUpdate: An error occured executing the method. '{0}'", ex);
                     }
                     finally
@@ -520,10 +520,10 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.ClientProxy
             catch (Exception ex)
             {
                 // A failure while opening the proxy or starting the call is not rethrown. It is
-                // reported through the same event with Error status, so callers learn every
+                // reported through the same event with Failed status, so callers learn every
                 // outcome only from the event.
                 CloseConnection(this.asyncClientProxyInstance, "ExecuteConfigurationUpdate");
-                var args = new UpdateEventArgs(serverEndPoint, UpdateStatus.Error)
+                var args = new UpdateEventArgs(serverEndPoint, UpdateStatus.Failed)
                 {
                     ErrorMessage = ex.Message
                 };

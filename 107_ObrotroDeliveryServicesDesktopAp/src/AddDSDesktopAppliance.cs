@@ -7,7 +7,6 @@ using Obrotro.DeliveryServices.Framework.Deployment.Cmdlets;
 using Obrotro.DeliveryServices.Framework.Diagnostics;
 using Obrotro.DeliveryServices.Framework.Install;
 using Obrotro.DeliveryServices.Framework.Interfaces;
-using Obrotro.DeliveryServices.Framework.Extensions;
 using Obrotro.DeliveryServices.Framework.Feature;
 using Obrotro.DeliveryServices.Framework.Deployment.Steps.Properties;
 using Obrotro.DeliveryServices.Framework.Feature.Interfaces;

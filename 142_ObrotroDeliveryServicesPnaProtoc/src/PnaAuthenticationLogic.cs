@@ -242,7 +242,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Authentication
             // ChangePasswordEnabled false returns false, and any other policy value returns false
             // regardless of the section.
             if ((explicitPasswordPolicy == AllowPasswordChangeValue.Always) ||
-                (explicitPasswordPolicy == AllowPasswordChangeValue.Expired))
+                (explicitPasswordPolicy == AllowPasswordChangeValue.ExpiredOnly))
             {
                 // Change password is only enabled for Pna if change password is explicitly enabled and 
                 // explicit people change password policy is Expired or Always

@@ -1,7 +1,5 @@
 using System;
 
-using com.obrotro.wing.apps;
-using com.obrotro.wing.control;
 
 namespace Obrotro.DeliveryServices.PnaProtocol.Resources
 {

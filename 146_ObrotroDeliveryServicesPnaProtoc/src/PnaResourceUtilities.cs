@@ -12,9 +12,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
     using com.obrotro.authentication.tokens;
     using com.obrotro.wing;
     using com.obrotro.wing.core;
-    using com.obrotro.wing.security;
     using com.obrotro.wing.types;
-    using global::Obrotro.DeliveryServices.Configuration.Services;
     using global::Obrotro.DeliveryServices.CoreUtilities;
     using global::Obrotro.DeliveryServices.Diagnostics;
     using global::Obrotro.DeliveryServices.Mvc.Route;
@@ -22,8 +20,10 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
     using global::Obrotro.DeliveryServices.ResourcesCommon.Contract.Helpers;
     using global::Obrotro.DeliveryServices.ResourcesCommon.Web.Helpers;
     using global::Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors;
+    using global::Obrotro.DeliveryServices.Security.Authentication;
     using InternalAPI.MPSSourceApi;
     using global::Obrotro.DeliveryServices.ServiceLocator;
+    using ServiceLocation = global::Obrotro.DeliveryServices.ServiceLocator.ServiceLocation;
     using global::Obrotro.DeliveryServices.WING;
     using global::Obrotro.DeliveryServices.WING.Adaptors;
 
@@ -59,7 +59,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
         /// <summary>
         /// The override of the authentication method
         /// </summary>
-        private static Func<string, string, string, PnaAuthenticationResult> authenticator = Authenticate;
+        private static Func<string, string, string, AuthenticationResult> authenticator = Authenticate;
 
         /// <summary>
         /// Gets the MIME type ("application/x-ica") for ICA content.
@@ -197,7 +197,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
         /// <returns><c>true</c> if the resource can be handled by the Storefront client</returns>
         private static bool HasValidFarmType(Resource resource)
         {
-            var farmType = com.obrotro.wing.core.ResourceAttributeExtensions.GetTypeOfSource(resource);
+            var farmType = resource.GetTypeOfSource();
             var accept = (farmType != FarmType.AppController);
 
             return accept;
@@ -863,14 +863,14 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
                     // Both success statuses fill in the SID and group SIDs. Expired-password
                     // statuses keep the token without a SID but mark its password as expired.
                     // Every other status is treated as bad credentials.
-                    if (authResult.AuthenticationStatus == PnaAuthenticationStatus.Success
-                        || authResult.AuthenticationStatus == PnaAuthenticationStatus.SuccessInExpiryPeriod)
+                    if (authResult.AuthenticationStatus == AuthenticationStatus.Success
+                        || authResult.AuthenticationStatus == AuthenticationStatus.SuccessInExpiryPeriod)
                     {
                         token.UserSID = authResult.UserInfo.UserSecurityIdentifier;
                         token.GroupSIDs = authResult.UserInfo.Groups.ToArray();
                     }
-                    else if (authResult.AuthenticationStatus == PnaAuthenticationStatus.FailedChangeExpiredSecret
-                             || authResult.AuthenticationStatus == PnaAuthenticationStatus.FailedSecretExpired)
+                    else if (authResult.AuthenticationStatus == AuthenticationStatus.FailedChangeExpiredSecret
+                             || authResult.AuthenticationStatus == AuthenticationStatus.FailedSecretExpired)
                     {
                         // Explicit token to indicate that password change should be takes place 
                         // after enumeration.
@@ -907,7 +907,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
             authenticator = Authenticate;
         }
 
-        private static PnaAuthenticationResult Authenticate(string username, string domain, string password)
+        private static AuthenticationResult Authenticate(string username, string domain, string password)
         {
             var pnaSection = ServiceLocation.GetInstance<PnaResourcesSection>();
             // RequireAccountSIDs is set because the caller uses this result to obtain the SID and
@@ -944,7 +944,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
         public static ResourceWrapper GetResource(IRequestWrapper requestWrapper, string resourceId)
         {
             var rid = IdSanitiser.GetRawId(resourceId);
-            var resource = Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors.ResourceUtilities.FindResourceById(requestWrapper, rid, contents: false);
+            var resource = Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors.ResourceUtilities.FindResourceById(requestWrapper, rid, false);
 
             // A resource that is missing and one that is disabled are reported the same way, as
             // removed.

@@ -10,7 +10,6 @@ using com.obrotro.authentication.tokens;
 using com.obrotro.wing;
 using com.obrotro.wing.types;
 using com.obrotro.wing.util;
-using com.obrotro.wing.core.xmlclient.transactions.attributes.accessgate;
 using com.obrotro.wing.core;
 using com.obrotro.wing.core.xmlclient.transactions.machinecontrol;
 using com.obrotro.xml.rt;
@@ -27,6 +26,7 @@ using Obrotro.DeliveryServices.ResourcesCommon.Models.MachinePowerOff;
 using Obrotro.DeliveryServices.ResourcesCommon.Models.SessionParameters;
 using Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors;
 using Obrotro.DeliveryServices.ServiceLocator;
+using ServiceLocation = Obrotro.DeliveryServices.ServiceLocator.ServiceLocation;
 using Obrotro.DeliveryServices.Security.ObneZo;
 using Obrotro.DeliveryServices.Web.Helpers;
 using Obrotro.DeliveryServices.WING.Adaptors;
@@ -34,7 +34,6 @@ using Obrotro.DeliveryServices.WING.Adaptors;
 using InternalAPI.MPSSourceApi;
 
 using NFuseProtocol;
-using NFuseProtocol.Credentials;
 
 namespace Obrotro.DeliveryServices.PnaProtocol.Resources
 {
@@ -282,7 +281,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
             LogonMethodValue value;
             // A missing logon method counts as Password. An unparsable value is rejected the same
             // way as a mismatch.
-            if (!EnumParser<LogonMethodValue>.TryParse(reqData.LogonMethod ?? LogonMethodValue.Password.ToString(), out value) || value != expectedValue)
+            if (!EnumParser<LogonMethodValue>.TryParse(reqData.LogonMethod ?? LogonMethodValue.prompt.ToString(), out value) || value != expectedValue)
             {
                 tracer.WriteError("PnaResourcesLogic: Invalid Logon method requested: '{0}' (supported value: '{1}')", reqData.LogonMethod, expectedValue);
                 throw new PnaResourcesException(PnaErrorIds.CharlotteErrorBadCredentials);
@@ -644,7 +643,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
             if (configuration == null)
             {
                 // Backward compatibility
-                return LogonMethodValue.Password;
+                return LogonMethodValue.prompt;
             }
 
             // Only this single configured value is allowed; no list of methods is checked.

@@ -8,7 +8,6 @@ using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.Logging.Interfaces;
 using Obrotro.DeliveryServices.PnaProtocol.Resources.Configuration;
 using Obrotro.DeliveryServices.WindsorServiceLocator;
-using NGWcpClientXmlService.WcpUtil;
 namespace Obrotro.DeliveryServices.PnaProtocol.Resources
 {
     /// <summary>

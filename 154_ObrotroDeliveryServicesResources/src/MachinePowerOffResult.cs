@@ -16,7 +16,10 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Models
 
             // The names other versions of the callers use for the same members.
             NotSupported = Unavailable,
-            Failure = Failed
+            Failure = Failed,
+
+            // A result only the PNA desktop control names; the blocking power-off never reports it.
+            Pending
         }
 
         public static MachinePowerOffResult CreateSuccessful()

@@ -2,7 +2,6 @@ using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.Framework.Deployment;
 using Obrotro.DeliveryServices.Framework.Feature;
 using Obrotro.DeliveryServices.Framework.Feature.Data;
-using Obrotro.DeliveryServices.Framework.Feature.Services;
 using Obrotro.DeliveryServices.Framework.Web.Feature.Web;
 using Obrotro.DeliveryServices.RoamingFeature.Installer.AccountsUpgrade;
 using Obrotro.DeliveryServices.RoamingFeature.Installer.Properties;

@@ -7,6 +7,7 @@ using System.Web.Mvc;
 using System.Web.Routing;
 using Obrotro.DeliveryServices.Web.IconCache;
 using Obrotro.Web.Proxy.Utilities;
+using Obrotro.DeliveryServices.Web.Helpers;
 
 
 namespace Obrotro.DesktopAppliance

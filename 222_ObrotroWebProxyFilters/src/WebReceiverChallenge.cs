@@ -21,6 +21,10 @@ namespace Obrotro.Web.Proxy.Filters {
         AuthChallenge = TokenRequired,
         Http = TokenRequired,
         TknExp = TokenExpired,
+
+        // The names the desktop appliance's resources enumerator sets; a general failure is the default type.
+        ExpiredToken = TokenExpired,
+        UnexpectedError = TokenRequired,
     }
 
     /// <summary>

@@ -154,26 +154,6 @@ namespace Obrotro.DeliveryServices.ClusterService.Contract
         Rejected,
 
         [EnumMember]
-        ServiceIdle,
-
-        // The same states under the names the admin console reads them by: the authorizer waits
-        // (idle), prepares (joiner authorized) and joins (configuring itself); the joiner's join
-        // is initiated, awaits authorization, updates (retrieves details) and downloads (configures
-        // itself); both end complete. A passcode that was provided is no error, a mismatch is an
-        // invalid connection detail.
-        None = AuthPasscodeProvided,
-        Listening = ServiceIdle,
-        Polling = ServiceIdle,
-        Preparing = AuthorizerAuthorized,
-        Joining = AuthorizerConfigurationBegun,
-        InProgress = JoinerJoinInitiated,
-        AwaitingAuthorization = JoinerAuthorizing,
-        Update = JoinerRetrievingDetails,
-        DownloadingConfiguration = JoinerConfiguring,
-        InvalidConnectionDetail = AuthPasscodeMismatch,
-        Complete = Success,
-        Completed = Success,
-        Joined = Success
+        ServiceIdle
     }
-
 }

@@ -18,7 +18,8 @@ namespace AuthProtocols.Tests
         {
             using (var server = new DelegatedServer("112", "DelegatedExplicitAuthentication.log"))
             {
-                Assert.Equal(AuthenticationStatus.Success, RunClient(server, @"-a:explicit -u:EXAMPLE\alice -p:Secret1"));
+                // The arguments pass through a shell-like split: the backslash is escaped.
+                Assert.Equal(AuthenticationStatus.Success, RunClient(server, @"-a:explicit -u:EXAMPLE\\alice -p:Secret1"));
                 Assert.Equal(AuthenticationStatus.BadUsernameOrPassword, RunClient(server, @"-a:explicit -u:alice@example.com -p:wrong"));
                 Assert.Contains("resulting in: Success", server.Log("DelegatedExplicitAuthentication.log"));
             }

@@ -6,8 +6,9 @@ using System.Threading;
 namespace AuthProtocols.Tests
 {
     /// <summary>
-    /// A delegated server as its part ships it: the service hosting exe with the part's
-    /// configuration under mono-service, on a free loopback port, with the test's users file.
+    /// A service as its part ships it: the part's service exe (by default the service hosting exe)
+    /// with the part's configuration under mono-service, on a free loopback port, with the test's
+    /// users file.
     /// </summary>
     internal sealed class DelegatedServer : IDisposable
     {
@@ -15,14 +16,19 @@ namespace AuthProtocols.Tests
 
         private readonly string lockFile;
 
-        public DelegatedServer(string part, string log)
+        public DelegatedServer(string part, string log, string exe = Host, Action<string> configure = null)
         {
             Folder = Parts.Copy(part);
             Port = Parts.FreePort();
-            Parts.SetPorts(Path.Combine(Folder, Host + ".config"), old => Port);
+            var configuration = Path.Combine(Folder, exe + ".config");
+            Parts.SetPorts(configuration, old => Port);
+            if (configure != null)
+            {
+                configure(configuration);
+            }
 
             lockFile = Path.Combine(Folder, "service.lock");
-            var start = new ProcessStartInfo("mono-service", string.Format("-l:\"{0}\" -d:\"{1}\" \"{2}\"", lockFile, Folder, Path.Combine(Folder, Host)))
+            var start = new ProcessStartInfo("mono-service", string.Format("-l:\"{0}\" -d:\"{1}\" \"{2}\"", lockFile, Folder, Path.Combine(Folder, exe)))
             {
                 UseShellExecute = false,
                 WorkingDirectory = Folder

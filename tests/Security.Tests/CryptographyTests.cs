@@ -18,7 +18,7 @@ namespace Security.Tests
 
         private static Hmac LogoffTicketHmac(string key)
         {
-            TestConfiguration.Load("cryptography", Sections, "<obrotro.deliveryservices><cryptography><hmacs><add name=\"logoffTicket\" key=\"" + key + "\" /></hmacs></cryptography></obrotro.deliveryservices>");
+            TestConfiguration.Load("cryptography", Sections, "<obrotro.deliveryservices><cryptography><hmac><add name=\"logoffTicket\" key=\"" + key + "\" /></hmac></cryptography></obrotro.deliveryservices>");
             return new HmacFactory(new CryptographicSettingsConfigurationParser().CreateCryptographicSettings(), "logoffTicket").CreateHmac();
         }
 

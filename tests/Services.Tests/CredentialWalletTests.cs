@@ -1,8 +1,13 @@
 using System;
 using System.Linq;
+using System.ServiceModel;
 using Obrotro.DeliveryServices.CredentialWallet.BL;
+using Obrotro.DeliveryServices.CredentialWallet.ClientProxy;
+using Obrotro.DeliveryServices.CredentialWallet.ClientProxy.Configuration.Abstractions;
 using Obrotro.DeliveryServices.CredentialWallet.Configuration.Abstractions;
 using Obrotro.DeliveryServices.DataContainer;
+using Obrotro.DeliveryServices.Wcf.Configuration.Abstractions;
+using Obrotro.DeliveryServices.Wcf.Configuration.Interfaces;
 using Xunit;
 
 namespace Services.Tests
@@ -12,12 +17,28 @@ namespace Services.Tests
         private const string Exe = "Obrotro.DeliveryServices.CredentialWallet.ServiceHost.exe";
 
         [Fact]
-        public void ServiceStartsUnderMonoServiceAndOpensItsEndpoint()
+        public void ServiceStartsUnderMonoServiceAndAnswersACall()
         {
             using (var service = new HostedService(Exe))
             {
                 var endpoint = service.Endpoint("/Obrotro/CredentialWallet");
                 Assert.True(service.WaitForLog("CredentialWallet.log", "opened its endpoint at: " + endpoint), service.Log("CredentialWallet.log"));
+
+                var client = new CredentialWalletServiceProxyWrapper(new CredentialWalletClientSettingsBase
+                                                                     {
+                                                                         Endpoint = new ClientEndpointBase
+                                                                                    {
+                                                                                        Uri = endpoint,
+                                                                                        AuthenticationMode = AuthenticationMode.windows,
+                                                                                        PortSharingEnabled = false,
+                                                                                        OpenTimeout = TimeSpan.FromSeconds(30),
+                                                                                        CloseTimeout = TimeSpan.FromSeconds(10),
+                                                                                        SendTimeout = TimeSpan.FromSeconds(30)
+                                                                                    }
+                                                                     });
+                // The wallet answers; under Mono it refuses every caller: its role check reads the
+                // caller's security context, which Mono's WCF does not have (the getter throws).
+                Assert.Throws<FaultException>(() => client.Store(new byte[] { 7, 8, 9 }, TimeSpan.FromMinutes(5)));
             }
         }
 

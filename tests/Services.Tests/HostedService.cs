@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
@@ -16,28 +17,43 @@ namespace Services.Tests
     {
         private readonly string lockFile;
 
+        private readonly bool owned;
+
         public HostedService(string exe, string configuration = null)
+            : this(exe, null, configuration)
         {
-            Folder = Path.Combine(Path.GetTempPath(), "services-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Folder);
-            foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
-            {
-                File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)));
-            }
+        }
+
+        /// <summary>
+        /// Runs the service on a member of a cluster: from its installation, at its address.
+        /// </summary>
+        public HostedService(string exe, Member member, string configuration = null)
+        {
+            string folder = member == null
+                ? Path.Combine(Path.GetTempPath(), "services-tests-" + Guid.NewGuid().ToString("N"))
+                : member.ServiceFolder(exe);
+            Folder = member == null ? folder : member.RealPath(folder);
+            Copy(AppDomain.CurrentDomain.BaseDirectory, Folder);
 
             var configFile = Path.Combine(Folder, exe + ".config");
             var text = configuration ?? File.ReadAllText(configFile);
-            // Every endpoint of the shipped configuration gets a port of its own.
-            text = Regex.Replace(text, @"127\.0\.0\.1:\d+", match => "127.0.0.1:" + FreePort());
+            // Every endpoint of the shipped configuration gets a port of its own (a member's: the
+            // cluster's port for it, at the member's address).
+            text = Regex.Replace(text, @"127\.0\.0\.1:(\d+)", match => member == null
+                ? "127.0.0.1:" + FreePort()
+                : member.HostName + ":" + member.Cluster.Port(int.Parse(match.Groups[1].Value)));
             File.WriteAllText(configFile, text);
             Configuration = text;
+            owned = member == null;
+            if (member != null)
+            {
+                member.SignModules(folder);
+            }
 
             lockFile = Path.Combine(Folder, "service.lock");
-            var start = new ProcessStartInfo("mono-service", string.Format("-l:\"{0}\" -d:\"{1}\" \"{2}\"", lockFile, Folder, Path.Combine(Folder, exe)))
-                        {
-                            UseShellExecute = false,
-                            WorkingDirectory = Folder
-                        };
+            var arguments = string.Format("-l:\"{0}\" -d:\"{1}\" \"{2}\"", Path.Combine(folder, "service.lock"), folder, Path.Combine(folder, exe));
+            var start = member == null ? new ProcessStartInfo("mono-service", arguments) { UseShellExecute = false } : member.StartInfo("mono-service", arguments);
+            start.WorkingDirectory = Folder;
             using (var process = Process.Start(start))
             {
                 process.WaitForExit();
@@ -74,7 +90,7 @@ namespace Services.Tests
 
         public Uri Endpoint(string path)
         {
-            return new Uri(Regex.Match(Configuration, @"net\.tcp://127\.0\.0\.1:\d+" + Regex.Escape(path)).Value);
+            return new Uri(Regex.Match(Configuration, @"net\.tcp://[\d.]+:\d+" + Regex.Escape(path) + "\"").Value.TrimEnd('"'));
         }
 
         public void Dispose()
@@ -100,10 +116,35 @@ namespace Services.Tests
 
             try
             {
-                Directory.Delete(Folder, true);
+                if (owned)
+                {
+                    Directory.Delete(Folder, true);
+                }
             }
             catch (IOException)
             {
+            }
+        }
+
+        /// <summary>
+        /// The bin folder with its Modules (the hosting stand-in's) and Cmdlets (the PowerShell
+        /// modules) folders.
+        /// </summary>
+        private static void Copy(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (var file in Directory.GetFiles(from))
+            {
+                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+            }
+            foreach (var folder in new[] { "Modules", "Cmdlets" }.Select(name => Path.Combine(from, name)).Where(Directory.Exists))
+            {
+                foreach (var file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
+                {
+                    var target = Path.Combine(to, file.Substring(from.Length).TrimStart(Path.DirectorySeparatorChar));
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    File.Copy(file, target);
+                }
             }
         }
 

@@ -6,10 +6,12 @@ using System.Net.Sockets;
 using FarmXmlService;
 using Obrotro.DeliveryServices.Configuration.Helpers;
 using Obrotro.DeliveryServices.ResourcesCommon.Models;
+using Obrotro.DeliveryServices.ResourcesCommon.Models.Images;
 using Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors;
 using Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors.Icons;
 using Obrotro.DeliveryServices.ResourcesCommon.WingWeb.WingAdaptors;
 using Obrotro.DeliveryServices.WING;
+using Obrotro.DeliveryServices.WING.Configuration;
 using Xunit;
 
 namespace StoreWing.Tests
@@ -62,12 +64,14 @@ namespace StoreWing.Tests
             var request = factory.Create(token);
 
             var resources = ResourceUtilities.FindResources(request).Resources;
+            Assert.Equal(2, new WingConfigurationParser().CreateWingManager().GetStaticWrapper("Default").Farms.Length);
 
             Assert.Equal(new[] { "Calculator", "Notepad", "Paint" }, resources.Select(r => r.DisplayName).OrderBy(n => n));
             var notepad = resources.Single(r => r.DisplayName == "Notepad");
             Assert.True(notepad.IsAggregatedResource);
-            var icon = new WingResourceImageManager().GetImageCollection(notepad.Resource).GetImage(ImageFormat.Png, 32, null);
-            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, icon.Content.Take(4));
+            var images = new WingResourceImageManager().GetImageCollection(notepad.Resource);
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, images.GetImage(ImageFormat.Png, 32, null).Content.Take(4));
+            Assert.Equal(new byte[] { 0, 0, 1, 0 }, images.GetIco(OperatingSystemIconFormat.Vista).Content.Take(4));
         }
     }
 }

@@ -27,7 +27,7 @@ namespace WebApplication.Tests
         private readonly string serveScript = Path.Combine(WebApplicationFolder, "serve.sh");
         private readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
 
-        public WebServer(string webFolder = null, string binFolder = null, int port = 0)
+        public WebServer(string webFolder = null, string binFolder = null, int port = 0, Action<WebServer> prepare = null)
         {
             Site = Path.Combine(Path.GetTempPath(), "webapp-" + Guid.NewGuid().ToString("N"));
             Port = port != 0 ? port : FreePort();
@@ -43,6 +43,8 @@ namespace WebApplication.Tests
                 document.Save(webConfig);
             }
 
+            // The site as laid out, before it starts (and reads its Web.config).
+            prepare?.Invoke(this);
             Run("start", Site, Port.ToString());
         }
 

@@ -25,14 +25,24 @@ namespace WebProxy.Tests
 
         public string Log { get { return File.ReadAllText(Path.Combine(site.Folder, "App_Data", "WebProxy.log")); } }
 
-        public HttpResponseMessage Send(HttpMethod method, string path, HttpContent content = null)
+        /// <summary>
+        /// The headers given replace the page's own ("behind https" marker, CSRF token).
+        /// </summary>
+        public HttpResponseMessage Send(HttpMethod method, string path, HttpContent content = null, IDictionary<string, string> headers = null)
         {
             var request = new HttpRequestMessage(method, site.BaseUrl + "/" + path) { Content = content };
-            request.Headers.Add("X-Obrotro-IsUsingHTTPS", "Yes");
-            var csrf = cookies.GetCookies(new Uri(site.BaseUrl))["CsrfToken"];
-            if (csrf != null)
+            if (headers == null)
             {
-                request.Headers.Add("Csrf-Token", WebUtility.UrlDecode(csrf.Value));
+                headers = new Dictionary<string, string> { { "X-Obrotro-IsUsingHTTPS", "Yes" } };
+                var csrf = cookies.GetCookies(new Uri(site.BaseUrl))["CsrfToken"];
+                if (csrf != null)
+                {
+                    headers["Csrf-Token"] = WebUtility.UrlDecode(csrf.Value);
+                }
+            }
+            foreach (var header in headers)
+            {
+                request.Headers.Add(header.Key, header.Value);
             }
             return client.SendAsync(request).Result;
         }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -19,6 +20,23 @@ namespace WebProxy.Tests
                 Assert.Equal(HttpStatusCode.InternalServerError, proxy.Send(HttpMethod.Post, "Resources/List").StatusCode);
                 Assert.Contains("The Web Receiver application has started", proxy.Log);
                 Assert.Contains("store discovery service", proxy.Log);
+            }
+        }
+
+        [Fact]
+        public void ProxyRefusesCallsThatLackTheHttpsMarkerOrCarryAnotherCsrfToken()
+        {
+            using (var proxy = new ProxyServer("http://127.0.0.1:9/discovery"))
+            {
+                // The first call of a session makes its CSRF token; a login without a store challenge fails.
+                var first = proxy.Send(HttpMethod.Post, "Authentication/Login");
+                Assert.Contains("message=\"fatalerror\"", first.Content.ReadAsStringAsync().Result);
+
+                Assert.Equal(HttpStatusCode.Forbidden, proxy.Send(HttpMethod.Post, "Authentication/Login", null,
+                    new Dictionary<string, string> { { "X-Obrotro-IsUsingHTTPS", "Yes" }, { "Csrf-Token", "another" } }).StatusCode);
+                Assert.Equal(HttpStatusCode.Forbidden, proxy.Send(HttpMethod.Post, "Authentication/Login", null,
+                    new Dictionary<string, string>()).StatusCode);
+                Assert.Equal(HttpStatusCode.OK, proxy.Send(HttpMethod.Post, "Authentication/Login").StatusCode);
             }
         }
     }

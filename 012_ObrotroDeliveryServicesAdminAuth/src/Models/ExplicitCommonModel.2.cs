@@ -40,11 +40,7 @@ namespace Obrotro.DeliveryServices.Admin.Authentication.Extensions.ExplicitCommo
         /// Disallow users to change password.
         /// </summary>
         Never = 2,
-
-        /// <summary>
-        /// The same option under the name legacy support reads it by.
-        /// </summary>
-        Disallow = Never,
     }
+
 
 }

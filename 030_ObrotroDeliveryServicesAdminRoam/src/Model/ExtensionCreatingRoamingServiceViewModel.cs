@@ -75,9 +75,9 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.CreateRoamingServiceExtension.M
             var tokenCert = siteSummary.ServiceTokenCertificate;
             Logger.TraceInfo("Roaming: roaming certificate created: serviceId:'{0}', certificateId:'{1}', certificate:{2}", sid, ctid, tokenCert);
 
-            // "Roaming" with token usage identifies which service's certificate the subscribers
+            // "Roaming" with relying party usage identifies which service's certificate the subscribers
             // receive.
-            ServiceCertificateCreatedEventArgs args = new ServiceCertificateCreatedEventArgs("Roaming", Utils.Certificates.CertificateUsage.Token, sid,
+            ServiceCertificateCreatedEventArgs args = new ServiceCertificateCreatedEventArgs("Roaming", Utils.Certificates.CertificateUsage.RelyingPartyServiceCertificate, sid,
                                                                                              ctid, tokenCert);
 
             IEventAggregator eventAggregator = IoC.Resolve<IEventAggregator>();

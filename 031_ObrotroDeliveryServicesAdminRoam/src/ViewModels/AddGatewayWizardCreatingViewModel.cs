@@ -55,7 +55,7 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.Gateways.ViewModels
                 // Only a Classic appliance keeps cluster nodes and silent authentication URLs;
                 // every other version or deployment has them cleared so stale entries from earlier
                 // pages are not sent.
-                if (gatewayDTO.AccessGatewayVersion == AccessGatewayVersion.Classic
+                if (gatewayDTO.AccessGatewayVersion == AccessGatewayVersion.Version5x
                     && gatewayDTO.DeploymentType == DeploymentMode.Appliance)
                 {
                     // AddRange appends to whatever the DTO already holds, so a second run would
@@ -88,7 +88,7 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.Gateways.ViewModels
                
                 // Classic gateways are always saved with domain logon and no smart card fallback,
                 // whatever the earlier pages set.
-                if (gatewayDTO.AccessGatewayVersion == AccessGatewayVersion.Classic)
+                if (gatewayDTO.AccessGatewayVersion == AccessGatewayVersion.Version5x)
                 {
                     gatewayDTO.Logon = LogonType.Domain;
                     gatewayDTO.SmartCardFallback = LogonType.None;
@@ -98,15 +98,15 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.Gateways.ViewModels
                 // the gateway as created.
                 switch (gatewayDTO.AccessGatewayVersion)
                 {
-                    case AccessGatewayVersion.Classic:
+                    case AccessGatewayVersion.Version5x:
                         roamingBL.AddV5Gateway(gatewayDTO);
                         break;
 
-                    case AccessGatewayVersion.Advanced:
+                    case AccessGatewayVersion.Version9x:
                         roamingBL.AddV9Gateway(gatewayDTO);
                         break;
 
-                    case AccessGatewayVersion.Standard:
+                    case AccessGatewayVersion.Version10_0_69_4:
                         roamingBL.AddV10Gateway(gatewayDTO);
                         break;
                 }

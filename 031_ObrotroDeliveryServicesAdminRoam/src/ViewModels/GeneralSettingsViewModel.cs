@@ -55,7 +55,7 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.Gateways.ViewModels
 
         internal static bool IsApplianceOfClassicGateway(GatewayDTO gateway)
         {
-            return gateway.AccessGatewayVersion == AccessGatewayVersion.Classic
+            return gateway.AccessGatewayVersion == AccessGatewayVersion.Version5x
                    && gateway.DeploymentType == DeploymentMode.Appliance;
         }
 

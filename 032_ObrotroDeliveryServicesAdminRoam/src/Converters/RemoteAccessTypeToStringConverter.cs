@@ -20,13 +20,13 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.Converters
                 var remoteAccessDto = (RemoteAccessTypeDto)value;
                 switch (remoteAccessDto)
                 {
-                    case RemoteAccessTypeDto.Unknown:
-                        // Unknown is shown as the "none" text, unlike the tooltip converter, which
+                    case RemoteAccessTypeDto.None:
+                        // None is shown as the "none" text, unlike the tooltip converter, which
                         // gives nothing for it.
                         return Resources.RemoteAccessType_None;
                     case RemoteAccessTypeDto.StoresOnly:
                         return Resources.RemoteAccessType_StoresOnly;
-                    case RemoteAccessTypeDto.FullVpn:
+                    case RemoteAccessTypeDto.FullVPN:
                         return Resources.RemoteAccessType_FullVPN;
                     default:
                         return string.Empty;

@@ -29,11 +29,11 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.Converters
                 var remoteAccessDto = (RemoteAccessTypeDto) value;
                 switch (remoteAccessDto)
                 {
-                    case RemoteAccessTypeDto.Unknown:
+                    case RemoteAccessTypeDto.None:
                         return string.Empty;
                     case RemoteAccessTypeDto.StoresOnly:
                         return Resources.RemoteAccessTypeTooltip_StoreOnly;
-                    case RemoteAccessTypeDto.FullVpn:
+                    case RemoteAccessTypeDto.FullVPN:
                         return Resources.RemoteAccessTypeTooltip_FullVPN;
                     default:
                         return string.Empty;

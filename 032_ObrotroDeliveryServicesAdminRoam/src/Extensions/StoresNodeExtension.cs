@@ -282,7 +282,7 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.Extensions
                 AccountDto accountDto = Controller.RoamingBL.GetAccountFromService(serviceRef);
 
                 //Is it Obrotro only metadata?
-                if (accountDto.UpdaterType == UpdaterTypeDto.ObrotroOnly)
+                if (accountDto.UpdaterType == UpdaterTypeDto.Obrotro)
                 {
                     Logger.TraceInfo("[Roaming.StoresNodeExtension] Set for Obrotro Updates");
 

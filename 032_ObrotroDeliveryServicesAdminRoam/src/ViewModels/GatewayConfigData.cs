@@ -16,7 +16,7 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.ViewModels
         {
             // These are defaults only; the copying constructor runs this one first and then
             // overwrites AccessGatewayVersion from the DTO.
-            this.AccessGatewayVersion = AccessGatewayVersion.Version5;
+            this.AccessGatewayVersion = AccessGatewayVersion.Version5x;
             this.GatewayKnowsLogonType = LogonType.UserNameAndPassword;
 
             this.IsCheckedChangedViaProperty += new EventHandler(GatewayConfigData_IsCheckedChangedViaProperty);

@@ -112,7 +112,7 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.ViewModels
                 accountDto.RemoteAccessType = remoteAccessViewModel.RemoteAccessType;
                 // Secure remote access needs the plugin, a separate VPN service and a link from
                 // the account to that service; other access types get none of these.
-                if (accountDto.RemoteAccessType == RemoteAccessTypeDto.SecureAccess)
+                if (accountDto.RemoteAccessType == RemoteAccessTypeDto.FullVPN)
                 {
                     accountDto.MetaData.Plugins.Add(ObrotroUpdaterPlugin.SecureAccessPluginGuid.ToString());
 
@@ -137,7 +137,7 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.ViewModels
             }
 
             // publish the event to change the gateway association if any
-            List<GatewayConfigData> settings = new List<GatewayConfigData>();
+            List<ExtendedGatewayDTO> settings = new List<ExtendedGatewayDTO>();
             // Each selected gateway is matched to the full gateway data by ID; an ID with no match
             // adds a null entry to the list.
             foreach (var selectedGateway in remoteAccessViewModel.SelectedGatewaysList)

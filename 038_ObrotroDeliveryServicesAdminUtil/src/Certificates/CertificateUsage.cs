@@ -22,17 +22,6 @@ namespace Obrotro.DeliveryServices.Admin.Utils.Certificates
         /// while acting as a relying party
         /// </summary>
         RelyingPartyServiceCertificate,
-        Other,
-
-        // The names the feature plug-ins publish and read these under: a service's token
-        // signing certificate, which the authentication service trusts as a relying party's, and
-        // the authentication service's own token certificate, as trusted issuer.
-        RelyingPartyCertificate = RelyingPartyServiceCertificate,
-        ServiceCertificate = RelyingPartyServiceCertificate,
-        ServiceTokenSigning = RelyingPartyServiceCertificate,
-        Token = RelyingPartyServiceCertificate,
-        Authentication = RelyingPartyServiceCertificate,
-        AuthenticationServiceTokenCertificate = TrustedIssuerServiceCertificate
-
+        Other
     }
 }

@@ -650,7 +650,8 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
 
         private void VerifyLocalAccess()
         {
-            if (ConfigurationSyncController.CurrentUpdateStatus != ServiceStatus.UpdateStatus.Complete)
+            // The controller rests at Idle between updates.
+            if (ConfigurationSyncController.CurrentUpdateStatus != ServiceStatus.UpdateStatus.Idle)
             {
                 var ex = new Exception(string.Format(Resources.ConfigurationReplication_ConfigurationUnavailable, ConfigurationSyncController.CurrentUpdateStatus));
 
@@ -664,8 +665,9 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
 
         private void VerifyAccess()
         {
-            if (ConfigurationSyncController.CurrentUpdateStatus != ServiceStatus.UpdateStatus.Complete
-                && ConfigurationSyncController.CurrentUpdateStatus != ServiceStatus.UpdateStatus.ConfigurationSynchronised)
+            // Members read this server's configuration while it rests or while it updates the cluster.
+            if (ConfigurationSyncController.CurrentUpdateStatus != ServiceStatus.UpdateStatus.Idle
+                && ConfigurationSyncController.CurrentUpdateStatus != ServiceStatus.UpdateStatus.InProgress)
             {
                 var ex = new Exception(String.Format(Resources.ConfigurationReplication_ConfigurationUnavailable, ConfigurationSyncController.CurrentUpdateStatus));
 

@@ -3,8 +3,6 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
     using System.Security.Principal;
     using System.Web;
     using System.Web.Mvc;
-    using com.obrotro.wing.apps;
-    using com.obrotro.wing.authorization;
     using com.obrotro.wing.types;
 
     using System.Xml.Serialization;

@@ -46,8 +46,8 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
             ViewData[PnaConfigViewConstants.LogonMethodId] = ToPnaConfigString(pnaConfig.LogonMethod);
             ViewData[PnaConfigViewConstants.EnableKerberosId] = ToPnaConfigBoolString(pnaConfig.KerberosEnabled);
             // do not show change pw URL if its disabled in config or otherwise not possible
-            if (pnaConfig.GetChangePasswordAllowedValue() == Enabled &&
-                pnaConfig.LogonMethod == LogonMethodValue.ExplicitUserName &&
+            if (pnaConfig.GetChangePasswordAllowedValue() == ExpiredOnly &&
+                pnaConfig.LogonMethod == LogonMethodValue.prompt &&
                 !String.IsNullOrEmpty(pnaConfig.ChangePasswordUrl))
             {
                 ViewData[PnaConfigViewConstants.ChangePasswordUrlId] = pnaConfig.ChangePasswordUrl;
@@ -125,10 +125,10 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
         {
             switch (changePasswordAllowed)
             {
-                // Enabled maps to the expired-only key, not to an always-allowed value.
-                case Enabled:
+                // ExpiredOnly maps to the expired-only key, not to an always-allowed value.
+                case ExpiredOnly:
                     return ConfigurationKeys.AllowUserPasswordChange_ExpiredOnly;
-                case Disabled:
+                case Never:
                     return ConfigurationKeys.AllowUserPasswordChange_Never;
                 default:
                     Tracer.WriteWarning("Unexpected ChangePasswordAllowedValue: {0}, using Never instead", changePasswordAllowed);

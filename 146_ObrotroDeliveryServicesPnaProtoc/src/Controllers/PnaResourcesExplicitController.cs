@@ -7,8 +7,6 @@ using Obrotro.DeliveryServices.Mvc.Controllers.Attributes;
 using Obrotro.DeliveryServices.Mvc.ModelBinders;
 using Obrotro.DeliveryServices.PnaProtocol.Resources.Adaptors;
 using Obrotro.DeliveryServices.PnaProtocol.Resources.Configuration;
-using PnaMessages = com.obrotro.wing.business.xmllogic.pna.messages;
-using WIngExceptions = com.obrotro.wing.exceptions;
 using WingCore = com.obrotro.wing.core;
 using AppData1 = NFuseProtocol;
 using MachineControlProtocol;
@@ -24,7 +22,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
     [ValidateInput(false)]
     public class PnaResourcesExplicitController : BasePnaResourcesController, IPnaController
     {
-        [CompatibleLogonMethods(LogonMethodValue.ExplicitUserName, LogonMethodValue.ExplicitDomainAndUserName)]
+        [CompatibleLogonMethods(LogonMethodValue.prompt)]
         [AcceptVerbs(HttpVerbs.Post)]
         public ActionResult Enumerate([ModelBinder(typeof(NFuseProtocolXmlModelBinder))] TRequestAppData xmlMessage,
                         [ModelBinder(typeof(ClientAddressModelBinder))] string userHostAddress)
@@ -37,8 +35,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
         /// headers.
         /// </summary>
         [AcceptVerbs(HttpVerbs.Post)]
-        [CompatibleLogonMethods(LogonMethodValue.ExplicitUserName,
-                        LogonMethodValue.ExplicitDomainAndUserName)]
+        [CompatibleLogonMethods(LogonMethodValue.prompt)]
         [PnaGatewayFilter]
         public ActionResult Launch([ModelBinder(typeof(PnaProtocolXmlModelBinder))] TPNAgentResourceRequest xmlMessage,
                         [ModelBinder(typeof(ClientAddressModelBinder))] string userHostAddress)
@@ -48,8 +45,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
 
         [AcceptVerbs(HttpVerbs.Post)]
         [CompatibleLogonMethods(
-                        LogonMethodValue.ExplicitUserName,
-                        LogonMethodValue.ExplicitDomainAndUserName)]
+                        LogonMethodValue.prompt)]
         public ActionResult DesktopControl([ModelBinder(typeof(MachineProtocolXmlModelBinder))] TRequestPowerOffMachine xmlMessage,
                             [ModelBinder(typeof(ClientAddressModelBinder))] string userHostAddress)
         {
@@ -57,8 +53,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
         }
 
         [CompatibleLogonMethods(
-                        LogonMethodValue.ExplicitUserName,
-                        LogonMethodValue.ExplicitDomainAndUserName)]
+                        LogonMethodValue.prompt)]
         [AcceptVerbs(HttpVerbs.Post)]
         public ActionResult Reconnect([ModelBinder(typeof(NFuseProtocolXmlModelBinder))] TRequestReconnectSessionData xmlMessage,
                         [ModelBinder(typeof(ClientAddressModelBinder))] string userHostAddress)

@@ -36,7 +36,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
 
         [LocalIntegratedWindowsAuthenticationRequired]
         [AcceptVerbs(HttpVerbs.Post)]
-        [CompatibleLogonMethods(LogonMethodValue.Integrated)]
+        [CompatibleLogonMethods(LogonMethodValue.sson)]
         public ActionResult Enumerate([ModelBinder(typeof(NFuseProtocolXmlModelBinder))] TRequestAppData xmlMessage, [ModelBinder(typeof(ClientAddressModelBinder))] string userHostAddress)
         {
             return Enumerate(xmlMessage, userHostAddress, () => GetLogic(userHostAddress));
@@ -46,7 +46,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
         /// Launch is the only integrated action carrying PnaGatewayFilter. Only launches read
         /// gateway headers into GatewayState.
         /// </summary>
-        [CompatibleLogonMethods(LogonMethodValue.Integrated)]
+        [CompatibleLogonMethods(LogonMethodValue.sson)]
         [PnaGatewayFilter]
         [AcceptVerbs(HttpVerbs.Post)]
         [LocalIntegratedWindowsAuthenticationRequired]
@@ -56,7 +56,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
              return Launch(xmlMessage, userHostAddress, () => GetLogic(userHostAddress));
         }
 
-        [CompatibleLogonMethods(LogonMethodValue.Integrated)]
+        [CompatibleLogonMethods(LogonMethodValue.sson)]
         [LocalIntegratedWindowsAuthenticationRequired]
         [AcceptVerbs(HttpVerbs.Post)]
         public ActionResult DesktopControl([ModelBinder(typeof(MachineProtocolXmlModelBinder))] TRequestPowerOffMachine xmlMessage,
@@ -66,7 +66,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
         }
 
         [AcceptVerbs(HttpVerbs.Post)]
-        [CompatibleLogonMethods(LogonMethodValue.Integrated)]
+        [CompatibleLogonMethods(LogonMethodValue.sson)]
         [LocalIntegratedWindowsAuthenticationRequired]
         public ActionResult Reconnect([ModelBinder(typeof(NFuseProtocolXmlModelBinder))] TRequestReconnectSessionData xmlMessage,
                         [ModelBinder(typeof(ClientAddressModelBinder))] string userHostAddress)

@@ -5,18 +5,14 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Xml;
 using Obrotro.DeliveryServices.CoreUtilities;
-using Obrotro.DeliveryServices.Framework.CoreObjects;
 using Obrotro.DeliveryServices.Framework.Deployment;
 using Obrotro.DeliveryServices.Framework.Interfaces;
-using Obrotro.DeliveryServices.Infrastructure.Compatibility;
-using Obrotro.DeliveryServices.PowerShell.Command.Invocation;
 using Obrotro.DeliveryServices.PowerShell.Command.Runner;
 using Obrotro.DeliveryServices.PowerShell.Command.RunnerInterfaces;
 using Obrotro.DeliveryServices.Security;
 using Obrotro.DeliveryServices.ServiceRecords.Configuration.DTO;
 using Obrotro.DeliveryServices.ServiceRecords.Configuration.DTO.Discovery;
 using Obrotro.DeliveryServices.Framework.Web;
-using Obrotro.DeliveryServices.RoamingFeature.Installer.Interfaces;
 using Obrotro.DeliveryServices.Framework;
 using System.Xml.Serialization;
 using Obrotro.DeliveryServices.Framework.Web.Feature.Web;
@@ -230,7 +226,7 @@ namespace Obrotro.DeliveryServices.RoamingFeature.Installer.AccountsUpgrade
 
             // The runtime record is serialized to an XML string and stored in an attribute of the
             // store's discovery node.
-            return XmlFormatter<serviceListType>.Format(runtimeServiceRecord, null);
+            return XmlFormatter<serviceListType>.Format(runtimeServiceRecord);
         }
 
         private static gatewayType ToRuntimeGateway(XmlElement gatewayRefElement, Dictionary<string, XmlElement> gatewayLookup)

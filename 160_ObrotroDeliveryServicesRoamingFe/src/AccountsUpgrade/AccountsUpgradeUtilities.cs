@@ -4,8 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using Obrotro.DeliveryServices.Framework.Feature.Interfaces;
-using Obrotro.DeliveryServices.Framework.Feature.Managers;
-using Obrotro.DeliveryServices.Framework.Feature.Services;
 using Obrotro.DeliveryServices.Framework.Interfaces;
 using Obrotro.DeliveryServices.Framework.Web.Feature.Web;
 

@@ -5,8 +5,6 @@ using System.Linq;
 using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.Framework.Deployment;
 using Obrotro.DeliveryServices.Framework.Feature.Data;
-using Obrotro.DeliveryServices.Framework.Feature.Managers;
-using Obrotro.DeliveryServices.Framework.Feature.Services;
 using Obrotro.DeliveryServices.Framework.Install;
 using Obrotro.DeliveryServices.Framework.Interfaces;
 using Obrotro.DeliveryServices.Framework.Web.Feature.Web;

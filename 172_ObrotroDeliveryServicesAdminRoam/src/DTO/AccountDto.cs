@@ -58,5 +58,7 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.DTO
         None,
         StoresOnly,
         FullVPN
+
+
     }
 }

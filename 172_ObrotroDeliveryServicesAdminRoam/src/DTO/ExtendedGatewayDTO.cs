@@ -10,7 +10,7 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.DTO
     /// </summary>
     public class ExtendedGatewayDTO : GatewayDTO, INotifyPropertyChanged
     {
-        private bool isChecked;
+        private bool? isChecked;
 
         public ExtendedGatewayDTO()
         {
@@ -49,7 +49,13 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.DTO
         /// </summary>
         public event EventHandler IsCheckedChangedViaProperty;
 
-        public bool IsChecked
+        /// <summary>
+        /// How the gateway knows the user's logon when it is left to the gateway.
+        /// </summary>
+        public LogonType GatewayKnowsLogonType { get; set; }
+
+        public bool? IsChecked
+
         {
             get { return isChecked; }
             set

@@ -152,12 +152,9 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.DTO
     {
         Domain, RSA, DomainAndRSA, SMS, None, GatewayKnows, SmartCard,
 
-        // The names the console's gateway pages use: a user name and password is a domain logon,
-        // a choice left to the user is left to the gateway, and a prompt is no fallback.
-        UserNameAndPassword = Domain,
-        UserChoice = GatewayKnows,
-        Undefined = None,
-        Prompt = None
+        // The console's own choices on its gateway pages: a prompt as smart card fallback, the
+        // user's choice, no choice made yet, and a user name and password known to the gateway.
+        Prompt, UserChoice, Undefined, UserNameAndPassword
     }
 
     public enum AccessGatewayVersion
@@ -165,16 +162,10 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.DTO
         Version10_0_69_4,
         Version9x,
         Version5x,
-
-        // The names the console's gateway pages use for the same versions.
-        Classic = Version5x,
-        Version5 = Version5x,
-        Enterprise = Version5x,
-        Advanced = Version9x,
-        Standard = Version10_0_69_4
     }
 
-    public enum DeploymentMode { Appliance, AccessController, SmartCentral = AccessController }
+    public enum DeploymentMode { Appliance, AccessController }
+
 
 
     [DataContract(Name = "PulseV5")]

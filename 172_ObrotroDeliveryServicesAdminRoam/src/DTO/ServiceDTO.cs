@@ -43,4 +43,6 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.DTO
         VPN,
         MerchandisingServer
     }
+
+
 }

@@ -52,6 +52,11 @@ namespace Obrotro.DeliveryServices.Wcf.Configuration.Abstractions
             // The derived class builds the client first, so the certificate below is applied to
             // whatever instance CreateClient returned.
             var client = CreateClient(endpoint);
+            // Mono's WCF does not send the endpoint address's headers.
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                client.Endpoint.Behaviors.Add(new AddressHeadersBehavior());
+            }
             // Only certificate mode attaches a credential; windows and none rely on the binding's
             // own client credential type.
             if (endpoint.AuthenticationMode == AuthenticationMode.certificate)

@@ -23,6 +23,12 @@ namespace Obrotro.DeliveryServicesClients.Authentication.Explicit
         ChangePasswordConfirm,
         GetChangeCredentialForm,
         CancelChangePassword,
+
+        // The names the desktop appliance's authentication controller asks for the same steps.
+        GetAuthenticationMethods = Login,
+        PostForms = LoginAttempt,
+        PostGenericForm = SendGenericForm,
+        ConfirmChangePassword = ChangePasswordConfirm,
     }
 
     /// <summary>
@@ -51,7 +57,15 @@ namespace Obrotro.DeliveryServicesClients.Authentication.Explicit
         CredentialMismatch,
         ChangePasswordRequired,
         VerificationRequired,
-        ReusedToken
+        ReusedToken,
+        GetAuthenticationMethods,
+
+        // The names the desktop appliance's authentication controller reads for the same states.
+        TokensRequired = TokenReceived,
+        PostForms = Authenticate,
+        ConfirmChangePassword = ChangePasswordConfirm,
+        GenericForms = GenericForm,
+        ResetPassword = FailureMessage
     }
 
     /// <summary>

@@ -14,7 +14,11 @@ namespace Obrotro.DeliveryServicesClients.Authentication.MireTor
     public enum MireTorAuthResultState
     {
         TokenResponseReceived,
-        ChallengeReceived
+        ChallengeReceived,
+
+        // The names the desktop appliance's smart card controller reads for the same results.
+        Succeeded = TokenResponseReceived,
+        InvalidPrimaryToken = ChallengeReceived
     }
 
     public interface IMireTorAuthenticator

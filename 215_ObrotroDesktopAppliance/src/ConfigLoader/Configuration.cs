@@ -4,6 +4,7 @@ using System.Web.Configuration;
 using Obrotro.DesktopAppliance.Config;
 using Obrotro.DeliveryServicesClients.Utilities;
 using Obrotro.Web.Proxy.Utilities;
+using Obrotro.DeliveryServices.Web.Helpers;
 
 namespace Obrotro.DesktopAppliance.ConfigLoader
 {

@@ -7,9 +7,11 @@ using System.Web;
 using System.Web.Mvc;
 
 using Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects;
+using LaunchResultDetails = Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects.LaunchResultDetails;
 using Obrotro.DeliveryServicesClients.Resources;
 using Obrotro.Web.Proxy.Filters;
 using Obrotro.Web.Proxy.Utilities;
+using Obrotro.DeliveryServices.Mvc.Controllers.ActionResults;
 
 using Obrotro.DesktopAppliance.Attributes;
 using Obrotro.DesktopAppliance.ConfigLoader;
@@ -318,7 +320,7 @@ namespace Obrotro.DesktopAppliance.Controllers
                 }
                 else if (launchRet.LaunchResult != null)
                 {
-                    if (launchRet.LaunchResult.Status  == LaunchResultDto.LaunchStatus.success )
+                    if (launchRet.LaunchResult.Status  == LaunchResultDto.LaunchStatus.Success )
                     {
                         resourceInfo.IcaLaunchRetryUrl = null;
                         // The ICA file is kept for LaunchIca, which hands it out once, so the
@@ -331,7 +333,7 @@ namespace Obrotro.DesktopAppliance.Controllers
                         };
                         viewData.Success = true;
                     }
-                    else if (launchRet.LaunchResult.Status == LaunchResultDto.LaunchStatus.pending)
+                    else if (launchRet.LaunchResult.Status == LaunchResultDto.LaunchStatus.Retry)
                     {
                         resourceInfo.IcaLaunchRetryUrl = launchRet.LaunchResult.ResultDetail.Retry.Url;
                         DaSessionState.LaunchStatus = LaunchStatusCode.Delayed;
@@ -434,14 +436,14 @@ namespace Obrotro.DesktopAppliance.Controllers
 					DaSessionState.LaunchStatus = MapLaunchStatusCode(launchRet.LaunchResult.Status);
 					// Polling applies only to a pending result; every other status resets the
 					// interval to zero.
-					DaSessionState.PollIntervalSeconds = (launchRet.LaunchResult.Status != LaunchResultDto.LaunchStatus.pending) ? 0 : launchRet.LaunchResult.ResultDetail.Retry.After;
+					DaSessionState.PollIntervalSeconds = (launchRet.LaunchResult.Status != LaunchResultDto.LaunchStatus.Retry) ? 0 : launchRet.LaunchResult.ResultDetail.Retry.After;
 
-					if (launchRet.LaunchResult.Status == LaunchResultDto.LaunchStatus.success)
+					if (launchRet.LaunchResult.Status == LaunchResultDto.LaunchStatus.Success)
 					{
                         byte[] icaFile = System.Text.Encoding.UTF8.GetBytes(launchRet.LaunchResult.ResultDetail.Ica);
                         return new FileContentResult(icaFile, "application/x-ica; charset=utf-8");
 					}
-					else if (launchRet.LaunchResult.Status == LaunchResultDto.LaunchStatus.failure)
+					else if (launchRet.LaunchResult.Status == LaunchResultDto.LaunchStatus.Failure)
 					{
                         SetLaunchErrorMessage(launchRet.LaunchResult.ResultDetail);
 					}
@@ -518,9 +520,9 @@ namespace Obrotro.DesktopAppliance.Controllers
 		{
 			switch (launchStatus)
 			{
-				case LaunchResultDto.LaunchStatus.success:
+				case LaunchResultDto.LaunchStatus.Success:
 					return LaunchStatusCode.Done;
-				case LaunchResultDto.LaunchStatus.pending:
+				case LaunchResultDto.LaunchStatus.Retry:
 					return LaunchStatusCode.Delayed;
 			}
 			// Failure and any unknown status are treated as errors.
@@ -561,7 +563,7 @@ namespace Obrotro.DesktopAppliance.Controllers
                                 DeviceId,
                                 null);
 
-                    if (powerOffRet.PowerOffResult.Status != MachinePowerOffResultDto.MachinePowerOffStatus.success)
+                    if (powerOffRet.PowerOffResult.Status != MachinePowerOffResultDto.MachinePowerOffStatus.Success)
                     {
                         restartErrorKey = "RestartFailed";
                         // now take care of known errors

@@ -10,8 +10,6 @@ namespace Obrotro.DeliveryServices.Admin.Wing.Model
         SslRelay,
         HTTP = Http,
         HTTPS = Https,
-        Relay = SslRelay,
-        RelayHttps = SslRelay
-
+        Relay = SslRelay
     }
 }

@@ -34,6 +34,20 @@ namespace Obrotro.Web.Proxy.Utilities
         /// <summary>
         /// Tells the browser to drop one of the proxy's own cookies.
         /// </summary>
+        /// <summary>
+        /// A cookie that outlives the browser session (the desktop appliance's device id).
+        /// </summary>
+        public static void CreatePersistentCookie(HttpContextBase httpContext, string name, string value)
+        {
+            var cookie = new HttpCookie(HttpUtility.UrlEncode(name, Encoding.UTF8), HttpUtility.UrlEncode(value, Encoding.UTF8))
+            {
+                HttpOnly = true,
+                Secure = httpContext.Request.IsSecureConnection,
+                Expires = DateTime.Now.AddYears(1)
+            };
+            httpContext.Response.Cookies.Set(cookie);
+        }
+
         public static void Expire(HttpContextBase httpContext, string name)
         {
             Clear(httpContext, HttpUtility.UrlEncode(name, Encoding.UTF8));

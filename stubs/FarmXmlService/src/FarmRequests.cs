@@ -313,9 +313,7 @@ namespace FarmXmlService
             XElement credentials = request.Element("Credentials");
             if (credentials != null && credentials.Element("Password") == null && farm.TrustRequests)
             {
-                XElement sam = credentials.Elements("ID").FirstOrDefault(id => (string)id.Attribute("type") == "SAM");
-                string[] account = sam != null ? sam.Value.Split('\\') : new string[0];
-                return account.Length == 2 ? farm.FindUser(account[1], account[0]) : null;
+                return VouchedUserOf(credentials);
             }
             if (credentials == null || credentials.Element("UserName") == null || credentials.Element("Password") == null)
             {
@@ -330,9 +328,23 @@ namespace FarmXmlService
         private FarmUser NamedUserOf(XElement request)
         {
             XElement credentials = request.Element("Credentials");
+            if (credentials != null && credentials.Element("UserName") == null && farm.TrustRequests)
+            {
+                return VouchedUserOf(credentials);
+            }
             return credentials == null || credentials.Element("UserName") == null
                 ? null
                 : farm.FindUser(credentials.Element("UserName").Value, (string)credentials.Element("Domain"));
+        }
+
+        /// <summary>
+        /// The user that the SAM id of the credentials ("DOMAIN\name") names, or null.
+        /// </summary>
+        private FarmUser VouchedUserOf(XElement credentials)
+        {
+            XElement sam = credentials.Elements("ID").FirstOrDefault(id => (string)id.Attribute("type") == "SAM");
+            string[] account = sam != null ? sam.Value.Split('\\') : new string[0];
+            return account.Length == 2 ? farm.FindUser(account[1], account[0]) : null;
         }
 
         private static string Unscramble(string letters)

@@ -11,6 +11,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
@@ -124,6 +125,15 @@ namespace System.Management.Automation.Runspaces
         private static object ToValue(object json)
         {
             var properties = json as IDictionary<string, object>;
+            if (properties != null && properties.ContainsKey("!Hashtable"))
+            {
+                var table = new Hashtable();
+                foreach (var pair in properties.Where(pair => pair.Key != "!Hashtable"))
+                {
+                    table[pair.Key] = ToValue(pair.Value);
+                }
+                return table;
+            }
             if (properties != null)
             {
                 var values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
@@ -203,6 +213,8 @@ namespace System.Management.Automation.Runspaces
             script.AppendLine("  foreach ($item in $output) {");
             script.AppendLine("    $type = if ($null -eq $item) { '' } else { $item.GetType().FullName }");
             script.AppendLine("    if ($item -is [System.Security.Cryptography.X509Certificates.X509Certificate2]) { $item = [Convert]::ToBase64String($item.RawData) }");
+            // A hashtable that a custom object holds stays a hashtable (JSON alone would make it an object).
+            script.AppendLine("    if ($item -is [System.Management.Automation.PSCustomObject]) { $copy = [ordered]@{}; foreach ($p in $item.PSObject.Properties) { $value = $p.Value; if ($value -is [System.Collections.IDictionary]) { $table = [ordered]@{ '!Hashtable' = $true }; foreach ($k in $value.Keys) { $table[[string]$k] = $value[$k] }; $value = $table }; $copy[$p.Name] = $value }; $item = [pscustomobject]$copy }");
             script.AppendLine("    $json = try { ConvertTo-Json -InputObject $item -Compress -Depth " + ObjectDepth + " -EnumsAsStrings -WarningAction SilentlyContinue -ErrorAction Stop } catch { ConvertTo-Json -InputObject $item.ToString() -Compress }");
             script.AppendLine("    [Console]::Out.WriteLine('!O' + $type + '|' + $json)");
             script.AppendLine("  }");

@@ -204,7 +204,7 @@ namespace Obrotro.DeliveryServices.Admin.Cluster.ScopeNode.Dialogs.AddClusterMem
             IsInProgress = false;
             // A completed join reports success even if propagation failed afterwards; that case is
             // shown as a warning with the join still described as successful.
-            if (Controller.JoinStatus.Status == ClusterJoinStatus.Completed)
+            if (Controller.JoinStatus.Status == ClusterJoinStatus.Success)
             {
                 CompletedTitle = string.Format(Resources.AddClusterMemberDialog_AddSuccessful, Controller.JoinStatus.RemoteServer);
                 if (PropagationProgressDetails.IsErrored)

@@ -193,7 +193,7 @@ namespace Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode.Dialog
             Logger.TraceInfo("JoinClusterViewModel.JoinCompleted: Status = {0}",Controller.JoinResponse.Status);
             // Bad connection details close the dialog with OK so the node can reopen a fresh one
             // that carries the message and hostname.
-            if(Controller.JoinResponse.Status == ClusterJoinStatus.InvalidConnectionDetail)
+            if(Controller.JoinResponse.Status == ClusterJoinStatus.AuthPasscodeMismatch)
             {
                 // ok was pressed because UI will already be refreshed when this code was called
                 if(Dispatcher != null)
@@ -218,7 +218,7 @@ namespace Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode.Dialog
 
                 OkButtonEnabled = true;
 
-                if (Controller.JoinResponse.Status == ClusterJoinStatus.Joined)
+                if (Controller.JoinResponse.Status == ClusterJoinStatus.Success)
                 {
                     CompletedTitle = Resources.JoinExistingClusterDialog_CompletedTitle;
 

@@ -240,10 +240,10 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.Dialogs.ManageR
                     case UpdaterTypeDto.MerchandisingServer:
                         UpdaterType = updaterTypes[1];
                         // The server URL is taken from the first service that is both annotated on
-                        // the account and of type MerchandisingWebSite. If there is none, it is
+                        // the account and of type MerchandisingServer. If there is none, it is
                         // set to an empty string, not null.
                         var serviceDto = Services.FirstOrDefault(svc => storeAccount.AnnotatedServices.Any(ans => ans.ServiceRef == svc.ServiceRef) 
-                            && svc.ServiceType == ServiceType.MerchandisingWebSite);
+                            && svc.ServiceType == ServiceType.MerchandisingServer);
                         MerchandisingServerUpdater.ServerUrl = serviceDto == null ? string.Empty : serviceDto.Address;
                         break;
                     case UpdaterTypeDto.None:
@@ -262,7 +262,7 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.Dialogs.ManageR
         {
             // Secure-access updates are tied to the account's remote access setting, not to its
             // saved plug-in list.
-            var isSpiEnabled = storeAccount.RemoteAccessType == RemoteAccessTypeDto.Access;
+            var isSpiEnabled = storeAccount.RemoteAccessType == RemoteAccessTypeDto.FullVPN;
             foreach (var plugin in ObrotroUpdater.Plugins)
             {
                 // Stored plug-in ids are strings parsed with new Guid. An entry that is not a

@@ -120,7 +120,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateStore.ViewModels
                 Logger.TraceInfo("CreatingStoreViewModel.CreateStore: Store created with [FriendlyName: {0}] [ServiceID: {1}]", StoreSiteSummary.IISSiteDetails.FriendlyName, StoreSiteSummary.ServiceId);
                 CreatedServiceName = StoreSiteSummary.IISSiteDetails.FriendlyName;
                 EventAggregator.GetEvent<StoreCreatedEvent>().Publish(StoreSiteSummary);
-                EventAggregator.GetEvent<ServiceCertificateCreatedEvent>().Publish(new ServiceCertificateCreatedEventArgs("Stores", CertificateUsage.Authentication, StoreSiteSummary.ServiceId, StoreSiteSummary.ServiceTokenCertificateId, StoreSiteSummary.ServiceTokenCertificate));
+                EventAggregator.GetEvent<ServiceCertificateCreatedEvent>().Publish(new ServiceCertificateCreatedEventArgs("Stores", CertificateUsage.RelyingPartyServiceCertificate, StoreSiteSummary.ServiceId, StoreSiteSummary.ServiceTokenCertificateId, StoreSiteSummary.ServiceTokenCertificate));
                 RaiseCompleted();
             }
             catch (DeliveryServicesAdminException ex)
@@ -220,7 +220,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateStore.ViewModels
         }
         
         /// <summary>
-        /// Synchronization is always Mandatory. The host URL, site and IIS details all come from
+        /// Synchronization is always enabled. The host URL, site and IIS details all come from
         /// the store name page.
         /// </summary>
         private CreateStoreInfo GetCreateStoreInfoModel()
@@ -229,7 +229,7 @@ namespace Obrotro.DeliveryServices.Admin.Stores.CreateStore.ViewModels
             {
                 IISSiteDetails = GetIISDetails(serviceLocationViewModel),
                 Farmset = GetDeliveryControllerSettings(),
-                EnableSynchronization = ApplicationSyncronizationOption.Mandatory
+                EnableSynchronization = ApplicationSyncronizationOption.Enabled
             };
 
             return createStoreInfo;

@@ -81,6 +81,11 @@ namespace com.obrotro.wing.core
             return getAttributesForRead().ContainsKey(name);
         }
 
+        public void removeAttribute(string name)
+        {
+            this[name] = null;
+        }
+
         public Behavior getBehavior(string name)
         {
             Behavior behavior;

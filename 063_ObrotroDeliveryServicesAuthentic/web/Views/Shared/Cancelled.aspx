@@ -1,0 +1,4 @@
+<%@ Page Language="C#" Inherits="Obrotro.DeliveryServices.Authentication.FormsProtocol.Views.Cancelled, Obrotro.DeliveryServices.Authentication.FormsProtocol.Views" %><AuthenticateResponse xmlns="http://obrotro.com/authentication/response/1">
+  <Status><%: ClientStatus %></Status>
+  <Result><%: ClientResult %></Result>
+</AuthenticateResponse>

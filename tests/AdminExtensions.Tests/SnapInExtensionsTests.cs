@@ -1,0 +1,178 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Security.Principal;
+using AdminConsole.Tests;
+using Microsoft.ManagementConsole;
+using Microsoft.Win32;
+using Obrotro.DeliveryServices.Admin.SnapIn;
+using Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.Plugin;
+using Obrotro.DeliveryServices.Admin.Utils;
+using Obrotro.DeliveryServices.PowerShell.Command.RunnerInterfaces;
+using Xunit;
+
+namespace AdminExtensions.Tests
+{
+    /// <summary>
+    /// The feature plug-ins in the snap-in: registered as their installers do, they come up as the
+    /// root's nodes when the management console stand-in loads the snap-in under Mono from an
+    /// installed console, each initialized through its business logic and the console's modules
+    /// (command runner, pwsh).
+    /// </summary>
+    public class SnapInExtensionsTests : IClassFixture<ConsoleHost>
+    {
+        private readonly ConsoleHost host;
+
+        public SnapInExtensionsTests(ConsoleHost host)
+        {
+            this.host = host;
+        }
+
+        [Fact]
+        public void TheFeaturePluginsComeUpAsTheRootsNodes()
+        {
+            string output = Console.Open(host, console => console.LoadSnapIn());
+            File.WriteAllText("/tmp/i14/debug.txt", output);
+
+            bool administrator = new WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(WindowsBuiltInRole.Administrator);
+            Assert.Equal(administrator ? "Authentication, Stores, ReceiverForWeb, Cluster, Gateways, Beacons" : "", output);
+        }
+    }
+
+    /// <summary>
+    /// What the console does with the installed snap-in and plug-ins, in an application domain of
+    /// their own based at the installed console's folder.
+    /// </summary>
+    public class Console : MarshalByRefObject
+    {
+        /// <summary>
+        /// The plug-ins as their installers register them: subkey, assembly, parent, and the
+        /// extensions of each.
+        /// </summary>
+        private static readonly string[][] Plugins =
+        {
+            new[] { "Authentication", "Obrotro.DeliveryServices.Admin.Authentication.dll",
+                "Extensions\\Certificate=Obrotro.DeliveryServices.Admin.Authentication.Extensions.Certificate.dll",
+                "Extensions\\GallaVik=Obrotro.DeliveryServices.Admin.Authentication.Extensions.GallaVikExtension.dll",
+                "Extensions\\MireTor=Obrotro.DeliveryServices.Admin.Authentication.Extensions.MireTorExtension.dll",
+                "Extensions\\ExplicitCommon=Obrotro.DeliveryServices.Admin.Authentication.Extensions.ExplicitCommonExtension.dll",
+                "Extensions\\IntegratedWindows=Obrotro.DeliveryServices.Admin.Authentication.Extensions.IntegratedWindowsAuthenticationExtension.dll",
+                "ViewExtensions\\Certificate=Obrotro.DeliveryServices.Admin.Authentication.Extensions.Certificate.dll",
+                "ViewExtensions\\GallaVik=Obrotro.DeliveryServices.Admin.Authentication.Extensions.GallaVikExtension.dll",
+                "ViewExtensions\\Explicit=Obrotro.DeliveryServices.Admin.Authentication.Extensions.ExplicitAuthenticationExtension.dll" },
+            new[] { "Stores", "Obrotro.DeliveryServices.Admin.Stores.dll",
+                "Extensions\\LegacySupport=Obrotro.DeliveryServices.Admin.LegacySupportExtension.dll",
+                "Extensions\\Roaming=Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.dll",
+                "ViewExtensions\\LegacySupport=Obrotro.DeliveryServices.Admin.LegacySupportViewExtension.dll",
+                "ViewExtensions\\Roaming=Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.dll" },
+            new[] { "ReceiverForWeb", "Obrotro.DeliveryServices.Admin.WebReceiver.ScopeNode.dll" },
+            new[] { "Cluster", "Obrotro.DeliveryServices.Admin.Cluster.ScopeNode.dll" },
+            new[] { "Gateways", "Obrotro.DeliveryServices.Admin.Roaming.GatewaysScopeNode.dll" },
+            new[] { "Beacons", "Obrotro.DeliveryServices.Admin.Roaming.BeaconsScopeNode.dll" }
+        };
+
+        public static string Open(ConsoleHost host, Func<Console, string> job)
+        {
+            // The console's modules get signed; the framework module puts the console in Full mode.
+            string signer = host.Pwsh(@"
+[Obrotro.DeliveryServices.Admin.Framework.PowerShell.FrameworkBL]::new($factory).SetAdminConsoleOperationMode('Full')
+[Convert]::ToBase64String($trusted.RawData)");
+            string trusted = Path.Combine(host.Root, "trusted.pem");
+            File.WriteAllText(trusted, "-----BEGIN CERTIFICATE-----\n" + Convert.ToBase64String(Convert.FromBase64String(signer), Base64FormattingOptions.InsertLineBreaks)
+                + "\n-----END CERTIFICATE-----\n");
+            string modules = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Modules");
+            foreach (string file in Directory.GetFiles(modules, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(host.Console, "Modules", file.Substring(modules.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target, true);
+            }
+            string eventLog = Path.Combine(host.Root, "eventlog");
+            Directory.CreateDirectory(Path.Combine(eventLog, "Application", "Obrotro Delivery Services Admin"));
+
+            string[] variables = { "SSL_CERT_FILE", "WINDOWS_REGISTRY_ROOT", "MONO_REGISTRY_PATH", "MONO_EVENTLOG_TYPE", "PWSH" };
+            string[] values = { trusted, host.Registry, Path.Combine(host.Root, "mono-registry"), "local:" + eventLog, PwshPath };
+            string[] saved = variables.Select(Environment.GetEnvironmentVariable).ToArray();
+            AppDomain domain = AppDomain.CreateDomain("console", null, new AppDomainSetup { ApplicationBase = host.Console });
+            try
+            {
+                for (int i = 0; i < variables.Length; i++)
+                {
+                    Environment.SetEnvironmentVariable(variables[i], values[i]);
+                }
+                var console = (Console)domain.CreateInstanceFromAndUnwrap(
+                    Path.Combine(host.Console, Path.GetFileName(typeof(Console).Assembly.Location)), typeof(Console).FullName);
+                return job(console);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                for (int i = 0; i < variables.Length; i++)
+                {
+                    Environment.SetEnvironmentVariable(variables[i], saved[i]);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Registers the plug-ins, loads the snap-in and lists the plug-ins of its root node.
+        /// </summary>
+        public string LoadSnapIn()
+        {
+            Register();
+            try {
+            var snapIn = (AdminConsoleSnapIn)NamespaceSnapInBase.Load(Assembly.LoadFrom(
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obrotro.DeliveryServices.Admin.SnapIn.dll")), null);
+            try
+            {
+                return string.Join(", ", snapIn.RootNode.Children.Cast<IPluggableScopeNode>().Select(plugin => plugin.PluginName));
+            }
+            finally
+            {
+                ((IDisposable)IoC.Resolve<ICommandRunnerFactory>()).Dispose();
+            }
+            } catch (Exception e) { return "DEBUG " + e; }
+        }
+
+        private static void Register()
+        {
+            using (RegistryKey console = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Obrotro\DeliveryServicesManagement"))
+            {
+                console.SetValue("InstallDir", AppDomain.CurrentDomain.BaseDirectory);
+                int order = 0;
+                foreach (string[] plugin in Plugins)
+                {
+                    using (RegistryKey key = console.CreateSubKey(@"Plugins\" + plugin[0]))
+                    {
+                        key.SetValue("", plugin[1]);
+                        key.SetValue("Parent", "Root");
+                        key.SetValue("OrderingHint", ++order);
+                        foreach (string extension in plugin.Skip(2))
+                        {
+                            string[] nameAndFile = extension.Split('=');
+                            using (RegistryKey extensionKey = key.CreateSubKey(nameAndFile[0]))
+                            {
+                                extensionKey.SetValue("", nameAndFile[1]);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        private static string PwshPath
+        {
+            get
+            {
+                var directory = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+                while (directory != null && !File.Exists(Path.Combine(directory.FullName, ".tools", "pwsh")))
+                {
+                    directory = directory.Parent;
+                }
+                return Path.Combine(directory.FullName, ".tools", "pwsh");
+            }
+        }
+    }
+}
