@@ -134,8 +134,9 @@ namespace Obrotro.DeliveryServices.SubscriptionsStore.Client
             finally 
             {
                 // A proxy that was not closed cleanly, such as one faulted or left open by an
-                // exception, is aborted, since Close on a faulted channel would throw again.
-                if (clientProxy != null && (clientProxy.State != CommunicationState.Closed))
+                // exception, is aborted, since Close on a faulted channel would throw again. One whose
+                // channel was never made (the service refused the connection) has nothing to abort.
+                if (clientProxy != null && (clientProxy.State != CommunicationState.Closed) && (clientProxy.State != CommunicationState.Created))
                 {
                     clientProxy.Abort();
                 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Obrotro.DeliveryServices.Xml.Modifier;
@@ -18,7 +19,7 @@ namespace Pna.Tests
         private readonly string web = NewFolder("site-web");
         private readonly string bin = NewFolder("site-bin");
 
-        public Site(string webFolder, string[] parts, string[] features = null, Func<string, string> configure = null)
+        public Site(string webFolder, string[] parts, string[] features = null, Func<string, string> configure = null, IDictionary<string, string> files = null)
         {
             try
             {
@@ -36,6 +37,11 @@ namespace Pna.Tests
                 {
                     string config = Path.Combine(web, "Web.config");
                     File.WriteAllText(config, configure(File.ReadAllText(config)));
+                }
+                foreach (var file in files ?? new Dictionary<string, string>())
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(web, file.Key)));
+                    File.WriteAllText(Path.Combine(web, file.Key), file.Value);
                 }
                 foreach (string part in parts)
                 {
@@ -60,9 +66,12 @@ namespace Pna.Tests
             return Directory.GetDirectories(WebServer.RepositoryRoot, number + "_*").Single();
         }
 
+        /// <summary>
+        /// The build output of a numbered part, or of a stand-in ("stubs/Name").
+        /// </summary>
         public static string Bin(string number)
         {
-            return Path.Combine(Part(number), "bin", new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name, "net48");
+            return Path.Combine(number.StartsWith("stubs/") ? Path.Combine(WebServer.RepositoryRoot, number) : Part(number), "bin", new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name, "net48");
         }
 
         public void Dispose()

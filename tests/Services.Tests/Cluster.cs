@@ -14,8 +14,8 @@ namespace Services.Tests
     /// own). Both have their installation at the same path, as two machines do: the second's
     /// processes see its own folder mounted there (their own mount namespace). The services of both
     /// listen on the same ports, since each member reaches the others at its own service's port.
-    /// A throwaway code signing certificate signs the services' PowerShell modules and is their
-    /// trusted root.
+    /// A throwaway code signing certificate signs the services' PowerShell modules, as installed, and
+    /// is their trusted root.
     /// </summary>
     internal sealed class Cluster : IDisposable
     {
@@ -32,8 +32,13 @@ $request = [System.Security.Cryptography.X509Certificates.CertificateRequest]::n
 $usages = [System.Security.Cryptography.OidCollection]::new(); $null = $usages.Add([System.Security.Cryptography.Oid]::new('1.3.6.1.5.5.7.3.3'))
 $request.CertificateExtensions.Add([System.Security.Cryptography.X509Certificates.X509EnhancedKeyUsageExtension]::new($usages, $false))
 $signer = $request.CreateSelfSigned([DateTimeOffset]::Now.AddMinutes(-5), [DateTimeOffset]::Now.AddHours(2))
-[IO.File]::WriteAllBytes('" + Signer + @"', $signer.Export('Pfx'))
-[IO.File]::WriteAllText('" + TrustedRoots + @"', $signer.ExportCertificatePem())");
+[IO.File]::WriteAllText('" + TrustedRoots + @"', $signer.ExportCertificatePem())
+Import-Module '" + Path.Combine(BinDirectory, "Modules", "Authenticode") + @"'
+$null = New-Item -ItemType Directory '" + Modules + @"'
+Get-ChildItem '" + Path.Combine(BinDirectory, "Cmdlets") + @"' -Filter *.psm1 | ForEach-Object {
+    $module = Copy-Item $_.FullName '" + Modules + @"' -PassThru
+    $null = Set-AuthenticodeSignature $module.FullName $signer
+}");
 
             First = new Member(this, InstallPath, "127.0.0.1");
             Second = new Member(this, Path.Combine(Root, "second"), "127.0.0.2");
@@ -50,9 +55,12 @@ $signer = $request.CreateSelfSigned([DateTimeOffset]::Now.AddMinutes(-5), [DateT
 
         public Member Second { get; private set; }
 
-        public string Signer
+        /// <summary>
+        /// The services' PowerShell modules, signed.
+        /// </summary>
+        public string Modules
         {
-            get { return Path.Combine(Root, "signer.pfx"); }
+            get { return Path.Combine(Root, "Cmdlets"); }
         }
 
         public string TrustedRoots

@@ -47,7 +47,10 @@ namespace Services.Tests
             owned = member == null;
             if (member != null)
             {
-                member.SignModules(folder);
+                foreach (var module in Directory.GetFiles(member.Cluster.Modules))
+                {
+                    File.Copy(module, Path.Combine(Folder, "Cmdlets", Path.GetFileName(module)), true);
+                }
             }
 
             lockFile = Path.Combine(Folder, "service.lock");

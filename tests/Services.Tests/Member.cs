@@ -121,16 +121,6 @@ namespace Services.Tests
             return cluster.Pwsh(this, script);
         }
 
-        /// <summary>
-        /// Signs the PowerShell modules of a service's folder, as the member's installation does.
-        /// </summary>
-        public void SignModules(string serviceFolder)
-        {
-            Pwsh("Import-Module '" + Path.Combine(Cluster.BinDirectory, "Modules", "Authenticode") + @"'
-$signer = [System.Security.Cryptography.X509Certificates.X509Certificate2]::new('" + cluster.Signer + @"')
-Get-ChildItem '" + Path.Combine(serviceFolder, "Cmdlets") + "' -Filter *.psm1 | ForEach-Object { $null = Set-AuthenticodeSignature $_.FullName $signer }");
-        }
-
         private void Install()
         {
             string bin = Cluster.BinDirectory;

@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
 using FarmXmlService;
 using Obrotro.DeliveryServices.Configuration.Helpers;
+using Obrotro.DeliveryServices.DazzleResources.Contract;
 using Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects;
 using Obrotro.DeliveryServices.ResourcesCommon.Contract.Helpers;
 using Obrotro.DeliveryServices.ResourcesHelpers;
@@ -64,7 +65,7 @@ namespace Store.Tests
                         File.Copy(file, Path.Combine(web, Path.GetFileName(file)));
                     }
                     string config = Path.Combine(web, "Web.config");
-                    File.WriteAllText(config, File.ReadAllText(config).Replace("FARM1", "127.0.0.1:" + (farmUp ? Farm.Port : FreePort())).Replace("THUMBPRINT", MachineCertificate.Thumbprint).Replace("LOGOFFTICKETKEY", Guid.NewGuid().ToString("N")).Replace("<subscriptionsStoreClient enabled=\"true\">", "<subscriptionsStoreClient enabled=\"false\">"));
+                    File.WriteAllText(config, File.ReadAllText(config).Replace("FARM1", "127.0.0.1:" + (farmUp ? Farm.Port : FreePort())).Replace("THUMBPRINT", MachineCertificate.Thumbprint).Replace("LOGOFFTICKETKEY", Guid.NewGuid().ToString("N")));
                     Server = new WebServer(web, AppDomain.CurrentDomain.BaseDirectory);
                 }
                 catch
@@ -196,6 +197,24 @@ namespace Store.Tests
             Assert.Contains("status=\"success\"", launch);
             Assert.Contains("Address=192.0.2.11:1494", launch);
             Assert.Contains("InitialProgram=#Notepad", launch);
+        }
+
+        /// <summary>
+        /// The store's subscriptions go through the subscription store service that its
+        /// configuration names; when that does not answer, the list says so and a subscription is
+        /// refused as unavailable.
+        /// </summary>
+        [Fact]
+        public void SubscriptionsAreUnavailableWithoutTheSubscriptionStore()
+        {
+            string alice = SignIn(@"EXAMPLE\alice");
+            var resources = List(alice);
+            Assert.Equal(SubscriptionsStatusDto.Unavailable, resources.GetSubscriptionsStatus());
+
+            var subscribe = Send(HttpMethod.Post, resources.Resources.Single(r => r.GetTitle() == "Notepad").GetSubscriptionActions().Url, alice,
+                "application/vnd.obrotro.subscriptionresult+xml", "application/vnd.obrotro.subscriptionupdate+xml",
+                "<subscriptionupdate xmlns=\"http://obrotro.com/delivery-services/2-0/subscriptions\" updateType=\"subscribe\" />");
+            Assert.Equal(HttpStatusCode.ServiceUnavailable, subscribe.StatusCode);
         }
 
         [Fact]

@@ -7,34 +7,64 @@ using System.Net.Http;
 namespace WebProxy.Tests
 {
     /// <summary>
-    /// The web proxy (295's web folder) with its discovery url pointed at the given store, and a
-    /// client that calls it as the browser's page does: with the session cookies, the "behind
-    /// https" header and the CSRF token.
+    /// The web proxy (295's web folder) with its discovery url pointed at the given store (and its
+    /// authentication method, when not left to the protocols on offer).
     /// </summary>
     internal sealed class ProxyServer : IDisposable
     {
         private readonly Site site;
-        private readonly CookieContainer cookies = new CookieContainer();
-        private readonly HttpClient client;
 
-        public ProxyServer(string discoveryUrl)
+        public ProxyServer(string discoveryUrl, string authenticationMethod = "Auto")
         {
-            site = new Site("295", Site.FreePort(), new Dictionary<string, string> { { "http://127.0.0.1:8081/discovery", discoveryUrl } });
-            client = new HttpClient(new HttpClientHandler { CookieContainer = cookies, AllowAutoRedirect = false }) { Timeout = TimeSpan.FromSeconds(60) };
+            site = new Site("295", Site.FreePort(), new Dictionary<string, string>
+                {
+                    { "http://127.0.0.1:8081/discovery", discoveryUrl },
+                    { "method=\"Auto\"", "method=\"" + authenticationMethod + "\"" }
+                });
         }
 
         public string Log { get { return File.ReadAllText(Path.Combine(site.Folder, "App_Data", "WebProxy.log")); } }
 
         /// <summary>
-        /// The headers given replace the page's own ("behind https" marker, CSRF token).
+        /// A new browser session on the proxy.
+        /// </summary>
+        public Browser OpenBrowser()
+        {
+            return new Browser(site.BaseUrl);
+        }
+
+        public void Dispose()
+        {
+            site.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// Calls the proxy as the browser's page does: with the session cookies, the "behind https"
+    /// header and the CSRF token.
+    /// </summary>
+    internal sealed class Browser : IDisposable
+    {
+        private readonly string baseUrl;
+        private readonly CookieContainer cookies = new CookieContainer();
+        private readonly HttpClient client;
+
+        public Browser(string baseUrl)
+        {
+            this.baseUrl = baseUrl;
+            client = new HttpClient(new HttpClientHandler { CookieContainer = cookies, AllowAutoRedirect = false }) { Timeout = TimeSpan.FromSeconds(60) };
+        }
+
+        /// <summary>
+        /// The headers given replace the page's own.
         /// </summary>
         public HttpResponseMessage Send(HttpMethod method, string path, HttpContent content = null, IDictionary<string, string> headers = null)
         {
-            var request = new HttpRequestMessage(method, site.BaseUrl + "/" + path) { Content = content };
+            var request = new HttpRequestMessage(method, baseUrl + "/" + path) { Content = content };
             if (headers == null)
             {
                 headers = new Dictionary<string, string> { { "X-Obrotro-IsUsingHTTPS", "Yes" } };
-                var csrf = cookies.GetCookies(new Uri(site.BaseUrl))["CsrfToken"];
+                var csrf = cookies.GetCookies(new Uri(baseUrl))["CsrfToken"];
                 if (csrf != null)
                 {
                     headers["Csrf-Token"] = WebUtility.UrlDecode(csrf.Value);
@@ -44,13 +74,23 @@ namespace WebProxy.Tests
             {
                 request.Headers.Add(header.Key, header.Value);
             }
-            return client.SendAsync(request).Result;
+            return client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead).Result;
+        }
+
+        public string Post(string path, HttpContent content = null)
+        {
+            var response = Send(HttpMethod.Post, path, content);
+            string body = response.Content.ReadAsStringAsync().Result;
+            if (response.StatusCode != HttpStatusCode.OK)
+            {
+                throw new InvalidOperationException(path + ": " + response.StatusCode + " " + body);
+            }
+            return body;
         }
 
         public void Dispose()
         {
             client.Dispose();
-            site.Dispose();
         }
     }
 }

@@ -12,12 +12,13 @@ namespace WebProxy.Tests
         public void ProxyStartsFromItsWebConfigAndRefusesStoreCallsUntilDiscoveryWorks()
         {
             using (var proxy = new ProxyServer("http://127.0.0.1:9/discovery"))
+            using (var browser = proxy.OpenBrowser())
             {
-                var page = proxy.Send(HttpMethod.Get, "");
+                var page = browser.Send(HttpMethod.Get, "");
                 Assert.Equal(HttpStatusCode.OK, page.StatusCode);
                 Assert.Equal("DENY", page.Headers.GetValues("X-FRAME-OPTIONS").Single());
 
-                Assert.Equal(HttpStatusCode.InternalServerError, proxy.Send(HttpMethod.Post, "Resources/List").StatusCode);
+                Assert.Equal(HttpStatusCode.InternalServerError, browser.Send(HttpMethod.Post, "Resources/List").StatusCode);
                 Assert.Contains("The Web Receiver application has started", proxy.Log);
                 Assert.Contains("store discovery service", proxy.Log);
             }
@@ -27,16 +28,17 @@ namespace WebProxy.Tests
         public void ProxyRefusesCallsThatLackTheHttpsMarkerOrCarryAnotherCsrfToken()
         {
             using (var proxy = new ProxyServer("http://127.0.0.1:9/discovery"))
+            using (var browser = proxy.OpenBrowser())
             {
                 // The first call of a session makes its CSRF token; a login without a store challenge fails.
-                var first = proxy.Send(HttpMethod.Post, "Authentication/Login");
+                var first = browser.Send(HttpMethod.Post, "Authentication/Login");
                 Assert.Contains("message=\"fatalerror\"", first.Content.ReadAsStringAsync().Result);
 
-                Assert.Equal(HttpStatusCode.Forbidden, proxy.Send(HttpMethod.Post, "Authentication/Login", null,
+                Assert.Equal(HttpStatusCode.Forbidden, browser.Send(HttpMethod.Post, "Authentication/Login", null,
                     new Dictionary<string, string> { { "X-Obrotro-IsUsingHTTPS", "Yes" }, { "Csrf-Token", "another" } }).StatusCode);
-                Assert.Equal(HttpStatusCode.Forbidden, proxy.Send(HttpMethod.Post, "Authentication/Login", null,
+                Assert.Equal(HttpStatusCode.Forbidden, browser.Send(HttpMethod.Post, "Authentication/Login", null,
                     new Dictionary<string, string>()).StatusCode);
-                Assert.Equal(HttpStatusCode.OK, proxy.Send(HttpMethod.Post, "Authentication/Login").StatusCode);
+                Assert.Equal(HttpStatusCode.OK, browser.Send(HttpMethod.Post, "Authentication/Login").StatusCode);
             }
         }
     }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Obrotro.DeliveryServices.Authentication.Explicit.Core;
 using Obrotro.DeliveryServices.Authentication.Explicit.Core.Configuration;
 using Obrotro.DeliveryServices.Authentication.Explicit.Interfaces;
@@ -28,7 +29,8 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Authentication
                     AllowUserPasswordChange = this.configuration.AllowUserPasswordChange == ChangePasswordAllowedValue.ExpiredOnly
                                                   ? AllowPasswordChangeValue.ExpiredOnly
                                                   : AllowPasswordChangeValue.Never,
-                    RequireAccountSIDs = this.configuration.RequireAccountSIDs
+                    RequireAccountSIDs = this.configuration.RequireAccountSIDs,
+                    Domains = new List<string>()
                 };
             var authenticationSettings = new AuthenticationSettings
                 {
