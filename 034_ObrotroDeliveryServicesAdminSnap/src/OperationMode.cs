@@ -44,14 +44,6 @@ namespace Obrotro.DeliveryServices.Admin.SnapIn.Interfaces
         InitialConfig = InitialConfiguration,
         Winterpark = Full,
         SoloRun = Full,
-        FullConfig = Full,
-
-        // The create-site wizard's own modes: created from the node, previewed, on its own.
-
-        Create = Unknown + 1,
-        Preview = Unknown + 2,
-        Standalone = Unknown + 3
-
+        FullConfig = Full
     }
-
 }

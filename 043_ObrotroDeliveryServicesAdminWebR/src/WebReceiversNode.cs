@@ -187,7 +187,7 @@ namespace Obrotro.DeliveryServices.Admin.WebReceiver.ScopeNode
         private void OnCreateNewSiteAction(object sender, SyncActionEventArgs e)
         {
             // The action path reuses whatever WizardController is current, unlike
-            // OnShowCreateSiteEvent, which first resolves a new controller in preview mode.
+            // OnShowCreateSiteEvent, which first resolves a new controller in full mode.
             ShowCreateSiteWizard();
         }
 
@@ -196,10 +196,10 @@ namespace Obrotro.DeliveryServices.Admin.WebReceiver.ScopeNode
         /// </summary>
         private void OnShowCreateSiteEvent()
         {
-            // A controller is resolved for each request and set to preview mode before it is
+            // A controller is resolved for each request and set to full mode before it is
             // assigned, so the wizard shown below uses it.
             CreateSiteWizardController wizardController = IoC.Resolve<CreateSiteWizardController>();
-            wizardController.Mode = OperationMode.Preview;
+            wizardController.Mode = OperationMode.Full;
             WizardController = wizardController;
 
             // Full mode is entered only after a site is actually created; a cancelled wizard

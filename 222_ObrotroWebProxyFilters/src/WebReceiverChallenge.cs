@@ -93,6 +93,8 @@ namespace Obrotro.Web.Proxy.Filters {
             response.Write(@"<unauthorized>access is denied due to invalid credentials</unauthorized>");
            
             if (this._suppressContent) {
+                // Mono would still announce the length of the content written above.
+                response.ClearContent();
                 response.SuppressContent = true;
             }
         }

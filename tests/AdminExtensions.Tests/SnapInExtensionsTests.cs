@@ -33,11 +33,13 @@ namespace AdminExtensions.Tests
         [Fact]
         public void TheFeaturePluginsComeUpAsTheRootsNodes()
         {
+            // The roaming service that the beacons and gateways nodes show.
+            Services.Install(host, new[] { Services.Roaming, "/Roaming" });
             string output = Console.Open(host, console => console.LoadSnapIn());
-            File.WriteAllText("/tmp/i14/debug.txt", output);
 
             bool administrator = new WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(WindowsBuiltInRole.Administrator);
-            Assert.Equal(administrator ? "Authentication, Stores, ReceiverForWeb, Cluster, Gateways, Beacons" : "", output);
+            // Plug-in names are the registry subkeys' names, which Mono's registry keeps in lower case.
+            Assert.Equal(administrator ? "authentication, stores, receiverforweb, cluster, gateways, beacons" : "", output);
         }
     }
 
@@ -75,9 +77,12 @@ namespace AdminExtensions.Tests
 
         public static string Open(ConsoleHost host, Func<Console, string> job)
         {
-            // The console's modules get signed; the framework module puts the console in Full mode.
+            // The console's modules get signed; the framework module puts the console in Full mode, and
+            // the console has its host base URL (first-time configuration set it).
             string signer = host.Pwsh(@"
 [Obrotro.DeliveryServices.Admin.Framework.PowerShell.FrameworkBL]::new($factory).SetAdminConsoleOperationMode('Full')
+$null = [Obrotro.DeliveryServices.Admin.Utils.PowerShell.UtilsPowerShellModule]::new($factory)
+[Obrotro.DeliveryServices.Admin.Utils.PowerShell.UtilitiesBL]::new($factory).SetBaseHostUri('https://storefront.example.test/', 1)
 [Convert]::ToBase64String($trusted.RawData)");
             string trusted = Path.Combine(host.Root, "trusted.pem");
             File.WriteAllText(trusted, "-----BEGIN CERTIFICATE-----\n" + Convert.ToBase64String(Convert.FromBase64String(signer), Base64FormattingOptions.InsertLineBreaks)
@@ -122,7 +127,6 @@ namespace AdminExtensions.Tests
         public string LoadSnapIn()
         {
             Register();
-            try {
             var snapIn = (AdminConsoleSnapIn)NamespaceSnapInBase.Load(Assembly.LoadFrom(
                 Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Obrotro.DeliveryServices.Admin.SnapIn.dll")), null);
             try
@@ -133,7 +137,6 @@ namespace AdminExtensions.Tests
             {
                 ((IDisposable)IoC.Resolve<ICommandRunnerFactory>()).Dispose();
             }
-            } catch (Exception e) { return "DEBUG " + e; }
         }
 
         private static void Register()

@@ -30,7 +30,7 @@ namespace AuthProtocols.Tests
             MachineCertificate.Install();
             try
             {
-                Wallet = new DelegatedServer("098", "CredentialWallet.log", "Obrotro.DeliveryServices.CredentialWallet.ServiceHost.exe", AddWindowsTransportSecurity);
+                Wallet = new DelegatedServer("098", "CredentialWallet.log", "Obrotro.DeliveryServices.CredentialWallet.ServiceHost.exe");
                 File.WriteAllText(SessionsFile, GatewaySession + ":alice:CORP:Farm1\n");
                 Gateway = new CallbackServer(Parts.FreePort(), SessionsFile);
                 Server = new WebServer(Path.Combine(Part("069"), "web"), AppDomain.CurrentDomain.BaseDirectory, 0,
@@ -139,21 +139,6 @@ namespace AuthProtocols.Tests
             document.Root.Element("obrotro.deliveryservices").Add(new XElement("credentialWalletClient",
                 new XElement("clientEndpoint", new XAttribute("uri", "net.tcp://127.0.0.1:" + walletPort + "/Obrotro/CredentialWallet"), new XAttribute("authenticationMode", "windows"), new XAttribute("portSharingEnabled", "false"))));
             document.Save(file);
-        }
-
-        /// <summary>
-        /// The credential wallet service (098) authorizes its callers by their Windows identity,
-        /// which its net.tcp endpoint gets under Mono from the stand-in behavior of
-        /// stubs/WcfWindowsSecurity, as the delegated servers' configurations name it.
-        /// </summary>
-        private static void AddWindowsTransportSecurity(string configuration)
-        {
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "WcfWindowsSecurity.dll"), Path.Combine(Path.GetDirectoryName(configuration), "WcfWindowsSecurity.dll"), true);
-            var document = XDocument.Load(configuration);
-            document.Root.Add(XElement.Parse(
-                "<system.serviceModel><extensions><behaviorExtensions><add name='windowsTransportSecurity' type='WcfWindowsSecurity.WindowsTransportSecurityElement, WcfWindowsSecurity' />" +
-                "</behaviorExtensions></extensions><behaviors><serviceBehaviors><behavior><windowsTransportSecurity /></behavior></serviceBehaviors></behaviors></system.serviceModel>"));
-            document.Save(configuration);
         }
 
         private static void Section(XDocument document, string name, string type)

@@ -19,7 +19,7 @@ namespace Pna.Tests
             try
             {
                 using (var site = new Site(Path.Combine(Site.Part("006"), "web"), new[] { "196", "006" }, null,
-                    config => config.Replace("THUMBPRINT", MachineCertificate.Thumbprint).Replace("STOREURL", "http://127.0.0.1:1/Store")))
+                    (config, url) => config.Replace("THUMBPRINT", MachineCertificate.Thumbprint).Replace("STOREURL", "http://127.0.0.1:1/Store")))
                 {
                     string token = Tokens.Issue(Path.Combine(site.Server.Site, "Web.config"), @"EXAMPLE\alice");
 

@@ -26,7 +26,7 @@ namespace Pna.Tests
         {
             string record = "&lt;Service xmlns=&quot;http://www.obrotro.com/ServiceRecord&quot; type=&quot;Store&quot;&gt;&lt;SRID&gt;42&lt;/SRID&gt;&lt;Name&gt;Store&lt;/Name&gt;&lt;/Service&gt;";
             using (var site = new Site(System.IO.Path.Combine(Site.Part("196"), "web"), new[] { "196", "174" }, new[] { System.IO.Path.Combine(Site.Part("174"), "feature") },
-                config => config.Replace("<discovery serviceRecord=\"\" storeendpoint=\"\" authendpoint=\"\" />",
+                (config, url) => config.Replace("<discovery serviceRecord=\"\" storeendpoint=\"\" authendpoint=\"\" />",
                     "<discovery serviceRecord=\"" + record + "\" storeendpoint=\"http://127.0.0.1:1/Store/endpoints/v1\" authendpoint=\"http://127.0.0.1:1/Auth/endpoints/v1\" />")))
             {
                 var response = site.Server.Get("/discovery", "application/vnd.obrotro.discovery+xml");

@@ -37,7 +37,7 @@ namespace Pna.Tests
                     Farm = new FarmServer(WebServer.FreePort(), FarmData.Load(Path.Combine(WebServer.RepositoryRoot, "stubs", "FarmXmlService", "farm.xml")));
                     Site = new Site(Path.Combine(Site.Part("104"), "web"), new[] { "196", "104", "146", "stubs/WindowsDomain" },
                         new[] { Path.Combine(Site.Part("146"), "feature") },
-                        config => config.Replace("FARM1", "127.0.0.1:" + Farm.Port).Replace("THUMBPRINT", MachineCertificate.Thumbprint)
+                        (config, url) => config.Replace("FARM1", "127.0.0.1:" + Farm.Port).Replace("THUMBPRINT", MachineCertificate.Thumbprint)
                             .Replace("LOGOFFTICKETKEY", Guid.NewGuid().ToString("N")).Replace("<subscriptionsStoreClient enabled=\"true\">", "<subscriptionsStoreClient enabled=\"false\">"),
                         new Dictionary<string, string> { { "App_Data/users.txt", "EXAMPLE\\alice:alice-secret\nEXAMPLE\\bob:bob-secret\n" } });
                 }
@@ -70,11 +70,10 @@ namespace Pna.Tests
             Assert.Equal(store.Site.Server.BaseUrl + "/PNAgent/Enumerate", enumerate);
 
             string appData = Post(enumerate, Enumeration("alice-secret"));
-            var names = Regex.Matches(appData, "<FName>([^<]*)</FName>").Cast<Match>().Select(m => m.Groups[1].Value).OrderBy(n => n);
-            Assert.True(names.Any(), appData);
+            var names = Regex.Matches(appData, "<FName>([^<]*)</FName>").Cast<Match>().Select(m => WebUtility.HtmlDecode(m.Groups[1].Value)).OrderBy(n => n);
             Assert.Equal(new[] { "Alice's Desktop", "Calculator", "Notepad" }, names);
 
-            string notepad = Regex.Match(appData, "<InName>([^<]*)</InName><FName>Notepad</FName>").Groups[1].Value;
+            string notepad = Regex.Match(appData, "<InName>([^<]*)</InName>\\s*<FName>Notepad</FName>").Groups[1].Value;
             var ica = Send(launch, "<?xml version=\"1.0\" encoding=\"UTF-8\"?><PNAgentProtocol version=\"1.0\"><PNAgentResourceRequest><Resource>" + notepad
                 + "</Resource>" + Credentials("alice-secret") + "<ClientName>device1</ClientName><ClientType>ica30</ClientType></PNAgentResourceRequest></PNAgentProtocol>");
             string icaFile = ica.Content.ReadAsStringAsync().Result;
@@ -85,9 +84,9 @@ namespace Pna.Tests
         [Fact]
         public void WrongPasswordIsRefusedWithBadCredentials()
         {
-            string response = Post(store.Site.Server.BaseUrl + "/PNAgent/Enumerate", Enumeration("guess"));
+            var response = Send(store.Site.Server.BaseUrl + "/PNAgent/Enumerate", Enumeration("guess"));
 
-            Assert.True(response.Contains("CharlotteErrorBadCredentials"), response);
+            Assert.Equal("CharlotteErrorBadCredentials", response.Headers.GetValues("DPErrorId").Single());
         }
 
         private static string Enumeration(string password)

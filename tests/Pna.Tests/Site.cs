@@ -11,7 +11,7 @@ namespace Pna.Tests
     /// A web application of the project served on loopback: a web folder (its Web.config,
     /// Global.asax and views), the web features added to it as the framework adds them (each
     /// feature folder's template files copied in and its admin/web.merge.config merged into the
-    /// Web.config), values set where the site is laid out, and bin/ made of the named parts' build
+    /// Web.config), values set where the site is laid out (given the site's address), and bin/ made of the named parts' build
     /// output.
     /// </summary>
     internal sealed class Site : IDisposable
@@ -19,7 +19,7 @@ namespace Pna.Tests
         private readonly string web = NewFolder("site-web");
         private readonly string bin = NewFolder("site-bin");
 
-        public Site(string webFolder, string[] parts, string[] features = null, Func<string, string> configure = null, IDictionary<string, string> files = null)
+        public Site(string webFolder, string[] parts, string[] features = null, Func<string, string, string> configure = null, IDictionary<string, string> files = null)
         {
             try
             {
@@ -33,11 +33,6 @@ namespace Pna.Tests
                     }
                     XmlModifier.Process(Path.Combine(web, "Web.config"), Path.Combine(feature, "admin", "web.merge.config"));
                 }
-                if (configure != null)
-                {
-                    string config = Path.Combine(web, "Web.config");
-                    File.WriteAllText(config, configure(File.ReadAllText(config)));
-                }
                 foreach (var file in files ?? new Dictionary<string, string>())
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(web, file.Key)));
@@ -47,7 +42,15 @@ namespace Pna.Tests
                 {
                     Copy(Bin(part), bin);
                 }
-                Server = new WebServer(web, bin);
+                // The values are set in the laid-out site, where its address is known.
+                Server = new WebServer(web, bin, 0, server =>
+                {
+                    string config = Path.Combine(server.Site, "Web.config");
+                    if (configure != null)
+                    {
+                        File.WriteAllText(config, configure(File.ReadAllText(config), server.BaseUrl));
+                    }
+                });
             }
             catch
             {

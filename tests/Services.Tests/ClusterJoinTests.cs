@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Threading;
 using Obrotro.DeliveryServices.ClusterService.ClientProxy;
 using Obrotro.DeliveryServices.ClusterService.Contract;
@@ -22,7 +23,7 @@ namespace Services.Tests
             using (var cluster = new Cluster())
             {
                 // The first server's cluster, as creating it leaves it.
-                cluster.First.Pwsh("Import-Module '" + System.IO.Path.Combine(Cluster.BinDirectory, "Cmdlets", "ClusterConfigurationModule.psm1") + "'\n"
+                cluster.First.Pwsh("Import-Module '" + Path.Combine(Cluster.BinDirectory, "Cmdlets", "ClusterConfigurationModule.psm1") + "'\n"
                     + "Add-DSClusterMember -hostName '" + cluster.First.HostName + "' -serverName '" + cluster.First.HostName + "' -certificateThumbprint 0123456789ABCDEF0123456789ABCDEF01234567");
                 using (var authorizer = new HostedService(Member.ClusterServiceExe, cluster.First))
                 using (var joiner = new HostedService(Member.ClusterServiceExe, cluster.Second))
@@ -41,8 +42,8 @@ namespace Services.Tests
 
                     // The right passcode: the authorizer authorizes the joiner (it is no member yet)
                     // and gives its details, whose certificate comes from the Delivery Services
-                    // certificate store, a LocalMachine store that pwsh on Linux cannot open. There
-                    // the join stops here.
+                    // certificate store, a LocalMachine store that pwsh on Linux cannot open: on
+                    // Linux the join stops there.
                     joinerLocal.StartJoinCluster(new ClusterJoinRequest(passcode, authorizerInfo, joinerInfo));
                     Assert.Equal(ClusterJoinStatus.Error, Finished(joinerLocal).Status);
                     var log = authorizer.Log("ClusterService.log");

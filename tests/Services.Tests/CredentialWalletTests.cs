@@ -17,7 +17,7 @@ namespace Services.Tests
         private const string Exe = "Obrotro.DeliveryServices.CredentialWallet.ServiceHost.exe";
 
         [Fact]
-        public void ServiceStartsUnderMonoServiceAndAnswersACall()
+        public void CredentialStoredOverWcfIsReturnedAndAnUnknownOneGivesNothing()
         {
             using (var service = new HostedService(Exe))
             {
@@ -36,9 +36,11 @@ namespace Services.Tests
                                                                                         SendTimeout = TimeSpan.FromSeconds(30)
                                                                                     }
                                                                      });
-                // The wallet answers; under Mono it refuses every caller: its role check reads the
-                // caller's security context, which Mono's WCF does not have (the getter throws).
-                Assert.Throws<FaultException>(() => client.Store(new byte[] { 7, 8, 9 }, TimeSpan.FromMinutes(5)));
+                // The caller (the tests run as root) is in the read and write roles (BUILTIN\Administrators).
+                var stored = client.Store(new byte[] { 7, 8, 9 }, TimeSpan.FromMinutes(5));
+
+                Assert.Equal(new byte[] { 7, 8, 9 }, client.Retrieve(stored.Index).EncryptedPassword);
+                Assert.Null(client.Retrieve(new byte[stored.Index.Length]));
             }
         }
 

@@ -11,7 +11,8 @@ namespace Services.Tests
 {
     /// <summary>
     /// Runs one of the service executables under mono-service, from a copy of the test's bin folder
-    /// with the executable's shipped configuration pointed at a free loopback port, and stops it.
+    /// with the executable's shipped configuration pointed at a free loopback port (or in a cluster
+    /// member's installation, with its signed PowerShell modules and its environment), and stops it.
     /// </summary>
     internal sealed class HostedService : IDisposable
     {
@@ -25,7 +26,8 @@ namespace Services.Tests
         }
 
         /// <summary>
-        /// Runs the service on a member of a cluster: from its installation, at its address.
+        /// Runs the service on a member of a cluster: from its installation, at its address (its host
+        /// name).
         /// </summary>
         public HostedService(string exe, Member member, string configuration = null)
         {

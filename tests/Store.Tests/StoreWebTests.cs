@@ -85,11 +85,6 @@ namespace Store.Tests
 
             public void Dispose()
             {
-                Dispose(true);
-            }
-
-            protected virtual void Dispose(bool disposing)
-            {
                 Client.Dispose();
                 Server?.Dispose();
                 Farm?.Dispose();

@@ -1,39 +1,145 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Xml.Linq;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace WebProxy.Tests
 {
+    /// <summary>
+    /// A browser's calls through the proxy to the store and the authentication service that it
+    /// discovers (the Deployment), each test in a browser session of its own.
+    /// </summary>
     public class EndToEndTests : IClassFixture<Deployment>
     {
         private static readonly XNamespace Forms = "http://obrotro.com/authentication/response/1";
-        private readonly Deployment deployment;
-        private readonly ITestOutputHelper output;
+        private const string Notepad = "Aggregated.Main.Notepad.\\Accessories\\";
 
-        public EndToEndTests(Deployment deployment, ITestOutputHelper output)
+        private readonly Deployment deployment;
+
+        public EndToEndTests(Deployment deployment)
         {
             this.deployment = deployment;
-            this.output = output;
         }
 
         [Fact]
-        public void Explore()
+        public void DiscoveryLeadsTheFirstCallToTheStoresChallengeAndServesItsServiceRecord()
         {
             using (var browser = deployment.Proxy.OpenBrowser())
             {
                 var first = browser.Send(HttpMethod.Post, "Resources/List");
-                output.WriteLine(first.StatusCode + " " + string.Join(";", first.Headers.Select(h => h.Key + "=" + string.Join(",", h.Value))) + " " + string.Join(";", first.Content.Headers.Select(h => h.Key + "=" + string.Join(",", h.Value))));
-                var form = browser.Send(HttpMethod.Post, "Authentication/Login");
-                output.WriteLine(form.StatusCode + " " + form.Content.ReadAsStringAsync().Result);
-                output.WriteLine(deployment.Proxy.Log);
-                foreach (var f in System.IO.Directory.GetFiles(System.IO.Path.Combine(deployment.Store.Folder, "App_Data"))) output.WriteLine(f + "\n" + System.IO.File.ReadAllText(f));
-                output.WriteLine(System.IO.File.ReadAllText(deployment.Store.Folder + ".run/fastcgi.log"));
+                Assert.Equal("TokenRequired", first.Headers.GetValues("ObrotroWebReceiver-Authenticate").Single());
+
+                SignIn(browser, "Secret1");
+                var record = browser.Send(HttpMethod.Get, "ServiceRecord/GetDocument");
+                Assert.Equal("application/vnd.obrotro.receiver.configure", record.Content.Headers.ContentType.MediaType);
+                Assert.Equal("Services", XDocument.Parse(record.Content.ReadAsStringAsync().Result).Root.Name.LocalName);
             }
+        }
+
+        [Fact]
+        public void ExplicitSignInGivesTheSessionTheStoresToken()
+        {
+            using (var browser = deployment.Proxy.OpenBrowser())
+            {
+                var result = XDocument.Parse(SignIn(browser, "Secret1")).Root;
+
+                Assert.Equal("success", (string)result.Attribute("result"));
+                Assert.Equal("Explicit", (string)result.Attribute("authType"));
+            }
+        }
+
+        [Fact]
+        public void AWrongPasswordGetsTheLoginFormAgainWithAnErrorAndTheRightOneSignsIn()
+        {
+            using (var browser = deployment.Proxy.OpenBrowser())
+            {
+                var again = XDocument.Parse(SignIn(browser, "wrong"));
+
+                Assert.Equal("more-info", again.Root.Element(Forms + "Result").Value);
+                Assert.Contains(again.Descendants(Forms + "Label"), label => (string)label.Element(Forms + "Type") == "error");
+                Assert.Equal("Authentication/SendGenericForm", PostBack(again));
+                Assert.Equal("TokenRequired", browser.Send(HttpMethod.Post, "Resources/List").Headers.GetValues("ObrotroWebReceiver-Authenticate").Single());
+
+                var result = XDocument.Parse(browser.Post(PostBack(again), Fields("Secret1"))).Root;
+                Assert.Equal("success", (string)result.Attribute("result"));
+            }
+        }
+
+        [Fact]
+        public void SignedInUserGetsTheirResourcesAsJson()
+        {
+            using (var browser = deployment.Proxy.OpenBrowser())
+            {
+                SignIn(browser, "Secret1");
+
+                var list = browser.Post("Resources/List");
+
+                Assert.Contains("\"name\":\"Notepad\"", list);
+                Assert.Contains("\"launchurl\":\"Resources\\/LaunchIca?id=Aggregated.Main.Notepad.%5CAccessories%5C\"", list);
+                Assert.Contains("\"name\":\"Alice's Desktop\"", list);
+                Assert.Contains("\"isdesktop\":true", list);
+            }
+        }
+
+        [Fact]
+        public void ALaunchedResourceComesBackAsItsIcaFile()
+        {
+            using (var browser = deployment.Proxy.OpenBrowser())
+            {
+                SignIn(browser, "Secret1");
+                browser.Post("Resources/List");
+
+                Assert.Contains("status=\"success\"", browser.Post("Resources/GetLaunchStatus?id=" + WebUtility.UrlEncode(Notepad)));
+                var ica = browser.Send(HttpMethod.Get, "Resources/LaunchIca?id=" + WebUtility.UrlEncode(Notepad));
+
+                Assert.Equal("application/x-ica", ica.Content.Headers.ContentType.MediaType);
+                string file = ica.Content.ReadAsStringAsync().Result;
+                Assert.Contains("Address=192.0.2.11:1494", file);
+                Assert.Contains("InitialProgram=#Notepad", file);
+            }
+        }
+
+        [Fact]
+        public void SignedInUserGetsTheirSessionsListed()
+        {
+            using (var browser = deployment.Proxy.OpenBrowser())
+            {
+                SignIn(browser, "Secret1");
+
+                // The stand-in farm reports no sessions to reconnect.
+                Assert.Equal("[]", browser.Post("Sessions/ListAvailable"));
+            }
+        }
+
+        /// <summary>
+        /// As the page does it: a store call answered with the challenge, the login form, the
+        /// user's credentials posted back; returns the proxy's last answer.
+        /// </summary>
+        private static string SignIn(Browser browser, string password)
+        {
+            browser.Send(HttpMethod.Post, "Resources/List");
+            var form = XDocument.Parse(browser.Post("Authentication/Login"));
+            return browser.Post(PostBack(form), Fields(password));
+        }
+
+        private static string PostBack(XDocument form)
+        {
+            return form.Root.Element(Forms + "AuthenticationRequirements").Element(Forms + "PostBack").Value;
+        }
+
+        private static HttpContent Fields(string password)
+        {
+            return new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                { "StateContext", string.Empty },
+                { "username", "alice" },
+                { "domain", "CORP" },
+                { "password", password },
+                { "saveCredentials", "false" },
+                { "loginBtn", "Log On" }
+            });
         }
     }
 }

@@ -23,6 +23,8 @@ namespace WebProxy.Tests
                 });
         }
 
+        public string BaseUrl { get { return site.BaseUrl; } }
+
         public string Log { get { return File.ReadAllText(Path.Combine(site.Folder, "App_Data", "WebProxy.log")); } }
 
         /// <summary>
@@ -74,7 +76,7 @@ namespace WebProxy.Tests
             {
                 request.Headers.Add(header.Key, header.Value);
             }
-            return client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead).Result;
+            return client.SendAsync(request).Result;
         }
 
         public string Post(string path, HttpContent content = null)

@@ -28,9 +28,9 @@ namespace Obrotro.DeliveryServices.Admin.WebReceiver.ScopeNode.CreateSite
         /// </summary>
         public CreateSiteWizardController()
         {
-            // Create is the default mode and is passed to the store URL page when the view model
+            // Full is the default mode and is passed to the store URL page when the view model
             // is built.
-            this.Mode = OperationMode.Create;
+            this.Mode = OperationMode.Full;
         }
 
         #endregion

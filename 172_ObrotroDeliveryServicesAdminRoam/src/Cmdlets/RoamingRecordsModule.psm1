@@ -120,7 +120,7 @@ function Add-DSGlobalExternalBeaconsFromGateways {
 
 # A gateway as the console reads it (Utilities.ExtractGateway).
 function ConvertTo-Gateway($element) {
-    $locations = { param($name) @($element.SelectNodes("$name/location") | ForEach-Object { $_.GetAttribute('path') }) }
+    $locations = { param($name) $element.SelectNodes("$name/location") | ForEach-Object { $_.GetAttribute('path') } }
     $auth = $element.GetAttribute('auth')
     [pscustomobject]@{
         ID = $element.GetAttribute('id'); Name = $element.GetAttribute('name'); Default = $element.GetAttribute('default') -eq 'true'
@@ -131,9 +131,9 @@ function ConvertTo-Gateway($element) {
         CallbackURL = $element.GetAttribute('callbackurl'); IPAddress = $element.GetAttribute('ipaddress')
         SessionReliability = $element.GetAttribute('sessionreliability') -eq 'true'
         RequestTicketTwoSTA = $element.GetAttribute('requesttickettwosta') -eq 'true'
-        ClusterNodes = & $locations 'clusternodes'
-        SilentAuthenticationURLs = & $locations 'silentauthenticationurls'
-        SecureTicketAuthorityURLs = & $locations 'secureticketauthorityurls'
+        ClusterNodes = @(& $locations 'clusternodes')
+        SilentAuthenticationURLs = @(& $locations 'silentauthenticationurls')
+        SecureTicketAuthorityURLs = @(& $locations 'secureticketauthorityurls')
     }
 }
 

@@ -286,7 +286,8 @@ namespace Obrotro.Web.StoreProxy.Controllers
                 Recommended = resource.Recommended,
                 Disabled = !resource.Enabled,
                 IconUrl = string.IsNullOrEmpty(resource.IconId) ? null : urlResolver.ToRelativePath(Url.Action("Icon", "Resources", new { id = resource.IconId })),
-                LaunchUrl = urlResolver.ToRelativePath(Url.Action("LaunchIca", "Resources", new { id = resource.Id })),
+                // Resource ids hold '\', which a request path may not carry, so the id goes in the query.
+                LaunchUrl = urlResolver.ToRelativePath(Url.Action("LaunchIca", "Resources")) + "?id=" + Uri.EscapeDataString(resource.Id),
                 ContentLocation = resource.ContentLocation,
                 IsDesktop = resource.Type.EndsWith(".Desktop"),
                 ClientTypes = resource.ClientTypes.ToArray(),

@@ -20,8 +20,8 @@ namespace Obrotro.DeliveryServices.Admin.WebReceiver.ScopeNode.CreateSite.ViewMo
         public SiteSummaryViewModel(CreatingSiteViewModel creatingsite)
         {
             CreatingSiteViewModel = creatingsite;
-            // Mode is always Standalone here; nothing shown changes it.
-            Mode = OperationMode.Standalone;
+            // Mode is always Full here; nothing shown changes it.
+            Mode = OperationMode.Full;
         }
 
         /// <summary>

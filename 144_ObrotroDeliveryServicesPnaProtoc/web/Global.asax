@@ -1,0 +1,1 @@
+<%@ Application Inherits="Obrotro.DeliveryServices.WebApplication.MvcApplication" Language="C#" %>

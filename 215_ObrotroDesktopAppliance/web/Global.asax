@@ -1,0 +1,1 @@
+<%@ Application Inherits="Obrotro.DesktopAppliance.MvcApplication" Language="C#" %>

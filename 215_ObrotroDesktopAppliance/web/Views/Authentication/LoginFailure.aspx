@@ -1,0 +1,5 @@
+<%@ Page Language="C#" Inherits="Obrotro.DesktopAppliance.Helpers.ProxyFormsViewBase" %>
+<?xml version="1.0" encoding="utf-8"?>
+<data pageid="login">
+  <login success="false" multiDesktop="false" message="<%: ViewData["Message"] %>" />
+</data>

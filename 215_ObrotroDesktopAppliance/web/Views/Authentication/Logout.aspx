@@ -1,0 +1,3 @@
+<%@ Page Language="C#" Inherits="Obrotro.DesktopAppliance.Helpers.ProxyFormsViewBase" %>
+<?xml version="1.0" encoding="utf-8"?>
+<data pageid="logout" />
