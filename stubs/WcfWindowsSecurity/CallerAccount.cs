@@ -25,7 +25,8 @@ namespace WcfWindowsSecurity
 
         public static CallerAccount Find(OperationContext operationContext)
         {
-            var client = operationContext == null ? null : FindTcpClient(operationContext.Channel);
+            var transport = operationContext == null ? null : FindTransportChannel(operationContext.Channel);
+            var client = transport == null ? null : TcpClientOf(transport);
             var remote = client == null ? null : client.Client.RemoteEndPoint as IPEndPoint;
             int? uid = remote == null ? null : FindSocketOwner(remote);
             return uid.HasValue ? ForUser(uid.Value) : null;
@@ -58,22 +59,26 @@ namespace WcfWindowsSecurity
         }
 
         // Mono's service channel wraps the transport channel, which holds the accepted connection.
-        private static TcpClient FindTcpClient(object channel)
+        internal static object FindTransportChannel(object channel)
         {
             for (int depth = 0; channel != null && depth < 4; depth++)
             {
-                var fields = channel.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
-                var client = fields.Where(f => typeof(TcpClient).IsAssignableFrom(f.FieldType)).Select(f => f.GetValue(channel)).FirstOrDefault(v => v != null);
-                if (client != null)
+                if (TcpClientOf(channel) != null)
                 {
-                    return (TcpClient)client;
+                    return channel;
                 }
 
-                var inner = fields.FirstOrDefault(f => f.Name == "channel");
+                var inner = channel.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).FirstOrDefault(f => f.Name == "channel");
                 channel = inner == null ? null : inner.GetValue(channel);
             }
 
             return null;
+        }
+
+        private static TcpClient TcpClientOf(object channel)
+        {
+            var fields = channel.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
+            return fields.Where(f => typeof(TcpClient).IsAssignableFrom(f.FieldType)).Select(f => f.GetValue(channel)).FirstOrDefault(v => v != null) as TcpClient;
         }
 
         private static int? FindSocketOwner(IPEndPoint endpoint)

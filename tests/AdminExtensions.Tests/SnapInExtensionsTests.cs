@@ -47,7 +47,7 @@ namespace AdminExtensions.Tests
     /// What the console does with the installed snap-in and plug-ins, in an application domain of
     /// their own based at the installed console's folder.
     /// </summary>
-    public class Console : MarshalByRefObject
+    public partial class Console : MarshalByRefObject
     {
         /// <summary>
         /// The plug-ins as their installers register them: subkey, assembly, parent, and the

@@ -17,7 +17,7 @@ namespace Services.Tests
         private const string Exe = "Obrotro.DeliveryServices.CredentialWallet.ServiceHost.exe";
 
         [Fact]
-        public void CredentialStoredOverWcfIsReturnedAndAnUnknownOneGivesNothing()
+        public void CredentialStoredOverWcfIsReturnedUntilDeletedAndAnUnknownOneGivesNothing()
         {
             using (var service = new HostedService(Exe))
             {
@@ -41,6 +41,9 @@ namespace Services.Tests
 
                 Assert.Equal(new byte[] { 7, 8, 9 }, client.Retrieve(stored.Index).EncryptedPassword);
                 Assert.Null(client.Retrieve(new byte[stored.Index.Length]));
+
+                client.Delete(stored.Index);
+                Assert.Null(client.Retrieve(stored.Index));
             }
         }
 

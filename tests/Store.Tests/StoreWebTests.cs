@@ -46,7 +46,12 @@ namespace Store.Tests
         /// </summary>
         public class StoreSite : IDisposable
         {
-            protected StoreSite(bool farmUp)
+            /// <summary>
+            /// The subscription store service that the store's configuration names.
+            /// </summary>
+            private const string SubscriptionStoreUri = "net.tcp://127.0.0.1:9010/Obrotro/SubscriptionsStore/Store";
+
+            protected StoreSite(bool farmUp, Uri subscriptionStore = null)
             {
                 MachineCertificate.Install();
                 try
@@ -65,7 +70,8 @@ namespace Store.Tests
                         File.Copy(file, Path.Combine(web, Path.GetFileName(file)));
                     }
                     string config = Path.Combine(web, "Web.config");
-                    File.WriteAllText(config, File.ReadAllText(config).Replace("FARM1", "127.0.0.1:" + (farmUp ? Farm.Port : FreePort())).Replace("THUMBPRINT", MachineCertificate.Thumbprint).Replace("LOGOFFTICKETKEY", Guid.NewGuid().ToString("N")));
+                    File.WriteAllText(config, File.ReadAllText(config).Replace("FARM1", "127.0.0.1:" + (farmUp ? Farm.Port : FreePort())).Replace("THUMBPRINT", MachineCertificate.Thumbprint).Replace("LOGOFFTICKETKEY", Guid.NewGuid().ToString("N"))
+                        .Replace(SubscriptionStoreUri, (subscriptionStore ?? new Uri(SubscriptionStoreUri)).ToString()));
                     Server = new WebServer(web, AppDomain.CurrentDomain.BaseDirectory);
                 }
                 catch

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -11,7 +12,7 @@ namespace WebProxy.Tests
     /// A browser's calls through the proxy to the store and the authentication service that it
     /// discovers (the Deployment), each test in a browser session of its own.
     /// </summary>
-    public class EndToEndTests : IClassFixture<Deployment>
+    public partial class EndToEndTests : IClassFixture<Deployment>
     {
         private static readonly XNamespace Forms = "http://obrotro.com/authentication/response/1";
         private const string Notepad = "Aggregated.Main.Notepad.\\Accessories\\";
@@ -51,7 +52,7 @@ namespace WebProxy.Tests
         }
 
         [Fact]
-        public void AWrongPasswordGetsTheLoginFormAgainWithAnErrorAndTheRightOneSignsIn()
+        public void AWrongPasswordGetsTheLoginFormAgainWithAnErrorAndNoToken()
         {
             using (var browser = deployment.Proxy.OpenBrowser())
             {
@@ -61,9 +62,32 @@ namespace WebProxy.Tests
                 Assert.Contains(again.Descendants(Forms + "Label"), label => (string)label.Element(Forms + "Type") == "error");
                 Assert.Equal("Authentication/SendGenericForm", PostBack(again));
                 Assert.Equal("TokenRequired", browser.Send(HttpMethod.Post, "Resources/List").Headers.GetValues("ObrotroWebReceiver-Authenticate").Single());
+            }
+        }
 
-                var result = XDocument.Parse(browser.Post(PostBack(again), Fields("Secret1"))).Root;
+        [Fact]
+        public void AnExpiredPasswordIsChangedThroughTheFormsAndTheUserIsSignedIn()
+        {
+            File.AppendAllText(Path.Combine(deployment.Auth.Server.Site, "App_Data", "users.txt"), "CORP\\carol:Old1:mustchange\n");
+            using (var browser = deployment.Proxy.OpenBrowser())
+            {
+                var change = XDocument.Parse(SignIn(browser, "Old1", "carol"));
+                Assert.Equal("update-credentials", change.Root.Element(Forms + "Result").Value);
+                Assert.Equal("Authentication/ChangePassword", PostBack(change));
+                Assert.Equal("Authentication/CancelChangePassword", change.Root.Element(Forms + "AuthenticationRequirements").Element(Forms + "CancelPostBack").Value);
+
+                var confirm = XDocument.Parse(browser.Post(PostBack(change), new FormUrlEncodedContent(new Dictionary<string, string>
+                    {
+                        { "StateContext", string.Empty }, { "oldPassword", "Old1" }, { "newPassword", "New2" }, { "confirmPassword", "New2" }, { "changePasswordBtn", "OK" }
+                    })));
+                Assert.Equal("Authentication/ChangePasswordConfirm", PostBack(confirm));
+
+                var result = XDocument.Parse(browser.Post(PostBack(confirm), new FormUrlEncodedContent(new Dictionary<string, string>
+                    {
+                        { "StateContext", string.Empty }, { "changePasswordConfirmBtn", "OK" }
+                    }))).Root;
                 Assert.Equal("success", (string)result.Attribute("result"));
+                Assert.Contains("CORP\\carol:New2", File.ReadAllText(Path.Combine(deployment.Auth.Server.Site, "App_Data", "users.txt")));
             }
         }
 
@@ -101,27 +125,15 @@ namespace WebProxy.Tests
             }
         }
 
-        [Fact]
-        public void SignedInUserGetsTheirSessionsListed()
-        {
-            using (var browser = deployment.Proxy.OpenBrowser())
-            {
-                SignIn(browser, "Secret1");
-
-                // The stand-in farm reports no sessions to reconnect.
-                Assert.Equal("[]", browser.Post("Sessions/ListAvailable"));
-            }
-        }
-
         /// <summary>
         /// As the page does it: a store call answered with the challenge, the login form, the
         /// user's credentials posted back; returns the proxy's last answer.
         /// </summary>
-        private static string SignIn(Browser browser, string password)
+        private static string SignIn(Browser browser, string password, string user = "alice")
         {
             browser.Send(HttpMethod.Post, "Resources/List");
             var form = XDocument.Parse(browser.Post("Authentication/Login"));
-            return browser.Post(PostBack(form), Fields(password));
+            return browser.Post(PostBack(form), Fields(password, user));
         }
 
         private static string PostBack(XDocument form)
@@ -129,12 +141,12 @@ namespace WebProxy.Tests
             return form.Root.Element(Forms + "AuthenticationRequirements").Element(Forms + "PostBack").Value;
         }
 
-        private static HttpContent Fields(string password)
+        private static HttpContent Fields(string password, string user = "alice")
         {
             return new FormUrlEncodedContent(new Dictionary<string, string>
             {
                 { "StateContext", string.Empty },
-                { "username", "alice" },
+                { "username", user },
                 { "domain", "CORP" },
                 { "password", password },
                 { "saveCredentials", "false" },

@@ -11,7 +11,7 @@ namespace WebProxy.Tests
         [Fact]
         public void ProxyStartsFromItsWebConfigAndRefusesStoreCallsUntilDiscoveryWorks()
         {
-            using (var proxy = new ProxyServer("http://127.0.0.1:9/discovery"))
+            using (var proxy = new ProxyServer("http://127.0.0.1:" + Site.FreePort() + "/discovery"))
             using (var browser = proxy.OpenBrowser())
             {
                 var page = browser.Send(HttpMethod.Get, "");
@@ -27,7 +27,7 @@ namespace WebProxy.Tests
         [Fact]
         public void ProxyRefusesCallsThatLackTheHttpsMarkerOrCarryAnotherCsrfToken()
         {
-            using (var proxy = new ProxyServer("http://127.0.0.1:9/discovery"))
+            using (var proxy = new ProxyServer("http://127.0.0.1:" + Site.FreePort() + "/discovery"))
             using (var browser = proxy.OpenBrowser())
             {
                 // The first call of a session makes its CSRF token; a login without a store challenge fails.

@@ -29,26 +29,9 @@ function Get-FarmSets($document) {
     })
 }
 
-# The store's own token service (the first of its tokenManager), created when missing.
-function Get-TokenService($document) {
-    $services = Get-ConfigurationElement $document "$script:Section/tokenManager/tokenServices"
-    $service = $services.SelectSingleNode('add')
-    if (-not $service) {
-        $service = $services.AppendChild($document.CreateElement('add'))
-        $service.SetAttribute('id', (Get-ConfigurationElement $document "$script:Section/resourcesService").GetAttribute('id'))
-    }
-    $service
-}
-
-# Points the certificate manager's certificate id at the thumbprint.
-function Set-Certificate($document, [string]$Id, [string]$Thumbprint) {
-    $manager = Get-ConfigurationElement $document "$script:Section/certificateManager"
-    $certificate = $manager.SelectNodes('add') | Where-Object { $_.GetAttribute('id') -eq $Id } | Select-Object -First 1
-    if (-not $certificate) {
-        $certificate = $manager.AppendChild($document.CreateElement('add'))
-        $certificate.SetAttribute('id', $Id)
-    }
-    $certificate.SetAttribute('thumb', $Thumbprint)
+# The store's own token service is named after the store's resources service.
+function Get-StoreServiceId($document) {
+    (Get-ConfigurationElement $document "$script:Section/resourcesService").GetAttribute('id')
 }
 
 # The store's gateways (obrotro.deliveryservices/resourcesGateways, 154's GatewaysConfigurationSection).
@@ -78,7 +61,7 @@ function ConvertTo-StoreSummary($store) {
     $application = Get-WebApplication $store
     $document = [xml](Get-Content -Raw (Join-Path $application.InstallPath 'web.config'))
     $url = Get-ServiceUrl $store
-    $tokenService = $document.SelectSingleNode("/configuration/$script:Section/tokenManager/tokenServices/add")
+    $signing = $document.SelectSingleNode("/configuration/$script:Section/tokenManager/tokenServices/add/relyingParties")
     $gateways = @($document.SelectNodes("/configuration/$script:Section/resourcesGateways/gateways/add"))
     $secure = $gateways | Where-Object { $_.GetAttribute('name') -eq $script:SecureAccessGateway } | Select-Object -First 1
     $secureAddress = if ($secure) { [uri]$secure.GetAttribute('address') }
@@ -91,22 +74,24 @@ function ConvertTo-StoreSummary($store) {
     }
     $subscriptions = $document.SelectSingleNode("/configuration/$script:Section/dazzleSubscriptions")
     [pscustomobject](@{
-        Url = $url; ServiceId = "$($store.Id)"; ServiceTokenCertificateId = $(if ($tokenService) { $tokenService.SelectSingleNode('relyingParties').GetAttribute('signingId') })
+        Url = $url; ServiceId = "$($store.Id)"; ServiceTokenCertificateId = $(if ($signing) { $signing.GetAttribute('signingId') })
         ServiceTokenCertificate = $null; IISCertificate = $null
         IsApplicationSyncEnabled = [bool]($subscriptions -and $subscriptions.GetAttribute('enabled') -eq 'true')
         UseHttps = $url.StartsWith('https:'); IsPNASupportEnabled = [bool](Get-PnaFeatures $store)
-        Farmsets = Get-FarmSets $document; GatewayKeys = @($gateways | Where-Object { $_ -ne $secure } | ForEach-Object { $_.GetAttribute('name') })
+        Farmsets = @(Get-FarmSets $document); GatewayKeys = @($gateways | Where-Object { $_ -ne $secure } | ForEach-Object { $_.GetAttribute('name') })
         IsSecureAccessEnabled = [bool]$secure; SecureAccessAddress = $(if ($secure) { $secureAddress.Host } else { '' })
         SecureAccessPort = $(if ($secure) { $secureAddress.Port } else { 0 })
         SecureAccessSTAUrls = @(if ($secure) { $secure.SelectNodes('staUrls/add') | ForEach-Object { $_.GetAttribute('value') } })
     } + $applications + (Get-SiteDetails $store))
 }
 
-# The legacy support (PNA protocol) features deployed in the store's web application (143, 145).
+# The legacy support (PNA protocol) features deployed in the store's web application (authentication 143,
+# resources 147).
+$script:PnaClasses = [guid]'f1f55e0e-d9d5-480d-ad12-076a6caec658', [guid]'810a7f59-fa90-47e5-9a3f-4b5f7360de09'
+
 function Get-PnaFeatures($store) {
     $application = Get-WebApplication $store
-    $classes = [guid]'9e2b3f35-4f2f-4b55-9bbc-7e6a6bb1ef2e', [guid]'4a8a1b2e-6f19-4c3e-9ad6-9a6b7c8d0e51'
-    @((Get-DSFrameworkController).FeatureInstances | Where-Object { $_.ParentInstance -eq $store.Id -and $_.ClassType -in $classes })
+    @((Get-DSFrameworkController).FeatureInstances | Where-Object { $_.ClassType -in $script:PnaClasses -and (Get-WebApplication $_).Id -eq $application.Id })
 }
 
 function Get-DSStoreServicesSummary {
@@ -122,13 +107,14 @@ function Install-DSStoreService {
         [Parameter(Mandatory = $true)][string]$VirtualPath, [string]$FarmName, [string[]]$Servers, [string]$TransportType,
         [string]$ServicePort, [string]$SSLRelayPort, [string]$HostBaseUrl, [string]$AllowedAudienceUrl, [bool]$UseHttps,
         [string]$FarmType = 'Web', [bool]$LoadBalance)
-    Import-SnapIn 'Obrotro.DeliveryServices.ResourcesCommon.Installer'
-    Import-SnapIn 'Obrotro.DeliveryServices.WING.Installer'
-    Import-SnapIn 'Obrotro.DeliveryServices.Web.Commands'
-    $application = New-ServiceWebApplication $SiteId $VirtualPath $FriendlyName
-    $store = Add-DSResourcesCommon -SiteId $SiteId -VirtualPath $VirtualPath -ParentInstance $application -ErrorAction Stop
-    $null = Add-DSWing -SiteId $SiteId -VirtualPath $VirtualPath -ParentInstance $store -ErrorAction Stop
-    $null = Add-DSWebFeature -FeatureClassId $script:DazzleResourcesClass -SiteId $SiteId -VirtualPath $VirtualPath -ParentInstance $store -ErrorAction Stop
+    Import-Module (Get-SnapInPath 'Obrotro.DeliveryServices.ResourcesCommon.Installer')
+    Import-Module (Get-SnapInPath 'Obrotro.DeliveryServices.WING.Installer')
+    Import-Module (Get-SnapInPath 'Obrotro.DeliveryServices.Web.Commands')
+    $null = New-ServiceWebApplication $SiteId $VirtualPath $FriendlyName
+    # Each feature finds its parent (the class that its feature class names) in the web application.
+    $null = Add-DSResourcesCommon -SiteId $SiteId -VirtualPath $VirtualPath -ErrorAction Stop
+    $null = Add-DSWing -SiteId $SiteId -VirtualPath $VirtualPath -ErrorAction Stop
+    $null = Add-DSWebFeature -FeatureClassId $script:DazzleResourcesClass -SiteId $SiteId -VirtualPath $VirtualPath -ErrorAction Stop
     Edit-ServiceConfiguration $SiteId $VirtualPath {
         param($document)
         $configuration = $document.SelectSingleNode("/configuration/$script:Section/wing/wingConfigurations/add")
@@ -145,11 +131,7 @@ function Install-DSStoreService {
         $farm = $element.AppendChild($document.CreateElement('add'))
         $farm.SetAttribute('key', 'Farm1')
         $farm.SetAttribute('value', $options -join ',')
-        if ($AllowedAudienceUrl) {
-            (Get-ConfigurationElement $document "$script:Section/tokenManager/tokenServices").SelectNodes('add/audiences') | ForEach-Object {
-                $_.RemoveAll(); $_.AppendChild($document.CreateElement('add')).SetAttribute('url', $AllowedAudienceUrl)
-            }
-        }
+        if ($AllowedAudienceUrl) { Set-Audience $document $AllowedAudienceUrl (Get-StoreServiceId $document) }
     }
 }
 
@@ -165,16 +147,8 @@ function Add-DSStoreAuthenticationCertificate {
         [Parameter(Mandatory = $true)][string]$AuthCertificateId, [Parameter(Mandatory = $true)][string]$AuthCertificateThumbprint)
     Edit-ServiceConfiguration $StoreServiceSiteId $StoreServiceVirtualPath {
         param($document)
-        $issuers = Get-ConfigurationElement $document "$script:Section/tokenManager/tokenServices"
-        $service = Get-TokenService $document
-        $trusted = $service.SelectSingleNode('trustedIssuers')
-        if (-not $trusted) { $trusted = $service.AppendChild($document.CreateElement('trustedIssuers')) }
-        $trusted.SelectNodes('add') | Where-Object { $_.GetAttribute('id') -eq $AuthProducerServiceId } | ForEach-Object { $null = $trusted.RemoveChild($_) }
-        $issuer = $trusted.AppendChild($document.CreateElement('add'))
-        $issuer.SetAttribute('id', $AuthProducerServiceId)
-        $issuer.SetAttribute('location', $TokenIssuerUrl)
-        $issuer.SetAttribute('verifyId', $AuthCertificateId)
-        Set-Certificate $document $AuthCertificateId $AuthCertificateThumbprint
+        Set-TrustedIssuer $document $AuthProducerServiceId $TokenIssuerUrl $AuthCertificateId (Get-StoreServiceId $document)
+        Set-ServiceCertificate $document $AuthCertificateId $AuthCertificateThumbprint
     }
 }
 
@@ -183,7 +157,7 @@ function Update-DSStoresAuthenticationCertificate {
     param([Parameter(Mandatory = $true)][string]$AuthCertificateId, [Parameter(Mandatory = $true)][string]$AuthCertificateThumbprint)
     foreach ($store in Get-ServiceInstances $script:StoreClass) {
         $application = Get-WebApplication $store
-        Edit-ServiceConfiguration $application.SiteId $application.VirtualPath { param($document) Set-Certificate $document $AuthCertificateId $AuthCertificateThumbprint }
+        Edit-ServiceConfiguration $application.SiteId $application.VirtualPath { param($document) Set-ServiceCertificate $document $AuthCertificateId $AuthCertificateThumbprint }
     }
 }
 
@@ -191,12 +165,7 @@ function Update-DSStoresAuthenticationCertificate {
 function Update-DSStoreCertificate {
     param([Parameter(Mandatory = $true)][long]$StoreServiceSiteId, [Parameter(Mandatory = $true)][string]$StoreServiceVirtualPath,
         [Parameter(Mandatory = $true)][string]$Thumbprint)
-    Edit-ServiceConfiguration $StoreServiceSiteId $StoreServiceVirtualPath {
-        param($document)
-        $parties = (Get-TokenService $document).SelectSingleNode('relyingParties')
-        $id = if ($parties -and $parties.GetAttribute('signingId')) { $parties.GetAttribute('signingId') } else { 'token' }
-        Set-Certificate $document $id $Thumbprint
-    }
+    Edit-ServiceConfiguration $StoreServiceSiteId $StoreServiceVirtualPath { param($document) Set-SigningCertificate $document $Thumbprint (Get-StoreServiceId $document) }
 }
 
 # The store's authentication service: the one that issues the tokens the store trusts, else the only one.

@@ -2,16 +2,16 @@
 # that the framework installed (by feature class, or at a web site's virtual path) and their web.config
 # elements. The feature modules import this module.
 
-# The framework's cmdlets, from the snap-in assembly beside the console's assemblies.
+# The framework's cmdlets, from the snap-in assembly beside the console's assemblies (exported with the
+# helpers, so that the feature modules that import this one have them too).
 if (-not (Get-Command Get-DSFrameworkController -ErrorAction SilentlyContinue)) {
     Import-Module (Join-Path (Split-Path $PSScriptRoot) 'Obrotro.DeliveryServices.Framework.Commands.dll')
 }
 
-# A part's cmdlets, from its snap-in assembly beside the console's assemblies, imported when first used.
-function Import-SnapIn([string]$Name) {
-    if (-not (Get-Module $Name)) {
-        Import-Module (Join-Path (Split-Path $PSScriptRoot) "$Name.dll") -Global
-    }
+# The snap-in assembly of a part's cmdlets, beside the console's assemblies: a module imports it where
+# it uses them.
+function Get-SnapInPath([string]$Name) {
+    Join-Path (Split-Path $PSScriptRoot) "$Name.dll"
 }
 
 # The framework's instances of a feature class.
@@ -48,7 +48,7 @@ function Get-ServiceUrl($service) {
 # Creates the web application of a new service at the web site's virtual path (the framework's web
 # application feature, 197) with the name that the console shows for it.
 function New-ServiceWebApplication([long]$SiteId, [string]$VirtualPath, [string]$FriendlyName) {
-    Import-SnapIn 'Obrotro.DeliveryServices.WebApplication.Installer'
+    Import-Module (Get-SnapInPath 'Obrotro.DeliveryServices.WebApplication.Installer')
     $application = Add-DSWebApplication -SiteId $SiteId -VirtualPath $VirtualPath -UseDeliveryServicesAppPool -ErrorAction Stop
     Set-DSFeatureInstanceProperty -FeatureInstance $application -Key 'Friendly Name' -Value $FriendlyName
     $application
@@ -88,6 +88,61 @@ function Get-ConfigurationElement([xml]$Document, [string]$Path) {
     $element
 }
 
+# A service's token service (its tokenManager's first, 163), created with the id when missing.
+function Get-TokenService($Document, [string]$Id) {
+    $services = Get-ConfigurationElement $Document 'obrotro.deliveryservices/tokenManager/tokenServices'
+    $service = $services.SelectSingleNode('add')
+    if (-not $service) {
+        $service = $services.AppendChild($Document.CreateElement('add'))
+        $service.SetAttribute('id', $Id)
+    }
+    $service
+}
+
+# The token service's child element of that name, created when missing.
+function Get-TokenServiceElement($Document, [string]$Name, [string]$Id) {
+    $service = Get-TokenService $Document $Id
+    $element = $service.SelectSingleNode($Name)
+    if (-not $element) { $element = $service.AppendChild($Document.CreateElement($Name)) }
+    $element
+}
+
+# The service trusts the tokens that the issuer signs with the certificate of that id.
+function Set-TrustedIssuer($Document, [string]$IssuerId, [string]$Location, [string]$CertificateId, [string]$Id) {
+    $trusted = Get-TokenServiceElement $Document 'trustedIssuers' $Id
+    $trusted.SelectNodes('add') | Where-Object { $_.GetAttribute('id') -eq $IssuerId } | ForEach-Object { $null = $trusted.RemoveChild($_) }
+    $issuer = $trusted.AppendChild($Document.CreateElement('add'))
+    $issuer.SetAttribute('id', $IssuerId)
+    $issuer.SetAttribute('location', $Location)
+    $issuer.SetAttribute('verifyId', $CertificateId)
+}
+
+# Points the certificate manager's certificate id (162's certificateManager) at the thumbprint; no
+# thumbprint removes it.
+function Set-ServiceCertificate($Document, [string]$Id, [string]$Thumbprint) {
+    $manager = Get-ConfigurationElement $Document 'obrotro.deliveryservices/certificateManager'
+    $manager.SelectNodes('add') | Where-Object { $_.GetAttribute('id') -eq $Id } | ForEach-Object { $null = $manager.RemoveChild($_) }
+    if ($Thumbprint) {
+        $certificate = $manager.AppendChild($Document.CreateElement('add'))
+        $certificate.SetAttribute('id', $Id)
+        $certificate.SetAttribute('thumb', $Thumbprint)
+    }
+}
+
+# The service's tokens are for this address alone.
+function Set-Audience($Document, [string]$Url, [string]$Id) {
+    $audiences = Get-TokenServiceElement $Document 'audiences' $Id
+    $audiences.RemoveAll()
+    $audiences.AppendChild($Document.CreateElement('add')).SetAttribute('url', $Url)
+}
+
+# The service signs its tokens with the certificate of this thumbprint.
+function Set-SigningCertificate($Document, [string]$Thumbprint, [string]$Id) {
+    $parties = Get-TokenServiceElement $Document 'relyingParties' $Id
+    if (-not $parties.GetAttribute('signingId')) { $parties.SetAttribute('signingId', 'token') }
+    Set-ServiceCertificate $Document $parties.GetAttribute('signingId') $Thumbprint
+}
+
 # A service's web site details as the console reads them (IISUtils.GetIISSiteDetails).
 function Get-SiteDetails($service) {
     $application = Get-WebApplication $service
@@ -109,6 +164,7 @@ function Edit-ServiceConfiguration([long]$SiteId, [string]$VirtualPath, [scriptb
     $document.Save($path)
 }
 
-Export-ModuleMember -Function Import-SnapIn, Get-ServiceInstances, Get-WebApplication, Get-ServiceInstance, Get-ServiceUrl,
+Export-ModuleMember -Function Get-SnapInPath, Get-ServiceInstances, Get-WebApplication, Get-ServiceInstance, Get-ServiceUrl,
     New-ServiceWebApplication, Remove-ServiceWebApplication, Get-ServiceConfigurationPath, Read-ServiceConfiguration, Edit-ServiceConfiguration,
-    Get-ConfigurationElement, Get-SiteDetails
+    Get-ConfigurationElement, Get-SiteDetails, Get-TokenService, Get-TokenServiceElement, Set-TrustedIssuer, Set-ServiceCertificate,
+    Set-SigningCertificate, Set-Audience -Cmdlet *

@@ -150,5 +150,78 @@ function Remove-DSClusterEnvironment {
     Remove-DSFrameworkProperty -Key $script:SiteIdKey -ErrorAction SilentlyContinue
 }
 
+#region The admin console's server group functions (its ClusterConfigurationBL, 018, runs this module too)
+
+# The cluster service's and the configuration replication service's cmdlets (077, 087), beside the
+# console's assemblies.
+function Import-ServiceCmdlets {
+    foreach ($assembly in 'Obrotro.DeliveryServices.ClusterService.Installer', 'Obrotro.DeliveryServices.ConfigurationReplication.Installer') {
+        if (-not (Get-Module $assembly)) {
+            Import-Module (Join-Path (Split-Path $PSScriptRoot) "$assembly.dll")
+        }
+    }
+}
+
+# The cluster service (the join service): the Windows service that Add-DSClusterService installs (076's
+# Constants.WindowsServiceName).
+$script:ClusterServiceName = 'ObrotroClusterService'
+
+# The members as ClusterConfigurationBL reads them: one table each.
+function Get-DSClusterSummary {
+    $element = Get-ClusterElement
+    [pscustomobject]@{ Members = @($element.Cluster.SelectNodes('member') | ForEach-Object {
+        @{ Hostname = $_.GetAttribute('hostname'); Servername = $_.GetAttribute('servername'); CertificateThumbprint = $_.GetAttribute('certificateThumbprint') }
+    }) }
+}
+
+# Each member's version, as its configuration replication service reports it.
+function Get-DSClusterMemberVersions {
+    Import-ServiceCmdlets
+    foreach ($hostname in (Get-DSClusterMembersName).Hostnames) {
+        [pscustomobject]@{ Hostname = $hostname; Version = "$(Get-DSConfigurationReplicationVersion -Hostname $hostname)" }
+    }
+}
+
+# The upgrade is complete when no member runs an older version than this server.
+function Get-DSClusterUpgradeStatus {
+    $local = [Obrotro.DeliveryServices.Framework.Abstractions.FrameworkControllerBase]::FrameworkVersion
+    $older = @(Get-DSClusterMemberVersions | Where-Object { [version]$_.Version -lt $local })
+    [pscustomobject]@{ ClusterUpgradeStatus = $older.Count -eq 0 }
+}
+
+function Set-DSClusterAddress {
+    param([Parameter(Mandatory = $true)][string]$newHostBaseUrl)
+    Set-DSFrameworkProperty -Key $script:HostBaseUrlKey -Value $newHostBaseUrl
+}
+
+function Start-DSClusterJoinService {
+    Start-DSService -Name $script:ClusterServiceName -Confirm:$false -ErrorAction Stop
+    [pscustomobject]@{ IsServiceRunning = $true }
+}
+
+function Stop-DSClusterJoinService {
+    Stop-DSService -Name $script:ClusterServiceName -Confirm:$false -ErrorAction Stop
+}
+
+function Get-DSClusterJoinServicePasscode {
+    Import-ServiceCmdlets
+    [pscustomobject]@{ Response = [psobject](Get-DSClusterServiceLocalPasscode -ErrorAction Stop) }
+}
+
+function Get-DSClusterJoinServiceStatus {
+    Import-ServiceCmdlets
+    [pscustomobject]@{ Status = [psobject](Get-DSClusterServiceState -ErrorAction Stop) }
+}
+
+function Start-DSClusterMemberJoin {
+    param([Parameter(Mandatory = $true)][string]$authorizerHostName, [Parameter(Mandatory = $true)][string]$authorizerPasscode)
+    Import-ServiceCmdlets
+    [pscustomobject]@{ Response = [psobject](Start-DSClusterJoin -AuthorizerHostName $authorizerHostName -Passcode $authorizerPasscode -ErrorAction Stop) }
+}
+
+#endregion
+
 Export-ModuleMember -Function Get-DSClusterMembersName, Get-DSClusterMembersCount, Get-DSClusterMemberCertificateThumbprint,
-    Add-DSClusterMember, Remove-DSClusterMember, Set-DSNewClusterEnvironment, Set-DSJoinClusterEnvironment, Remove-DSClusterEnvironment
+    Add-DSClusterMember, Remove-DSClusterMember, Set-DSNewClusterEnvironment, Set-DSJoinClusterEnvironment, Remove-DSClusterEnvironment,
+    Get-DSClusterSummary, Get-DSClusterMemberVersions, Get-DSClusterUpgradeStatus, Set-DSClusterAddress, Start-DSClusterJoinService,
+    Stop-DSClusterJoinService, Get-DSClusterJoinServicePasscode, Get-DSClusterJoinServiceStatus, Start-DSClusterMemberJoin

@@ -107,5 +107,35 @@ function Get-DSCertificateMemberThumbprints {
     [pscustomobject]@{ CertificateThumbprints = $thumbprints }
 }
 
+#region The admin console's synchronisation functions (its ConfigurationReplicationBL, 018, runs this module too)
+
+# The configuration replication service's cmdlets (087), beside the assemblies.
+function Import-ReplicationCmdlets {
+    if (-not (Get-Module 'Obrotro.DeliveryServices.ConfigurationReplication.Installer')) {
+        Import-Module (Join-Path (Split-Path $PSScriptRoot) 'Obrotro.DeliveryServices.ConfigurationReplication.Installer.dll')
+    }
+}
+
+# The synchronisation state of this server, or of the member at the host name.
+function Get-DSClusterConfigurationUpdateState {
+    param([string]$clusterMemberHostname)
+    Import-ReplicationCmdlets
+    $state = if ($clusterMemberHostname) { Get-DSConfigurationReplicationState -Hostname $clusterMemberHostname -ErrorAction Stop } else { Get-DSConfigurationReplicationState -ErrorAction Stop }
+    [pscustomobject]@{ UpdateState = [psobject]$state }
+}
+
+function Start-DSClusterConfigurationUpdate {
+    Import-ReplicationCmdlets
+    Start-DSConfigurationReplicationClusterUpdate -ErrorAction Stop
+}
+
+function Clear-DSClusterMemberDetailsCache {
+    Import-ReplicationCmdlets
+    Clear-DSConfigurationReplicationClusterMemberCache -ErrorAction Stop
+}
+
+#endregion
+
 Export-ModuleMember -Function Install-DSFeatureClasses, UnInstall-DSFeatureClasses, Add-DSFeatureInstances, Remove-DSFeatureInstances,
-    Set-DSFeatureInstanceProperties, Get-DSCmdletParameters, Get-DSCertificateMemberThumbprints
+    Set-DSFeatureInstanceProperties, Get-DSCmdletParameters, Get-DSCertificateMemberThumbprints, Get-DSClusterConfigurationUpdateState,
+    Start-DSClusterConfigurationUpdate, Clear-DSClusterMemberDetailsCache

@@ -8,6 +8,9 @@ if (-not (Get-Command Get-DSFrameworkController -ErrorAction SilentlyContinue)) 
     Import-Module (Join-Path (Split-Path $PSScriptRoot) 'Obrotro.DeliveryServices.Framework.Commands.dll')
 }
 
+# The console's shared helpers (services' web applications and web.config elements).
+Import-Module (Join-Path $PSScriptRoot 'ServiceConfigurationModule.psm1')
+
 # The roaming feature class (160's RoamingFeatureInstance).
 $script:RoamingClass = [guid]'0807e4e3-dbf1-448b-8ae8-70b12913f7db'
 
@@ -255,6 +258,370 @@ function Get-DSGlobalServicesUsingGateways {
     Get-ServicesUsing { param($record) $record.SelectNodes('gateways/gateway').Count -gt 0 }
 }
 
-Export-ModuleMember -Function Get-DSGlobalBeacons, Set-DSGlobalInternalBeacon, Set-DSGlobalExternalBeacons, Add-DSGlobalExternalBeacon,
+#region Services (service records)
+
+# A service record as the console reads it (Utilities.ExtractService).
+function ConvertTo-Service($element) {
+    $beacons = { param($list) @($element.SelectNodes("beacons/$list/beacon") | ForEach-Object { ConvertTo-Beacon $_ }) }
+    [pscustomobject]@{
+        ServiceRef = $element.GetAttribute('serviceRef'); ID = $element.GetAttribute('srID'); Name = $element.GetAttribute('srName')
+        Description = $element.GetAttribute('srDescription'); Address = $element.GetAttribute('srAddress')
+        ServiceType = $(if ($element.GetAttribute('srType')) { $element.GetAttribute('srType') } else { 'Store' })
+        InternalBeacons = @(& $beacons 'internal'); ExternalBeacons = @(& $beacons 'external')
+        GatewayRefs = @($element.SelectNodes('gateways/gateway') | ForEach-Object {
+            [pscustomobject]@{ RefId = $_.GetAttribute('refId'); Default = $_.GetAttribute('default') -eq 'true' } })
+    }
+}
+
+function Get-ServiceRecord($roaming, [string]$ServiceRef) {
+    $roaming.Records.SelectNodes('serviceRecords/serviceRecord') | Where-Object { $_.GetAttribute('serviceRef') -eq $ServiceRef } | Select-Object -First 1
+}
+
+function Get-DSGlobalServices {
+    $services = @()
+    if (Get-RoamingService) {
+        $services = @((Get-RoamingRecords).Records.SelectNodes('serviceRecords/serviceRecord') | ForEach-Object { ConvertTo-Service $_ })
+    }
+    [pscustomobject]@{ Services = $services }
+}
+
+function Get-DSGlobalService {
+    param([Parameter(Mandatory = $true)][string]$ServiceRef)
+    if (Get-RoamingService) {
+        $record = Get-ServiceRecord (Get-RoamingRecords) $ServiceRef
+        if ($record) { ConvertTo-Service $record }
+    }
+}
+
+function Add-DSGlobalService {
+    param([Parameter(Mandatory = $true)][string]$ServiceRef, [Parameter(Mandatory = $true)][string]$ServiceId, [string]$ServiceDescription,
+        [Parameter(Mandatory = $true)][string]$ServiceName, [Parameter(Mandatory = $true)][string]$ServiceAddress,
+        [ValidateSet('Store', 'VPN', 'MerchandisingServer')][string]$ServiceType = 'Store')
+    $roaming = Get-RoamingRecords
+    if (Get-ServiceRecord $roaming $ServiceRef) {
+        throw "A service with the reference '$ServiceRef' already exists."
+    }
+    $record = (Get-Child $roaming.Records 'serviceRecords').AppendChild($roaming.Document.CreateElement('serviceRecord'))
+    foreach ($attribute in @{ serviceRef = $ServiceRef; srID = $ServiceId; srName = $ServiceName; srDescription = $ServiceDescription
+        srAddress = $ServiceAddress; srType = $ServiceType }.GetEnumerator()) {
+        $record.SetAttribute($attribute.Key, [string]$attribute.Value)
+    }
+    $roaming.Document.Save($roaming.Path)
+}
+
+# Writes the service's settings and beacons onto its record; answers whether there was a record.
+function Update-DSGlobalService {
+    param([Parameter(Mandatory = $true)]$Service)
+    $roaming = Get-RoamingRecords
+    $record = Get-ServiceRecord $roaming $Service.ServiceRef
+    if ($record) {
+        foreach ($attribute in @{ srID = $Service.ID; srName = $Service.Name; srDescription = $Service.Description; srAddress = $Service.Address
+            srType = $Service.ServiceType }.GetEnumerator()) {
+            if ($null -ne $attribute.Value) { $record.SetAttribute($attribute.Key, [string]$attribute.Value) }
+        }
+        foreach ($list in @{ internal = $Service.InternalBeacons; external = $Service.ExternalBeacons }.GetEnumerator()) {
+            $element = Get-Child (Get-Child $record 'beacons') $list.Key
+            $element.RemoveAll()
+            foreach ($beacon in @($list.Value | Where-Object { $_ })) {
+                $null = $element.AppendChild((New-Beacon $roaming.Document (Get-BeaconId $beacon) $beacon.Address))
+            }
+        }
+        $roaming.Document.Save($roaming.Path)
+    }
+    [pscustomobject]@{ Updated = [bool]$record }
+}
+
+# Removes the services (by id) and the accounts' references to them.
+function Remove-ServiceRecords($roaming, [scriptblock]$Match) {
+    foreach ($record in @($roaming.Records.SelectNodes('serviceRecords/serviceRecord') | Where-Object { & $Match $_ })) {
+        $serviceRef = $record.GetAttribute('serviceRef')
+        $null = $record.ParentNode.RemoveChild($record)
+        $roaming.Records.SelectNodes('accounts/account/annotatedServices/annotatedServiceRecord') | Where-Object { $_.GetAttribute('serviceRef') -eq $serviceRef } |
+            ForEach-Object { $null = $_.ParentNode.RemoveChild($_) }
+    }
+    $roaming.Document.Save($roaming.Path)
+}
+
+function Remove-DSGlobalService {
+    param([Parameter(Mandatory = $true)][string]$ServiceId)
+    Remove-ServiceRecords (Get-RoamingRecords) { param($record) $record.GetAttribute('srID') -eq $ServiceId }
+}
+
+# A store's reference: its web site and virtual path, as its web application names it (ServiceRef).
+function Remove-DSStoreFromGlobalServicesAndAccounts {
+    param([Parameter(Mandatory = $true)][long]$StoreSiteId, [Parameter(Mandatory = $true)][string]$StoreVirtualPath)
+    if (-not (Get-RoamingService)) { return }
+    $serviceRef = '{0}_{1}' -f $StoreSiteId, $StoreVirtualPath.Replace('/', '_')
+    Remove-ServiceRecords (Get-RoamingRecords) { param($record) $record.GetAttribute('serviceRef') -eq $serviceRef }
+}
+
+# The gateways that the service's users connect through; the first default one is the default.
+function Set-DSGlobalServiceGateways {
+    param([Parameter(Mandatory = $true)][string]$ServiceRef, [AllowEmptyCollection()]$Gateways = @())
+    $roaming = Get-RoamingRecords
+    $record = Get-ServiceRecord $roaming $ServiceRef
+    if (-not $record) {
+        throw "No service has the reference '$ServiceRef'."
+    }
+    $list = Get-Child $record 'gateways'
+    $list.RemoveAll()
+    foreach ($gateway in @($Gateways)) {
+        $reference = $list.AppendChild($roaming.Document.CreateElement('gateway'))
+        $reference.SetAttribute('refId', $gateway.ID)
+        $reference.SetAttribute('default', ([bool]$gateway.Default).ToString().ToLowerInvariant())
+    }
+    $roaming.Document.Save($roaming.Path)
+}
+
+#endregion
+
+#region Accounts
+
+function ConvertTo-Metadata($element) {
+    [pscustomobject]@{
+        Plugins = @(if ($element) { $element.SelectNodes('plugins/plugin') | ForEach-Object { $_.GetAttribute('name') } })
+        TrustSettings = @(if ($element) { $element.SelectNodes('trustSettings/trustSetting') | ForEach-Object {
+            [pscustomobject]@{ Name = $_.GetAttribute('name'); Value = $_.GetAttribute('value') } } })
+        SimpleProperties = @(if ($element) { $element.SelectNodes('properties/property') | ForEach-Object {
+            [pscustomobject]@{ Name = $_.GetAttribute('name'); Value = $_.GetAttribute('value') } } })
+    }
+}
+
+# An account as the console reads it (Utilities.ExtractAccount).
+function ConvertTo-Account($element) {
+    $setting = { param($name, $default) if ($element.GetAttribute($name)) { $element.GetAttribute($name) } else { $default } }
+    [pscustomobject]@{
+        Id = $element.GetAttribute('id'); Name = $element.GetAttribute('name'); Description = $element.GetAttribute('description')
+        Published = (& $setting 'published' 'true') -eq 'true'; UpdaterType = & $setting 'updaterType' 'None'
+        RemoteAccessType = & $setting 'remoteAccessType' 'None'; Metadata = ConvertTo-Metadata $element.SelectSingleNode('metadata')
+        AnnotatedServices = @($element.SelectNodes('annotatedServices/annotatedServiceRecord') | ForEach-Object {
+            [pscustomobject]@{ ServiceRef = $_.GetAttribute('serviceRef'); Metadata = ConvertTo-Metadata $_.SelectSingleNode('metadata') } })
+    }
+}
+
+function Set-Metadata($document, $parent, $metadata) {
+    $parent.SelectNodes('metadata') | ForEach-Object { $null = $parent.RemoveChild($_) }
+    if (-not $metadata) { return }
+    $element = $parent.AppendChild($document.CreateElement('metadata'))
+    $plugins = $element.AppendChild($document.CreateElement('plugins'))
+    foreach ($plugin in @($metadata.Plugins | Where-Object { $_ })) { $plugins.AppendChild($document.CreateElement('plugin')).SetAttribute('name', [string]$plugin) }
+    foreach ($list in @{ trustSettings = 'trustSetting', $metadata.TrustSettings; properties = 'property', $metadata.SimpleProperties }.GetEnumerator()) {
+        $listElement = $element.AppendChild($document.CreateElement($list.Key))
+        foreach ($item in @($list.Value[1] | Where-Object { $_ })) {
+            $itemElement = $listElement.AppendChild($document.CreateElement($list.Value[0]))
+            $itemElement.SetAttribute('name', [string]$item.Name)
+            $itemElement.SetAttribute('value', [string]$item.Value)
+        }
+    }
+}
+
+function Set-Account($document, $element, $account) {
+    $element.RemoveAll()
+    foreach ($attribute in @{ id = $account.Id; name = $account.Name; description = $account.Description; updaterType = $account.UpdaterType
+        remoteAccessType = $account.RemoteAccessType }.GetEnumerator()) {
+        if ($null -ne $attribute.Value) { $element.SetAttribute($attribute.Key, [string]$attribute.Value) }
+    }
+    $element.SetAttribute('published', ([bool]$account.Published).ToString().ToLowerInvariant())
+    $services = $element.AppendChild($document.CreateElement('annotatedServices'))
+    foreach ($service in @($account.AnnotatedServices | Where-Object { $_ })) {
+        $record = $services.AppendChild($document.CreateElement('annotatedServiceRecord'))
+        $record.SetAttribute('serviceRef', $service.ServiceRef)
+        Set-Metadata $document $record $service.MetaData
+    }
+    Set-Metadata $document $element $account.MetaData
+}
+
+function Get-DSGlobalAccounts {
+    $accounts = @()
+    if (Get-RoamingService) {
+        $accounts = @((Get-RoamingRecords).Records.SelectNodes('accounts/account') | ForEach-Object { ConvertTo-Account $_ })
+    }
+    [pscustomobject]@{ Accounts = $accounts }
+}
+
+function Get-DSGlobalAccount {
+    param([Parameter(Mandatory = $true)][string]$AccountId)
+    if (Get-RoamingService) {
+        (Get-RoamingRecords).Records.SelectNodes('accounts/account') | Where-Object { $_.GetAttribute('id') -eq $AccountId } |
+            Select-Object -First 1 | ForEach-Object { ConvertTo-Account $_ }
+    }
+}
+
+function Set-DSGlobalAccounts {
+    param([Parameter(Mandatory = $true)][AllowEmptyCollection()]$Accounts)
+    $roaming = Get-RoamingRecords
+    $list = Get-Child $roaming.Records 'accounts'
+    $list.RemoveAll()
+    foreach ($account in @($Accounts)) {
+        Set-Account $roaming.Document $list.AppendChild($roaming.Document.CreateElement('account')) $account
+    }
+    $roaming.Document.Save($roaming.Path)
+}
+
+function Update-DSGlobalAccount {
+    param([Parameter(Mandatory = $true)]$Account)
+    $roaming = Get-RoamingRecords
+    $element = $roaming.Records.SelectNodes('accounts/account') | Where-Object { $_.GetAttribute('id') -eq $Account.Id } | Select-Object -First 1
+    if (-not $element) {
+        throw "No account has the id '$($Account.Id)'."
+    }
+    Set-Account $roaming.Document $element $Account
+    $roaming.Document.Save($roaming.Path)
+}
+
+# Changes the accounts that offer the service.
+function Edit-ServiceAccounts([string]$ServiceRef, [scriptblock]$Change) {
+    $roaming = Get-RoamingRecords
+    $accounts = @($roaming.Records.SelectNodes('accounts/account') | Where-Object {
+        $_.SelectNodes('annotatedServices/annotatedServiceRecord') | Where-Object { $_.GetAttribute('serviceRef') -eq $ServiceRef } })
+    foreach ($account in $accounts) {
+        $metadata = $account.SelectSingleNode('metadata')
+        if (-not $metadata) { $metadata = $account.AppendChild($roaming.Document.CreateElement('metadata')) }
+        $null = & $Change $roaming.Document $account $metadata
+    }
+    $roaming.Document.Save($roaming.Path)
+}
+
+function Set-AccountProperty($document, $metadata, [string]$Name, [string]$Value) {
+    $properties = Get-Child $metadata 'properties'
+    $properties.SelectNodes('property') | Where-Object { $_.GetAttribute('name') -eq $Name } | ForEach-Object { $null = $properties.RemoveChild($_) }
+    if ($Value) {
+        $property = $properties.AppendChild($document.CreateElement('property'))
+        $property.SetAttribute('name', $Name)
+        $property.SetAttribute('value', $Value)
+    }
+}
+
+# The merchandising server that a Receiver gets its updates from, an account property.
+$script:MerchandisingServerProperty = 'MerchandisingServerUrl'
+
+function Set-DSGlobalAccountNoReceiverUpdates {
+    param([Parameter(Mandatory = $true)][string]$ServiceRef)
+    Edit-ServiceAccounts $ServiceRef {
+        param($document, $account, $metadata)
+        $account.SetAttribute('updaterType', 'None')
+        Set-AccountProperty $document $metadata $script:MerchandisingServerProperty $null
+    }
+}
+
+function Set-DSGlobalAccountReceiverMerchandisingServerUpdates {
+    param([Parameter(Mandatory = $true)][string]$ServiceRef, [Parameter(Mandatory = $true)][string]$MerchandisingServerUpdaterUrl)
+    Edit-ServiceAccounts $ServiceRef {
+        param($document, $account, $metadata)
+        $account.SetAttribute('updaterType', 'MerchandisingServer')
+        Set-AccountProperty $document $metadata $script:MerchandisingServerProperty $MerchandisingServerUpdaterUrl
+    }
+}
+
+function Set-DSGlobalAccountReceiverObrotroUpdates {
+    param([Parameter(Mandatory = $true)][string]$ServiceRef, [AllowEmptyCollection()][string[]]$Plugins = @())
+    Edit-ServiceAccounts $ServiceRef {
+        param($document, $account, $metadata)
+        $account.SetAttribute('updaterType', 'Obrotro')
+        Set-AccountProperty $document $metadata $script:MerchandisingServerProperty $null
+        $list = Get-Child $metadata 'plugins'
+        $list.RemoveAll()
+        foreach ($plugin in $Plugins) { $list.AppendChild($document.CreateElement('plugin')).SetAttribute('name', $plugin) }
+    }
+}
+
+function Set-DSGlobalAccountRemoteAccess {
+    param([Parameter(Mandatory = $true)][string]$ServiceRef, [Parameter(Mandatory = $true)][ValidateSet('None', 'StoresOnly', 'FullVPN')][string]$RemoteAccessType)
+    Edit-ServiceAccounts $ServiceRef { param($document, $account) $account.SetAttribute('remoteAccessType', $RemoteAccessType) }
+}
+
+#endregion
+
+#region The roaming service
+
+$script:AGDiscoverClass = [guid]'f604acd2-dba2-4ea9-9f30-b12a5fdfad32'
+# The roaming service's own token service.
+$script:TokenServiceId = 'roaming'
+
+function Get-DSRoamingServiceSummary {
+    $service = Get-RoamingService
+    if ($service) {
+        $document = [xml](Get-Content -Raw (Get-RoamingConfigurationPath))
+        $signing = $document.SelectSingleNode('/configuration/obrotro.deliveryservices/tokenManager/tokenServices/add/relyingParties')
+        $url = Get-ServiceUrl $service
+        [pscustomobject](@{ Url = $url; ServiceId = "$($service.Id)"; ServiceTokenCertificate = $null; IISCertificate = $null
+            ServiceTokenCertificateId = $(if ($signing) { $signing.GetAttribute('signingId') }); UseHttps = $url.StartsWith('https:') } + (Get-SiteDetails $service))
+    }
+}
+
+# Creates the roaming service unless there is one; answers whether it was created.
+function Install-DSRoamingFeature {
+    param([Parameter(Mandatory = $true)][long]$SiteId, [Parameter(Mandatory = $true)][string]$VirtualPath, [string]$HostBaseUrl,
+        [string]$AllowedAudience, [bool]$UseHttps)
+    if (Get-RoamingService) { return $false }
+    Import-Module (Get-SnapInPath 'Obrotro.DeliveryServices.RoamingFeature.Installer')
+    $null = New-ServiceWebApplication $SiteId $VirtualPath 'Roaming Service'
+    $null = Add-DSRoaming -SiteId $SiteId -VirtualPath $VirtualPath -ErrorAction Stop
+    if ($AllowedAudience) {
+        Edit-ServiceConfiguration $SiteId $VirtualPath { param($document) Set-Audience $document $AllowedAudience $script:TokenServiceId }
+    }
+    $true
+}
+
+# Creates the gateway discovery service (045) unless there is one; answers whether it was created.
+function Install-DSAGDiscoverFeature {
+    param([Parameter(Mandatory = $true)][long]$SiteId, [Parameter(Mandatory = $true)][string]$VirtualPath, [string]$HostBaseUrl, [bool]$UseHttps)
+    if (Get-ServiceInstances $script:AGDiscoverClass) { return $false }
+    Import-Module (Get-SnapInPath 'Obrotro.DeliveryServices.AGDiscover.Installer')
+    $null = New-ServiceWebApplication $SiteId $VirtualPath 'Gateway Discovery'
+    $null = Add-DSAGDiscover -SiteId $SiteId -VirtualPath $VirtualPath -ErrorAction Stop
+    $true
+}
+
+# The roaming service's token settings: the authentication service it trusts, its own certificate.
+function Edit-RoamingConfiguration([scriptblock]$Change) {
+    $path = Get-RoamingConfigurationPath
+    $document = [xml](Get-Content -Raw $path)
+    $null = & $Change $document
+    $document.Save($path)
+}
+
+function Add-DSRoamingAuthenticationCertificate {
+    param([Parameter(Mandatory = $true)][string]$AuthProducerServiceId, [Parameter(Mandatory = $true)][string]$AuthCertificateId,
+        [Parameter(Mandatory = $true)][string]$AuthCertificateThumbprint, [string]$TokenIssuerUrl)
+    Edit-RoamingConfiguration {
+        param($document)
+        Set-TrustedIssuer $document $AuthProducerServiceId $TokenIssuerUrl $AuthCertificateId $script:TokenServiceId
+        Set-ServiceCertificate $document $AuthCertificateId $AuthCertificateThumbprint
+    }
+}
+
+function Update-DSRoamingAuthenticationCertificate {
+    param([Parameter(Mandatory = $true)][string]$AuthCertificateId, [Parameter(Mandatory = $true)][string]$AuthCertificateThumbprint)
+    if (Get-RoamingService) {
+        Edit-RoamingConfiguration { param($document) Set-ServiceCertificate $document $AuthCertificateId $AuthCertificateThumbprint }
+    }
+}
+
+function Update-DSRoamingCertificate {
+    param([Parameter(Mandatory = $true)][string]$Thumbprint)
+    Edit-RoamingConfiguration { param($document) Set-SigningCertificate $document $Thumbprint $script:TokenServiceId }
+}
+
+# The merchandising servers that the service at the web site's virtual path allows.
+function Update-DSMerchandisingServerUrls {
+    param([Parameter(Mandatory = $true)][long]$SiteId, [Parameter(Mandatory = $true)][string]$VirtualPath,
+        [AllowEmptyCollection()][string[]]$MerchandisingServerUrls = @())
+    Edit-ServiceConfiguration $SiteId $VirtualPath {
+        param($document)
+        $servers = Get-ConfigurationElement $document 'obrotro.deliveryservices/merchandisingServers'
+        $servers.RemoveAll()
+        foreach ($url in $MerchandisingServerUrls) { $servers.AppendChild($document.CreateElement('add')).SetAttribute('url', $url) }
+    }
+}
+
+#endregion
+
+Export-ModuleMember -Function Get-DSGlobalServices, Get-DSGlobalService, Add-DSGlobalService, Update-DSGlobalService, Remove-DSGlobalService,
+    Remove-DSStoreFromGlobalServicesAndAccounts, Set-DSGlobalServiceGateways, Get-DSGlobalAccounts, Get-DSGlobalAccount, Set-DSGlobalAccounts,
+    Update-DSGlobalAccount, Set-DSGlobalAccountNoReceiverUpdates, Set-DSGlobalAccountReceiverMerchandisingServerUpdates,
+    Set-DSGlobalAccountReceiverObrotroUpdates, Set-DSGlobalAccountRemoteAccess, Get-DSRoamingServiceSummary, Install-DSRoamingFeature,
+    Install-DSAGDiscoverFeature, Add-DSRoamingAuthenticationCertificate, Update-DSRoamingAuthenticationCertificate, Update-DSRoamingCertificate,
+    Update-DSMerchandisingServerUrls, Get-DSGlobalBeacons, Set-DSGlobalInternalBeacon, Set-DSGlobalExternalBeacons, Add-DSGlobalExternalBeacon,
     Add-DSGlobalExternalBeaconsFromGateways, Get-DSGlobalGateways, Add-DSGlobalV5Gateway, Add-DSGlobalV9Gateway, Add-DSGlobalV10Gateway,
     Update-DSGlobalGateway, Remove-DSGlobalGateway, Get-DSGlobalServicesUsingGateway, Get-DSGlobalServicesUsingGateways

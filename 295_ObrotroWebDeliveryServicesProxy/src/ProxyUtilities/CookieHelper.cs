@@ -32,9 +32,6 @@ namespace Obrotro.Web.Proxy.Utilities
         }
 
         /// <summary>
-        /// Tells the browser to drop one of the proxy's own cookies.
-        /// </summary>
-        /// <summary>
         /// A cookie that outlives the browser session (the desktop appliance's device id).
         /// </summary>
         public static void CreatePersistentCookie(HttpContextBase httpContext, string name, string value)
@@ -48,6 +45,9 @@ namespace Obrotro.Web.Proxy.Utilities
             httpContext.Response.Cookies.Set(cookie);
         }
 
+        /// <summary>
+        /// Tells the browser to drop one of the proxy's own cookies.
+        /// </summary>
         public static void Expire(HttpContextBase httpContext, string name)
         {
             Clear(httpContext, HttpUtility.UrlEncode(name, Encoding.UTF8));

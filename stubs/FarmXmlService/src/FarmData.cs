@@ -1,5 +1,5 @@
-// Stand-in for the data of a farm's XML service (stubs/FarmXmlService): the users and published
-// resources that the stand-in answers from, read from a small XML file such as farm.xml.
+// Stand-in for the data of a farm's XML service (stubs/FarmXmlService): the users, published
+// resources and sessions that the stand-in answers from, read from a small XML file such as farm.xml.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,6 +13,7 @@ namespace FarmXmlService
         public bool TrustRequests;
         public List<FarmUser> Users = new List<FarmUser>();
         public List<FarmResource> Resources = new List<FarmResource>();
+        public List<FarmSession> Sessions = new List<FarmSession>();
 
         public static FarmData Load(string path)
         {
@@ -37,6 +38,18 @@ namespace FarmXmlService
                     Machine = (string)resource.Attribute("machine"),
                     IconColour = (string)resource.Attribute("icon") ?? "#808080",
                     Users = new HashSet<string>(((string)resource.Attribute("users") ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries), StringComparer.OrdinalIgnoreCase)
+                });
+            }
+            foreach (XElement session in farm.Elements("Session"))
+            {
+                data.Sessions.Add(new FarmSession
+                {
+                    User = (string)session.Attribute("user"),
+                    Application = (string)session.Attribute("application"),
+                    Host = (string)session.Attribute("host"),
+                    Server = (string)session.Attribute("server"),
+                    Id = (string)session.Attribute("id"),
+                    State = (string)session.Attribute("state") ?? "disconnected"
                 });
             }
             return data;

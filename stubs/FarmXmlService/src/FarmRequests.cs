@@ -1,6 +1,7 @@
 // Stand-in for a farm's XML service (stubs/FarmXmlService): answers the NFuse and machine control
-// requests that the WING XML client sends, from the users and resources of a FarmData. Only the
-// requests and fields that the client reads are answered; any other request gets a ResponseError.
+// requests that the WING XML client sends, from the users, resources and sessions of a FarmData.
+// Only the requests and fields that the client reads are answered; any other request gets a
+// ResponseError.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -67,7 +68,7 @@ namespace FarmXmlService
                 }
                 else if (protocol == "NFuseProtocol" && name == "RequestReconnectSessionData")
                 {
-                    answer = Error(new XElement("ResponseReconnectSessionData"), UserOf(message) == null ? "failed-credentials" : null);
+                    answer = ReconnectSessionData(message);
                 }
                 else if (protocol == "MachineControlProtocol" && name == "RequestPowerOffMachine")
                 {
@@ -212,12 +213,14 @@ namespace FarmXmlService
             var response = new XElement("ResponseAddress");
             FarmUser user = UserOf(request);
             XElement name = request.Element("Name");
-            FarmResource resource = name == null ? null : farm.FindResource((string)name.Element("AppName"));
+            XElement sessionName = name == null ? null : name.Element("SessionName");
+            FarmSession session = user == null || sessionName == null ? null : FindSession(user, sessionName);
+            FarmResource resource = name == null ? null : farm.FindResource(sessionName != null ? (string)sessionName.Element("InName") : (string)name.Element("AppName"));
             if (user == null)
             {
                 return Error(response, "failed-credentials");
             }
-            if (resource == null || !resource.Users.Contains(user.Name))
+            if (resource == null || !resource.Users.Contains(user.Name) || (sessionName != null && session == null))
             {
                 return Error(response, "not-found");
             }
@@ -225,12 +228,53 @@ namespace FarmXmlService
             string addressType = serverAddress == null ? null : (string)serverAddress.Attribute("addresstype");
             string tag = NewToken();
             ticketTags[tag] = user.Name;
-            response.Add(new XElement("ServerAddress", new XAttribute("addresstype", addressType ?? "dot-port"), FormatAddress(resource.Server, addressType)),
+            // A session is reconnected on the server that runs it.
+            string server = session != null && session.Server != null ? session.Server : resource.Server;
+            response.Add(new XElement("ServerAddress", new XAttribute("addresstype", addressType ?? "dot-port"), FormatAddress(server, addressType)),
                           new XElement("ServerType", "win32"),
                           new XElement("ConnectionType", "tcp"),
                           new XElement("ClientType", "ica30"),
                           new XElement("TicketTag", tag));
             return response;
+        }
+
+        /// <summary>
+        /// The user's sessions in the states that the request asks for ("disconnected", "active";
+        /// "active-preserve" is asked as "active"), each named by its application, host and id.
+        /// </summary>
+        private XElement ReconnectSessionData(XElement request)
+        {
+            var response = new XElement("ResponseReconnectSessionData");
+            FarmUser user = UserOf(request);
+            if (user == null)
+            {
+                return Error(response, "failed-credentials");
+            }
+            var states = new HashSet<string>(request.Elements("SessionType").Select(e => e.Value == "active-preserve" ? "active" : e.Value));
+            var set = new XElement("AppDataSet");
+            foreach (FarmSession session in farm.Sessions.Where(s => string.Equals(s.User, user.Name, StringComparison.OrdinalIgnoreCase) && states.Contains(s.State)))
+            {
+                set.Add(new XElement("AppData", new XAttribute("type", "session"),
+                    new XElement("InName", session.Application),
+                    new XElement("ServerType", "win32"),
+                    new XElement("ClientType", "ica30"),
+                    new XElement("HostId", new XAttribute("type", "name"), session.Host),
+                    new XElement("SessionId", session.Id)));
+            }
+            response.Add(set);
+            return response;
+        }
+
+        /// <summary>
+        /// The user's session that a request's session name (application, host and id) names, or
+        /// null.
+        /// </summary>
+        private FarmSession FindSession(FarmUser user, XElement sessionName)
+        {
+            return farm.Sessions.FirstOrDefault(s => string.Equals(s.User, user.Name, StringComparison.OrdinalIgnoreCase)
+                                                     && s.Application == (string)sessionName.Element("InName")
+                                                     && s.Host == (string)sessionName.Element("HostId")
+                                                     && s.Id == (string)sessionName.Element("SessionId"));
         }
 
         /// <summary>
