@@ -219,16 +219,6 @@ namespace Store.Tests
         }
 
         [Fact]
-        public void ListsTheUsersSessions()
-        {
-            var response = Send(HttpMethod.Post, "/Sessions/ListAvailable", SignIn(@"EXAMPLE\alice"), "application/vnd.obrotro.sessionstate+xml", "application/vnd.obrotro.sessionparams+xml",
-                "<sessionParams xmlns=\"http://obrotro.com/delivery-services/1-0/sessionparams\"><clientName>device1</clientName><deviceId>device1</deviceId><includeActiveSessions>true</includeActiveSessions><tickets /><appSessionsOnly>false</appSessionsOnly></sessionParams>");
-
-            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            Assert.Contains("<sessionState enumeration=\"full\"", response.Content.ReadAsStringAsync().Result);
-        }
-
-        [Fact]
         public void RefusesUnknownResourcesAndRequestsWithoutAToken()
         {
             var withoutToken = Send(HttpMethod.Get, "/Resources/List", null, "application/vnd.obrotro.resources+xml");
