@@ -3,10 +3,14 @@
 // compares that caller's address with each listed channel's connection. A channel that is closing
 // at that moment has already closed its socket: the comparison throws, and the listener accepts no
 // caller again. So one caller's call, closed just before the next connects, stops the service.
-// A session whose caller has been identified is taken off that list when its first message
-// arrives; the dispatcher still holds the channel and closes it as before.
+// A session is taken off that list when its first message arrives (once its caller has been
+// identified, on the endpoints with Windows security); the dispatcher still holds the channel and
+// closes it as before.
 using System.Collections;
 using System.Reflection;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Dispatcher;
 
 namespace WcfWindowsSecurity
 {
@@ -34,6 +38,24 @@ namespace WcfWindowsSecurity
             }
 
             return null;
+        }
+    }
+
+    public class AcceptedChannelInspector : IDispatchMessageInspector
+    {
+        public object AfterReceiveRequest(ref Message request, IClientChannel channel, InstanceContext instanceContext)
+        {
+            var transport = CallerAccount.FindTransportChannel(OperationContext.Current.Channel);
+            if (transport != null)
+            {
+                AcceptedChannelList.Release(transport);
+            }
+
+            return null;
+        }
+
+        public void BeforeSendReply(ref Message reply, object correlationState)
+        {
         }
     }
 }

@@ -2,7 +2,8 @@
 // binding's security settings and then neither authenticates the caller nor gives the operation a
 // security context. This service behavior does that for the endpoints whose net.tcp binding asks
 // for Windows client credentials: each call gets the Windows claims of the local account at the
-// other end of its connection (see CallerAccount).
+// other end of its connection (see CallerAccount). The other net.tcp endpoints of the service
+// get their sessions taken off Mono's list of accepted channels (see AcceptedChannelList).
 using System.Collections.ObjectModel;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
@@ -36,6 +37,10 @@ namespace WcfWindowsSecurity
                         && binding.Security.Transport.ClientCredentialType == TcpClientCredentialType.Windows)
                     {
                         endpointDispatcher.DispatchRuntime.MessageInspectors.Add(new CallerIdentityInspector());
+                    }
+                    else if (binding != null)
+                    {
+                        endpointDispatcher.DispatchRuntime.MessageInspectors.Add(new AcceptedChannelInspector());
                     }
                 }
             }

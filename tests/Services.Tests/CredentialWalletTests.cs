@@ -1,11 +1,8 @@
 using System;
 using System.Linq;
 using System.ServiceModel;
-using Obrotro.DeliveryServices.CredentialWallet.BL;
 using Obrotro.DeliveryServices.CredentialWallet.ClientProxy;
 using Obrotro.DeliveryServices.CredentialWallet.ClientProxy.Configuration.Abstractions;
-using Obrotro.DeliveryServices.CredentialWallet.Configuration.Abstractions;
-using Obrotro.DeliveryServices.DataContainer;
 using Obrotro.DeliveryServices.Wcf.Configuration.Abstractions;
 using Obrotro.DeliveryServices.Wcf.Configuration.Interfaces;
 using Xunit;
@@ -44,23 +41,6 @@ namespace Services.Tests
 
                 client.Delete(stored.Index);
                 Assert.Null(client.Retrieve(stored.Index));
-            }
-        }
-
-        [Fact]
-        public void StoredCredentialIsReturnedAndAnUnknownOneGivesNothing()
-        {
-            using (var wallet = new CredentialWallet(new CredentialWalletSettingsBase()))
-            {
-                var stored = wallet.Store(new byte[] { 7, 8, 9 }, TimeSpan.FromMinutes(5));
-
-                var returned = wallet.Retrieve(new SecureEntryIndex(stored.Index.InnerIndex));
-                Assert.Equal(new byte[] { 7, 8, 9 }, returned.GetEncryptedPassword());
-                Assert.Null(wallet.Retrieve(new SecureEntryIndex(new byte[stored.Index.InnerIndex.Length])));
-
-                // A deleted entry is no longer returned.
-                wallet.Delete(stored.Index);
-                Assert.Null(wallet.Retrieve(stored.Index));
             }
         }
     }

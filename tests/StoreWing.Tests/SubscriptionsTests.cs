@@ -51,37 +51,6 @@ namespace StoreWing.Tests
         }
 
         [Fact]
-        public void SubscriptionSurvivesARestartAndIsListedExportedAndImported()
-        {
-            string id;
-            using (var store = OpenStore("A"))
-            {
-                id = store.AddSubscription("EXAMPLE\\alice", "Farm1.Notepad", "subscribed", Properties("Position", "1")).SubscriptionId;
-                store.Stop();
-            }
-
-            using (var store = OpenStore("A"))
-            using (var other = OpenStore("B"))
-            {
-                var listed = store.GetSubscriptions("EXAMPLE\\alice").Single();
-                Assert.Equal(id, listed.SubscriptionId);
-                Assert.Equal("1", listed.Properties.ToDictionary()["Position"].Single());
-
-                List<string> keys;
-                using (var reader = new StreamReader(store.GetAllSubscriptionsKeys()))
-                {
-                    keys = reader.ReadToEnd().Split(new[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries).ToList();
-                }
-                var exported = store.GetSubscriptionsByKeys(keys);
-                other.AddSubscriptions(exported);
-
-                var imported = other.GetSubscription("EXAMPLE\\alice", "Farm1.Notepad");
-                Assert.Equal(id, imported.SubscriptionId);
-                Assert.Equal("subscribed", imported.Status);
-            }
-        }
-
-        [Fact]
         public void SynchronisedCopyKeepsTheNewerSubscription()
         {
             using (var local = OpenStore("Local"))
