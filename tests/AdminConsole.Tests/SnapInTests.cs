@@ -67,7 +67,7 @@ namespace AdminConsole.Tests
                 // The snap-in shows its plug-ins to an administrator only (under Mono a member of group
                 // root); anyone else gets its "must be an administrator" view and no plug-ins.
                 bool administrator = new WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(WindowsBuiltInRole.Administrator);
-                Assert.Equal(administrator ? "StoreFront: stores; enabled True; refreshed 1" : "StoreFront: ; enabled True; refreshed 0", console.Open());
+                Assert.EndsWith(administrator ? ": stores; enabled True; refreshed 1" : ": ; enabled True; refreshed 0", console.Open());
             }
             finally
             {

@@ -37,10 +37,10 @@ $roaming = [Obrotro.DeliveryServices.Admin.RoamingModel.Powershell.RoamingBL]::n
 $beacons = [System.Collections.Generic.List[Obrotro.DeliveryServices.Admin.RoamingModel.DTO.BeaconDTO]]::new()
 'https://www.example.test/', 'https://gateway.example.test/' | ForEach-Object { $beacons.Add([Obrotro.DeliveryServices.Admin.RoamingModel.DTO.BeaconDTO]@{ Address = $_ }) }
 $roaming.SetExternalBeacons($beacons)
-$roaming.SetInternalBeacon([Obrotro.DeliveryServices.Admin.RoamingModel.DTO.BeaconDTO]@{ Address = 'https://storefront.example.test/' })
+$roaming.SetInternalBeacon([Obrotro.DeliveryServices.Admin.RoamingModel.DTO.BeaconDTO]@{ Address = 'https://server.example.test/' })
 '{0}; {1}' -f (($roaming.GetBeacons('External') | ForEach-Object Address) -join ', '), $roaming.GetBeacons('Internal')[0].Address");
 
-            Assert.Equal("https://www.example.test/, https://gateway.example.test/; https://storefront.example.test/", output);
+            Assert.Equal("https://www.example.test/, https://gateway.example.test/; https://server.example.test/", output);
             Assert.Equal(3, XDocument.Load(sites["/Roaming"]).Descendants("beacon").Count());
         }
 
@@ -65,11 +65,11 @@ $read = $roaming.GetGateways() | Select-Object -First 1
         [Fact]
         public void TheDomainsAndPasswordOptionsOfExplicitAuthenticationAreKept()
         {
-            IDictionary<string, string> sites = Services.Install(host, new[] { Services.Authentication, "/Citrix/Authentication" });
+            IDictionary<string, string> sites = Services.Install(host, new[] { Services.Authentication, "/Obrotro/Authentication" });
 
             string output = host.Pwsh(Types + @"
 $explicit = [Obrotro.DeliveryServices.Admin.Authentication.Extensions.ExplicitCommonExtension.BL.ExplicitCommonBL]::new($factory)
-$site = New-Site '/Citrix/Authentication'
+$site = New-Site '/Obrotro/Authentication'
 $explicit.UpdateDomains($site, [System.Collections.Generic.List[string]]@('EXAMPLE', 'BRANCH'), 'BRANCH')
 $options = [Obrotro.DeliveryServices.Admin.Authentication.Extensions.ExplicitCommonExtension.Models.PasswordOptions]@{ AllowUserToChangePassword = 'ExpiredOnly' }
 $explicit.UpdatePasswordOptions($site, $options)
@@ -77,18 +77,18 @@ $model = $explicit.RefreshExplicitDataModel($site)
 '{0}; {1}; {2}' -f ($model.Domains -join ', '), $model.DefaultDomain, $model.PasswordOptions.AllowUserToChangePassword");
 
             Assert.Equal("EXAMPLE, BRANCH; BRANCH; ExpiredOnly", output);
-            XElement explicitSection = XDocument.Load(sites["/Citrix/Authentication"]).Descendants("explicitBL").Single();
+            XElement explicitSection = XDocument.Load(sites["/Obrotro/Authentication"]).Descendants("explicitBL").Single();
             Assert.Equal("Never", (string)explicitSection.Attribute("showPasswordExpiryWarning"));
         }
 
         [Fact]
         public void TheTrustedUrlsOfAppShortcutsAreAppendedAndRemoved()
         {
-            Services.Install(host, new[] { Services.WebReceiver, "/Citrix/StoreWeb" });
+            Services.Install(host, new[] { Services.WebReceiver, "/Obrotro/StoreWeb" });
 
             string output = host.Pwsh(Types + @"
 $web = [Obrotro.DeliveryServices.Admin.WebReceiver.PowerShell.WebReceiversBL]::new($factory)
-$site = New-Site '/Citrix/StoreWeb'
+$site = New-Site '/Obrotro/StoreWeb'
 $web.SetAppShortcutsTrustedUrls($site, [System.Collections.Generic.List[string]]@('https://intranet.example.test/'), $false)
 $web.SetAppShortcutsTrustedUrls($site, [System.Collections.Generic.List[string]]@('https://portal.example.test/'), $true)
 $web.RemoveAppShortcutsTrustedUrls($site, [System.Collections.Generic.List[string]]@('https://intranet.example.test/'))

@@ -78,7 +78,7 @@ New-Package '" + IntegratedWindows + @"' 'IntegratedWindows' 'IsAuthPackage=true
             string transcript = Console.Open(host, console => console.CreateReceiverForWebSite());
 
             Assert.Contains("remote store address: Please enter a valid url.", transcript);
-            Assert.Contains("ran Install-DSWebReceiver -FriendlyName \"SalesSuffix\" -SiteId \"1\" -VirtualPath \"/Obrotro/SalesWeb\" -HostBaseUrl \"https://storefront.example.test/\" -UseHttps \"True\" -StoreUrl \"https://storefront.example.test/Obrotro/Sales\"", transcript);
+            Assert.Contains("ran Install-DSWebReceiver -FriendlyName \"SalesSuffix\" -SiteId \"1\" -VirtualPath \"/Obrotro/SalesWeb\" -HostBaseUrl \"https://server.example.test/\" -UseHttps \"True\" -StoreUrl \"https://server.example.test/Obrotro/Sales\"", transcript);
             Assert.Contains("An error occurred running the command Install-DSWebReceiver. / " + NoWindowsPrincipals, transcript);
             Assert.EndsWith("trusted: https://intranet.example.test/", transcript);
         }
@@ -99,7 +99,7 @@ New-Package '" + IntegratedWindows + @"' 'IntegratedWindows' 'IsAuthPackage=true
             Assert.Contains("default when off: (None)", transcript);
             Assert.Contains("ran Enable-DSPnaSupport -siteId \"1\" -virtualPath \"/Obrotro/Marketing\" -allowUserPasswordChange \"False\"", transcript);
             Assert.Contains("An error occurred running the command Enable-DSPnaSupport. / " + NoWindowsPrincipals, transcript);
-            Assert.EndsWith("default: https://storefront.example.test/Obrotro/Sales/PNAgent/config.xml", transcript);
+            Assert.EndsWith("default: https://server.example.test/Obrotro/Sales/PNAgent/config.xml", transcript);
             XElement resources = XDocument.Load(framework.Configurations["/Obrotro/Sales"]).Descendants("pnaProtocolResources").Single();
             Assert.Equal("Never", (string)resources.Attribute("changePasswordAllowed"));
         }
@@ -112,7 +112,7 @@ New-Package '" + IntegratedWindows + @"' 'IntegratedWindows' 'IsAuthPackage=true
             string transcript = Console.Open(host, console => console.JoinServerGroup());
 
             Assert.Contains("ran Start-DSClusterJoinService\nerror: failed / An error occurred running the command Start-DSClusterJoinService. / ServiceController enables", transcript);
-            Assert.Contains("ran Start-DSClusterMemberJoin -authorizerHostName \"storefront1.example.test\" -authorizerPasscode \"ABCD1234\"", transcript);
+            Assert.Contains("ran Start-DSClusterMemberJoin -authorizerHostName \"server1.example.test\" -authorizerPasscode \"ABCD1234\"", transcript);
             Assert.Contains("ran Stop-DSClusterJoinService", transcript);
         }
 
@@ -123,9 +123,9 @@ New-Package '" + IntegratedWindows + @"' 'IntegratedWindows' 'IsAuthPackage=true
 
             string transcript = Console.Open(host, console => console.ConfigureFirstTime());
 
-            Assert.Contains("suggested: https://storefront.example.test/", transcript);
+            Assert.Contains("suggested: https://server.example.test/", transcript);
             Assert.Contains("address with a path: URL must refer to a valid local IIS website and virtual directory", transcript);
-            Assert.Contains("ran Set-DSNewClusterEnvironment -hostBaseUrl \"https://storefront.example.test/\"", transcript);
+            Assert.Contains("ran Set-DSNewClusterEnvironment -hostBaseUrl \"https://server.example.test/\"", transcript);
             Assert.Contains("ran Remove-DSClusterEnvironment", transcript);
             Assert.Contains("An error occurred running the command Set-DSNewClusterEnvironment. / The FriendlyName value cannot be set on Unix.", transcript);
             Assert.EndsWith("error page: An error occurred running the command Set-DSNewClusterEnvironment.", transcript);

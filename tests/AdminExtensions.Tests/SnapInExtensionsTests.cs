@@ -82,7 +82,7 @@ namespace AdminExtensions.Tests
             string signer = host.Pwsh(@"
 [Obrotro.DeliveryServices.Admin.Framework.PowerShell.FrameworkBL]::new($factory).SetAdminConsoleOperationMode('Full')
 $null = [Obrotro.DeliveryServices.Admin.Utils.PowerShell.UtilsPowerShellModule]::new($factory)
-[Obrotro.DeliveryServices.Admin.Utils.PowerShell.UtilitiesBL]::new($factory).SetBaseHostUri('https://storefront.example.test/', 1)
+[Obrotro.DeliveryServices.Admin.Utils.PowerShell.UtilitiesBL]::new($factory).SetBaseHostUri('https://server.example.test/', 1)
 [Convert]::ToBase64String($trusted.RawData)");
             string trusted = Path.Combine(host.Root, "trusted.pem");
             File.WriteAllText(trusted, "-----BEGIN CERTIFICATE-----\n" + Convert.ToBase64String(Convert.FromBase64String(signer), Base64FormattingOptions.InsertLineBreaks)

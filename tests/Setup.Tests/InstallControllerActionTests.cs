@@ -65,7 +65,7 @@ namespace Setup.Tests
             }
             Assert.False(File.Exists(Path.Combine(BackupRoot, "CustomActionData.dict")));
 
-            // Snapshots up to the first storefront version go, later ones stay; so do the product keys.
+            // Snapshots up to the first version of the product go, later ones stay; so do the product keys.
             Directory.CreateDirectory(Path.Combine(BackupRoot, "1.2.0.0", "Framework"));
             Directory.CreateDirectory(Path.Combine(BackupRoot, "3.0.0.0", "Framework"));
             Registry.LocalMachine.CreateSubKey(StoreFrontRegistry.PlatformRegistryKeyPath).Close();
