@@ -3,9 +3,9 @@
 // compares that caller's address with each listed channel's connection. A channel that is closing
 // at that moment has already closed its socket: the comparison throws, and the listener accepts no
 // caller again. So one caller's call, closed just before the next connects, stops the service.
-// A session is taken off that list when its first message arrives (once its caller has been
-// identified, on the endpoints with Windows security); the dispatcher still holds the channel and
-// closes it as before.
+// A session is taken off that list when its first message arrives (after the caller identity
+// inspector, on the endpoints with Windows security, has found its connection); the dispatcher
+// still holds the channel and closes it as before.
 using System.Collections;
 using System.Reflection;
 using System.ServiceModel;

@@ -20,7 +20,6 @@ namespace WcfWindowsSecurity
             if (caller != null)
             {
                 policies.Add(new WindowsClaimsPolicy(caller));
-                AcceptedChannelList.Release(CallerAccount.FindTransportChannel(OperationContext.Current.Channel));
             }
 
             request.Properties.Security = new SecurityMessageProperty

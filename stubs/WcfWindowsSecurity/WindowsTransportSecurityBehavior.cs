@@ -2,8 +2,8 @@
 // binding's security settings and then neither authenticates the caller nor gives the operation a
 // security context. This service behavior does that for the endpoints whose net.tcp binding asks
 // for Windows client credentials: each call gets the Windows claims of the local account at the
-// other end of its connection (see CallerAccount). The other net.tcp endpoints of the service
-// get their sessions taken off Mono's list of accepted channels (see AcceptedChannelList).
+// other end of its connection (see CallerAccount). Every net.tcp endpoint of the service gets its
+// sessions taken off Mono's list of accepted channels (see AcceptedChannelList).
 using System.Collections.ObjectModel;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
@@ -33,15 +33,18 @@ namespace WcfWindowsSecurity
                 {
                     var endpoint = serviceDescription.Endpoints.Find(endpointDispatcher.EndpointAddress.Uri);
                     var binding = endpoint == null ? null : endpoint.Binding as NetTcpBinding;
-                    if (binding != null && binding.Security.Mode == SecurityMode.Transport
+                    if (binding == null)
+                    {
+                        continue;
+                    }
+
+                    if (binding.Security.Mode == SecurityMode.Transport
                         && binding.Security.Transport.ClientCredentialType == TcpClientCredentialType.Windows)
                     {
                         endpointDispatcher.DispatchRuntime.MessageInspectors.Add(new CallerIdentityInspector());
                     }
-                    else if (binding != null)
-                    {
-                        endpointDispatcher.DispatchRuntime.MessageInspectors.Add(new AcceptedChannelInspector());
-                    }
+
+                    endpointDispatcher.DispatchRuntime.MessageInspectors.Add(new AcceptedChannelInspector());
                 }
             }
         }
