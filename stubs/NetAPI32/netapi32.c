@@ -10,7 +10,7 @@
 #include <strings.h>
 #include <sys/stat.h>
 
-typedef uint16_t wchar16;
+#include "../WindowsLogon/utf16.h"
 
 #define NERR_Success 0
 #define ERROR_ACCESS_DENIED 5
@@ -33,44 +33,6 @@ typedef struct {
     char members[MAX_MEMBERS][MAX_TEXT];
 } group_t;
 
-static void to_utf8(const wchar16 *in, char *out, size_t size)
-{
-    size_t n = 0;
-    for (; in && *in && n + 4 < size; in++) {
-        uint32_t c = *in;
-        if (c >= 0xD800 && c <= 0xDBFF && in[1] >= 0xDC00 && in[1] <= 0xDFFF) {
-            c = 0x10000 + ((c - 0xD800) << 10) + (in[1] - 0xDC00);
-            in++;
-        }
-        if (c < 0x80) out[n++] = (char)c;
-        else if (c < 0x800) { out[n++] = 0xC0 | (c >> 6); out[n++] = 0x80 | (c & 0x3F); }
-        else if (c < 0x10000) { out[n++] = 0xE0 | (c >> 12); out[n++] = 0x80 | ((c >> 6) & 0x3F); out[n++] = 0x80 | (c & 0x3F); }
-        else { out[n++] = 0xF0 | (c >> 18); out[n++] = 0x80 | ((c >> 12) & 0x3F); out[n++] = 0x80 | ((c >> 6) & 0x3F); out[n++] = 0x80 | (c & 0x3F); }
-    }
-    out[n] = 0;
-}
-
-static size_t to_utf16(const char *in, wchar16 *out)
-{
-    size_t n = 0;
-    const unsigned char *s = (const unsigned char *)in;
-    while (*s) {
-        uint32_t c = *s++;
-        if (c >= 0xF0) { c = ((c & 0x07) << 18) | ((s[0] & 0x3F) << 12) | ((s[1] & 0x3F) << 6) | (s[2] & 0x3F); s += 3; }
-        else if (c >= 0xE0) { c = ((c & 0x0F) << 12) | ((s[0] & 0x3F) << 6) | (s[1] & 0x3F); s += 2; }
-        else if (c >= 0xC0) { c = ((c & 0x1F) << 6) | (s[0] & 0x3F); s += 1; }
-        if (c >= 0x10000) {
-            c -= 0x10000;
-            if (out) { out[n] = 0xD800 + (c >> 10); out[n + 1] = 0xDC00 + (c & 0x3FF); }
-            n += 2;
-        } else {
-            if (out) out[n] = (wchar16)c;
-            n++;
-        }
-    }
-    if (out) out[n] = 0;
-    return n + 1;
-}
 
 static void group_path(const char *name, char *path, size_t size)
 {
@@ -133,10 +95,10 @@ int NetLocalGroupAdd(const wchar16 *servername, int level, LOCALGROUP_INFO_1 *bu
     (void)servername;
     if (param_err) *param_err = 0;
     if (level != 1) return ERROR_INVALID_LEVEL;
-    to_utf8(buf->name, name, sizeof name);
+    to_utf8(buf->name, (size_t)-1, name, sizeof name);
     if (read_group(name, &group)) return ERROR_ALIAS_EXISTS;
     memset(&group, 0, sizeof group);
-    to_utf8(buf->comment, group.comment, sizeof group.comment);
+    to_utf8(buf->comment, (size_t)-1, group.comment, sizeof group.comment);
     return write_group(name, &group);
 }
 
@@ -145,7 +107,7 @@ int NetLocalGroupDel(const wchar16 *servername, const wchar16 *groupname)
     char name[MAX_TEXT], path[2 * MAX_TEXT];
     group_t group;
     (void)servername;
-    to_utf8(groupname, name, sizeof name);
+    to_utf8(groupname, (size_t)-1, name, sizeof name);
     if (!read_group(name, &group)) return ERROR_NO_SUCH_ALIAS;
     group_path(name, path, sizeof path);
     return remove(path) == 0 ? NERR_Success : ERROR_ACCESS_DENIED;
@@ -159,10 +121,10 @@ int NetLocalGroupAddMembers(const wchar16 *servername, const wchar16 *groupname,
     (void)servername;
     if (!group) return ERROR_NOT_ENOUGH_MEMORY;
     if (level != 3) { free(group); return ERROR_INVALID_LEVEL; }
-    to_utf8(groupname, name, sizeof name);
+    to_utf8(groupname, (size_t)-1, name, sizeof name);
     if (!read_group(name, group)) { free(group); return ERROR_NO_SUCH_ALIAS; }
     for (i = 0; i < totalentries && result == NERR_Success; i++) {
-        to_utf8(buf[i].domainandname, member, sizeof member);
+        to_utf8(buf[i].domainandname, (size_t)-1, member, sizeof member);
         if (find_member(group, member) >= 0) result = ERROR_MEMBER_IN_ALIAS;
         else if (group->count < MAX_MEMBERS) strcpy(group->members[group->count++], member);
     }
@@ -179,10 +141,10 @@ int NetLocalGroupDelMembers(const wchar16 *servername, const wchar16 *groupname,
     (void)servername;
     if (!group) return ERROR_NOT_ENOUGH_MEMORY;
     if (level != 3) { free(group); return ERROR_INVALID_LEVEL; }
-    to_utf8(groupname, name, sizeof name);
+    to_utf8(groupname, (size_t)-1, name, sizeof name);
     if (!read_group(name, group)) { free(group); return ERROR_NO_SUCH_ALIAS; }
     for (i = 0; i < totalentries && result == NERR_Success; i++) {
-        to_utf8(buf[i].domainandname, member, sizeof member);
+        to_utf8(buf[i].domainandname, (size_t)-1, member, sizeof member);
         if ((index = find_member(group, member)) < 0) result = ERROR_MEMBER_NOT_IN_ALIAS;
         else {
             memmove(group->members[index], group->members[index + 1], (size_t)(group->count - index - 1) * MAX_TEXT);
@@ -209,7 +171,7 @@ int NetLocalGroupGetMembers(const wchar16 *servername, const wchar16 *localgroup
     *entriesread = *totalentries = 0;
     if (!group) return ERROR_NOT_ENOUGH_MEMORY;
     if (level != 3) { free(group); return ERROR_INVALID_LEVEL; }
-    to_utf8(localgroupname, name, sizeof name);
+    to_utf8(localgroupname, (size_t)-1, name, sizeof name);
     if (!read_group(name, group)) { free(group); return ERROR_NO_SUCH_ALIAS; }
     for (i = 0; i < group->count; i++) chars += to_utf16(group->members[i], NULL);
     size = group->count * sizeof(LOCALGROUP_MEMBERS_INFO_3) + chars * sizeof(wchar16);
