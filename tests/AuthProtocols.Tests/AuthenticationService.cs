@@ -32,7 +32,7 @@ namespace AuthProtocols.Tests
             {
                 Wallet = new DelegatedServer("098", "CredentialWallet.log", "Obrotro.DeliveryServices.CredentialWallet.ServiceHost.exe");
                 File.WriteAllText(SessionsFile, GatewaySession + ":alice:CORP:Farm1\n");
-                Gateway = new CallbackServer(Parts.FreePort(), SessionsFile);
+                Gateway = new CallbackServer(WebServer.FreePort(), SessionsFile);
                 Server = new WebServer(Path.Combine(Part("069"), "web"), AppDomain.CurrentDomain.BaseDirectory, 0,
                     server => PlugInProtocols(server.Site, server.BaseUrl, Wallet.Port, Gateway.Url));
                 File.WriteAllText(Path.Combine(Server.Site, "App_Data", "users.txt"), Users);

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using WebApplication.Tests;
 
 namespace AuthProtocols.Tests
 {
@@ -19,7 +20,7 @@ namespace AuthProtocols.Tests
         public DelegatedServer(string part, string log, string exe = Host, Action<string> configure = null)
         {
             Folder = Parts.Copy(part);
-            Port = Parts.FreePort();
+            Port = WebServer.FreePort();
             var configuration = Path.Combine(Folder, exe + ".config");
             Parts.SetPorts(configuration, old => Port);
             if (configure != null)

@@ -2,9 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
+using WebApplication.Tests;
 
 namespace AuthProtocols.Tests
 {
@@ -14,14 +13,12 @@ namespace AuthProtocols.Tests
     /// </summary>
     internal static class Parts
     {
-        public static readonly string RepositoryRoot = FindRepositoryRoot();
-
         public const string Users = "EXAMPLE\\alice:Secret1\nEXAMPLE\\bob:Secret2:disabled\n";
 
         public static string Copy(string part)
         {
             var configuration = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name;
-            var bin = Path.Combine(Directory.GetDirectories(RepositoryRoot, part + "_*").Single(), "bin", configuration, "net48");
+            var bin = Path.Combine(Directory.GetDirectories(WebServer.RepositoryRoot, part + "_*").Single(), "bin", configuration, "net48");
             var folder = Path.Combine(Path.GetTempPath(), "authprotocols-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             foreach (var file in Directory.GetFiles(bin).Where(f => !f.EndsWith(".log", StringComparison.Ordinal)))
@@ -41,15 +38,6 @@ namespace AuthProtocols.Tests
             var text = File.ReadAllText(file);
             text = Regex.Replace(text, @"127\.0\.0\.1:(\d+)", match => "127.0.0.1:" + port(int.Parse(match.Groups[1].Value)));
             File.WriteAllText(file, text);
-        }
-
-        public static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         public static string Run(string folder, string exe, string arguments)
@@ -77,17 +65,6 @@ namespace AuthProtocols.Tests
             catch (IOException)
             {
             }
-        }
-
-        private static string FindRepositoryRoot()
-        {
-            var directory = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (directory != null && !Directory.Exists(Path.Combine(directory.FullName, "001_AuthenticationClient")))
-            {
-                directory = directory.Parent;
-            }
-
-            return directory.FullName;
         }
     }
 }

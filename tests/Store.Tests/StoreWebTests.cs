@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
 using FarmXmlService;
 using Obrotro.DeliveryServices.Configuration.Helpers;
@@ -59,7 +58,7 @@ namespace Store.Tests
                     string farmData = Path.Combine(Path.GetTempPath(), "farm-" + Guid.NewGuid().ToString("N") + ".xml");
                     File.WriteAllText(farmData, File.ReadAllText(Path.Combine(WebServer.RepositoryRoot, "stubs", "FarmXmlService", "farm.xml"))
                         .Replace("<Farm name=\"Farm1\">", "<Farm name=\"Farm1\" trustRequests=\"true\">"));
-                    Farm = farmUp ? new FarmServer(FreePort(), FarmData.Load(farmData)) : null;
+                    Farm = farmUp ? new FarmServer(WebServer.FreePort(), FarmData.Load(farmData)) : null;
                     File.Delete(farmData);
 
                     web = Path.Combine(Path.GetTempPath(), "store-web-" + Guid.NewGuid().ToString("N"));
@@ -70,7 +69,7 @@ namespace Store.Tests
                         File.Copy(file, Path.Combine(web, Path.GetFileName(file)));
                     }
                     string config = Path.Combine(web, "Web.config");
-                    File.WriteAllText(config, File.ReadAllText(config).Replace("FARM1", "127.0.0.1:" + (farmUp ? Farm.Port : FreePort())).Replace("THUMBPRINT", MachineCertificate.Thumbprint).Replace("LOGOFFTICKETKEY", Guid.NewGuid().ToString("N"))
+                    File.WriteAllText(config, File.ReadAllText(config).Replace("FARM1", "127.0.0.1:" + (farmUp ? Farm.Port : WebServer.FreePort())).Replace("THUMBPRINT", MachineCertificate.Thumbprint).Replace("LOGOFFTICKETKEY", Guid.NewGuid().ToString("N"))
                         .Replace(SubscriptionStoreUri, (subscriptionStore ?? new Uri(SubscriptionStoreUri)).ToString()));
                     Server = new WebServer(web, AppDomain.CurrentDomain.BaseDirectory);
                 }
@@ -99,15 +98,6 @@ namespace Store.Tests
                     Directory.Delete(web, true);
                 }
                 MachineCertificate.Remove();
-            }
-
-            private static int FreePort()
-            {
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                listener.Stop();
-                return port;
             }
         }
 
