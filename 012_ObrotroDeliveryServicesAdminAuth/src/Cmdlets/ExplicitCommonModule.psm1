@@ -10,7 +10,7 @@ $script:Section = 'obrotro.deliveryservices/explicitBL'
 
 function Get-DSExplicitCommonDataModel {
     param([Parameter(Mandatory = $true)][long]$SiteID, [Parameter(Mandatory = $true)][string]$VirtualPath)
-    $document = [xml](Get-Content -Raw (Get-ServiceConfigurationPath $SiteID $VirtualPath))
+    $document = Read-ServiceConfiguration $SiteID $VirtualPath
     $explicit = Get-ConfigurationElement $document $script:Section
     $domains = $explicit.SelectSingleNode('domainSelection')
     $change = $explicit.GetAttribute('allowUserPasswordChange')
@@ -26,27 +26,27 @@ function Get-DSExplicitCommonDataModel {
 function Update-DSDomains {
     param([Parameter(Mandatory = $true)][long]$SiteId, [Parameter(Mandatory = $true)][string]$VirtualPath,
         [AllowEmptyCollection()][string[]]$Domains = @(), [string]$DefaultDomain)
-    $path = Get-ServiceConfigurationPath $SiteId $VirtualPath
-    $document = [xml](Get-Content -Raw $path)
-    $selection = Get-ConfigurationElement $document "$script:Section/domainSelection"
-    $selection.RemoveAll()
-    if ($DefaultDomain) { $selection.SetAttribute('default', $DefaultDomain) }
-    foreach ($domain in $Domains) {
-        $selection.AppendChild($document.CreateElement('add')).SetAttribute('domain', $domain)
+    Edit-ServiceConfiguration $SiteId $VirtualPath {
+        param($document)
+        $selection = Get-ConfigurationElement $document "$script:Section/domainSelection"
+        $selection.RemoveAll()
+        if ($DefaultDomain) { $selection.SetAttribute('default', $DefaultDomain) }
+        foreach ($domain in $Domains) {
+            $selection.AppendChild($document.CreateElement('add')).SetAttribute('domain', $domain)
+        }
     }
-    $document.Save($path)
 }
 
 function Update-DSPasswordOptions {
     param([Parameter(Mandatory = $true)][long]$SiteId, [Parameter(Mandatory = $true)][string]$VirtualPath,
         [Parameter(Mandatory = $true)][ValidateSet('Always', 'ExpiredOnly', 'Never')][string]$AllowUserToChangePassword,
         [Parameter(Mandatory = $true)][ValidateSet('Windows', 'Custom', 'Never')][string]$ShowPasswordExpiryWarning)
-    $path = Get-ServiceConfigurationPath $SiteId $VirtualPath
-    $document = [xml](Get-Content -Raw $path)
-    $explicit = Get-ConfigurationElement $document $script:Section
-    $explicit.SetAttribute('allowUserPasswordChange', $AllowUserToChangePassword)
-    $explicit.SetAttribute('showPasswordExpiryWarning', $ShowPasswordExpiryWarning)
-    $document.Save($path)
+    Edit-ServiceConfiguration $SiteId $VirtualPath {
+        param($document)
+        $explicit = Get-ConfigurationElement $document $script:Section
+        $explicit.SetAttribute('allowUserPasswordChange', $AllowUserToChangePassword)
+        $explicit.SetAttribute('showPasswordExpiryWarning', $ShowPasswordExpiryWarning)
+    }
 }
 
 Export-ModuleMember -Function Get-DSExplicitCommonDataModel, Update-DSDomains, Update-DSPasswordOptions

@@ -54,11 +54,16 @@ function New-ServiceWebApplication([long]$SiteId, [string]$VirtualPath, [string]
     $application
 }
 
-# Removes the web application at the web site's virtual path with the services deployed in it.
-function Remove-ServiceWebApplication([long]$SiteId, [string]$VirtualPath) {
-    $application = (Get-DSFrameworkController).FeatureInstances | Where-Object {
+# The web application at the web site's virtual path, or nothing.
+function Find-WebApplication([long]$SiteId, [string]$VirtualPath) {
+    (Get-DSFrameworkController).FeatureInstances | Where-Object {
         $_.PSObject.Properties['SiteId'] -and $_.SiteId -eq $SiteId -and $_.VirtualPath -eq $VirtualPath
     } | Select-Object -First 1
+}
+
+# Removes the web application at the web site's virtual path with the services deployed in it.
+function Remove-ServiceWebApplication([long]$SiteId, [string]$VirtualPath) {
+    $application = Find-WebApplication $SiteId $VirtualPath
     if ($application) {
         Remove-DSFeatureInstance -FeatureInstance $application -RemoveChildren -Confirm:$false
     }
@@ -66,9 +71,7 @@ function Remove-ServiceWebApplication([long]$SiteId, [string]$VirtualPath) {
 
 # The web.config of the service installed at the web site's virtual path.
 function Get-ServiceConfigurationPath([long]$SiteId, [string]$VirtualPath) {
-    $service = (Get-DSFrameworkController).FeatureInstances | Where-Object {
-        $_.PSObject.Properties['SiteId'] -and $_.SiteId -eq $SiteId -and $_.VirtualPath -eq $VirtualPath
-    } | Select-Object -First 1
+    $service = Find-WebApplication $SiteId $VirtualPath
     if (-not $service) {
         throw "No service is installed at '$VirtualPath' of web site $SiteId."
     }

@@ -116,33 +116,33 @@ function Update-DSAppShortcutGatewaysUrl {
 
 function Get-DSAppShortcutsTrustedUrls {
     param([Parameter(Mandatory = $true)][long]$SiteId, [Parameter(Mandatory = $true)][string]$VirtualPath)
-    $document = [xml](Get-Content -Raw (Get-ServiceConfigurationPath $SiteId $VirtualPath))
+    $document = Read-ServiceConfiguration $SiteId $VirtualPath
     [pscustomobject]@{ TrustedUrls = @((Get-ConfigurationElement $document $script:TrustedUrls).SelectNodes('add') | ForEach-Object { $_.GetAttribute('url') }) }
 }
 
 function Set-DSAppShortcutsTrustedUrls {
     param([Parameter(Mandatory = $true)][long]$SiteId, [Parameter(Mandatory = $true)][string]$VirtualPath,
         [AllowEmptyCollection()][string[]]$TrustedUrls = @(), [bool]$ToAppend)
-    $path = Get-ServiceConfigurationPath $SiteId $VirtualPath
-    $document = [xml](Get-Content -Raw $path)
-    $list = Get-ConfigurationElement $document $script:TrustedUrls
-    if (-not $ToAppend) { $list.RemoveAll() }
-    foreach ($url in $TrustedUrls) {
-        if (-not ($list.SelectNodes('add') | Where-Object { $_.GetAttribute('url') -eq $url })) {
-            $list.AppendChild($document.CreateElement('add')).SetAttribute('url', $url)
+    Edit-ServiceConfiguration $SiteId $VirtualPath {
+        param($document)
+        $list = Get-ConfigurationElement $document $script:TrustedUrls
+        if (-not $ToAppend) { $list.RemoveAll() }
+        foreach ($url in $TrustedUrls) {
+            if (-not ($list.SelectNodes('add') | Where-Object { $_.GetAttribute('url') -eq $url })) {
+                $list.AppendChild($document.CreateElement('add')).SetAttribute('url', $url)
+            }
         }
     }
-    $document.Save($path)
 }
 
 function Remove-DSAppShortcutsTrustedUrls {
     param([Parameter(Mandatory = $true)][long]$SiteId, [Parameter(Mandatory = $true)][string]$VirtualPath,
         [AllowEmptyCollection()][string[]]$TrustedUrlsToRemove = @())
-    $path = Get-ServiceConfigurationPath $SiteId $VirtualPath
-    $document = [xml](Get-Content -Raw $path)
-    (Get-ConfigurationElement $document $script:TrustedUrls).SelectNodes('add') | Where-Object { $TrustedUrlsToRemove -contains $_.GetAttribute('url') } |
-        ForEach-Object { $null = $_.ParentNode.RemoveChild($_) }
-    $document.Save($path)
+    Edit-ServiceConfiguration $SiteId $VirtualPath {
+        param($document)
+        (Get-ConfigurationElement $document $script:TrustedUrls).SelectNodes('add') | Where-Object { $TrustedUrlsToRemove -contains $_.GetAttribute('url') } |
+            ForEach-Object { $null = $_.ParentNode.RemoveChild($_) }
+    }
 }
 
 Export-ModuleMember -Function Get-DSWebReceiversSummary, Get-DSStores, Install-DSWebReceiver, Remove-DSWebReceiver, Remove-DSWebReceiverForStore,

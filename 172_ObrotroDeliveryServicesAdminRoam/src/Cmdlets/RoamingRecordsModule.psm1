@@ -36,15 +36,7 @@ function Get-RoamingConfigurationPath {
 function Get-RoamingRecords {
     $path = Get-RoamingConfigurationPath
     $document = [xml](Get-Content -Raw $path)
-    $parent = $document.SelectSingleNode('/configuration/obrotro.deliveryservices')
-    if (-not $parent) {
-        $parent = $document.DocumentElement.AppendChild($document.CreateElement('obrotro.deliveryservices'))
-    }
-    $records = $parent.SelectSingleNode('roamingRecords')
-    if (-not $records) {
-        $records = $parent.AppendChild($document.CreateElement('roamingRecords'))
-    }
-    [pscustomobject]@{ Path = $path; Document = $document; Records = $records }
+    [pscustomobject]@{ Path = $path; Document = $document; Records = Get-ConfigurationElement $document 'obrotro.deliveryservices/roamingRecords' }
 }
 
 # The child element of $parent named $name, created when missing.
