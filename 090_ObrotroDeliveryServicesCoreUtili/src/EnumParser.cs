@@ -14,11 +14,7 @@ namespace Obrotro.DeliveryServices.CoreUtilities
         public static TEnum Parse(string text, TEnum defaultValue)
         {
             TEnum value;
-            if (text != null && Enum.TryParse(text.Trim(), true, out value) && Enum.IsDefined(typeof(TEnum), value))
-            {
-                return value;
-            }
-            return defaultValue;
+            return TryParse(text, out value) ? value : defaultValue;
         }
 
         /// <summary>

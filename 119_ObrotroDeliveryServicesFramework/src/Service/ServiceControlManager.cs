@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using System.ServiceProcess;
+using Obrotro.DeliveryServices.Framework.Deployment.Utilities;
 
 namespace Obrotro.DeliveryServices.Framework.Deployment.Steps.Service
 {
@@ -12,7 +13,10 @@ namespace Obrotro.DeliveryServices.Framework.Deployment.Steps.Service
     {
         public static bool IsInstalled(string serviceName)
         {
-            return ServiceController.GetServices().Any(service => string.Equals(service.ServiceName, serviceName, StringComparison.OrdinalIgnoreCase));
+            using (ServiceController service = serviceName.GetService())
+            {
+                return service != null;
+            }
         }
 
         public static void Run(params string[] arguments)

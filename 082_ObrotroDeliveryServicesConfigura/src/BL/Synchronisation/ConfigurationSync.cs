@@ -237,8 +237,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation
             var templateFolder = TemplateFolderOf(remoteFiles);
             foreach (var remoteFile in remoteFiles)
             {
-                var localFile = new FileInfo(ToLocalPath(remoteFile.Filename, templateFolder, deployFolder));
-                if (!localFile.Exists || localFile.Length != remoteFile.FileSize || localFile.LastWriteTime < remoteFile.LastModified)
+                if (IsOutOfDate(ToLocalPath(remoteFile.Filename, templateFolder, deployFolder), remoteFile))
                 {
                     newFiles.Add(remoteFile);
                 }
@@ -247,7 +246,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation
             if (templateFolder != null && Directory.Exists(deployFolder))
             {
                 var remoteNames = remoteFiles.Select(file => ToLocalPath(file.Filename, templateFolder, deployFolder)).ToList();
-                var replicatedFolders = remoteFiles.Select(file => Path.GetDirectoryName(ToLocalPath(file.Filename, templateFolder, deployFolder))).Distinct();
+                var replicatedFolders = remoteNames.Select(name => Path.GetDirectoryName(name)).Distinct();
                 foreach (var folder in replicatedFolders.Where(Directory.Exists))
                 {
                     deletedFiles.AddRange(Directory.GetFiles(folder)
@@ -263,8 +262,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation
         {
             foreach (var remoteFile in remoteFiles)
             {
-                var localFile = new FileInfo(remoteFile.Filename);
-                if (!localFile.Exists || localFile.Length != remoteFile.FileSize || localFile.LastWriteTime < remoteFile.LastModified)
+                if (IsOutOfDate(remoteFile.Filename, remoteFile))
                 {
                     newFiles.Add(remoteFile);
                 }
@@ -298,6 +296,15 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation
         public void SynchroniseDeletedReplicatedFolderFiles(ReplicationFileInfos deletedFiles)
         {
             deletedFiles.Where(file => File.Exists(file.Filename)).ToList().ForEach(file => File.Delete(file.Filename));
+        }
+
+        /// <summary>
+        /// Whether the local copy of a file is missing, of another size or older than the primary's.
+        /// </summary>
+        private static bool IsOutOfDate(string localPath, ReplicationFileInfo remoteFile)
+        {
+            var localFile = new FileInfo(localPath);
+            return !localFile.Exists || localFile.Length != remoteFile.FileSize || localFile.LastWriteTime < remoteFile.LastModified;
         }
 
         private static void WriteFile(string fileName, ReplicationFileInfo fileData)

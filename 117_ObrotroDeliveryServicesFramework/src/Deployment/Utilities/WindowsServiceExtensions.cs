@@ -19,20 +19,8 @@ namespace Obrotro.DeliveryServices.Framework.Deployment.Utilities
         /// </summary>
         public static ServiceController GetService(this string serviceName)
         {
-            ServiceController[] services = ServiceController.GetServices();
-            ServiceController found = null;
-            foreach (ServiceController service in services)
-            {
-                if (found == null && string.Equals(service.ServiceName, serviceName, StringComparison.OrdinalIgnoreCase))
-                {
-                    found = service;
-                }
-                else
-                {
-                    service.Dispose();
-                }
-            }
-            return found;
+            // ServiceUtilities.GetService throws for a null or empty name; here that is no service.
+            return string.IsNullOrEmpty(serviceName) ? null : ServiceUtilities.GetService(serviceName);
         }
 
         /// <summary>
