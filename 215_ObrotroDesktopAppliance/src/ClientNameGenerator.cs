@@ -1,5 +1,4 @@
-using System.Security.Cryptography;
-using System.Text;
+using Obrotro.Web.Proxy.Utilities;
 
 namespace Obrotro.DesktopAppliance
 {
@@ -14,19 +13,7 @@ namespace Obrotro.DesktopAppliance
 
         public static string CreateClientName()
         {
-            var bytes = new byte[6];
-            using (var generator = new RNGCryptoServiceProvider())
-            {
-                generator.GetBytes(bytes);
-            }
-
-            var name = new StringBuilder(Prefix, Prefix.Length + bytes.Length * 2);
-            foreach (var b in bytes)
-            {
-                name.Append(b.ToString("X2"));
-            }
-
-            return name.ToString();
+            return Prefix + RandomString.Create(6);
         }
     }
 }

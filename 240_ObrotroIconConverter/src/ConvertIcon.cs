@@ -22,7 +22,7 @@ namespace Obrotro.IconConverter {
             var frame = lowColor ? EncodePalette(bitmap, bpp) : EncodeArgb(bitmap);
             bitmap.Dispose();
             var dir = new IconDir();
-            dir.AddIcon(IconInfo.FromFrame(frame, image.Width, image.Height));
+            dir.AddIcon(IconInfo.FromFrame(frame));
             using (var stream = new MemoryStream()) {
                 dir.ConvertToIco(stream);
                 return stream.ToArray();

@@ -49,7 +49,7 @@ namespace Obrotro.IconConverter.Internal {
                 }
                 var frame = new byte[length];
                 Buffer.BlockCopy(data, offset, frame, 0, length);
-                dir.AddIcon(IconInfo.FromFrame(frame, data[entry] == 0 ? 256 : data[entry], data[entry + 1] == 0 ? 256 : data[entry + 1]));
+                dir.AddIcon(IconInfo.FromFrame(frame));
             }
             return dir;
         }

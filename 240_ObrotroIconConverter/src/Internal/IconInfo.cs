@@ -25,7 +25,7 @@ namespace Obrotro.IconConverter.Internal {
 
         public short Bpp { get; private set; }
 
-        public static IconInfo FromFrame(byte[] data, int entryWidth, int entryHeight) {
+        public static IconInfo FromFrame(byte[] data) {
             if (IsPng(data)) {
                 if (data.Length < 24) throw new InvalidDataException("The PNG frame is truncated.");
                 return new IconInfo(data, new Size(ReadBigEndian(data, 16), ReadBigEndian(data, 20)), 32);

@@ -13,7 +13,16 @@ namespace Obrotro.Web.Proxy.Utilities
         /// </summary>
         public static string Create()
         {
-            var bytes = new byte[32];
+            return Create(32);
+        }
+
+        /// <summary>
+        /// byteCount random bytes from the cryptographic generator, as twice as many upper-case
+        /// hexadecimal characters.
+        /// </summary>
+        public static string Create(int byteCount)
+        {
+            var bytes = new byte[byteCount];
             using (var generator = new RNGCryptoServiceProvider())
             {
                 generator.GetBytes(bytes);
