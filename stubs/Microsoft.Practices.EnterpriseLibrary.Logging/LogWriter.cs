@@ -12,8 +12,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.Logging
         private readonly IDictionary<string, LogSource> traceSources;
         private readonly LogSource allEventsTraceSource;
         private readonly LogSource notProcessedTraceSource;
-        private readonly LogSource errorsTraceSource;
-        private readonly bool logWarningsWhenNoCategoriesMatch;
 
         public LogWriter(ICollection<ILogFilter> filters, IDictionary<string, LogSource> traceSources,
             LogSource allEventsTraceSource, LogSource notProcessedTraceSource, LogSource errorsTraceSource,
@@ -23,8 +21,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.Logging
             this.traceSources = traceSources;
             this.allEventsTraceSource = allEventsTraceSource;
             this.notProcessedTraceSource = notProcessedTraceSource;
-            this.errorsTraceSource = errorsTraceSource;
-            this.logWarningsWhenNoCategoriesMatch = logWarningsWhenNoCategoriesMatch;
         }
 
         public void Write(LogEntry log)

@@ -166,7 +166,7 @@ namespace ScriptingLib
             return new XElement("PolicyDocument",
                 new XAttribute("target", Target.ToString()),
                 Namespace == null ? null : new XAttribute("namespace", Namespace),
-                _metaData.Items.Select(m => new XElement("MetaData", new XAttribute("name", m.Name), m.Text)),
+                _metaData.Write(),
                 _attributes.Items.Select(a => a.Write()),
                 _groups.Items.Select(g => g.Write()));
         }
@@ -175,10 +175,7 @@ namespace ScriptingLib
         {
             Namespace = (string)root.Attribute("namespace");
             _metaData = new GPFMetaDataCollection();
-            foreach (var m in root.Elements("MetaData"))
-            {
-                _metaData.Create((string)m.Attribute("name"), m.Value);
-            }
+            _metaData.Read(root);
 
             _attributes = new GPFAttributeCollection();
             foreach (var a in root.Elements("Attribute"))

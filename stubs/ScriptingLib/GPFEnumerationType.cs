@@ -36,10 +36,7 @@ namespace ScriptingLib
         internal static GPFEnumerationType Read(XElement element)
         {
             var enumeration = new GPFEnumerationType((string)element.Attribute("name"));
-            foreach (var m in element.Elements("MetaData"))
-            {
-                enumeration._metaData.Create((string)m.Attribute("name"), m.Value);
-            }
+            enumeration._metaData.Read(element);
 
             foreach (var m in element.Elements("Member"))
             {

@@ -100,7 +100,7 @@ namespace ScriptingLib
             return new XElement("Group",
                 new XAttribute("name", Name),
                 Description == null ? null : new XAttribute("description", Description),
-                _metaData.Items.Select(m => new XElement("MetaData", new XAttribute("name", m.Name), m.Text)),
+                _metaData.Write(),
                 FilterObject == null ? null : FilterObject.Write(),
                 _settings.Items.Select(s => s.Write()),
                 _groups.Items.Select(g => g.Write()));
@@ -109,10 +109,7 @@ namespace ScriptingLib
         internal static GPFGroup Read(GPFDocument document, XElement element, GPFGroup parent)
         {
             var group = new GPFGroup((string)element.Attribute("name"), parent) { Description = (string)element.Attribute("description") };
-            foreach (var m in element.Elements("MetaData"))
-            {
-                group._metaData.Create((string)m.Attribute("name"), m.Value);
-            }
+            group._metaData.Read(element);
 
             var filter = element.Element("Filter");
             if (filter != null)

@@ -35,10 +35,7 @@ namespace ScriptingLib
         internal static GPFObjectType Read(GPFSchema schema, XElement element)
         {
             var type = new GPFObjectType(schema.Namespace, (string)element.Attribute("name"));
-            foreach (var m in element.Elements("MetaData"))
-            {
-                type._metaData.Create((string)m.Attribute("name"), m.Value);
-            }
+            type._metaData.Read(element);
 
             type._inputs.AddRange(element.Elements("Input").Select(i => GPFInputType.Read(schema, i)));
             return type;

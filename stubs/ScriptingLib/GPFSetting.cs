@@ -57,17 +57,14 @@ namespace ScriptingLib
             return new XElement("Setting",
                 new XAttribute("name", Name),
                 new XAttribute("type", _type.Namespace + "." + _type.Name),
-                _metaData.Items.Select(m => new XElement("MetaData", new XAttribute("name", m.Name), m.Text)),
+                _metaData.Write(),
                 InputItems.Items.Select(i => i.Write()));
         }
 
         internal static GPFSetting Read(GPFDocument document, XElement element)
         {
             var setting = new GPFSetting((string)element.Attribute("name"), document.LookupType((string)element.Attribute("type")));
-            foreach (var m in element.Elements("MetaData"))
-            {
-                setting._metaData.Create((string)m.Attribute("name"), m.Value);
-            }
+            setting._metaData.Read(element);
 
             foreach (var i in element.Elements("Input"))
             {

@@ -20,7 +20,6 @@ namespace FarmXmlService
 
         private readonly FarmData farm;
         private readonly Dictionary<string, string> ticketTags = new Dictionary<string, string>();
-        private readonly Dictionary<string, string> launchReferences = new Dictionary<string, string>();
         private readonly RandomNumberGenerator random = RandomNumberGenerator.Create();
 
         public FarmRequests(FarmData farm)
@@ -292,14 +291,11 @@ namespace FarmXmlService
             string tag = (string)request.Element("TicketTag");
             // A launch reference is asked with the user's name but no password: the ticket tag of
             // the address that the user's credentials got stands for them.
-            FarmUser user = NamedUserOf(request);
-            if (user == null || tag == null || !ticketTags.ContainsKey(tag) || ticketTags[tag] != user.Name)
+            if (!HoldsTicketTag(NamedUserOf(request), tag))
             {
                 return Error(response, "failed-credentials");
             }
-            string reference = NewToken();
-            launchReferences[reference] = user.Name;
-            response.Add(new XElement("LaunchRef", reference));
+            response.Add(new XElement("LaunchRef", NewToken()));
             return response;
         }
 
@@ -307,8 +303,7 @@ namespace FarmXmlService
         {
             var response = new XElement("ResponseTicket");
             string tag = (string)request.Element("TicketTag");
-            FarmUser user = UserOf(request);
-            if (user == null || tag == null || !ticketTags.ContainsKey(tag) || ticketTags[tag] != user.Name)
+            if (!HoldsTicketTag(UserOf(request), tag))
             {
                 return Error(response, "failed-credentials");
             }
@@ -334,6 +329,15 @@ namespace FarmXmlService
             }
             PoweredOff.Add(desktop.Machine);
             return response;
+        }
+
+        /// <summary>
+        /// Whether the ticket tag is one that an address request of the user got.
+        /// </summary>
+        private bool HoldsTicketTag(FarmUser user, string tag)
+        {
+            string owner;
+            return user != null && tag != null && ticketTags.TryGetValue(tag, out owner) && owner == user.Name;
         }
 
         private static XElement Error(XElement response, string errorId)

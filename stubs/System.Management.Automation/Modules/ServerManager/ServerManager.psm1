@@ -2,9 +2,14 @@
 # and features: Get-WindowsFeature reports a feature as installed when its name is a line of the
 # file that WINDOWS_FEATURES names (by default WindowsFeatures.txt in the user's local application
 # data); Add-WindowsFeature and Remove-WindowsFeature change that file.
-function Get-WindowsFeatureList {
+function Get-WindowsFeatureFile {
     $file = $env:WINDOWS_FEATURES
     if (-not $file) { $file = Join-Path ([Environment]::GetFolderPath('LocalApplicationData')) 'WindowsFeatures.txt' }
+    $file
+}
+
+function Get-WindowsFeatureList {
+    $file = Get-WindowsFeatureFile
     if (Test-Path $file) { Get-Content $file | Where-Object { $_ } } else { @() }
 }
 
@@ -31,9 +36,7 @@ function Remove-WindowsFeature {
 }
 
 function Set-WindowsFeatureList([string[]]$Features) {
-    $file = $env:WINDOWS_FEATURES
-    if (-not $file) { $file = Join-Path ([Environment]::GetFolderPath('LocalApplicationData')) 'WindowsFeatures.txt' }
-    [IO.File]::WriteAllLines($file, [string[]]@($Features))
+    [IO.File]::WriteAllLines((Get-WindowsFeatureFile), [string[]]@($Features))
 }
 
 Export-ModuleMember -Function Get-WindowsFeature, Add-WindowsFeature, Remove-WindowsFeature
