@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using Obrotro.DeliveryServices.Security.Cryptography;
 using Obrotro.DeliveryServices.Security.Cryptography.Algorithm;
@@ -54,7 +55,9 @@ namespace Security.Tests
             string encrypted = Algorithms.SymmetricCipher.EncryptString("<claims>secret</claims>", key, compress);
 
             Assert.Equal("<claims>secret</claims>", Algorithms.SymmetricCipher.DecryptString(encrypted, key));
-            Assert.Null(Algorithms.SymmetricCipher.DecryptString(encrypted, Algorithms.SymmetricCipher.GenerateNewKeyData()));
+            // Fixed keys: a random wrong key passes the padding check now and then.
+            string fixedEncrypted = Algorithms.SymmetricCipher.EncryptString("<claims>secret</claims>", new byte[key.Length], compress);
+            Assert.Null(Algorithms.SymmetricCipher.DecryptString(fixedEncrypted, Enumerable.Repeat((byte)1, key.Length).ToArray()));
             Assert.Throws<ArgumentException>(() => Algorithms.SymmetricCipher.DecryptString(encrypted, new byte[4]));
         }
 
