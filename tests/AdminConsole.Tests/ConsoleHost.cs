@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace AdminConsole.Tests
@@ -47,7 +48,7 @@ namespace AdminConsole.Tests
         {
             string scriptFile = Path.Combine(Root, Guid.NewGuid().ToString("N") + ".ps1");
             File.WriteAllText(scriptFile, Prologue + script + Epilogue);
-            var startInfo = new ProcessStartInfo(Path.Combine(RepositoryRoot, ".tools", "pwsh"))
+            var startInfo = new ProcessStartInfo(PwshPath)
             {
                 Arguments = "-NoProfile -NonInteractive -File \"" + scriptFile + "\"",
                 WorkingDirectory = Console,
@@ -71,6 +72,54 @@ namespace AdminConsole.Tests
                 Assert.True(pwsh.WaitForExit(120000), "pwsh did not end");
                 Assert.True(pwsh.ExitCode == 0 && error.Result.Length == 0, "pwsh failed: " + error.Result + output);
                 return output.Trim();
+            }
+        }
+
+        /// <summary>
+        /// Runs the script (then signs the console's modules and trusts the signer), and runs the job
+        /// on a T in an application domain of its own based at the installed console's folder (so
+        /// that the console's statics start afresh), with the environment of an installed console:
+        /// the hosting stand-in's modules, the trusted signer, registry, event log and pwsh.
+        /// </summary>
+        public string OpenConsole<T>(string script, Func<T, string> job) where T : MarshalByRefObject
+        {
+            string signer = Pwsh(script + @"
+[Convert]::ToBase64String($trusted.RawData)");
+            string trusted = Path.Combine(Root, "trusted.pem");
+            File.WriteAllText(trusted, "-----BEGIN CERTIFICATE-----\n" + Convert.ToBase64String(Convert.FromBase64String(signer), Base64FormattingOptions.InsertLineBreaks)
+                + "\n-----END CERTIFICATE-----\n");
+            string modules = Path.Combine(BinDirectory, "Modules");
+            foreach (string file in Directory.GetFiles(modules, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(Console, "Modules", file.Substring(modules.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target, true);
+            }
+            string eventLog = Path.Combine(Root, "eventlog");
+            Directory.CreateDirectory(Path.Combine(eventLog, "Application", "Obrotro Delivery Services Admin"));
+
+            // The signer is a trusted root of the machine for the runspace's pwsh, as installed.
+            string[] variables = { "SSL_CERT_FILE", "WINDOWS_REGISTRY_ROOT", "MONO_REGISTRY_PATH", "MONO_EVENTLOG_TYPE", "PWSH" };
+            string[] values = { trusted, Registry, Path.Combine(Root, "mono-registry"), "local:" + eventLog, PwshPath };
+            string[] saved = variables.Select(Environment.GetEnvironmentVariable).ToArray();
+            AppDomain domain = AppDomain.CreateDomain("console", null, new AppDomainSetup { ApplicationBase = Console });
+            try
+            {
+                for (int i = 0; i < variables.Length; i++)
+                {
+                    Environment.SetEnvironmentVariable(variables[i], values[i]);
+                }
+                var console = (T)domain.CreateInstanceFromAndUnwrap(
+                    Path.Combine(Console, Path.GetFileName(typeof(T).Assembly.Location)), typeof(T).FullName);
+                return job(console);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                for (int i = 0; i < variables.Length; i++)
+                {
+                    Environment.SetEnvironmentVariable(variables[i], saved[i]);
+                }
             }
         }
 
@@ -118,6 +167,11 @@ $factory.Folder = $env:CONSOLE_FOLDER
         private static string BinDirectory
         {
             get { return AppDomain.CurrentDomain.BaseDirectory; }
+        }
+
+        private static string PwshPath
+        {
+            get { return Path.Combine(RepositoryRoot, ".tools", "pwsh"); }
         }
 
         private static string RepositoryRoot

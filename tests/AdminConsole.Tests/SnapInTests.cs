@@ -33,63 +33,13 @@ namespace AdminConsole.Tests
         public void TheSnapInLoadsItsNodesThroughTheCommandRunnerAndRunsAnAction()
         {
             // The console's modules get signed; the framework module puts the console in Full mode.
-            string signer = host.Pwsh(@"
-[Obrotro.DeliveryServices.Admin.Framework.PowerShell.FrameworkBL]::new($factory).SetAdminConsoleOperationMode('Full')
-[Convert]::ToBase64String($trusted.RawData)");
-            string trusted = Path.Combine(host.Root, "trusted.pem");
-            File.WriteAllText(trusted, "-----BEGIN CERTIFICATE-----\n" + Convert.ToBase64String(Convert.FromBase64String(signer), Base64FormattingOptions.InsertLineBreaks)
-                + "\n-----END CERTIFICATE-----\n");
-            // The console's folder as the build leaves it, with the hosting stand-in's modules.
-            string modules = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Modules");
-            foreach (string file in Directory.GetFiles(modules, "*", SearchOption.AllDirectories))
-            {
-                string target = Path.Combine(host.Console, "Modules", file.Substring(modules.Length + 1));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
-            }
-            string eventLog = Path.Combine(host.Root, "eventlog");
-            Directory.CreateDirectory(Path.Combine(eventLog, "Application", "Obrotro Delivery Services Admin"));
+            string opened = host.OpenConsole<ManagementConsoleHost>(@"
+[Obrotro.DeliveryServices.Admin.Framework.PowerShell.FrameworkBL]::new($factory).SetAdminConsoleOperationMode('Full')", console => console.Open());
 
-            // The signer is a trusted root of the machine for the runspace's pwsh, as installed.
-            string[] variables = { "SSL_CERT_FILE", "WINDOWS_REGISTRY_ROOT", "MONO_REGISTRY_PATH", "MONO_EVENTLOG_TYPE", "PWSH" };
-            string[] values = { trusted, host.Registry, Path.Combine(host.Root, "mono-registry"), "local:" + eventLog, Pwsh };
-            string[] saved = variables.Select(Environment.GetEnvironmentVariable).ToArray();
-            AppDomain domain = AppDomain.CreateDomain("console", null, new AppDomainSetup { ApplicationBase = host.Console });
-            try
-            {
-                for (int i = 0; i < variables.Length; i++)
-                {
-                    Environment.SetEnvironmentVariable(variables[i], values[i]);
-                }
-                var console = (ManagementConsoleHost)domain.CreateInstanceFromAndUnwrap(
-                    Path.Combine(host.Console, Path.GetFileName(typeof(ManagementConsoleHost).Assembly.Location)), typeof(ManagementConsoleHost).FullName);
-
-                // The snap-in shows its plug-ins to an administrator only (under Mono a member of group
-                // root); anyone else gets its "must be an administrator" view and no plug-ins.
-                bool administrator = new WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(WindowsBuiltInRole.Administrator);
-                Assert.EndsWith(administrator ? ": stores; enabled True; refreshed 1" : ": ; enabled True; refreshed 0", console.Open());
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-                for (int i = 0; i < variables.Length; i++)
-                {
-                    Environment.SetEnvironmentVariable(variables[i], saved[i]);
-                }
-            }
-        }
-
-        private static string Pwsh
-        {
-            get
-            {
-                var directory = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-                while (directory != null && !File.Exists(Path.Combine(directory.FullName, ".tools", "pwsh")))
-                {
-                    directory = directory.Parent;
-                }
-                return Path.Combine(directory.FullName, ".tools", "pwsh");
-            }
+            // The snap-in shows its plug-ins to an administrator only (under Mono a member of group
+            // root); anyone else gets its "must be an administrator" view and no plug-ins.
+            bool administrator = new WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(WindowsBuiltInRole.Administrator);
+            Assert.EndsWith(administrator ? ": stores; enabled True; refreshed 1" : ": ; enabled True; refreshed 0", opened);
         }
     }
 

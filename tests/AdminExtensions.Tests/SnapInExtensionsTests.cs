@@ -79,46 +79,10 @@ namespace AdminExtensions.Tests
         {
             // The console's modules get signed; the framework module puts the console in Full mode, and
             // the console has its host base URL (first-time configuration set it).
-            string signer = host.Pwsh(@"
+            return host.OpenConsole(@"
 [Obrotro.DeliveryServices.Admin.Framework.PowerShell.FrameworkBL]::new($factory).SetAdminConsoleOperationMode('Full')
 $null = [Obrotro.DeliveryServices.Admin.Utils.PowerShell.UtilsPowerShellModule]::new($factory)
-[Obrotro.DeliveryServices.Admin.Utils.PowerShell.UtilitiesBL]::new($factory).SetBaseHostUri('https://server.example.test/', 1)
-[Convert]::ToBase64String($trusted.RawData)");
-            string trusted = Path.Combine(host.Root, "trusted.pem");
-            File.WriteAllText(trusted, "-----BEGIN CERTIFICATE-----\n" + Convert.ToBase64String(Convert.FromBase64String(signer), Base64FormattingOptions.InsertLineBreaks)
-                + "\n-----END CERTIFICATE-----\n");
-            string modules = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Modules");
-            foreach (string file in Directory.GetFiles(modules, "*", SearchOption.AllDirectories))
-            {
-                string target = Path.Combine(host.Console, "Modules", file.Substring(modules.Length + 1));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target, true);
-            }
-            string eventLog = Path.Combine(host.Root, "eventlog");
-            Directory.CreateDirectory(Path.Combine(eventLog, "Application", "Obrotro Delivery Services Admin"));
-
-            string[] variables = { "SSL_CERT_FILE", "WINDOWS_REGISTRY_ROOT", "MONO_REGISTRY_PATH", "MONO_EVENTLOG_TYPE", "PWSH" };
-            string[] values = { trusted, host.Registry, Path.Combine(host.Root, "mono-registry"), "local:" + eventLog, PwshPath };
-            string[] saved = variables.Select(Environment.GetEnvironmentVariable).ToArray();
-            AppDomain domain = AppDomain.CreateDomain("console", null, new AppDomainSetup { ApplicationBase = host.Console });
-            try
-            {
-                for (int i = 0; i < variables.Length; i++)
-                {
-                    Environment.SetEnvironmentVariable(variables[i], values[i]);
-                }
-                var console = (Console)domain.CreateInstanceFromAndUnwrap(
-                    Path.Combine(host.Console, Path.GetFileName(typeof(Console).Assembly.Location)), typeof(Console).FullName);
-                return job(console);
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-                for (int i = 0; i < variables.Length; i++)
-                {
-                    Environment.SetEnvironmentVariable(variables[i], saved[i]);
-                }
-            }
+[Obrotro.DeliveryServices.Admin.Utils.PowerShell.UtilitiesBL]::new($factory).SetBaseHostUri('https://server.example.test/', 1)", job);
         }
 
         /// <summary>
@@ -162,19 +126,6 @@ $null = [Obrotro.DeliveryServices.Admin.Utils.PowerShell.UtilsPowerShellModule]:
                         }
                     }
                 }
-            }
-        }
-
-        private static string PwshPath
-        {
-            get
-            {
-                var directory = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-                while (directory != null && !File.Exists(Path.Combine(directory.FullName, ".tools", "pwsh")))
-                {
-                    directory = directory.Parent;
-                }
-                return Path.Combine(directory.FullName, ".tools", "pwsh");
             }
         }
     }
