@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using Services.Tests;
 using WebApplication.Tests;
 
 namespace AuthProtocols.Tests
@@ -58,23 +59,7 @@ namespace AuthProtocols.Tests
 
         public void Dispose()
         {
-            int pid;
-            if (File.Exists(lockFile) && int.TryParse(File.ReadAllText(lockFile).Trim(), out pid))
-            {
-                try
-                {
-                    var process = Process.GetProcessById(pid);
-                    Process.Start("kill", pid.ToString()).WaitForExit();
-                    if (!process.WaitForExit(10000))
-                    {
-                        process.Kill();
-                    }
-                }
-                catch (ArgumentException)
-                {
-                }
-            }
-
+            MonoService.Stop(lockFile);
             Parts.Delete(Folder);
         }
     }

@@ -5,6 +5,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using Xunit;
+using WebApplication.Tests;
 
 namespace Services.Tests
 {
@@ -73,20 +74,6 @@ Get-ChildItem '" + Path.Combine(BinDirectory, "Cmdlets") + @"' -Filter *.psm1 | 
             get { return AppDomain.CurrentDomain.BaseDirectory; }
         }
 
-        public static string RepositoryRoot
-        {
-            get
-            {
-                var directory = new DirectoryInfo(BinDirectory);
-                while (directory != null && !File.Exists(Path.Combine(directory.FullName, ".tools", "pwsh")))
-                {
-                    directory = directory.Parent;
-                }
-                Assert.True(directory != null, "no .tools/pwsh above " + BinDirectory);
-                return directory.FullName;
-            }
-        }
-
         /// <summary>
         /// The port that a configured port stands for on every member: a free one, except the
         /// configuration replication service's, which the members reach at net.tcp's default port
@@ -121,7 +108,7 @@ Get-ChildItem '" + Path.Combine(BinDirectory, "Cmdlets") + @"' -Filter *.psm1 | 
             // On a member, with the framework's cmdlets.
             File.WriteAllText(scriptFile, "$ErrorActionPreference = 'Stop'; $ProgressPreference = 'SilentlyContinue'\n"
                 + (member == null ? string.Empty : "Import-Module '" + Path.Combine(BinDirectory, "Obrotro.DeliveryServices.Framework.Commands.dll") + "'\n") + script);
-            string pwsh = Path.Combine(RepositoryRoot, ".tools", "pwsh");
+            string pwsh = Path.Combine(WebServer.RepositoryRoot, ".tools", "pwsh");
             string arguments = "-NoProfile -NonInteractive -File \"" + scriptFile + "\"";
             ProcessStartInfo startInfo = member == null ? new ProcessStartInfo(pwsh, arguments) : member.StartInfo(pwsh, arguments);
             startInfo.WorkingDirectory = BinDirectory;

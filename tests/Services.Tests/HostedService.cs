@@ -2,10 +2,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
+using WebApplication.Tests;
 
 namespace Services.Tests
 {
@@ -42,7 +41,7 @@ namespace Services.Tests
             // Every endpoint of the shipped configuration gets a port of its own (a member's: the
             // cluster's port for it, at the member's address).
             text = Regex.Replace(text, @"127\.0\.0\.1:(\d+)", match => member == null
-                ? "127.0.0.1:" + FreePort()
+                ? "127.0.0.1:" + WebServer.FreePort()
                 : member.HostName + ":" + member.Cluster.Port(int.Parse(match.Groups[1].Value)));
             File.WriteAllText(configFile, text);
             Configuration = text;
@@ -100,24 +99,7 @@ namespace Services.Tests
 
         public void Dispose()
         {
-            int pid;
-            if (File.Exists(lockFile) && int.TryParse(File.ReadAllText(lockFile).Trim(), out pid))
-            {
-                try
-                {
-                    // mono-service stops the service (OnStop) on SIGTERM.
-                    var process = Process.GetProcessById(pid);
-                    Process.Start("kill", pid.ToString()).WaitForExit();
-                    if (!process.WaitForExit(10000))
-                    {
-                        process.Kill();
-                    }
-                }
-                catch (ArgumentException)
-                {
-                    // Already ended.
-                }
-            }
+            MonoService.Stop(lockFile);
 
             try
             {
@@ -151,15 +133,6 @@ namespace Services.Tests
                     File.Copy(file, target);
                 }
             }
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }

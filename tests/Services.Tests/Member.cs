@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Security;
 using System.Threading;
+using WebApplication.Tests;
 
 namespace Services.Tests
 {
@@ -74,7 +75,7 @@ namespace Services.Tests
                 Folder == cluster.InstallPath ? string.Empty : "mount --bind \\\"$0\\\" \\\"$1\\\" && ",
                 Folder, cluster.InstallPath, HostName, program, arguments));
             startInfo.UseShellExecute = false;
-            startInfo.EnvironmentVariables["PWSH"] = Path.Combine(Cluster.RepositoryRoot, ".tools", "pwsh");
+            startInfo.EnvironmentVariables["PWSH"] = Path.Combine(WebServer.RepositoryRoot, ".tools", "pwsh");
             startInfo.EnvironmentVariables["WINDOWS_REGISTRY_ROOT"] = Path.Combine(cluster.InstallPath, "registry");
             startInfo.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(cluster.InstallPath, "mono-registry");
             startInfo.EnvironmentVariables["IIS_ROOT"] = Path.Combine(cluster.InstallPath, "iis");
