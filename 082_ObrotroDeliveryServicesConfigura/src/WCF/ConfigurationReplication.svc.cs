@@ -350,6 +350,9 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
 
             try
             {
+                // Mono's dispatcher calls End straight after Begin, where .NET's calls it once the work
+                // is done: the local status is checked after the work, as it is on .NET.
+                asyncResult.AsyncWaitHandle.WaitOne();
                 VerifyLocalAccess();
 
                 ConfigurationReplicationLogger.ConfigurationReplicationEnd(RemoteHostname);
