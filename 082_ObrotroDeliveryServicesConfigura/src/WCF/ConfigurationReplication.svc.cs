@@ -350,16 +350,15 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
 
             try
             {
-                // Mono's dispatcher calls End straight after Begin, where .NET's calls it once the work
-                // is done: the local status is checked after the work, as it is on .NET.
-                asyncResult.AsyncWaitHandle.WaitOne();
-                VerifyLocalAccess();
-
-                ConfigurationReplicationLogger.ConfigurationReplicationEnd(RemoteHostname);
-
                 using (var updateStatus = (ServiceStatus.GetUpdateConfigurationAsyncResult)asyncResult)
                 {
                     updateStatus.AsyncWaitHandle.WaitOne();
+
+                    // Mono's dispatcher calls End straight after Begin, where .NET's calls it once the
+                    // work is done: the local status is checked after the work, as it is on .NET.
+                    VerifyLocalAccess();
+
+                    ConfigurationReplicationLogger.ConfigurationReplicationEnd(RemoteHostname);
 
                     result = updateStatus.UpdateStatusResult;
 
