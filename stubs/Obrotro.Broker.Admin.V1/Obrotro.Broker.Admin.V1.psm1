@@ -1,9 +1,10 @@
 # Stand-in for the farm broker's administration snap-in, with only the desktop policy cmdlets that
-# the group policy provider's farm drive calls. The farm's policy service is not on this machine:
-# each controller's policy blob (as Import-BrokerDesktopPolicy gets it and Export-BrokerDesktopPolicy
-# gives it back) is kept in the file <AdminAddress>.policy in the folder that BROKER_POLICY_ROOT
-# names, by default BrokerPolicies in the user's local application data. A controller with no file
-# has no policies: the export gives nothing.
+# the group policy provider's farm drive calls and the desktop group lookup of its filters. The
+# farm's services are not on this machine: each controller's policy blob (as Import-BrokerDesktopPolicy
+# gets it and Export-BrokerDesktopPolicy gives it back) is kept in the file <AdminAddress>.policy in
+# the folder that BROKER_POLICY_ROOT names, by default BrokerPolicies in the user's local application
+# data. A controller with no file has no policies: the export gives nothing. Its desktop groups are
+# the rows of <AdminAddress>.groups in the same folder, a CSV file with the columns UUID and Name.
 
 function Get-PolicyFile([string] $AdminAddress) {
     $folder = $env:BROKER_POLICY_ROOT
@@ -45,4 +46,21 @@ function Import-BrokerDesktopPolicy {
     [IO.File]::WriteAllBytes($file, $Policy)
 }
 
-Export-ModuleMember -Function Export-BrokerDesktopPolicy, Import-BrokerDesktopPolicy
+function Get-BrokerDesktopGroup {
+    [CmdletBinding()]
+    param(
+        [string] $Name = '*',
+        [guid] $UUID,
+        [string] $AdminAddress = 'localhost'
+    )
+
+    $anyUuid = -not $PSBoundParameters.ContainsKey('UUID')
+    $file = [IO.Path]::ChangeExtension((Get-PolicyFile $AdminAddress), '.groups')
+    if (Test-Path -LiteralPath $file) {
+        Import-Csv -LiteralPath $file |
+            Where-Object { $_.Name -like $Name -and ($anyUuid -or [guid] $_.UUID -eq $UUID) } |
+            ForEach-Object { [pscustomobject] @{ UUID = [guid] $_.UUID; Name = $_.Name } }
+    }
+}
+
+Export-ModuleMember -Function Export-BrokerDesktopPolicy, Import-BrokerDesktopPolicy, Get-BrokerDesktopGroup

@@ -3,10 +3,10 @@
  * machine that has no Windows registry. It reads the local machine registry stand-in of
  * stubs/WindowsRegistry: a key is a folder and a value is a file holding its text, under the folder
  * that WINDOWS_REGISTRY_ROOT names (by default WindowsRegistry in the user's local application data,
- * $XDG_DATA_HOME or ~/.local/share). A value of one line reads as REG_SZ, a value of several lines
- * as REG_MULTI_SZ (one string a line), both as UTF-16. Only HKEY_LOCAL_MACHINE is there. Built into
- * libadvapi32.so (which Mono finds through the assembly's dllmap) and advapi32.dll.so (which .NET
- * finds beside the assembly that imports "advapi32.dll").
+ * $XDG_DATA_HOME or ~/.local/share). A file that holds a NUL is a REG_MULTI_SZ, its strings each
+ * ended by a NUL; any other file is a REG_SZ, its text; both read as UTF-16. Only HKEY_LOCAL_MACHINE
+ * is there. Built into libadvapi32.so (which Mono finds through the assembly's dllmap) and
+ * advapi32.dll.so (which .NET finds beside the assembly that imports "advapi32.dll").
  */
 #include <stdint.h>
 #include <stdio.h>
@@ -83,7 +83,8 @@ int32_t RegQueryValueExW(intptr_t key, const uint16_t *valueName, intptr_t reser
     char file[4096];
     char text[65536];
     size_t length;
-    uint32_t lines = 0, needed, i, j = 0;
+    uint32_t terminators, needed, i, j = 0;
+    int multi;
     FILE *stream;
     if (key == 0) {
         return ERROR_FILE_NOT_FOUND;
@@ -99,15 +100,13 @@ int32_t RegQueryValueExW(intptr_t key, const uint16_t *valueName, intptr_t reser
     while (length > 0 && (text[length - 1] == '\n' || text[length - 1] == '\r')) {
         length--;
     }
-    text[length] = '\0';
-    for (i = 0; i < length; i++) {
-        lines += text[i] == '\n';
-    }
+    multi = memchr(text, 0, length) != NULL;
     if (type != NULL) {
-        *type = lines > 0 ? REG_MULTI_SZ : REG_SZ;
+        *type = multi ? REG_MULTI_SZ : REG_SZ;
     }
-    /* UTF-16: each character, a NUL after each string, and one more NUL after a multi-string. */
-    needed = (uint32_t)(length + 1 + (lines > 0 ? 1 : 0)) * 2;
+    /* UTF-16: each character, then NULs up to the string's one end or the multi-string's two. */
+    terminators = multi ? (text[length - 1] == 0 ? 1 : 2) : 1;
+    needed = (uint32_t)(length + terminators) * 2;
     if (data == NULL) {
         *count = needed;
         return ERROR_SUCCESS;
@@ -116,18 +115,8 @@ int32_t RegQueryValueExW(intptr_t key, const uint16_t *valueName, intptr_t reser
         *count = needed;
         return ERROR_MORE_DATA;
     }
-    for (i = 0; i < length; i++) {
-        char c = text[i];
-        if (c == '\r') {
-            continue;
-        }
-        data[j++] = c == '\n' ? 0 : (uint8_t)c;
-        data[j++] = 0;
-    }
-    data[j++] = 0;
-    data[j++] = 0;
-    if (lines > 0) {
-        data[j++] = 0;
+    for (i = 0; i < length + terminators; i++) {
+        data[j++] = i < length ? (uint8_t)text[i] : 0;
         data[j++] = 0;
     }
     *count = j;

@@ -5,8 +5,8 @@ using Xunit;
 namespace GroupPolicy.Tests
 {
     /// <summary>
-    /// A drive on a farm's policies, reached through the broker snap-in's policy cmdlets, with the
-    /// farm descriptor registered beside the file descriptor as an installation registers it.
+    /// A drive on a farm's policies, reached through the broker snap-in's cmdlets, with the farm
+    /// descriptor named in the registry as the README names it.
     /// </summary>
     public class FarmDriveTests : IDisposable
     {
@@ -17,7 +17,7 @@ namespace GroupPolicy.Tests
         {
             string key = Path.Combine(host.Root, "registry", "Software", "Obrotro", "GroupPolicy");
             Directory.CreateDirectory(key);
-            File.WriteAllText(Path.Combine(key, "GpoDescriptors"), "Obrotro.GroupPolicy.Schema.GpoDescriptors.FileGpo\nObrotro.GroupPolicy.Schema.GpoDescriptors.XDFarm\n");
+            File.WriteAllText(Path.Combine(key, "GpoDescriptors"), "Obrotro.GroupPolicy.Schema.GpoDescriptors.XDFarm\0");
         }
 
         public void Dispose()
@@ -42,6 +42,23 @@ $port = Get-ItemProperty Farm:/Computer/Sales/Settings/VirtualDesktopAgent/Contr
             Assert.True(File.Exists(Path.Combine(host.Root, "farm", "ddc1.policy")));
             Assert.Contains("policies:Unfiltered,Sales" + Environment.NewLine, output);
             Assert.Contains("port:Enabled,8080", output);
+        }
+
+        [Fact]
+        public void DesktopGroupFilterMadeByNameIsReadBackInANewSession()
+        {
+            Guid group = Guid.NewGuid();
+            Directory.CreateDirectory(Path.Combine(host.Root, "farm"));
+            File.WriteAllText(Path.Combine(host.Root, "farm", "ddc1.groups"), "UUID,Name\n" + group + ",Sales Desktops\n");
+            host.Pwsh(Mount + @"
+New-Item Farm:/User/Sales | Out-Null
+New-Item Farm:/User/Sales/Filters/DesktopGroup/Desktops -Value 'Sales Desktops' -AdminAddress ddc1 | Out-Null");
+
+            string output = host.Pwsh(Mount + @"
+$filter = Get-Item Farm:/User/Sales/Filters/DesktopGroup/Desktops
+'group:' + $filter.Uuid + ',' + $filter.FilterValue");
+
+            Assert.Contains("group:" + group + ",Sales Desktops", output);
         }
     }
 }

@@ -70,12 +70,14 @@ $filters = Get-ChildItem UPol:/User/Branch/Filters/ClientIP
             string output = host.Pwsh(Mount("UPol", "User.gpf", "User") + @"
 New-Item UPol:/User/Branch | Out-Null
 New-Item Templates:/Branch -Value (Get-Item UPol:/User/Branch) | Out-Null
+try { New-Item Templates:/Branch -Value (Get-Item UPol:/User/Branch) } catch { 'refused:' + $_.Exception.Message }
 Export-CtxGPTemplate -TemplateName Branch -Path '" + exported + @"'
 $imported = Import-CtxGPTemplate -Path '" + exported + @".gpt'
 'imported:' + $imported.Name
 'builtin:' + (Get-ChildItem Templates: | Where-Object ReadOnly).Count");
 
             Assert.True(File.Exists(exported + ".gpt"));
+            Assert.Contains("refused:DuplicateName Branch" + Environment.NewLine, output);
             Assert.Contains("imported:Branch0", output);
             Assert.Contains("builtin:7", output);
         }
