@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -39,6 +40,23 @@ namespace Installer.Tests
             var parts = FormatIco.SplitIcoByFormat(optimized);
             Assert.Equal(2, parts.Count);
             Assert.Equal(FormatIco.GetIconFormatInfo(optimized), FormatIco.GetIconFormatInfo(FormatIco.CombineIcos(parts[1], FormatIco.CombineIcos(parts[0], parts[1]))).Reverse());
+        }
+
+        [Fact]
+        public void EveryImageIdLoadsItsEmbeddedIconAsTheIconControlDoes()
+        {
+            var ids = Enum.GetValues(typeof(Obrotro.Velbelia.UserInterface.Wpf.Resources.ImageId)).Cast<Enum>()
+                .Concat(Enum.GetValues(typeof(Obrotro.GroupPolicy.Filters.Images.ImageId)).Cast<Enum>());
+
+            foreach (Enum id in ids)
+            {
+                // WpfIconImageControl's IconId path, up to the image that it hands to WPF.
+                byte[] ico = EmbeddedResources.GetEmbeddedResource(id).GetResourceData();
+                using (Image image = ConvertIcon.ToImage(ico, new Size(32, 32), 32, ConversionMode.Resize))
+                {
+                    Assert.NotNull(image);
+                }
+            }
         }
 
         private static Bitmap Sample()
