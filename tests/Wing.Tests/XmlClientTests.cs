@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using com.obrotro.wing;
 using com.obrotro.wing.core;
+using com.obrotro.wing.core.mpssource;
 using com.obrotro.wing.core.mpssourceimpl;
 using com.obrotro.wing.core.xmlclient.types;
 using com.obrotro.wing.types;
@@ -73,6 +74,31 @@ namespace Wing.Tests
                 desktop.GetDesktopControl().powerOff(context);
 
                 Assert.Equal(new[] { "WS-ALICE" }, farm.Server.Requests.PoweredOff);
+            }
+        }
+
+        [Fact]
+        public void DisconnectingTheUsersSessionsLeavesTheActiveOneToReconnect()
+        {
+            using (var farm = new StandInFarm())
+            {
+                var context = new UserContext(StandInFarm.Alice());
+                ISource source = farm.Source();
+                var currentSessions = new Query { Rules = { new QueryRule("Obrotro.ResourceType", QueryOperator.EXACTLY_MATCHING, "Obrotro.MPS.CurrentSessions") } };
+
+                // The store's Sessions/Disconnect: the session control of the farm's current sessions.
+                Resource sessions = source.findResources(currentSessions, context).Resources.Single();
+                Assert.True(sessions.GetSessionControl().DisconnectSessions(context, new List<Ticket>()));
+
+                var disconnected = new Query
+                {
+                    Rules =
+                    {
+                        new QueryRule("Obrotro.ResourceType", QueryOperator.EXACTLY_MATCHING, "Obrotro.MPS.Session"),
+                        new QueryRule("Obrotro.MPS.SessionState", QueryOperator.EXACTLY_MATCHING, MPSSessionState.DISCONNECTED)
+                    }
+                };
+                Assert.Equal(new[] { "Calculator", "Notepad" }, source.findResources(disconnected, context).Resources.Select(r => r.GetIdAtSource()).OrderBy(n => n));
             }
         }
 

@@ -69,6 +69,10 @@ namespace FarmXmlService
                 {
                     answer = ReconnectSessionData(message);
                 }
+                else if (protocol == "NFuseProtocol" && name == "RequestDisconnectUserSessions")
+                {
+                    answer = DisconnectUserSessions(message);
+                }
                 else if (protocol == "MachineControlProtocol" && name == "RequestPowerOffMachine")
                 {
                     answer = PowerOff(message);
@@ -261,6 +265,24 @@ namespace FarmXmlService
                     new XElement("SessionId", session.Id)));
             }
             response.Add(set);
+            return response;
+        }
+
+        /// <summary>
+        /// Disconnects the user's active sessions: they stay on their hosts, to be reconnected.
+        /// </summary>
+        private XElement DisconnectUserSessions(XElement request)
+        {
+            var response = new XElement("ResponseDisconnectUserSessions");
+            FarmUser user = UserOf(request);
+            if (user == null)
+            {
+                return Error(response, "failed-credentials");
+            }
+            foreach (FarmSession session in farm.Sessions.Where(s => string.Equals(s.User, user.Name, StringComparison.OrdinalIgnoreCase) && s.State == "active"))
+            {
+                session.State = "disconnected";
+            }
             return response;
         }
 
