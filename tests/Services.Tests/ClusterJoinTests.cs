@@ -12,8 +12,9 @@ namespace Services.Tests
 {
     /// <summary>
     /// A second server joins the first one's cluster through the cluster services, each hosted by
-    /// the service hosting program under mono-service on its member: the joiner is asked on its
-    /// local endpoint, as the console asks it, and talks to the authorizer's cluster endpoint.
+    /// the service hosting program under mono-service on its member from a copy of 079's own bin:
+    /// the joiner is asked on its local endpoint, as the console asks it, and talks to the
+    /// authorizer's cluster endpoint.
     /// </summary>
     public class ClusterJoinTests
     {
@@ -25,8 +26,8 @@ namespace Services.Tests
                 // The first server's cluster, as creating it leaves it.
                 cluster.First.Pwsh("Import-Module '" + Path.Combine(Cluster.BinDirectory, "Cmdlets", "ClusterConfigurationModule.psm1") + "'\n"
                     + "Add-DSClusterMember -hostName '" + cluster.First.HostName + "' -serverName '" + cluster.First.HostName + "' -certificateThumbprint 0123456789ABCDEF0123456789ABCDEF01234567");
-                using (var authorizer = new HostedService(Member.ClusterServiceExe, cluster.First))
-                using (var joiner = new HostedService(Member.ClusterServiceExe, cluster.Second))
+                using (var authorizer = new HostedService(Member.ClusterServiceExe, cluster.First, bin: HostedService.PartBin("079")))
+                using (var joiner = new HostedService(Member.ClusterServiceExe, cluster.Second, bin: HostedService.PartBin("079")))
                 {
                     Opened(authorizer);
                     Opened(joiner);

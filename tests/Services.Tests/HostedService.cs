@@ -10,8 +10,9 @@ namespace Services.Tests
 {
     /// <summary>
     /// Runs one of the service executables under mono-service, from a copy of the test's bin folder
-    /// with the executable's shipped configuration pointed at a free loopback port (or in a cluster
-    /// member's installation, with its signed PowerShell modules and its environment), and stops it.
+    /// (or of a part's own bin folder) with the executable's shipped configuration pointed at free
+    /// loopback ports (or in a cluster member's installation, with its signed PowerShell modules and
+    /// its environment), and stops it.
     /// </summary>
     internal sealed class HostedService : IDisposable
     {
@@ -19,8 +20,8 @@ namespace Services.Tests
 
         private readonly bool owned;
 
-        public HostedService(string exe, string configuration = null)
-            : this(exe, null, configuration)
+        public HostedService(string exe, string configuration = null, string bin = null)
+            : this(exe, null, configuration, bin)
         {
         }
 
@@ -28,13 +29,13 @@ namespace Services.Tests
         /// Runs the service on a member of a cluster: from its installation, at its address (its host
         /// name).
         /// </summary>
-        public HostedService(string exe, Member member, string configuration = null)
+        public HostedService(string exe, Member member, string configuration = null, string bin = null)
         {
             string folder = member == null
                 ? Path.Combine(Path.GetTempPath(), "services-tests-" + Guid.NewGuid().ToString("N"))
                 : member.ServiceFolder(exe);
             Folder = member == null ? folder : member.RealPath(folder);
-            Copy(AppDomain.CurrentDomain.BaseDirectory, Folder);
+            Copy(bin ?? AppDomain.CurrentDomain.BaseDirectory, Folder);
 
             var configFile = Path.Combine(Folder, exe + ".config");
             var text = configuration ?? File.ReadAllText(configFile);
@@ -48,9 +49,14 @@ namespace Services.Tests
             owned = member == null;
             if (member != null)
             {
+                // The signed copy of each module that the service's folder holds.
                 foreach (var module in Directory.GetFiles(member.Cluster.Modules))
                 {
-                    File.Copy(module, Path.Combine(Folder, "Cmdlets", Path.GetFileName(module)), true);
+                    var installed = Path.Combine(Folder, "Cmdlets", Path.GetFileName(module));
+                    if (File.Exists(installed))
+                    {
+                        File.Copy(module, installed, true);
+                    }
                 }
             }
 
@@ -65,6 +71,15 @@ namespace Services.Tests
         }
 
         public string Folder { get; private set; }
+
+        /// <summary>
+        /// A part's own build output, which the README runs its service from.
+        /// </summary>
+        public static string PartBin(string part)
+        {
+            var configuration = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name;
+            return Path.Combine(Directory.GetDirectories(WebServer.RepositoryRoot, part + "_*").Single(), "bin", configuration, "net48");
+        }
 
         public string Configuration { get; private set; }
 
