@@ -115,7 +115,7 @@ namespace Obrotro.DeliveryServices.Authentication.Certificate.Controllers
             }
 
             // Check for the client certificate
-            if (this.Request.ClientCertificate == null)
+            if (this.Request.ClientCertificate == null || !this.Request.ClientCertificate.IsPresent)
             {
                 // Forbidden with a named reason lets the client tell a missing certificate apart
                 // from a rejected one, which gets Unauthorized below.
