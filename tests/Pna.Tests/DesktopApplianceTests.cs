@@ -1,23 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
-using AuthProtocols.Tests;
-using FarmXmlService;
-using Security.Tests;
-using WebApplication.Tests;
 using Xunit;
 
 namespace Pna.Tests
 {
     /// <summary>
-    /// The desktop appliance site (215) in front of the store (104's web folder with the service
-    /// record feature, so that the appliance finds it by discovery) and the authentication service
-    /// (069 with the explicit forms protocol and the credential wallet, as AuthProtocols.Tests
-    /// serves it), with the stand-in farm behind the store.
+    /// The desktop appliance site (215) in front of the store and the authentication service as
+    /// the README lays them out (the Deployment): the appliance finds the store by discovery.
     /// </summary>
     public class DesktopApplianceTests : IClassFixture<DesktopApplianceTests.Sites>
     {
@@ -28,21 +20,13 @@ namespace Pna.Tests
             this.sites = sites;
         }
 
-        public sealed class Sites : IDisposable
+        public sealed class Sites : Deployment
         {
             public Sites()
             {
                 try
                 {
-                    Authentication = new AuthenticationService();
-                    string farmData = Path.Combine(Path.GetTempPath(), "farm-" + Guid.NewGuid().ToString("N") + ".xml");
-                    File.WriteAllText(farmData, File.ReadAllText(Path.Combine(WebServer.RepositoryRoot, "stubs", "FarmXmlService", "farm.xml"))
-                        .Replace("domain=\"EXAMPLE\" password=\"alice-secret\"", "domain=\"CORP\" password=\"Secret1\""));
-                    Farm = new FarmServer(WebServer.FreePort(), FarmData.Load(farmData));
-                    File.Delete(farmData);
-                    Store = new Site(Path.Combine(Site.Part("104"), "web"), new[] { "196", "104", "174" }, new[] { Path.Combine(Site.Part("174"), "feature") }, ConfigureStore);
-                    Appliance = new Site(Path.Combine(Site.Part("215"), "web"), new[] { "215" }, null,
-                        (config, url) => config.Replace("DISCOVERYURL", Store.Server.BaseUrl + "/discovery"));
+                    Appliance = new Site(new[] { "215" }, new[] { "215" }, null, (config, url) => config.Replace("DISCOVERYURL", Store.Server.BaseUrl + "/discovery"));
                 }
                 catch
                 {
@@ -51,66 +35,47 @@ namespace Pna.Tests
                 }
             }
 
-            internal AuthenticationService Authentication { get; private set; }
-
-            internal FarmServer Farm { get; private set; }
-
-            internal Site Store { get; private set; }
-
             internal Site Appliance { get; private set; }
 
-            public void Dispose()
+            public override void Dispose()
             {
                 Appliance?.Dispose();
-                Store?.Dispose();
-                Farm?.Dispose();
-                Authentication?.Dispose();
-            }
-
-            /// <summary>
-            /// The store's farm, token certificate and audience, its discovery document (its endpoints
-            /// route and those of the authentication service), and the credential wallet that keeps
-            /// the passwords of the tokens it reads.
-            /// </summary>
-            private string ConfigureStore(string config, string url)
-            {
-                string record = "&lt;Service xmlns=&quot;http://www.obrotro.com/ServiceRecord&quot; type=&quot;Store&quot;&gt;&lt;SRID&gt;1&lt;/SRID&gt;&lt;Name&gt;Store&lt;/Name&gt;&lt;/Service&gt;";
-                return config.Replace("FARM1", "127.0.0.1:" + Farm.Port).Replace("THUMBPRINT", MachineCertificate.Thumbprint)
-                    .Replace("LOGOFFTICKETKEY", Guid.NewGuid().ToString("N")).Replace("<subscriptionsStoreClient enabled=\"true\">", "<subscriptionsStoreClient enabled=\"false\">")
-                    .Replace("https://localhost:8443/Obrotro/Authentication", Authentication.ServiceUrl + "tokens")
-                    .Replace("<add url=\"https://localhost:8443/\" />", "<add url=\"" + url + "/\" />")
-                    .Replace("<discovery serviceRecord=\"\" storeendpoint=\"\" authendpoint=\"\" />",
-                        "<discovery serviceRecord=\"" + record + "\" storeendpoint=\"" + url + "/endpoints/v1\" authendpoint=\"" + Authentication.ServiceUrl + "endpoints/v1\" />")
-                    .Replace("<add name=\"discovery\" url=\"discovery\">",
-                        "<add name=\"endpoints\" url=\"endpoints/v1\" endpointId=\"Endpoints\"><defaults><add name=\"controller\" value=\"Endpoints\" /><add name=\"action\" value=\"Endpoints\" /></defaults></add><add name=\"discovery\" url=\"discovery\">")
-                    .Replace("</sectionGroup>", "<section name=\"credentialWalletClient\" type=\"Obrotro.DeliveryServices.CredentialWallet.ClientProxy.Configuration.CredentialWalletClientSection, Obrotro.DeliveryServices.CredentialWallet.ClientProxy.Configuration\" /></sectionGroup>")
-                    .Replace("</obrotro.deliveryservices>", "<credentialWalletClient><clientEndpoint uri=\"net.tcp://127.0.0.1:" + Authentication.Wallet.Port
-                        + "/Obrotro/CredentialWallet\" authenticationMode=\"windows\" portSharingEnabled=\"false\" /></credentialWalletClient></obrotro.deliveryservices>");
+                base.Dispose();
             }
         }
 
+        /// <summary>
+        /// Three sign-ins in a row, each from an appliance of its own; the last launches the desktop.
+        /// </summary>
         [Fact]
-        public void UserSignsInAndTheirDesktopIsLaunched()
+        public void UsersSignInOneAfterAnotherAndTheirDesktopIsLaunched()
         {
-            using (var appliance = new Appliance(sites.Appliance.Server.BaseUrl))
+            for (int signIn = 0; signIn < 3; signIn++)
             {
-                Assert.Contains("authMethod=\"explicit\"", appliance.Get("/Home/Index"));
-                Assert.Contains("<PostBack>Authentication/LoginAttempt</PostBack>", appliance.Login());
+                using (var appliance = new Appliance(sites.Appliance.Server.BaseUrl))
+                {
+                    Assert.Contains("authMethod=\"explicit\"", appliance.Get("/Home/Index"));
+                    Assert.Contains("<PostBack>Authentication/LoginAttempt</PostBack>", appliance.Login());
 
-                string login = appliance.Post("/Authentication/LoginAttempt", Credentials("Secret1"));
-                Assert.True(login.Contains("<login success=\"true\""), login);
+                    string login = appliance.Post("/Authentication/LoginAttempt", Credentials("alice-secret"));
+                    Assert.True(login.Contains("<login success=\"true\""), login);
+                    if (signIn < 2)
+                    {
+                        continue;
+                    }
 
-                // The appliance shows no choice of desktops: the status page picks the user's desktop
-                // and names the launcher, which launches it and names the ICA file to fetch.
-                string status = appliance.Get("/Resources/GetLaunchStatus");
-                string launcher = WebUtility.HtmlDecode(WebUtility.HtmlDecode(Regex.Match(status, "launcherUrl=\"([^\"]*)\"").Groups[1].Value)).Replace("../", "/");
-                Assert.True(launcher.StartsWith("/Resources/Launcher?CTX_Application="), status);
-                string launch = appliance.Get(launcher + "&LaunchId=1");
-                string ica = WebUtility.HtmlDecode(Regex.Match(launch, "launchUrl=\"([^\"]*)\"").Groups[1].Value);
-                Assert.True(launch.Contains("success=\"true\""), launch);
+                    // The appliance shows no choice of desktops: the status page picks the user's desktop
+                    // and names the launcher, which launches it and names the ICA file to fetch.
+                    string status = appliance.Get("/Resources/GetLaunchStatus");
+                    string launcher = WebUtility.HtmlDecode(WebUtility.HtmlDecode(Regex.Match(status, "launcherUrl=\"([^\"]*)\"").Groups[1].Value)).Replace("../", "/");
+                    Assert.True(launcher.StartsWith("/Resources/Launcher?CTX_Application="), status);
+                    string launch = appliance.Get(launcher + "&LaunchId=1");
+                    string ica = WebUtility.HtmlDecode(Regex.Match(launch, "launchUrl=\"([^\"]*)\"").Groups[1].Value);
+                    Assert.True(launch.Contains("success=\"true\""), launch);
 
-                string icaFile = appliance.Get("/Resources/" + ica);
-                Assert.True(icaFile.Contains("Address=192.0.2.21:1494"), icaFile);
+                    string icaFile = appliance.Get("/Resources/" + ica);
+                    Assert.True(icaFile.Contains("Address=192.0.2.21:1494"), icaFile);
+                }
             }
         }
 
@@ -123,8 +88,8 @@ namespace Pna.Tests
 
                 string login = appliance.Post("/Authentication/LoginAttempt", Credentials(string.Empty));
 
-                // The form comes back with the explicit core's error, and the appliance holds no token.
-                Assert.Contains("<Text>ExplicitCore:PasswordCanNotBeEmpty</Text><Type>error</Type>", login);
+                // The form comes back with the explicit core's error text, and the appliance holds no token.
+                Assert.Contains("<Text>Enter your password.</Text><Type>error</Type>", login);
                 Assert.Contains("<PostBack>Authentication/LoginAttempt</PostBack>", login);
                 Assert.Contains("<login success=\"false\"", appliance.Get("/Resources/GetLaunchStatus"));
             }
@@ -132,7 +97,7 @@ namespace Pna.Tests
 
         private static Dictionary<string, string> Credentials(string password)
         {
-            return new Dictionary<string, string> { { "StateContext", string.Empty }, { "username", "alice" }, { "domain", "CORP" }, { "password", password }, { "saveCredentials", "false" }, { "loginBtn", "Log On" } };
+            return new Dictionary<string, string> { { "StateContext", string.Empty }, { "username", "alice" }, { "domain", "EXAMPLE" }, { "password", password }, { "saveCredentials", "false" }, { "loginBtn", "Log On" } };
         }
 
         /// <summary>

@@ -12,7 +12,7 @@ namespace Pna.Tests
         [Fact]
         public void GatewayDiscoveryAnswersWithTheHostBaseUrl()
         {
-            using (var site = new Site(System.IO.Path.Combine(Site.Part("046"), "web"), new[] { "196", "046" }))
+            using (var site = new Site(new[] { "046" }, new[] { "196", "046" }))
             {
                 var response = site.Server.Get("/discover");
 
@@ -25,7 +25,7 @@ namespace Pna.Tests
         public void DiscoveryDocumentNamesTheStoreItsEndpointsAndItsServiceRecord()
         {
             string record = "&lt;Service xmlns=&quot;http://www.obrotro.com/ServiceRecord&quot; type=&quot;Store&quot;&gt;&lt;SRID&gt;42&lt;/SRID&gt;&lt;Name&gt;Store&lt;/Name&gt;&lt;/Service&gt;";
-            using (var site = new Site(System.IO.Path.Combine(Site.Part("196"), "web"), new[] { "196", "174" }, new[] { System.IO.Path.Combine(Site.Part("174"), "feature") },
+            using (var site = new Site(new[] { "196" }, new[] { "196", "174" }, new[] { "174" },
                 (config, url) => config.Replace("<discovery serviceRecord=\"\" storeendpoint=\"\" authendpoint=\"\" />",
                     "<discovery serviceRecord=\"" + record + "\" storeendpoint=\"http://127.0.0.1:1/Store/endpoints/v1\" authendpoint=\"http://127.0.0.1:1/Auth/endpoints/v1\" />")))
             {

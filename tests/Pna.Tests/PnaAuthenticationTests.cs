@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
+using AuthProtocols.Tests;
 using Security.Tests;
 using Xunit;
 
@@ -21,9 +22,9 @@ namespace Pna.Tests
             MachineCertificate.Install();
             try
             {
-                using (var site = new Site(Path.Combine(Site.Part("069"), "web"), new[] { "196", "058", "070", "142", "stubs/WindowsDomain" },
-                    new[] { Path.Combine(Site.Part("142"), "feature") }, (config, url) => config.Replace("http://127.0.0.1:8080", url),
-                    new Dictionary<string, string> { { "App_Data/users.txt", "CORP\\alice:Secret1:mustchange\nCORP\\bob:Secret2\n" } }))
+                using (var site = new Site(AuthenticationService.Web, AuthenticationService.Bins.Concat(new[] { "142" }).ToArray(), new[] { "142" },
+                    (config, url) => config.Replace("http://127.0.0.1:8080", url),
+                    new Dictionary<string, string> { { "App_Data/users.txt", "EXAMPLE\\alice:Secret1:mustchange\nEXAMPLE\\bob:Secret2\n" } }))
                 using (var client = new HttpClient())
                 {
                     var changed = client.PostAsync(site.Server.BaseUrl + "/PNAgent/ChangePassword", ChangePassword("alice", "Secret1", "Secret3")).Result;
@@ -31,7 +32,7 @@ namespace Pna.Tests
 
                     string response = changed.Content.ReadAsStringAsync().Result;
                     Assert.True(response.Contains("<ResponseChangePassword"), response + string.Join(",", changed.Headers.Select(h => h.Key + "=" + string.Join(" ", h.Value))));
-                    Assert.Contains("CORP\\alice:Secret3", File.ReadAllText(Path.Combine(site.Server.Site, "App_Data", "users.txt")));
+                    Assert.Contains("EXAMPLE\\alice:Secret3", File.ReadAllText(Path.Combine(site.Server.Site, "App_Data", "users.txt")));
                     Assert.Equal("ChangePasswordErrorOperationFailed", refused.Headers.GetValues("DPErrorId").Single());
                 }
             }
@@ -44,7 +45,7 @@ namespace Pna.Tests
         private static StringContent ChangePassword(string user, string oldPassword, string newPassword)
         {
             return new StringContent("<?xml version=\"1.0\" encoding=\"UTF-8\"?><AdminProtocol version=\"4.2\"><RequestChangePassword><UserName>" + user
-                + "</UserName><Domain type=\"NT\">CORP</Domain><OldPassword>" + oldPassword + "</OldPassword><NewPassword>" + newPassword
+                + "</UserName><Domain type=\"NT\">EXAMPLE</Domain><OldPassword>" + oldPassword + "</OldPassword><NewPassword>" + newPassword
                 + "</NewPassword></RequestChangePassword></AdminProtocol>", Encoding.UTF8, "text/xml");
         }
     }

@@ -35,10 +35,8 @@ namespace Pna.Tests
                 try
                 {
                     Farm = new FarmServer(WebServer.FreePort(), FarmData.Load(Path.Combine(WebServer.RepositoryRoot, "stubs", "FarmXmlService", "farm.xml")));
-                    Site = new Site(Path.Combine(Site.Part("104"), "web"), new[] { "196", "104", "146", "stubs/WindowsDomain" },
-                        new[] { Path.Combine(Site.Part("146"), "feature") },
-                        (config, url) => config.Replace("FARM1", "127.0.0.1:" + Farm.Port).Replace("THUMBPRINT", MachineCertificate.Thumbprint)
-                            .Replace("LOGOFFTICKETKEY", Guid.NewGuid().ToString("N")).Replace("<subscriptionsStoreClient enabled=\"true\">", "<subscriptionsStoreClient enabled=\"false\">"),
+                    Site = new Site(new[] { "104" }, new[] { "196", "104", "174", "146", "stubs/WindowsDomain" }, new[] { "146" },
+                        (config, url) => Site.Store(config, url, Farm.Port),
                         new Dictionary<string, string> { { "App_Data/users.txt", "EXAMPLE\\alice:alice-secret\nEXAMPLE\\bob:bob-secret\n" } });
                 }
                 catch

@@ -3,28 +3,33 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Obrotro.DeliveryServices.Xml.Modifier;
+using Security.Tests;
 using WebApplication.Tests;
 
 namespace Pna.Tests
 {
     /// <summary>
-    /// A web application of the project served on loopback: a web folder (its Web.config,
-    /// Global.asax and views), the web features added to it as the framework adds them (each
-    /// feature folder's template files copied in and its admin/web.merge.config merged into the
-    /// Web.config), values set where the site is laid out (given the site's address), and bin/ made of the named parts' build
-    /// output.
+    /// A web application of the project served on loopback, laid out as the README's web table
+    /// says: the named parts' web folders (Web.config, Global.asax, views, texts), the web features
+    /// added to it as the framework adds them (each feature folder's template files copied in and
+    /// its admin/web.merge.config merged into the Web.config), the values of the table's last
+    /// column set in the laid-out Web.config (given the site's address), and bin/ made of the named
+    /// parts' build output.
     /// </summary>
     internal sealed class Site : IDisposable
     {
         private readonly string web = NewFolder("site-web");
         private readonly string bin = NewFolder("site-bin");
 
-        public Site(string webFolder, string[] parts, string[] features = null, Func<string, string, string> configure = null, IDictionary<string, string> files = null)
+        public Site(string[] webParts, string[] parts, string[] features = null, Func<string, string, string> configure = null, IDictionary<string, string> files = null)
         {
             try
             {
-                Copy(webFolder, web);
-                foreach (string feature in features ?? new string[0])
+                foreach (string part in webParts)
+                {
+                    Copy(Path.Combine(Part(part), "web"), web);
+                }
+                foreach (string feature in (features ?? new string[0]).Select(f => Path.Combine(Part(f), "feature")))
                 {
                     string template = Path.Combine(feature, "template");
                     if (Directory.Exists(template))
@@ -75,6 +80,17 @@ namespace Pna.Tests
         public static string Bin(string number)
         {
             return Path.Combine(number.StartsWith("stubs/") ? Path.Combine(WebServer.RepositoryRoot, number) : Part(number), "bin", new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name, "net48");
+        }
+
+        /// <summary>
+        /// The values set where the store (104) is laid out at url: the farm at farmPort for both of
+        /// its farms, the token certificate, a logoff ticket key, and a subscription store that does
+        /// not answer.
+        /// </summary>
+        public static string Store(string config, string url, int farmPort)
+        {
+            return config.Replace("FARM1", "127.0.0.1:" + farmPort).Replace("FARM2", "127.0.0.1:" + farmPort).Replace("THUMBPRINT", MachineCertificate.Thumbprint)
+                .Replace("LOGOFFTICKETKEY", Guid.NewGuid().ToString("N")).Replace("http://127.0.0.1:8081", url).Replace("127.0.0.1:9010", "127.0.0.1:" + WebServer.FreePort());
         }
 
         public void Dispose()

@@ -8,8 +8,8 @@ using Xunit;
 namespace Store.Tests
 {
     /// <summary>
-    /// The store's sessions service in front of the stand-in farm, where alice left Notepad
-    /// disconnected and Calculator running (stubs/FarmXmlService/farm.xml).
+    /// The store's sessions service in front of the stand-in farm (for each of its two farms), where
+    /// alice left Notepad disconnected and Calculator running (stubs/FarmXmlService/farm.xml).
     /// </summary>
     public class SessionsTests : StoreTestBase, IClassFixture<StoreWebTests.Store>
     {
@@ -24,9 +24,9 @@ namespace Store.Tests
             var sessions = XDocument.Parse(Send(HttpMethod.Post, "/Sessions/ListAvailable", alice, "application/vnd.obrotro.sessionstate+xml", "application/vnd.obrotro.sessionparams+xml",
                 "<sessionParams xmlns=\"http://obrotro.com/delivery-services/1-0/sessionparams\"><clientName>device1</clientName><includeActiveSessions>false</includeActiveSessions></sessionParams>")
                 .Content.ReadAsStringAsync().Result).Descendants().Where(e => e.Name.LocalName == "session").ToList();
-            Assert.Equal(new[] { "Notepad" }, sessions.Select(s => s.Elements().Single(e => e.Name.LocalName == "initialapp").Value));
+            Assert.Equal(new[] { "Notepad", "Notepad" }, sessions.Select(s => s.Elements().Single(e => e.Name.LocalName == "initialapp").Value));
 
-            string launch = LaunchIca(sessions.Single().Descendants().Single(e => e.Name.LocalName == "url").Value, alice).Content.ReadAsStringAsync().Result;
+            string launch = LaunchIca(sessions.First().Descendants().Single(e => e.Name.LocalName == "url").Value, alice).Content.ReadAsStringAsync().Result;
 
             Assert.Contains("status=\"success\"", launch);
             Assert.Contains("Address=192.0.2.13:1494", launch);

@@ -40,13 +40,14 @@ namespace Store.Tests
         }
 
         /// <summary>
-        /// The store laid out from 104's web folder, with its farm (the stand-in, or a closed port
-        /// when the farm is down), the token certificate in the machine store, and served.
+        /// The store laid out from 104's web folder, with its farms (the stand-in for both, or a
+        /// closed port when the farm is down), the token certificate in the machine store, and served.
         /// </summary>
         public class StoreSite : IDisposable
         {
             /// <summary>
-            /// The subscription store service that the store's configuration names.
+            /// The subscription store service that the store's configuration names; with none
+            /// given, the store names a port where none answers.
             /// </summary>
             private const string SubscriptionStoreUri = "net.tcp://127.0.0.1:9010/Obrotro/SubscriptionsStore/Store";
 
@@ -68,10 +69,14 @@ namespace Store.Tests
                     {
                         File.Copy(file, Path.Combine(web, Path.GetFileName(file)));
                     }
-                    string config = Path.Combine(web, "Web.config");
-                    File.WriteAllText(config, File.ReadAllText(config).Replace("FARM1", "127.0.0.1:" + (farmUp ? Farm.Port : WebServer.FreePort())).Replace("THUMBPRINT", MachineCertificate.Thumbprint).Replace("LOGOFFTICKETKEY", Guid.NewGuid().ToString("N"))
-                        .Replace(SubscriptionStoreUri, (subscriptionStore ?? new Uri(SubscriptionStoreUri)).ToString()));
-                    Server = new WebServer(web, AppDomain.CurrentDomain.BaseDirectory);
+                    string farm = "127.0.0.1:" + (farmUp ? Farm.Port : WebServer.FreePort());
+                    Server = new WebServer(web, AppDomain.CurrentDomain.BaseDirectory, 0, server =>
+                    {
+                        string config = Path.Combine(server.Site, "Web.config");
+                        File.WriteAllText(config, File.ReadAllText(config).Replace("FARM1", farm).Replace("FARM2", farm).Replace("THUMBPRINT", MachineCertificate.Thumbprint)
+                            .Replace("LOGOFFTICKETKEY", Guid.NewGuid().ToString("N")).Replace("http://127.0.0.1:8081", server.BaseUrl)
+                            .Replace(SubscriptionStoreUri, (subscriptionStore ?? new Uri("net.tcp://127.0.0.1:" + WebServer.FreePort() + "/Obrotro/SubscriptionsStore/Store")).ToString()));
+                    });
                 }
                 catch
                 {
@@ -114,7 +119,7 @@ namespace Store.Tests
                 .CreateTokenManager().Services["authsvc"];
             var sid = SecurityIdentifierClaim.CreateSecurityIdentiferClaim(null, "authsvc", "authsvc", "S-1-5-21-1004336348-1177238915-682003330-1001", new[] { "S-1-1-0", "S-1-5-11" });
             var principal = service.ClaimsPrincipalFactory.CreatePrincipal(new IdentityBase(account, "Obrotro Windows Authentication 1.0", true), new[] { sid });
-            var response = service.TokenRequest(principal, new RequestToken { ServiceId = "authsvc", ServiceUrl = "https://localhost:8443/Obrotro/Store", RequestedLifetime = "00:10:00", RequestTokenTemplate = string.Empty });
+            var response = service.TokenRequest(principal, new RequestToken { ServiceId = "authsvc", ServiceUrl = store.Server.BaseUrl + "/", RequestedLifetime = "00:10:00", RequestTokenTemplate = string.Empty });
             Assert.True(response.IsValid);
             return response.Token;
         }

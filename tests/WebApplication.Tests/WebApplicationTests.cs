@@ -25,6 +25,7 @@ namespace WebApplication.Tests
 
                 Assert.Equal(HttpStatusCode.NotAcceptable, server.Get("/endpoints/v1", "text/plain").StatusCode);
                 Assert.Equal(HttpStatusCode.NotFound, server.Get("/no/such/route").StatusCode);
+                Assert.Equal(HttpStatusCode.OK, server.Get("/").StatusCode);
             }
         }
     }

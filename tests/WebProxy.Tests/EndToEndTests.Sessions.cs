@@ -8,8 +8,9 @@ using Xunit;
 namespace WebProxy.Tests
 {
     /// <summary>
-    /// Reconnecting alice's sessions (the stand-in farm's data: Notepad left disconnected on SRV-13,
-    /// Calculator running on SRV-12) and the icons of her resources, through the proxy.
+    /// Reconnecting alice's sessions (the stand-in farm's data, for each of the store's two farms:
+    /// Notepad left disconnected on SRV-13, Calculator running on SRV-12) and the icons of her
+    /// resources, through the proxy.
     /// </summary>
     public partial class EndToEndTests
     {
@@ -18,10 +19,10 @@ namespace WebProxy.Tests
         {
             using (var browser = deployment.Proxy.OpenBrowser())
             {
-                SignIn(browser, "Secret1");
+                SignIn(browser, "alice-secret");
 
                 var sessions = Regex.Matches(browser.Post("Sessions/ListAvailable"), "\"SessionId\":\"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value);
-                Assert.Equal(new[] { "Farm1.SRV-12.7", "Farm1.SRV-13.3" }, sessions.Select(IdSanitiser.GetRawId).OrderBy(id => id));
+                Assert.Equal(new[] { "Farm1.SRV-12.7", "Farm1.SRV-13.3", "Farm2.SRV-12.7", "Farm2.SRV-13.3" }, sessions.Select(IdSanitiser.GetRawId).OrderBy(id => id));
 
                 var ica = browser.Send(HttpMethod.Get, "Sessions/Launch?id=" + IdSanitiser.GetSanitisedId("Farm1.SRV-13.3"));
                 Assert.Equal("application/x-ica", ica.Content.Headers.ContentType.MediaType);
@@ -36,7 +37,7 @@ namespace WebProxy.Tests
         {
             using (var browser = deployment.Proxy.OpenBrowser())
             {
-                SignIn(browser, "Secret1");
+                SignIn(browser, "alice-secret");
                 string iconUrl = Regex.Match(browser.Post("Resources/List"), "\"iconurl\":\"([^\"]*)\"").Groups[1].Value.Replace("\\/", "/");
 
                 var icon = browser.Send(HttpMethod.Get, iconUrl);

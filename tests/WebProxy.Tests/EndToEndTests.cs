@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Xml.Linq;
+using Pna.Tests;
 using Xunit;
 
 namespace WebProxy.Tests
@@ -12,16 +13,44 @@ namespace WebProxy.Tests
     /// A browser's calls through the proxy to the store and the authentication service that it
     /// discovers (the Deployment), each test in a browser session of its own.
     /// </summary>
-    public partial class EndToEndTests : IClassFixture<Deployment>
+    public partial class EndToEndTests : IClassFixture<EndToEndTests.ProxyDeployment>
     {
         private static readonly XNamespace Forms = "http://obrotro.com/authentication/response/1";
         private const string Notepad = "Aggregated.Main.Notepad.\\Accessories\\";
 
-        private readonly Deployment deployment;
+        private readonly ProxyDeployment deployment;
 
-        public EndToEndTests(Deployment deployment)
+        public EndToEndTests(ProxyDeployment deployment)
         {
             this.deployment = deployment;
+        }
+
+        /// <summary>
+        /// The proxy in front of the Deployment's store, which it finds through the store's
+        /// discovery document.
+        /// </summary>
+        public sealed class ProxyDeployment : Deployment
+        {
+            public ProxyDeployment()
+            {
+                try
+                {
+                    Proxy = new ProxyServer(Store.Server.BaseUrl + "/discovery");
+                }
+                catch
+                {
+                    Dispose();
+                    throw;
+                }
+            }
+
+            internal ProxyServer Proxy { get; private set; }
+
+            public override void Dispose()
+            {
+                Proxy?.Dispose();
+                base.Dispose();
+            }
         }
 
         [Fact]
@@ -32,7 +61,7 @@ namespace WebProxy.Tests
                 var first = browser.Send(HttpMethod.Post, "Resources/List");
                 Assert.Equal("TokenRequired", first.Headers.GetValues("ObrotroWebReceiver-Authenticate").Single());
 
-                SignIn(browser, "Secret1");
+                SignIn(browser, "alice-secret");
                 var record = browser.Send(HttpMethod.Get, "ServiceRecord/GetDocument");
                 Assert.Equal("application/vnd.obrotro.receiver.configure", record.Content.Headers.ContentType.MediaType);
                 Assert.Equal("Services", XDocument.Parse(record.Content.ReadAsStringAsync().Result).Root.Name.LocalName);
@@ -44,10 +73,11 @@ namespace WebProxy.Tests
         {
             using (var browser = deployment.Proxy.OpenBrowser())
             {
-                var result = XDocument.Parse(SignIn(browser, "Secret1")).Root;
+                var result = XDocument.Parse(SignIn(browser, "alice-secret")).Root;
 
                 Assert.Equal("success", (string)result.Attribute("result"));
                 Assert.Equal("Explicit", (string)result.Attribute("authType"));
+                Assert.Equal("EXAMPLE\\alice", browser.Post("Authentication/GetUserName"));
             }
         }
 
@@ -68,7 +98,7 @@ namespace WebProxy.Tests
         [Fact]
         public void AnExpiredPasswordIsChangedThroughTheFormsAndTheUserIsSignedIn()
         {
-            File.AppendAllText(Path.Combine(deployment.Auth.Server.Site, "App_Data", "users.txt"), "CORP\\carol:Old1:mustchange\n");
+            File.AppendAllText(Path.Combine(deployment.Auth.Server.Site, "App_Data", "users.txt"), "EXAMPLE\\carol:Old1:mustchange\n");
             using (var browser = deployment.Proxy.OpenBrowser())
             {
                 var change = XDocument.Parse(SignIn(browser, "Old1", "carol"));
@@ -87,7 +117,7 @@ namespace WebProxy.Tests
                         { "StateContext", string.Empty }, { "changePasswordConfirmBtn", "OK" }
                     }))).Root;
                 Assert.Equal("success", (string)result.Attribute("result"));
-                Assert.Contains("CORP\\carol:New2", File.ReadAllText(Path.Combine(deployment.Auth.Server.Site, "App_Data", "users.txt")));
+                Assert.Contains("EXAMPLE\\carol:New2", File.ReadAllText(Path.Combine(deployment.Auth.Server.Site, "App_Data", "users.txt")));
             }
         }
 
@@ -96,7 +126,7 @@ namespace WebProxy.Tests
         {
             using (var browser = deployment.Proxy.OpenBrowser())
             {
-                SignIn(browser, "Secret1");
+                SignIn(browser, "alice-secret");
 
                 var list = browser.Post("Resources/List");
 
@@ -112,7 +142,7 @@ namespace WebProxy.Tests
         {
             using (var browser = deployment.Proxy.OpenBrowser())
             {
-                SignIn(browser, "Secret1");
+                SignIn(browser, "alice-secret");
                 browser.Post("Resources/List");
 
                 Assert.Contains("status=\"success\"", browser.Post("Resources/GetLaunchStatus?id=" + WebUtility.UrlEncode(Notepad)));
@@ -147,7 +177,7 @@ namespace WebProxy.Tests
             {
                 { "StateContext", string.Empty },
                 { "username", user },
-                { "domain", "CORP" },
+                { "domain", "EXAMPLE" },
                 { "password", password },
                 { "saveCredentials", "false" },
                 { "loginBtn", "Log On" }

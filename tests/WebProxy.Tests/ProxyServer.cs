@@ -3,36 +3,33 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using Pna.Tests;
 
 namespace WebProxy.Tests
 {
     /// <summary>
-    /// The web proxy (295's web folder) with its discovery url pointed at the given store (and its
-    /// authentication method, when not left to the protocols on offer).
+    /// The web proxy (295's web folder, laid out as the README says) with its discovery url
+    /// pointed at the given store.
     /// </summary>
     internal sealed class ProxyServer : IDisposable
     {
         private readonly Site site;
 
-        public ProxyServer(string discoveryUrl, string authenticationMethod = "Auto")
+        public ProxyServer(string discoveryUrl)
         {
-            site = new Site("295", Site.FreePort(), new Dictionary<string, string>
-                {
-                    { "http://127.0.0.1:8081/discovery", discoveryUrl },
-                    { "method=\"Auto\"", "method=\"" + authenticationMethod + "\"" }
-                });
+            site = new Site(new[] { "295" }, new[] { "295", "216", "220" }, null, (config, url) => config.Replace("http://127.0.0.1:8081/discovery", discoveryUrl));
         }
 
-        public string BaseUrl { get { return site.BaseUrl; } }
+        public string BaseUrl { get { return site.Server.BaseUrl; } }
 
-        public string Log { get { return File.ReadAllText(Path.Combine(site.Folder, "App_Data", "WebProxy.log")); } }
+        public string Log { get { return File.ReadAllText(Path.Combine(site.Server.Site, "App_Data", "WebProxy.log")); } }
 
         /// <summary>
         /// A new browser session on the proxy.
         /// </summary>
         public Browser OpenBrowser()
         {
-            return new Browser(site.BaseUrl);
+            return new Browser(site.Server.BaseUrl);
         }
 
         public void Dispose()

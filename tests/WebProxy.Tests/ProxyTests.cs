@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using WebApplication.Tests;
 using Xunit;
 
 namespace WebProxy.Tests
@@ -11,7 +12,7 @@ namespace WebProxy.Tests
         [Fact]
         public void ProxyStartsFromItsWebConfigAndRefusesStoreCallsUntilDiscoveryWorks()
         {
-            using (var proxy = new ProxyServer("http://127.0.0.1:" + Site.FreePort() + "/discovery"))
+            using (var proxy = new ProxyServer("http://127.0.0.1:" + WebServer.FreePort() + "/discovery"))
             using (var browser = proxy.OpenBrowser())
             {
                 var page = browser.Send(HttpMethod.Get, "");
@@ -27,7 +28,7 @@ namespace WebProxy.Tests
         [Fact]
         public void ProxyRefusesCallsThatLackTheHttpsMarkerOrCarryAnotherCsrfToken()
         {
-            using (var proxy = new ProxyServer("http://127.0.0.1:" + Site.FreePort() + "/discovery"))
+            using (var proxy = new ProxyServer("http://127.0.0.1:" + WebServer.FreePort() + "/discovery"))
             using (var browser = proxy.OpenBrowser())
             {
                 // The first call of a session makes its CSRF token; a login without a store challenge fails.
