@@ -163,25 +163,12 @@ namespace WebProxy.Tests
         {
             browser.Send(HttpMethod.Post, "Resources/List");
             var form = XDocument.Parse(browser.Post("Authentication/Login"));
-            return browser.Post(PostBack(form), Fields(password, user));
+            return browser.Post(PostBack(form), AuthProtocols.Tests.AuthenticationService.Fields(user, password));
         }
 
         private static string PostBack(XDocument form)
         {
             return form.Root.Element(Forms + "AuthenticationRequirements").Element(Forms + "PostBack").Value;
-        }
-
-        private static HttpContent Fields(string password, string user = "alice")
-        {
-            return new FormUrlEncodedContent(new Dictionary<string, string>
-            {
-                { "StateContext", string.Empty },
-                { "username", user },
-                { "domain", "EXAMPLE" },
-                { "password", password },
-                { "saveCredentials", "false" },
-                { "loginBtn", "Log On" }
-            });
         }
     }
 }
