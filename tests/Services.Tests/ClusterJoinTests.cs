@@ -4,7 +4,6 @@ using System.Threading;
 using Obrotro.DeliveryServices.ClusterService.ClientProxy;
 using Obrotro.DeliveryServices.ClusterService.Contract;
 using Obrotro.DeliveryServices.Framework.Utilities;
-using Obrotro.DeliveryServices.Wcf.Configuration.Abstractions;
 using Obrotro.DeliveryServices.Wcf.Configuration.Interfaces;
 using Xunit;
 
@@ -65,15 +64,7 @@ namespace Services.Tests
 
         private static ClusterJoinLocalClientProxyWrapper Local(HostedService service)
         {
-            return new ClusterJoinLocalClientProxyWrapper(new ClientEndpointBase
-                                                          {
-                                                              Uri = service.Endpoint("/Obrotro/ClusterService/Local"),
-                                                              AuthenticationMode = AuthenticationMode.none,
-                                                              PortSharingEnabled = false,
-                                                              OpenTimeout = TimeSpan.FromSeconds(30),
-                                                              CloseTimeout = TimeSpan.FromSeconds(10),
-                                                              SendTimeout = TimeSpan.FromSeconds(60)
-                                                          });
+            return new ClusterJoinLocalClientProxyWrapper(HostedService.ClientEndpoint(service.Endpoint("/Obrotro/ClusterService/Local"), AuthenticationMode.none, 60));
         }
 
         /// <summary>

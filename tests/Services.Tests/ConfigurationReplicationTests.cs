@@ -5,7 +5,6 @@ using Obrotro.DeliveryServices.ConfigurationReplication.ClientProxy;
 using Obrotro.DeliveryServices.ConfigurationReplication.ClientProxy.Configuration.Abstractions;
 using Obrotro.DeliveryServices.ConfigurationReplication.Contract.ServiceStatus;
 using Obrotro.DeliveryServices.Framework.Abstractions;
-using Obrotro.DeliveryServices.Wcf.Configuration.Abstractions;
 using Obrotro.DeliveryServices.Wcf.Configuration.Interfaces;
 using Xunit;
 
@@ -86,18 +85,7 @@ namespace Services.Tests
 
         private static ConfigurationReplicationProxyWrapper Proxy(Uri endpoint)
         {
-            return new ConfigurationReplicationProxyWrapper(new ConfigurationReplicationClientSettingsBase
-                                                            {
-                                                                Endpoint = new ClientEndpointBase
-                                                                           {
-                                                                               Uri = endpoint,
-                                                                               AuthenticationMode = AuthenticationMode.none,
-                                                                               PortSharingEnabled = false,
-                                                                               OpenTimeout = TimeSpan.FromSeconds(30),
-                                                                               CloseTimeout = TimeSpan.FromSeconds(10),
-                                                                               SendTimeout = TimeSpan.FromSeconds(30)
-                                                                           }
-                                                            });
+            return new ConfigurationReplicationProxyWrapper(new ConfigurationReplicationClientSettingsBase { Endpoint = HostedService.ClientEndpoint(endpoint, AuthenticationMode.none, 30) });
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Linq;
 using System.ServiceModel;
 using Obrotro.DeliveryServices.CredentialWallet.ClientProxy;
 using Obrotro.DeliveryServices.CredentialWallet.ClientProxy.Configuration.Abstractions;
-using Obrotro.DeliveryServices.Wcf.Configuration.Abstractions;
 using Obrotro.DeliveryServices.Wcf.Configuration.Interfaces;
 using Xunit;
 
@@ -21,18 +20,7 @@ namespace Services.Tests
                 var endpoint = service.Endpoint("/Obrotro/CredentialWallet");
                 Assert.True(service.WaitForLog("CredentialWallet.log", "opened its endpoint at: " + endpoint), service.Log("CredentialWallet.log"));
 
-                var client = new CredentialWalletServiceProxyWrapper(new CredentialWalletClientSettingsBase
-                                                                     {
-                                                                         Endpoint = new ClientEndpointBase
-                                                                                    {
-                                                                                        Uri = endpoint,
-                                                                                        AuthenticationMode = AuthenticationMode.windows,
-                                                                                        PortSharingEnabled = false,
-                                                                                        OpenTimeout = TimeSpan.FromSeconds(30),
-                                                                                        CloseTimeout = TimeSpan.FromSeconds(10),
-                                                                                        SendTimeout = TimeSpan.FromSeconds(30)
-                                                                                    }
-                                                                     });
+                var client = new CredentialWalletServiceProxyWrapper(new CredentialWalletClientSettingsBase { Endpoint = HostedService.ClientEndpoint(endpoint, AuthenticationMode.windows, 30) });
                 // The caller (the tests run as root) is in the read and write roles (BUILTIN\Administrators).
                 var stored = client.Store(new byte[] { 7, 8, 9 }, TimeSpan.FromMinutes(5));
 

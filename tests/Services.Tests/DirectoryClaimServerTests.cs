@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Obrotro.DeliveryServices.Security.Claims.Specializations.Directory.Delegated.Client;
 using Obrotro.DeliveryServices.Security.Claims.Specializations.Directory.Delegated.Configuration;
-using Obrotro.DeliveryServices.Wcf.Configuration.Abstractions;
 using Obrotro.DeliveryServices.Wcf.Configuration.Interfaces;
 using WebApplication.Tests;
 using Xunit;
@@ -35,15 +34,7 @@ namespace Services.Tests
                     Assert.True(service.WaitForLog("DirectoryClaimServer.log", "opened endpoint at: (" + endpoint + ")"), service.Log("DirectoryClaimServer.log"));
                     var factory = new DelegatedDirectoryClaimFactory(new DelegatedDirectoryClaimFactorySettings
                     {
-                        Endpoint = new ClientEndpointBase
-                        {
-                            Uri = endpoint,
-                            AuthenticationMode = AuthenticationMode.windows,
-                            PortSharingEnabled = false,
-                            OpenTimeout = TimeSpan.FromSeconds(30),
-                            CloseTimeout = TimeSpan.FromSeconds(10),
-                            SendTimeout = TimeSpan.FromSeconds(60)
-                        },
+                        Endpoint = HostedService.ClientEndpoint(endpoint, AuthenticationMode.windows, 60),
                         RequiredProperties = new[] { "displayName", "mail" }
                     });
 

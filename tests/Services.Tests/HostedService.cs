@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
+using Obrotro.DeliveryServices.Wcf.Configuration.Abstractions;
+using Obrotro.DeliveryServices.Wcf.Configuration.Interfaces;
 using WebApplication.Tests;
 
 namespace Services.Tests
@@ -110,6 +112,22 @@ namespace Services.Tests
         public Uri Endpoint(string path)
         {
             return new Uri(Regex.Match(Configuration, @"net\.tcp://[\d.]+:\d+" + Regex.Escape(path) + "\"").Value.TrimEnd('"'));
+        }
+
+        /// <summary>
+        /// A WCF client's endpoint for a service's address, without port sharing.
+        /// </summary>
+        public static ClientEndpointBase ClientEndpoint(Uri uri, AuthenticationMode authenticationMode, int sendSeconds)
+        {
+            return new ClientEndpointBase
+                   {
+                       Uri = uri,
+                       AuthenticationMode = authenticationMode,
+                       PortSharingEnabled = false,
+                       OpenTimeout = TimeSpan.FromSeconds(30),
+                       CloseTimeout = TimeSpan.FromSeconds(10),
+                       SendTimeout = TimeSpan.FromSeconds(sendSeconds)
+                   };
         }
 
         public void Dispose()
