@@ -18,6 +18,7 @@ using Obrotro.DeliveryServices.Security.Cryptography.Configuration.Factories;
 using Obrotro.DeliveryServices.Security.Messages;
 using Obrotro.DeliveryServices.Security.Tokens.Configuration.Factories;
 using Obrotro.DeliveryServices.Security.Tokens.Saml11.Factories;
+using Pna.Tests;
 using Security.Tests;
 using WebApplication.Tests;
 using Xunit;
@@ -62,21 +63,9 @@ namespace Store.Tests
                     Farm = farmUp ? new FarmServer(WebServer.FreePort(), FarmData.Load(farmData)) : null;
                     File.Delete(farmData);
 
-                    web = Path.Combine(Path.GetTempPath(), "store-web-" + Guid.NewGuid().ToString("N"));
-                    Directory.CreateDirectory(web);
-                    string storeWeb = Path.Combine(Directory.GetDirectories(WebServer.RepositoryRoot, "104_*").Single(), "web");
-                    foreach (string file in Directory.GetFiles(storeWeb))
-                    {
-                        File.Copy(file, Path.Combine(web, Path.GetFileName(file)));
-                    }
-                    string farm = "127.0.0.1:" + (farmUp ? Farm.Port : WebServer.FreePort());
-                    Server = new WebServer(web, AppDomain.CurrentDomain.BaseDirectory, 0, server =>
-                    {
-                        string config = Path.Combine(server.Site, "Web.config");
-                        File.WriteAllText(config, File.ReadAllText(config).Replace("FARM1", farm).Replace("FARM2", farm).Replace("THUMBPRINT", MachineCertificate.Thumbprint)
-                            .Replace("LOGOFFTICKETKEY", Guid.NewGuid().ToString("N")).Replace("http://127.0.0.1:8081", server.BaseUrl)
-                            .Replace(SubscriptionStoreUri, (subscriptionStore ?? new Uri("net.tcp://127.0.0.1:" + WebServer.FreePort() + "/Obrotro/SubscriptionsStore/Store")).ToString()));
-                    });
+                    int farmPort = farmUp ? Farm.Port : WebServer.FreePort();
+                    Site = new Site(new[] { "104" }, new[] { "196", "104", "174" }, null, (config, url) =>
+                        Site.Store(subscriptionStore == null ? config : config.Replace(SubscriptionStoreUri, subscriptionStore.ToString()), url, farmPort));
                 }
                 catch
                 {
@@ -85,23 +74,22 @@ namespace Store.Tests
                 }
             }
 
-            private readonly string web;
-
             internal FarmServer Farm { get; private set; }
 
-            internal WebServer Server { get; private set; }
+            internal Site Site { get; private set; }
+
+            internal WebServer Server
+            {
+                get { return Site.Server; }
+            }
 
             public HttpClient Client { get; } = new HttpClient();
 
             public void Dispose()
             {
                 Client.Dispose();
-                Server?.Dispose();
+                Site?.Dispose();
                 Farm?.Dispose();
-                if (web != null && Directory.Exists(web))
-                {
-                    Directory.Delete(web, true);
-                }
                 MachineCertificate.Remove();
             }
         }
