@@ -17,8 +17,7 @@ namespace AuthProtocols.Tests
 
         public static string Copy(string part)
         {
-            var configuration = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name;
-            var bin = Path.Combine(Directory.GetDirectories(WebServer.RepositoryRoot, part + "_*").Single(), "bin", configuration, "net48");
+            var bin = WebServer.Bin(part);
             var folder = Path.Combine(Path.GetTempPath(), "authprotocols-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             foreach (var file in Directory.GetFiles(bin).Where(f => !f.EndsWith(".log", StringComparison.Ordinal)))

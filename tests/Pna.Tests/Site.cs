@@ -45,7 +45,7 @@ namespace Pna.Tests
                 }
                 foreach (string part in parts)
                 {
-                    Copy(Bin(part), bin);
+                    Copy(WebServer.Bin(part), bin);
                 }
                 // The values are set in the laid-out site, where its address is known.
                 Server = new WebServer(web, bin, 0, server =>
@@ -72,14 +72,6 @@ namespace Pna.Tests
         public static string Part(string number)
         {
             return Directory.GetDirectories(WebServer.RepositoryRoot, number + "_*").Single();
-        }
-
-        /// <summary>
-        /// The build output of a numbered part, or of a stand-in ("stubs/Name").
-        /// </summary>
-        public static string Bin(string number)
-        {
-            return Path.Combine(number.StartsWith("stubs/") ? Path.Combine(WebServer.RepositoryRoot, number) : Part(number), "bin", new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name, "net48");
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ using Obrotro.DeliveryServices.ClusterService.ClientProxy;
 using Obrotro.DeliveryServices.ClusterService.Contract;
 using Obrotro.DeliveryServices.Framework.Utilities;
 using Obrotro.DeliveryServices.Wcf.Configuration.Interfaces;
+using WebApplication.Tests;
 using Xunit;
 
 namespace Services.Tests
@@ -25,8 +26,8 @@ namespace Services.Tests
                 // The first server's cluster, as creating it leaves it.
                 cluster.First.Pwsh("Import-Module '" + Path.Combine(Cluster.BinDirectory, "Cmdlets", "ClusterConfigurationModule.psm1") + "'\n"
                     + "Add-DSClusterMember -hostName '" + cluster.First.HostName + "' -serverName '" + cluster.First.HostName + "' -certificateThumbprint 0123456789ABCDEF0123456789ABCDEF01234567");
-                using (var authorizer = new HostedService(Member.ClusterServiceExe, cluster.First, bin: HostedService.PartBin("079")))
-                using (var joiner = new HostedService(Member.ClusterServiceExe, cluster.Second, bin: HostedService.PartBin("079")))
+                using (var authorizer = new HostedService(Member.ClusterServiceExe, cluster.First, bin: WebServer.Bin("079")))
+                using (var joiner = new HostedService(Member.ClusterServiceExe, cluster.Second, bin: WebServer.Bin("079")))
                 {
                     Opened(authorizer);
                     Opened(joiner);

@@ -23,7 +23,7 @@ namespace Services.Tests
         [Fact]
         public void KnownUserGetsTheDirectoryAttributesAndAnUnknownUserNone()
         {
-            using (var service = new HostedService(Exe, bin: HostedService.PartBin("166")))
+            using (var service = new HostedService(Exe, bin: WebServer.Bin("166")))
             {
                 var directory = Path.Combine(service.Folder, "directory");
                 var port = Regex.Match(service.Configuration, @"LDAP://127\.0\.0\.1:(\d+)/").Groups[1].Value;

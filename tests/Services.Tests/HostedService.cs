@@ -74,15 +74,6 @@ namespace Services.Tests
 
         public string Folder { get; private set; }
 
-        /// <summary>
-        /// A part's own build output, which the README runs its service from.
-        /// </summary>
-        public static string PartBin(string part)
-        {
-            var configuration = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name;
-            return Path.Combine(Directory.GetDirectories(WebServer.RepositoryRoot, part + "_*").Single(), "bin", configuration, "net48");
-        }
-
         public string Configuration { get; private set; }
 
         public string Log(string name)

@@ -21,8 +21,7 @@ namespace WebApplication.Tests
         public static readonly string RepositoryRoot = FindRepositoryRoot();
         public static readonly string WebApplicationProject = Directory.GetDirectories(RepositoryRoot, "196_*").Single();
         public static readonly string WebApplicationFolder = Path.Combine(WebApplicationProject, "web");
-        public static readonly string WebApplicationBin = Path.Combine(WebApplicationProject, "bin",
-            new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name, "net48");
+        public static readonly string WebApplicationBin = Bin("196");
 
         private readonly string serveScript = Path.Combine(WebApplicationFolder, "serve.sh");
         private readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
@@ -88,6 +87,15 @@ namespace WebApplication.Tests
                     throw new InvalidOperationException("serve.sh " + arguments[0] + " failed: " + error);
                 }
             }
+        }
+
+        /// <summary>
+        /// The build output of a numbered part, or of a stand-in ("stubs/Name"), in this test's configuration.
+        /// </summary>
+        internal static string Bin(string part)
+        {
+            return Path.Combine(part.StartsWith("stubs/") ? Path.Combine(RepositoryRoot, part) : Directory.GetDirectories(RepositoryRoot, part + "_*").Single(),
+                "bin", new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name, "net48");
         }
 
         internal static int FreePort()
