@@ -20,13 +20,18 @@ namespace AdminConsole.Tests
             Root = Path.Combine(Path.GetTempPath(), "console-" + Guid.NewGuid().ToString("N"));
             Console = Path.Combine(Root, "console");
             Directory.CreateDirectory(Path.Combine(Console, "Cmdlets"));
-            foreach (string file in Directory.GetFiles(BinDirectory))
+            // The console as 033's bin ships it, then what the tests bring beside it: their own
+            // assembly, the plug-ins under test and the framework's installation.
+            foreach (string bin in new[] { ConsoleBin, BinDirectory })
             {
-                File.Copy(file, Path.Combine(Console, Path.GetFileName(file)));
-            }
-            foreach (string module in Directory.GetFiles(Path.Combine(BinDirectory, "Cmdlets")))
-            {
-                File.Copy(module, Path.Combine(Console, "Cmdlets", Path.GetFileName(module)));
+                foreach (string file in Directory.GetFiles(bin).Concat(Directory.GetFiles(Path.Combine(bin, "Cmdlets"))))
+                {
+                    string target = Path.Combine(Console, file.Substring(bin.Length + 1));
+                    if (!File.Exists(target))
+                    {
+                        File.Copy(file, target);
+                    }
+                }
             }
             InstallFramework();
         }
@@ -88,7 +93,7 @@ namespace AdminConsole.Tests
             string trusted = Path.Combine(Root, "trusted.pem");
             File.WriteAllText(trusted, "-----BEGIN CERTIFICATE-----\n" + Convert.ToBase64String(Convert.FromBase64String(signer), Base64FormattingOptions.InsertLineBreaks)
                 + "\n-----END CERTIFICATE-----\n");
-            string modules = Path.Combine(BinDirectory, "Modules");
+            string modules = Path.Combine(ConsoleBin, "Modules");
             foreach (string file in Directory.GetFiles(modules, "*", SearchOption.AllDirectories))
             {
                 string target = Path.Combine(Console, "Modules", file.Substring(modules.Length + 1));
@@ -167,6 +172,11 @@ $factory.Folder = $env:CONSOLE_FOLDER
         private static string BinDirectory
         {
             get { return AppDomain.CurrentDomain.BaseDirectory; }
+        }
+
+        private static string ConsoleBin
+        {
+            get { return Path.Combine(RepositoryRoot, "033_ObrotroDeliveryServicesAdminSnap", "bin", new DirectoryInfo(BinDirectory).Parent.Name, "net48"); }
         }
 
         private static string PwshPath

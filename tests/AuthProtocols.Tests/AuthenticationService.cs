@@ -43,7 +43,7 @@ namespace AuthProtocols.Tests
                 Wallet = new DelegatedServer("098", "CredentialWallet.log", "Obrotro.DeliveryServices.CredentialWallet.ServiceHost.exe");
                 File.WriteAllText(SessionsFile, GatewaySession + ":alice:EXAMPLE:Farm1\n");
                 Gateway = new CallbackServer(WebServer.FreePort(), SessionsFile);
-                Site = new Site(Web, Bins, null, (config, url) => config.Replace("http://127.0.0.1:8080", url)
+                Site = new Site(Web, Bins, null, (config, url) => config.Replace("http://127.0.0.1:8080", url).Replace("THUMBPRINT", MachineCertificate.Thumbprint)
                         .Replace("127.0.0.1:9006", "127.0.0.1:" + Wallet.Port).Replace("http://127.0.0.1:8092/AuthenticationService", Gateway.Url),
                     new Dictionary<string, string> { { "App_Data/users.txt", "EXAMPLE\\alice:alice-secret\n" } });
             }

@@ -23,7 +23,7 @@ namespace Pna.Tests
             try
             {
                 using (var site = new Site(AuthenticationService.Web, AuthenticationService.Bins.Concat(new[] { "142" }).ToArray(), new[] { "142" },
-                    (config, url) => config.Replace("http://127.0.0.1:8080", url),
+                    (config, url) => config.Replace("http://127.0.0.1:8080", url).Replace("THUMBPRINT", MachineCertificate.Thumbprint),
                     new Dictionary<string, string> { { "App_Data/users.txt", "EXAMPLE\\alice:Secret1:mustchange\nEXAMPLE\\bob:Secret2\n" } }))
                 using (var client = new HttpClient())
                 {

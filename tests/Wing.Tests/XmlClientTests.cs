@@ -103,6 +103,24 @@ namespace Wing.Tests
         }
 
         [Fact]
+        public void LoggingOffTheUsersSessionsEndsThem()
+        {
+            using (var farm = new StandInFarm())
+            {
+                var context = new UserContext(StandInFarm.Alice());
+                ISource source = farm.Source();
+                var currentSessions = new Query { Rules = { new QueryRule("Obrotro.ResourceType", QueryOperator.EXACTLY_MATCHING, "Obrotro.MPS.CurrentSessions") } };
+
+                // The store's Sessions/Logoff.
+                Resource sessions = source.findResources(currentSessions, context).Resources.Single();
+                Assert.True(sessions.GetSessionControl().LogoffSessions(context, new List<Ticket>()));
+
+                var session = new Query { Rules = { new QueryRule("Obrotro.ResourceType", QueryOperator.EXACTLY_MATCHING, "Obrotro.MPS.Session") } };
+                Assert.Empty(source.findResources(session, context).Resources);
+            }
+        }
+
+        [Fact]
         public void LaunchingAnApplicationTheFarmDoesNotGiveTheUserFails()
         {
             using (var farm = new StandInFarm())

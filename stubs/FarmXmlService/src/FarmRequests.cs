@@ -73,6 +73,10 @@ namespace FarmXmlService
                 {
                     answer = DisconnectUserSessions(message);
                 }
+                else if (protocol == "NFuseProtocol" && name == "RequestLogoffUserSessions")
+                {
+                    answer = LogoffUserSessions(message);
+                }
                 else if (protocol == "MachineControlProtocol" && name == "RequestPowerOffMachine")
                 {
                     answer = PowerOff(message);
@@ -283,6 +287,21 @@ namespace FarmXmlService
             {
                 session.State = "disconnected";
             }
+            return response;
+        }
+
+        /// <summary>
+        /// A log-off ends the user's sessions, active and disconnected.
+        /// </summary>
+        private XElement LogoffUserSessions(XElement request)
+        {
+            var response = new XElement("ResponseLogoffUserSessions");
+            FarmUser user = UserOf(request);
+            if (user == null)
+            {
+                return Error(response, "failed-credentials");
+            }
+            farm.Sessions.RemoveAll(s => string.Equals(s.User, user.Name, StringComparison.OrdinalIgnoreCase));
             return response;
         }
 
