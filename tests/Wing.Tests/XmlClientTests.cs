@@ -19,6 +19,14 @@ namespace Wing.Tests
             Rules = { new QueryRule(AttributeName.RESOURCE_TYPE, QueryOperator.EQUALS, "Obrotro.MPS.Application", "Obrotro.MPS.Desktop") }
         };
 
+        /// <summary>
+        /// The farm's current sessions, whose session control the store's Sessions actions use.
+        /// </summary>
+        private static readonly Query CurrentSessions = new Query
+        {
+            Rules = { new QueryRule("Obrotro.ResourceType", QueryOperator.EXACTLY_MATCHING, "Obrotro.MPS.CurrentSessions") }
+        };
+
         [Fact]
         public void EnumeratesTheUsersApplicationsAndDesktopsWithIcons()
         {
@@ -84,10 +92,9 @@ namespace Wing.Tests
             {
                 var context = new UserContext(StandInFarm.Alice());
                 ISource source = farm.Source();
-                var currentSessions = new Query { Rules = { new QueryRule("Obrotro.ResourceType", QueryOperator.EXACTLY_MATCHING, "Obrotro.MPS.CurrentSessions") } };
 
-                // The store's Sessions/Disconnect: the session control of the farm's current sessions.
-                Resource sessions = source.findResources(currentSessions, context).Resources.Single();
+                // The store's Sessions/Disconnect.
+                Resource sessions = source.findResources(CurrentSessions, context).Resources.Single();
                 Assert.True(sessions.GetSessionControl().DisconnectSessions(context, new List<Ticket>()));
 
                 var disconnected = new Query
@@ -109,10 +116,9 @@ namespace Wing.Tests
             {
                 var context = new UserContext(StandInFarm.Alice());
                 ISource source = farm.Source();
-                var currentSessions = new Query { Rules = { new QueryRule("Obrotro.ResourceType", QueryOperator.EXACTLY_MATCHING, "Obrotro.MPS.CurrentSessions") } };
 
                 // The store's Sessions/Logoff.
-                Resource sessions = source.findResources(currentSessions, context).Resources.Single();
+                Resource sessions = source.findResources(CurrentSessions, context).Resources.Single();
                 Assert.True(sessions.GetSessionControl().LogoffSessions(context, new List<Ticket>()));
 
                 var session = new Query { Rules = { new QueryRule("Obrotro.ResourceType", QueryOperator.EXACTLY_MATCHING, "Obrotro.MPS.Session") } };

@@ -259,7 +259,7 @@ namespace FarmXmlService
             }
             var states = new HashSet<string>(request.Elements("SessionType").Select(e => e.Value == "active-preserve" ? "active" : e.Value));
             var set = new XElement("AppDataSet");
-            foreach (FarmSession session in farm.Sessions.Where(s => string.Equals(s.User, user.Name, StringComparison.OrdinalIgnoreCase) && states.Contains(s.State)))
+            foreach (FarmSession session in farm.Sessions.Where(s => IsUsers(s, user) && states.Contains(s.State)))
             {
                 set.Add(new XElement("AppData", new XAttribute("type", "session"),
                     new XElement("InName", session.Application),
@@ -283,7 +283,7 @@ namespace FarmXmlService
             {
                 return Error(response, "failed-credentials");
             }
-            foreach (FarmSession session in farm.Sessions.Where(s => string.Equals(s.User, user.Name, StringComparison.OrdinalIgnoreCase) && s.State == "active"))
+            foreach (FarmSession session in farm.Sessions.Where(s => IsUsers(s, user) && s.State == "active"))
             {
                 session.State = "disconnected";
             }
@@ -301,8 +301,16 @@ namespace FarmXmlService
             {
                 return Error(response, "failed-credentials");
             }
-            farm.Sessions.RemoveAll(s => string.Equals(s.User, user.Name, StringComparison.OrdinalIgnoreCase));
+            farm.Sessions.RemoveAll(s => IsUsers(s, user));
             return response;
+        }
+
+        /// <summary>
+        /// Whether the session is the user's (user names compare without case).
+        /// </summary>
+        private static bool IsUsers(FarmSession session, FarmUser user)
+        {
+            return string.Equals(session.User, user.Name, StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>
@@ -311,7 +319,7 @@ namespace FarmXmlService
         /// </summary>
         private FarmSession FindSession(FarmUser user, XElement sessionName)
         {
-            return farm.Sessions.FirstOrDefault(s => string.Equals(s.User, user.Name, StringComparison.OrdinalIgnoreCase)
+            return farm.Sessions.FirstOrDefault(s => IsUsers(s, user)
                                                      && s.Application == (string)sessionName.Element("InName")
                                                      && s.Host == (string)sessionName.Element("HostId")
                                                      && s.Id == (string)sessionName.Element("SessionId"));
