@@ -125,7 +125,15 @@ namespace AuthProtocols.Tests
 
         public static HttpContent Fields(string user, string password)
         {
-            return new FormUrlEncodedContent(new Dictionary<string, string>
+            return new FormUrlEncodedContent(Credentials(user, password));
+        }
+
+        /// <summary>
+        /// The explicit forms' fields, as the forms protocol and the desktop appliance's logon take them.
+        /// </summary>
+        public static Dictionary<string, string> Credentials(string user, string password)
+        {
+            return new Dictionary<string, string>
             {
                 { "StateContext", string.Empty },
                 { "username", user },
@@ -133,7 +141,7 @@ namespace AuthProtocols.Tests
                 { "password", password },
                 { "saveCredentials", "false" },
                 { "loginBtn", "Log On" }
-            });
+            };
         }
 
         public void Dispose()

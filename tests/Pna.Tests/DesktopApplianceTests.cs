@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
+using AuthProtocols.Tests;
 using Xunit;
 
 namespace Pna.Tests
@@ -57,7 +58,7 @@ namespace Pna.Tests
                     Assert.Contains("authMethod=\"explicit\"", appliance.Get("/Home/Index"));
                     Assert.Contains("<PostBack>Authentication/LoginAttempt</PostBack>", appliance.Login());
 
-                    string login = appliance.Post("/Authentication/LoginAttempt", Credentials("alice-secret"));
+                    string login = appliance.Post("/Authentication/LoginAttempt", AuthenticationService.Credentials("alice", "alice-secret"));
                     Assert.True(login.Contains("<login success=\"true\""), login);
                     if (signIn < 2)
                     {
@@ -86,18 +87,13 @@ namespace Pna.Tests
             {
                 appliance.Login();
 
-                string login = appliance.Post("/Authentication/LoginAttempt", Credentials(string.Empty));
+                string login = appliance.Post("/Authentication/LoginAttempt", AuthenticationService.Credentials("alice", string.Empty));
 
                 // The form comes back with the explicit core's error text, and the appliance holds no token.
                 Assert.Contains("<Text>Enter your password.</Text><Type>error</Type>", login);
                 Assert.Contains("<PostBack>Authentication/LoginAttempt</PostBack>", login);
                 Assert.Contains("<login success=\"false\"", appliance.Get("/Resources/GetLaunchStatus"));
             }
-        }
-
-        private static Dictionary<string, string> Credentials(string password)
-        {
-            return new Dictionary<string, string> { { "StateContext", string.Empty }, { "username", "alice" }, { "domain", "EXAMPLE" }, { "password", password }, { "saveCredentials", "false" }, { "loginBtn", "Log On" } };
         }
 
         /// <summary>

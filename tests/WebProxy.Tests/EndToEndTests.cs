@@ -15,7 +15,7 @@ namespace WebProxy.Tests
     /// </summary>
     public partial class EndToEndTests : IClassFixture<EndToEndTests.ProxyDeployment>
     {
-        private static readonly XNamespace Forms = "http://obrotro.com/authentication/response/1";
+        private static readonly XNamespace Forms = AuthProtocols.Tests.AuthenticationService.Forms;
         private const string Notepad = "Aggregated.Main.Notepad.\\Accessories\\";
 
         private readonly ProxyDeployment deployment;
