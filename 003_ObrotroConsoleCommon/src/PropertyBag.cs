@@ -55,8 +55,11 @@ namespace Obrotro.Console.Common
                 throw new InvalidOperationException("Called PropertyBag.EnterInitializationPhase when already initializing");
             }
 
-            _initializationPhase = true;
-            _pendingChanges = new List<string>();
+            lock (_sync)
+            {
+                _initializationPhase = true;
+                _pendingChanges = new List<string>();
+            }
         }
 
         public void LeaveInitializationPhase()
@@ -73,7 +76,10 @@ namespace Obrotro.Console.Common
             
             // Cleared before replaying so OnPropertyChanged raises the queued names instead of
             // queueing them again.
-            _initializationPhase = false;
+            lock (_sync)
+            {
+                _initializationPhase = false;
+            }
 
             if (_pendingChanges != null)
             {
@@ -265,13 +271,16 @@ namespace Obrotro.Console.Common
 
         private void OnPropertyChanged(string name)
         {
-            if (_initializationPhase)
+            lock (_sync)
             {
-                // Remove then Add keeps one entry per name, ordered by latest change: changes A,
-                // B, A are replayed as B, A.
-                _pendingChanges.Remove(name);
-                _pendingChanges.Add(name);
-                return;
+                if (_initializationPhase)
+                {
+                    // Remove then Add keeps one entry per name, ordered by latest change: changes A,
+                    // B, A are replayed as B, A.
+                    _pendingChanges.Remove(name);
+                    _pendingChanges.Add(name);
+                    return;
+                }
             }
 
             // CompareExchange with null, null reads the current delegate atomically without
