@@ -129,6 +129,7 @@ namespace Obrotro.Console.Common.StateManagement
                     break;
 
                 default:
+                    _editableValueCreated = true;
                     SyncAddedRemovedItems();
                     break;
             }
