@@ -44,9 +44,9 @@ namespace Obrotro.Console.Common.StateManagement
         /// <summary>Whether or not the editable value has been changed since last commit.</summary>
         public bool IsStale
         {
-            // A null on either side always reads as not stale: base "x" with editable null reports
-            // false. Otherwise the type's Equals decides.
-            get { return _value != null && _editableValue != null && !_value.Equals(_editableValue); }
+            // Two nulls read as not stale; a null on only one side reads as stale.
+            // Otherwise the type's Equals decides.
+            get { return !Equals(_value, _editableValue); }
         }
 
         private event EventHandler _endEdit;
