@@ -171,6 +171,11 @@ namespace Obrotro.Console.Common
         {
             lock (_lock)
             {
+                if (IsDisposed)
+                {
+                    return;
+                }
+
                 IsDisposed = true;
                 // Set before Close so any thread blocked in Drain is released rather than left
                 // waiting on a closed handle.
