@@ -140,6 +140,11 @@ namespace Obrotro.Console.Common
             get { return AToB[key]; }
             set
             {
+                TValueKey oldValue;
+                if (AToB.TryGetValue(key, out oldValue))
+                {
+                    BToA.Remove(oldValue);
+                }
                 AToB[key] = value;
                 BToA[value] = key;
             }
@@ -150,6 +155,11 @@ namespace Obrotro.Console.Common
             get { return BToA[key]; }
             set
             {
+                TKeyValue oldKey;
+                if (BToA.TryGetValue(key, out oldKey))
+                {
+                    AToB.Remove(oldKey);
+                }
                 AToB[value] = key;
                 BToA[key] = value;
             }
