@@ -35,6 +35,18 @@ namespace Obrotro.Console.CommonControls
 
         public event EventHandler CanExecuteChanged;
 
+        // Held here so that commands which keep only weak references to handlers still raise it.
+        private EventHandler innerCanExecuteChanged;
+
+        private void OnInnerCanExecuteChanged(object sender, EventArgs e)
+        {
+            EventHandler handler = CanExecuteChanged;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
 
         private static void OnCommandChanged
             (DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -45,18 +57,21 @@ namespace Obrotro.Console.CommonControls
                 return;
             }
 
+            commandReference.innerCanExecuteChanged =
+                commandReference.innerCanExecuteChanged ?? commandReference.OnInnerCanExecuteChanged;
+
             ICommand oldCommand = e.OldValue as ICommand;
             if (oldCommand != null)
             {
-                // Handlers move from the old command to the new one. Only handlers subscribed when
-                // Command changes are passed on.
-                oldCommand.CanExecuteChanged -= commandReference.CanExecuteChanged;
+                // The old command stops notifying; the new command's notifications are passed on
+                // to whoever is subscribed to this reference at the time they are raised.
+                oldCommand.CanExecuteChanged -= commandReference.innerCanExecuteChanged;
             }
 
             ICommand newCommand = e.NewValue as ICommand;
             if (newCommand != null)
             {
-                newCommand.CanExecuteChanged += commandReference.CanExecuteChanged;
+                newCommand.CanExecuteChanged += commandReference.innerCanExecuteChanged;
             }
         }
 
