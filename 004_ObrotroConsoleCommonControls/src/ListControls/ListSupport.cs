@@ -313,7 +313,7 @@ namespace Obrotro.Console.CommonControls.ListControls
             {
                 if (_viewModelChangeListenedTo.Contains(viewModelToListenTo))
                 {
-                    return;
+                    continue;
                 }
                 // Hook up the ViewModel changed event
                 viewModelToListenTo.IsCheckedChangedViaProperty += ItemIsCheckedChanged;
@@ -419,11 +419,9 @@ namespace Obrotro.Console.CommonControls.ListControls
                 {
                     oldNotifyCollection.CollectionChanged -= OnItemsChanged;
                 }
-                // if it supports NotifyCollectionChanged and IEnumerable
-                if ((oldNotifyCollection is IEnumerable))
+                if ((oldValue is IEnumerable))
                 {
-                    // The "is" test is false for null, so listeners are cleared only when the old
-                    // source raised notifications.
+                    // Listeners are cleared whether or not the old source raised notifications.
                     RemoveAllListeners();
                 }
             }
