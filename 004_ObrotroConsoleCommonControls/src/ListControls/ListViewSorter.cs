@@ -137,7 +137,7 @@ namespace Obrotro.Console.CommonControls.ListControls
             // Clicks from other buttons in the list also bubble here; anything that is not a
             // column header is ignored.
             GridViewColumnHeader ch = e.OriginalSource as GridViewColumnHeader;
-            if (ch == null)
+            if (ch == null || ch.Column == null)
             {
                 return;
             }
