@@ -79,6 +79,11 @@ namespace Obrotro.Console.CommonControls.ListControls
                     e.Handled = true;
                 }
             }
+
+            if (!e.Handled)
+            {
+                base.OnKeyDown(e);
+            }
         }
 
         ItemCollection IObrotroListControl.Items
