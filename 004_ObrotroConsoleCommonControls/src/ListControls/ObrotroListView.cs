@@ -234,6 +234,9 @@ DependencyProperty.RegisterAttached("PropagateColumnProperties",
                 default:
                     break;
             }
+
+            if (!e.Handled)
+                base.OnKeyDown(e);
         }
         #endregion
 
@@ -411,6 +414,7 @@ DependencyProperty.RegisterAttached("PropagateColumnProperties",
             // GridViewColumnHeader is a ButtonBase, so header clicks bubble up as
             // ButtonBase.Click. Clicks from any other button in the list arrive here too, and
             // ColumnHeaderClick drops them by checking OriginalSource.
+            RemoveHandler(ButtonBase.ClickEvent, new RoutedEventHandler(ColumnHeaderClick));
             AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler(ColumnHeaderClick));
 
             GridView gridView = this.View as GridView;
@@ -562,7 +566,7 @@ DependencyProperty.RegisterAttached("PropagateColumnProperties",
         {
             GridViewColumnHeader header = e.OriginalSource as GridViewColumnHeader;
 
-            if (header == null)
+            if (header == null || header.Column == null)
             {
                 return;
             }
