@@ -155,7 +155,9 @@ namespace Obrotro.Console.CommonControls.ListSynchronizer
             listToUpdate.Clear();
             foreach (var remoteObject in sourceList)
             {
-                listToUpdate.Add(converter(remoteObject));
+                TA convertedObject = converter(remoteObject);
+                listToUpdate.Add(convertedObject);
+                _convertedObjects.Add(convertedObject);
             }
         }
 
@@ -221,7 +223,7 @@ namespace Obrotro.Console.CommonControls.ListSynchronizer
 
         private void DisposeItem(Object item)
         {
-            // Only objects created by AddAction are tracked. Removal from the set happens whether
+            // Only objects created by AddAction or ResetAction are tracked. Removal from the set happens whether
             // or not the object is disposed.
             if (_convertedObjects.Contains(item))
             {
