@@ -205,7 +205,9 @@ namespace Obrotro.Console.CommonControls.ListSynchronizer
             listToUpdate.Clear();
             foreach (var remoteObject in sourceList)
             {
-                listToUpdate.Add(converter(remoteObject));
+                Object convertedObject = converter(remoteObject);
+                listToUpdate.Add(convertedObject);
+                _convertedObjects.Add(convertedObject);
             }
         }
 
