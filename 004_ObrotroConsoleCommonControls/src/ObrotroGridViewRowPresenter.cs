@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -26,6 +27,13 @@ namespace Obrotro.Console.CommonControls
             TextElement.FontWeightProperty
         };
 
+        /// <summary>
+        /// Cells are kept in the order of each column's actual index, which does not change when
+        /// columns are reordered.
+        /// </summary>
+        private static readonly PropertyInfo ActualIndexProperty =
+            typeof(GridViewColumn).GetProperty("ActualIndex", BindingFlags.Instance | BindingFlags.NonPublic);
+
         protected override void OnVisualChildrenChanged(DependencyObject visualAdded, DependencyObject visualRemoved)
         {
             var fwe = visualAdded as FrameworkElement;
@@ -41,15 +49,15 @@ namespace Obrotro.Console.CommonControls
 
         private void SetDefaults(FrameworkElement fwe)
         {
-            // The cell's position among visual children is used as its column index, which assumes
-            // children are in the same order as Columns.
+            // The cell's position among visual children is matched to the column's actual index,
+            // since children keep their creation order when columns are reordered.
             int itemIndex = GetItemIndex(fwe);
             if (itemIndex == -1)
             {
                 return;
             }
 
-            var column = Columns[itemIndex];
+            var column = GetColumnForChild(itemIndex);
 
             // Merge the GridView.CellMargins and RowPresenter.CellMargins
             var thickness = GridViewExtensions.GetCellMargins(column);
@@ -91,6 +99,21 @@ namespace Obrotro.Console.CommonControls
             }
 
             return -1;
+        }
+
+        private GridViewColumn GetColumnForChild(int childIndex)
+        {
+            if (ActualIndexProperty != null)
+            {
+                foreach (GridViewColumn c in Columns)
+                {
+                    if ((int)ActualIndexProperty.GetValue(c, null) == childIndex)
+                    {
+                        return c;
+                    }
+                }
+            }
+            return Columns[childIndex];
         }
 
     }
