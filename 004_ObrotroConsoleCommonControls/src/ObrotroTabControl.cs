@@ -3,6 +3,7 @@ namespace Obrotro.Console.CommonControls
     using System;
     using System.Collections;
     using System.Collections.Specialized;
+    using System.ComponentModel;
     using System.Diagnostics.CodeAnalysis;
     using System.Linq;
     using System.Windows;
@@ -29,10 +30,13 @@ namespace Obrotro.Console.CommonControls
         {
             base.OnSelectionChanged(e);
 
-            // Selection changes before load are not validated, and _currentTab is not updated for
-            // them.
+            // Selection changes before load are not validated; _currentTab just follows them.
             if (!IsLoaded)
             {
+                if (SelectedIndex >= 0)
+                {
+                    _currentTab = SelectedIndex;
+                }
                 return;
             }
 
@@ -209,6 +213,7 @@ namespace Obrotro.Console.CommonControls
             foreach (TabItem item in Items)
             {
                 item.IsEnabledChanged += TabItemChanged;
+                VisibilityDescriptor.AddValueChanged(item, TabItemVisibilityChanged);
             }
             var itemsCollection = Items as INotifyCollectionChanged;
             if (itemsCollection != null)
@@ -235,6 +240,7 @@ namespace Obrotro.Console.CommonControls
                 foreach (TabItem item in e.OldItems)
                 {
                     item.IsEnabledChanged -= TabItemChanged;
+                    VisibilityDescriptor.RemoveValueChanged(item, TabItemVisibilityChanged);
                 }
             }
             if (e.NewItems != null)
@@ -242,6 +248,7 @@ namespace Obrotro.Console.CommonControls
                 foreach (TabItem item in e.NewItems)
                 {
                     item.IsEnabledChanged += TabItemChanged;
+                    VisibilityDescriptor.AddValueChanged(item, TabItemVisibilityChanged);
                 }
             }
             // Recount after every add or remove so EnabledItemsCount follows the tab list.
@@ -250,8 +257,16 @@ namespace Obrotro.Console.CommonControls
 
         private void TabItemChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // Any IsEnabled change triggers a recount. The count itself is based only on
-            // Visibility.
+            // Any IsEnabled change triggers a recount, as does a Visibility change (below). The
+            // count itself is based only on Visibility.
+            UpdateTabEnabledItemsCount();
+        }
+
+        private static readonly DependencyPropertyDescriptor VisibilityDescriptor =
+            DependencyPropertyDescriptor.FromProperty(VisibilityProperty, typeof(TabItem));
+
+        private void TabItemVisibilityChanged(object sender, EventArgs e)
+        {
             UpdateTabEnabledItemsCount();
         }
 
@@ -404,7 +419,8 @@ namespace Obrotro.Console.CommonControls
         private CollectionSynchronizer _collectionSynchronizer;
         private bool _updatingSelection;
         /// <summary>
-        /// Starts at 0 and changes only after the validator accepts a switch.
+        /// Starts at 0 and follows the selection until load; afterwards it changes only after the
+        /// validator accepts a switch.
         /// </summary>
         private int _currentTab;
         private bool _tabControlLoaded;
@@ -437,6 +453,12 @@ namespace Obrotro.Console.CommonControls
                     if (_collectionSynchronizer != null)
                     {
                         _collectionSynchronizer.Dispose();
+                    }
+
+                    // The descriptor holds its handlers strongly, so they are released here.
+                    foreach (TabItem item in Items)
+                    {
+                        VisibilityDescriptor.RemoveValueChanged(item, TabItemVisibilityChanged);
                     }
                 }
 
