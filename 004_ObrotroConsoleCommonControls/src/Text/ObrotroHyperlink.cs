@@ -69,16 +69,24 @@ namespace Obrotro.Console.CommonControls.Text
 
         private void UpdateText()
         {
-            // If the link is still not loaded when the queued call runs, this change is dropped
-            // and nothing retries it.
+            // If the link is still not loaded when the queued call runs, the update waits
+            // for the Loaded event and runs again then.
             if (!IsLoaded)
             {
+                Loaded -= OnLoadedUpdateText;
+                Loaded += OnLoadedUpdateText;
                 return;
             }
 
             // This replaces every inline, including any content given in markup.
             Inlines.Clear();
             Inlines.Add(Text ?? string.Empty);
+        }
+
+        private void OnLoadedUpdateText(object sender, RoutedEventArgs e)
+        {
+            Loaded -= OnLoadedUpdateText;
+            UpdateText();
         }
     }
 }
