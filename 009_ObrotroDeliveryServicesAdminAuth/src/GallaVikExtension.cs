@@ -181,7 +181,7 @@ namespace Obrotro.DeliveryServices.Admin.Authentication.Extensions.GallaVikExten
             // Cannot use AuthSummary.DataModel because that only updates for Platform 
             // and Installation pages, not Tenant pages.
             var dataModel = this.gallaVikBL.DataModel ?? this.gallaVikBL.RefreshDataModel(this.AuthSummary.IISSiteDetails);
-            if (dataModel.PasswordRequired == true)
+            if (dataModel != null && dataModel.PasswordRequired == true)
             {
                 var haveSmartCardGateways = gateways.Any(g => g.Logon == LogonType.SmartCard);
                 if (haveSmartCardGateways)
