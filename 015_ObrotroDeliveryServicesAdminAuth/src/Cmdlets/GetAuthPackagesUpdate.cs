@@ -135,9 +135,9 @@ namespace Obrotro.DeliveryServices.Admin.Authentication.PowerShell.Cmdlets
             var guidList = featureClassesToInstall.Select(fc => new Guid(fc.FeatureClassId)).ToList();
             // Install order puts base classes before the classes that depend on them.
             var fcsToInstall = FeatureDependencyHelper.GetClassInstallOrder(frameworkController, guidList).ToList();
-            // Maps ordered Guids back to packages through Guid.ToString(), which is lowercase; an
-            // identifier stored in upper case finds no match and First throws.
-            featureClassesToInstall = fcsToInstall.Select(guid=>availablePackages.First(pkg=>pkg.FeatureClassId.Equals(guid.ToString()))).ToList();
+            // Maps ordered Guids back to packages through Guid.ToString(), which is lowercase, so
+            // the identifiers are compared without regard to case.
+            featureClassesToInstall = fcsToInstall.Select(guid=>availablePackages.First(pkg=>string.Equals(pkg.FeatureClassId, guid.ToString(), StringComparison.OrdinalIgnoreCase))).ToList();
 
             //order for deployment, you will enable only the last dependencies first, all the way to the base package
             guidList = webFeaturesToRetract.Select(guid => new Guid(guid)).ToList();
