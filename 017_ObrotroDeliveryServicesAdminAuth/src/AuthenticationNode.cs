@@ -188,8 +188,13 @@ namespace Obrotro.DeliveryServices.Admin.Authentication
             if (eventArgs.CertificateUsage == CertificateUsage.RelyingPartyServiceCertificate)
             {
                 Logger.TraceInfo("Authentication: Relying party certificate created");
-                // Adds the new relying-party certificate to the current site. Throws if no site
+                // Adds the new relying-party certificate to the current site. Skipped if no site
                 // has been loaded yet.
+                if (AuthenticationSiteSummary == null)
+                {
+                    Logger.TraceInfo(" no auth site loaded");
+                    return;
+                }
                 var iisSiteDetails = AuthenticationSiteSummary.IISSiteDetails;
                 Logger.TraceInfo(" auth site:{0}", iisSiteDetails);
                 Logger.TraceInfo(" relying-party cert: serviceId:'{0}' certId:'{1}' cert:{2}", eventArgs.ServiceId, eventArgs.ServiceCertificateId, eventArgs.Certificate);
@@ -203,6 +208,11 @@ namespace Obrotro.DeliveryServices.Admin.Authentication
             if (eventArgs.CertificateUsage == CertificateUsage.RelyingPartyServiceCertificate)
             {
                 Logger.TraceInfo("Authentication: Relying party certificate changed service cert id: {0}", eventArgs.ServiceCertificateId);
+                if (AuthenticationSiteSummary == null)
+                {
+                    Logger.TraceInfo(" no auth site loaded");
+                    return;
+                }
                 AuthenticationBL.UpdateRelyingPartyCertificate(AuthenticationSiteSummary.IISSiteDetails, eventArgs.ServiceCertificateId, eventArgs.Certificate);
             }
         }
@@ -288,6 +298,10 @@ namespace Obrotro.DeliveryServices.Admin.Authentication
         {
             // Pushes the changed farmsets into the site's token validation setup. Needs a loaded
             // site.
+            if (AuthenticationSiteSummary == null)
+            {
+                return;
+            }
             AuthenticationBL.UpdateTokenValidationServicesForAppController(AuthenticationSiteSummary.IISSiteDetails, farmsets);
         }
 
