@@ -90,9 +90,9 @@ namespace Obrotro.DeliveryServices.Admin.Authentication.Dialogs.UpdateProtocols
                 // Publish runs subscribers before the next line, so Cancel and CancelData reflect
                 // any veto by now.
                 eventAggregator.GetEvent<PropertyChangingEvent>().Publish(changingArgs);
-                // The message shows when no subscriber cancelled; CancelData is expected as text
+                // The message shows when a subscriber cancelled; CancelData is expected as text
                 // and becomes null if it is anything else.
-                this.MessageVisible = !changingArgs.Cancel;
+                this.MessageVisible = changingArgs.Cancel;
                 this.AuthenticationMethodMessage = changingArgs.CancelData as string;
             }
         }
