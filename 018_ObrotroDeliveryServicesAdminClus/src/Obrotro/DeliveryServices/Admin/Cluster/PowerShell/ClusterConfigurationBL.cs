@@ -120,13 +120,12 @@ namespace Obrotro.DeliveryServices.Admin.Cluster.PowerShell
             {
                 var cmd = new GetClusterSummary();
                 CommandRunnerFactory.Create().RunCommand(cmd);
-                summary = cmd.Summary;
+                // cmd.Summary stays null when the script returns nothing.
+                summary = cmd.Summary ?? new ClusterNodeSummary();
             }
             catch (Exception e)
             {
                 Logger.TraceException(e, Resources.ClusterNodeDetails_ConfigRead_Error_Log);
-                // Also needed because cmd.Summary stays null when the script returns nothing; the
-                // loop below would then fail on Members.
                 summary = new ClusterNodeSummary();
             }
 
