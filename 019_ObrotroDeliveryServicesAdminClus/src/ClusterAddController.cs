@@ -221,7 +221,7 @@ namespace Obrotro.DeliveryServices.Admin.Cluster.ScopeNode
                 }
                 while (JoinWaitingToStart(joinResponse.Status));
 
-                // Authorized, Error and Complete skip the second loop, so a status that ends the
+                // Error and Success skip the second loop, so a status that ends the
                 // wait directly is copied to JoinStatus as it stands.
                 if (JoinIsInProgress(joinResponse.Status))
                 {
@@ -291,7 +291,7 @@ namespace Obrotro.DeliveryServices.Admin.Cluster.ScopeNode
             switch (status)
             {
                 case ClusterJoinStatus.Authorized:
-                    return false;
+                    return true;
 
                 case ClusterJoinStatus.Error:
                     return false;
