@@ -95,8 +95,8 @@ namespace Obrotro.DeliveryServices.Admin.Cluster.ScopeNode.Dialogs.PropagateConf
             OkButtonEnabled = true;
             Title = null;
 
-            // The outcome shown depends only on IsErrored in the progress details.
-            if (PropagationProgressDetails.IsErrored)
+            // The outcome shown depends on the worker's error and on IsErrored in the progress details.
+            if (e.Error != null || PropagationProgressDetails.IsErrored)
             {
                 CompletedIcon = Icon.Error;
                 CompletedTitle = Properties.Resources.PropagateConfigurationDialog_Failure_Title;
