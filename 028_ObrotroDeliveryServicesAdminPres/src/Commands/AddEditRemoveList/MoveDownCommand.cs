@@ -18,11 +18,11 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Commands.AddEditRemoveList
                 return false;
             }
 
-            // IndexOf returns -1 for an item not in the list, which would pass the bound check
+            // IndexOf returns -1 for an item not in the list, so that case is excluded
             // below.
             Int32 index = this.ViewModel.Items.IndexOf(this.ViewModel.SelectedItem);
 
-            return index < (this.ViewModel.Items.Count - 1);
+            return index >= 0 && index < (this.ViewModel.Items.Count - 1);
         }
 
         public override void Execute(Object parameter)
