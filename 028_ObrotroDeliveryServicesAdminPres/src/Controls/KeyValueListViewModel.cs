@@ -174,7 +174,7 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Controls
       public void RemoveItem(string key)
       {
          var itemToRemove = items.Find(item => item.Key == key);
-         if (!itemToRemove.Equals(default(KeyValuePair<string,string>)))
+         if (itemToRemove != null)
          {
             items.Remove(itemToRemove);
             InvokePropertyChanged("Items");
