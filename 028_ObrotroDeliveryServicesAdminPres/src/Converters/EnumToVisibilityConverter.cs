@@ -14,7 +14,7 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Converters
          var enumValue = parameter as string;
          // The parameter names the enum member that should be visible. The name is matched
          // case-sensitively, and a missing or unknown name collapses the element.
-         if (enumValue == null || !Enum.IsDefined(value.GetType(), enumValue))
+         if (value == null || enumValue == null || !Enum.IsDefined(value.GetType(), enumValue))
          {
             return Visibility.Collapsed;
          }
