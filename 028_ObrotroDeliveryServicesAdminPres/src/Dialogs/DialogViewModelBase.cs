@@ -60,6 +60,11 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Dialogs
         /// </summary>
         private bool isClosing;
 
+        /// <summary>
+        /// Set while a background save runs, so another OK click does not start a second save.
+        /// </summary>
+        private bool isSaving;
+
         private string windowTitle;
 
         private string title;
@@ -603,6 +608,8 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Dialogs
                 MessageBoxProvider.ShowError(
                     Resources.DialogViewModelBase_CancelClickCompleted_An_error_occured,
                     e.Error);
+                this.CancelButtonEnabled = true;
+                this.OkButtonEnabled = true;
             }
             else
             {
@@ -638,6 +645,11 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Dialogs
         /// </param>
         private void OkClick(object obj)
         {
+            if (this.isSaving)
+            {
+                return;
+            }
+
             // Set before validation so the wait cursor already shows during ValidateInternal. On
             // success it stays true until OkClickCompleted.
             this.IsBusy = true;
@@ -725,6 +737,7 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Dialogs
         {
             // SaveChangesInternal runs on a thread-pool thread and must not touch UI objects.
             // OkClickCompleted runs back on the UI thread.
+            this.isSaving = true;
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += (sender, e) => this.SaveChangesInternal();
             worker.RunWorkerCompleted += this.OkClickCompleted;
@@ -754,6 +767,7 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Dialogs
                 this.Close(DialogResult.OK);
             }
 
+            this.isSaving = false;
             this.IsBusy = false;
         }
 
