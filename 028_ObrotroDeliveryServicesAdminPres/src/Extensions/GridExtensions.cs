@@ -74,7 +74,7 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Extensions
             var useMaxWidthPercents = (bool)grid.GetValue(UseMaxWidthPercentsProperty);
 
             // This has one entry per ColumnDefinition. A child whose Grid.Column has no matching
-            // definition is not in the dictionary, and the lookup below throws.
+            // definition is not in the dictionary, and is skipped below.
             for (var columnIndex = 0; columnIndex < grid.ColumnDefinitions.Count; columnIndex++)
             {
                 var column = grid.ColumnDefinitions[columnIndex];
@@ -98,7 +98,7 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Extensions
                     continue;
                 }
                 var columnIndex = Grid.GetColumn(childElement);
-                if (columnPercents[columnIndex] > 0.0)
+                if (columnPercents.ContainsKey(columnIndex) && columnPercents[columnIndex] > 0.0)
                 {
                     // A false value clears any earlier binding rather than leaving a stale cap.
                     if (useMaxWidthPercents == false)
