@@ -77,8 +77,8 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Extensions
             // then applied once right away.
             SubscribeToListViewEvents(listView);
             var autoSizeColumns = ((bool)args.NewValue);
-            // Dictionary.Add throws if the same ListView already has an entry.
-            ListViewExtensions.AutoSizeListViews.Add(listView, autoSizeColumns);
+            // A later change for the same ListView overwrites its entry.
+            ListViewExtensions.AutoSizeListViews[listView] = autoSizeColumns;
 
             if (autoSizeColumns)
             {
@@ -106,7 +106,7 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Extensions
 
             SubscribeToListViewEvents(listView);
             var expandLastColumn = ((bool)args.NewValue);
-            ListViewExtensions.ExpandLastColumnListViews.Add(listView, expandLastColumn);
+            ListViewExtensions.ExpandLastColumnListViews[listView] = expandLastColumn;
 
             if (expandLastColumn)
             {
@@ -189,14 +189,31 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Extensions
 
             if (ListViewExtensions.ExtendedListViews.ContainsKey(listView))
             {
-                // Unsubscribes from all three events and drops the view from the visibility map,
-                // so layout passes no longer touch it.
+                // Unsubscribes from all three events and drops the view from every map, so layout
+                // passes no longer touch it. The next Loaded hooks it again.
                 listView.LayoutUpdated -= OnListViewLayoutUpdated;
                 listView.IsVisibleChanged -= OnListViewIsVisibleChanged;
                 listView.Unloaded -= OnListViewUnloaded;
 
                 ListViewExtensions.ExtendedListViews.Remove(listView);
+                ListViewExtensions.LayoutNeededListViews.Remove(listView);
+                ListViewExtensions.AutoSizeListViews.Remove(listView);
+                ListViewExtensions.ExpandLastColumnListViews.Remove(listView);
+
+                listView.Loaded -= OnListViewLoaded;
+                listView.Loaded += OnListViewLoaded;
             }
+        }
+
+        private static void OnListViewLoaded(object sender, RoutedEventArgs e)
+        {
+            var listView = sender as ListView;
+            if (listView == null) return;
+
+            listView.Loaded -= OnListViewLoaded;
+            SubscribeToListViewEvents(listView);
+            ListViewExtensions.AutoSizeListViews[listView] = GetAutoSizeColumns(listView);
+            ListViewExtensions.ExpandLastColumnListViews[listView] = GetExpandLastColumn(listView);
         }
 
         private static void SetColumnWidths(ListView listView)
