@@ -35,7 +35,10 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Model
             else
             {
                 // Update the provided column with new values
-                Columns[columnIndex].AddValues(columnViewModel.GetValues());
+                if (!ReferenceEquals(Columns[columnIndex], columnViewModel))
+                {
+                    Columns[columnIndex].AddValues(columnViewModel.GetValues());
+                }
             }
             
             // Order the column as the values can be updated.
