@@ -160,13 +160,19 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.WizardDialog.ViewModels
                     {
                         //We need to update the backward step size of this page in case we go back to it
                         // and set its completed state
-                        currentWizardPageViewModelAsBase.WizardPageBackwardStepSize =
-                            currentWizardPageViewModel.WizardPageForwardStepSize;
+                        if (currentWizardPageViewModelAsBase != null)
+                        {
+                            currentWizardPageViewModelAsBase.WizardPageBackwardStepSize =
+                                currentWizardPageViewModel.WizardPageForwardStepSize;
+                        }
                         currentWizardPageViewModel.IsCompletedPage = true;
                     }
 
                     //Update the back step size that will be used to determine the previous wizard step
-                    WizardBackwardStepSize = currentWizardPageViewModelAsBase.WizardPageBackwardStepSize;
+                    if (currentWizardPageViewModelAsBase != null)
+                    {
+                        WizardBackwardStepSize = currentWizardPageViewModelAsBase.WizardPageBackwardStepSize;
+                    }
                     Logger.TraceInfo(String.Format("Back step size is: {0}", WizardBackwardStepSize));
                 }
 
