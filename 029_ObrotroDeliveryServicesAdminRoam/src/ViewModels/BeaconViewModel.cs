@@ -187,14 +187,15 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.Beacons.ViewModels
             try
             {
                 this.ExternalBeaconsList.Clear();
-                // ExternalBeacons is not null-checked here, unlike in SetBeacons; a null list
-                // throws after the list has already been cleared, and the finally block still
-                // runs.
-                beaconsSummary.ExternalBeacons.ForEach(
-                beacon =>
-                    {
-                        this.ExternalBeaconsList.Add(beacon);
-                    });
+                // A null ExternalBeacons list leaves the cleared list empty, as in SetBeacons.
+                if (beaconsSummary.ExternalBeacons != null)
+                {
+                    beaconsSummary.ExternalBeacons.ForEach(
+                    beacon =>
+                        {
+                            this.ExternalBeaconsList.Add(beacon);
+                        });
+                }
 
                 // Set after the list is rebuilt so the BeaconsConfigured notification it raises
                 // sees the new count.
@@ -206,6 +207,10 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.Beacons.ViewModels
                 if (beaconsSummary.InternalBeacons != null && beaconsSummary.InternalBeacons.Count > 0)
                 {
                     this.InternalBeacon = beaconsSummary.InternalBeacons[0];
+                }
+                else
+                {
+                    this.InternalBeacon = null;
                 }
 
                 foreach (var externalBeacon in this.ExternalBeaconsList)
