@@ -27,6 +27,8 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.CreateRoamingServiceExtension.M
         {
             Logger.TraceInfo("ExtensionCreatingRoamingServiceViewModel.CreateRoaming");
 
+            try
+            {
             IRoamingBL roamingBL = IoC.Resolve<IRoamingBL>();
 
             // Certificate wiring and the certificate event happen only when the roaming feature
@@ -55,10 +57,18 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.CreateRoamingServiceExtension.M
             }
 
             // Gateway discovery is attempted even if the roaming install failed, and
-            // RaiseCompleted is reached either way, unless a call throws.
+            // RaiseCompleted is reached either way, unless a call throws; that is reported as
+            // the page's error.
             if (roamingBL.InstallAGDiscoverFeature())
             {
                 Logger.TraceInfo("AGDiscover Feature Created");
+            }
+            }
+            catch (System.Exception ex)
+            {
+                Logger.TraceException(ex, "Roaming: creating roaming service failed");
+                RaiseError(new Presentation.Model.Wizard.EventArguments.WizardErrorEventArgs(ex.Message));
+                return;
             }
 
             RaiseCompleted();
