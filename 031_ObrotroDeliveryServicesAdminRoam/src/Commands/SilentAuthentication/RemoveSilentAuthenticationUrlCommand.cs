@@ -43,6 +43,11 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.Gateways.Commands.SilentAuthent
         {
             // The first entry equal to the selection is the one removed.
             var selectedSilentAuthenticationUrlIndex = SelectedSilentAuthenticationUrlIndex();
+            if (selectedSilentAuthenticationUrlIndex < 0)
+            {
+                return;
+            }
+
             ViewModel.SilentAuthenticationUrls.RemoveAt(selectedSilentAuthenticationUrlIndex);
         }
     }
