@@ -31,7 +31,7 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.Gateways.Converters
             // LogonTypeGatewayKnowsEnumeration instead.
             if (v == LogonType.UserChoice)
             {
-                return new LogonTypeGatewayKnowsEnumeration()[LogonType.Undefined];
+                return new LogonTypeGatewayKnowsEnumeration()[LogonType.UserChoice];
             }
             TLogonTypeEnum enumerations = Activator.CreateInstance<TLogonTypeEnum>();
 
