@@ -401,7 +401,7 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.Gateways
                         args.CancelData = Resources.AGBasicAuthenticationMethodInUse_Message;                    
                 }
             }
-            args.Cancel = allowChange;
+            args.Cancel = !allowChange;
         }
 
         /// <summary>
