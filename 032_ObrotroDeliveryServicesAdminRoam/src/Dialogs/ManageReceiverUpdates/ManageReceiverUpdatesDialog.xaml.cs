@@ -16,12 +16,13 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.Dialogs.ManageR
         }
 
         /// <summary>
-        /// Adds one pixel to the height on every property change, so the window grows slowly for as
-        /// long as the dialog is open.
+        /// Nudges the height by one pixel and back on every property change, so the window refreshes
+        /// its layout without changing size.
         /// </summary>
         private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             ViewModel.View.Window.Height += 1;
+            ViewModel.View.Window.Height -= 1;
         }
     }
 }
