@@ -338,7 +338,7 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.Extensions
 
             Gateway fromWizard = new Gateway
             {
-                Address = gatewayDetails.IPAddress,
+                Address = gatewayDetails.Address,
                 EnableSessionReliability = gatewayDetails.SessionReliability,
                 Key = gatewayDetails.ID,
                 Name = gatewayDetails.Name,
