@@ -338,6 +338,11 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.ViewModels
 
          SetGateways(gateways.Cast<GatewayDTO>().ToList());
 
+         //Drop selections whose gateway no longer exists
+         foreach (var removed in SelectedGatewaysList.Where(s => !GatewaysList.Any(gw => gw.ID == s.ID)).ToList())
+            SelectedGatewaysList.Remove(removed);
+         SetDefaultGateway(DefaultGateway);
+
          //Set selected gateway to previous list
          foreach (var selectedGateway in selectedGateways)
          {
