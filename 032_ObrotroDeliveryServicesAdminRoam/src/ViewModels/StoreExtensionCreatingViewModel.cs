@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 
 using Obrotro.DeliveryServices.Admin.Authentication.PowerShell.Interfaces;
+using Obrotro.DeliveryServices.Admin.Presentation.Model.Wizard.EventArguments;
 using Obrotro.DeliveryServices.Admin.Presentation.WizardDialog.ViewModels;
 using Obrotro.DeliveryServices.Admin.Roaming.Common.ViewModels;
 using Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.Model;
@@ -43,7 +44,7 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.ViewModels
         {         
             Logger.TraceInfo("StoreExtensionCreatingViewModel.OnShow");
             // Runs the setup on a separate thread so the wizard UI stays responsive; completion is
-            // reported through RaiseCompleted at the end of DoExecute.
+            // reported through RaiseCompleted at the end of DoExecute, a failure through RaiseError.
             var worker = new ThreadStart(DoExecute);
             var myThread = new Thread(worker);
             myThread.Name = "StoreExtensionCreatingViewModel wizard create logic";
@@ -52,6 +53,8 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.ViewModels
 
         private void DoExecute() {
             Logger.TraceInfo("Called StoreExtensionCreatingViewModel wizard create logic");
+            try
+            {
             // Only a CreatingStoreViewModel carries the new store's site summary; any other
             // creating view model skips store setup but still announces gateways.
             var creatingViewModel = wizardViewModel.Creating;            
@@ -150,6 +153,14 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.ViewModels
             // Published even when no store was set up; an empty list is still published if no
             // gateways were selected.
             eventAggregator.GetEvent<GatewaysAssociationChangedEvent>().Publish(settings);
+            }
+            catch (Exception ex)
+            {
+                // Reported as the page's error so the wizard rolls back instead of hanging.
+                Logger.TraceException(ex, "StoreExtensionCreatingViewModel.DoExecute: store extension setup failed");
+                RaiseError(new WizardErrorEventArgs(ex.Message));
+                return;
+            }
 
             // Must run last, after all setup and the event, because it signals that the wizard's
             // creating step is finished.
