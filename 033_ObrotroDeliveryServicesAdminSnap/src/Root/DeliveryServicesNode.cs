@@ -90,7 +90,7 @@ namespace Obrotro.DeliveryServices.Admin.SnapIn.Root
 
             // FrameworkBL is only resolved when PowerShell and the signing block are both usable.
             // Otherwise mode keeps its previous value, which is the enum default on first run, and
-            // the Mode setter would fail on a null FrameworkBL.
+            // the Mode setter does not persist mode changes.
             if (canUsePowerShell)
             {
                 FrameworkBL = IoC.Resolve<IFrameworkBL>();
@@ -204,7 +204,10 @@ namespace Obrotro.DeliveryServices.Admin.SnapIn.Root
                 if (mode != value)
                 {
                     mode = value;
-                    FrameworkBL.SetAdminConsoleOperationMode(mode);
+                    if (FrameworkBL != null)
+                    {
+                        FrameworkBL.SetAdminConsoleOperationMode(mode);
+                    }
 
                     // Mode has already changed before the reload, so SetupChildren discovers
                     // plugins for the new mode. That reload can step Mode again recursively.
