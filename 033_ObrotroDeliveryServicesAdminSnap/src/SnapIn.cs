@@ -234,6 +234,13 @@ namespace Obrotro.DeliveryServices.Admin.SnapIn
             }
             else
             {
+                // Multi-tenant mode always keeps the console disabled, whatever the saved flag.
+                if (FrameworkBL.GetAdminConsoleOperationMode() == OperationMode.MultiTenant)
+                {
+                    IsEnabled = false;
+                    return;
+                }
+
                 // Check to see if this is XD/SF side by side deployment
                 if (Convert.ToBoolean(CustomDataService.GetValue(MscDataKey.RalveVanSideBySideDeployment)))
                 {
