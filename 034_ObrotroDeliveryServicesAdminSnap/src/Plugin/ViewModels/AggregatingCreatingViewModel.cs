@@ -116,11 +116,13 @@ namespace Obrotro.DeliveryServices.Admin.SnapIn.Interfaces.Plugin.ViewModels
         /// </param>
         private void OnViewModelErrored(object sender, WizardErrorEventArgs args)
         {
-            CreatingViewModel vm;
+            CreatingViewModel vm = this.viewModels[this.currentViewModel];
+            vm.Completed -= this.OnViewModelCompleted;
+            vm.Errored -= this.OnViewModelErrored;
 
             // Pre-decrement skips the model that errored and rolls back only the models that
             // already completed, newest first. If index 2 errors, 1 and then 0 are rolled back.
-            // The failing model's handlers stay attached.
+            // The failing model's handlers are detached above.
             while (--this.currentViewModel >= 0)
             {
                 vm = this.viewModels[this.currentViewModel];
