@@ -241,9 +241,12 @@ namespace Obrotro.DeliveryServices.Admin.Stores
             foreach (StoreSiteSummary store in stores)
             {
                 // AuthContext is read for every store, so a certificate event that arrives before
-                // the authentication service has been seen fails here.
-                storesBL.AddAuthenticationCertificate(store.IISSiteDetails, eventArgs.ServiceId, 
-                    AuthContext.ServiceTokenIssuerUrl, eventArgs.ServiceCertificateId, eventArgs.Certificate);
+                // the authentication service has been seen skips the add here.
+                if (AuthContext != null)
+                {
+                    storesBL.AddAuthenticationCertificate(store.IISSiteDetails, eventArgs.ServiceId, 
+                        AuthContext.ServiceTokenIssuerUrl, eventArgs.ServiceCertificateId, eventArgs.Certificate);
+                }
 
                 // Propagate the event to other Nodes that may have registered an interest. Additionally broadcast a ServiceCertificateCreatedEvent
                 // for the Stores
@@ -272,8 +275,8 @@ namespace Obrotro.DeliveryServices.Admin.Stores
         /// </summary>
         private void OnServiceChanged(ServiceChangedEventArgs eventArgs)
         {
-            // The payload may not be a store list; that cast gives null, which AddRange rejects.
-            OnRetrieveStoresImpl(eventArgs.Payload as List<StoreSiteSummary>);
+            // The payload may not be a store list; that cast gives null, which is taken as an empty list.
+            OnRetrieveStoresImpl(eventArgs.Payload as List<StoreSiteSummary> ?? new List<StoreSiteSummary>());
 
             // Context is kept as the raw payload, whatever its type.
             Context = eventArgs.Payload;
