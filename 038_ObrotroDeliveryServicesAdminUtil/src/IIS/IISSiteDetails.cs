@@ -25,7 +25,7 @@ namespace Obrotro.DeliveryServices.Admin.Utils.IIS
             if (ReferenceEquals(this, obj)) return true;
             // Exact type check, so a DeliveryServicesWebApplication never equals a plain
             // IISSiteDetails.
-            if (obj.GetType() != typeof(IISSiteDetails)) return false;
+            if (obj.GetType() != GetType()) return false;
             return Equals((IISSiteDetails)obj);
         }
 
