@@ -48,9 +48,9 @@ namespace Obrotro.DeliveryServices.Admin.WebReceiver.PowerShell.Commands
 
         private static IEnumerable<string> GetAppShortcutUrls(IEnumerable<object> appShortcutUrls)
         {
-            // Each entry is turned into text with ToString; a null member value gives null here,
-            // and AddRange then throws on it.
-            return appShortcutUrls == null ? null : appShortcutUrls.Select(url => url.ToString()).ToList();
+            // Each entry is turned into text with ToString; a null member value gives an empty
+            // sequence here, so the list stays empty.
+            return appShortcutUrls == null ? Enumerable.Empty<string>() : appShortcutUrls.Select(url => url.ToString()).ToList();
         }
     }
 }
