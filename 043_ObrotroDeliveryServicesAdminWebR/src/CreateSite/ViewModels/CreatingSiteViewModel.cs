@@ -73,7 +73,7 @@ namespace Obrotro.DeliveryServices.Admin.WebReceiver.ScopeNode.CreateSite.ViewMo
             : this()
         {
             // Only this constructor sets these fields; instances built by the other constructors
-            // have them null, and the non-skip path and both error handlers dereference them.
+            // have them null; the non-skip path dereferences them, the error handlers check first.
             this.serviceLocationViewModel = serviceLocationViewModel;
             this.storeUrlViewModel = storeUrlViewModel;
             this.errorViewModel = errorViewModel;
@@ -156,7 +156,8 @@ namespace Obrotro.DeliveryServices.Admin.WebReceiver.ScopeNode.CreateSite.ViewMo
                 // Admin exceptions carry a message fit for the user, so it is shown as is.
                 Logger.LogException(ex, Properties.Resources.CreatingSiteViewModel_CreateSite_An_error_occured);
 
-                errorViewModel.ErrorDescription = ex.Message;
+                if (errorViewModel != null)
+                    errorViewModel.ErrorDescription = ex.Message;
                 RaiseError(new WizardErrorEventArgs(ex.Message));
             }
             catch (Exception ex)
@@ -166,7 +167,8 @@ namespace Obrotro.DeliveryServices.Admin.WebReceiver.ScopeNode.CreateSite.ViewMo
                 var error = Properties.Resources.CreatingSiteViewModel_CreateSite_An_error_occured;
                 Logger.LogException(ex, error);
 
-                errorViewModel.ErrorDescription = error;
+                if (errorViewModel != null)
+                    errorViewModel.ErrorDescription = error;
                 RaiseError(new WizardErrorEventArgs(error));
             }
         }
