@@ -120,6 +120,10 @@ namespace Obrotro.DeliveryServices.Admin.WebReceiver.ScopeNode.Model
                     SelectedSite = sites[0];
                 }
             }
+            else
+            {
+                SelectedSite = null;
+            }
 
             // Reset so the created-site name steers only one refresh.
             NewlyCreatedSiteName = string.Empty;
