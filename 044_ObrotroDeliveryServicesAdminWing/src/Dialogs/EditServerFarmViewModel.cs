@@ -232,6 +232,8 @@ namespace Obrotro.DeliveryServices.Admin.Wing.Common.Dialogs
         {
             var xmlServiceViewModel = new ConfigureXmlServiceFarmViewModel();
             var appControllerViewModel = new ConfigureAppControllerViewModel();
+            xmlServiceViewModel.IsReadOnly = this.isReadOnly;
+            appControllerViewModel.IsReadOnly = this.isReadOnly;
 
             if (this.farm != null)
             {
