@@ -152,7 +152,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core.Configuration
             {
                 // The settings are built once, on the first read, and then cached, so later calls
                 // to the setters do not change them. If building throws (duplicate domain,
-                // untrusted default, bad enum string), the field stays null and every later read
+                // untrusted default), the field stays null and every later read
                 // tries again and throws again.
                 return internalExplicitSettings ?? (internalExplicitSettings = new ExplicitSettings
                 {
@@ -198,13 +198,13 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core.Configuration
         private AllowPasswordChangeValue GetAllowPasswordChangeValue()
         {
             // The validator only lets through the strings declared in the constants above, which
-            // are also the member names.
-            return (AllowPasswordChangeValue)Enum.Parse(typeof(AllowPasswordChangeValue), AllowUserPasswordChange);
+            // are also the member names; it ignores case, and so does this parse.
+            return (AllowPasswordChangeValue)Enum.Parse(typeof(AllowPasswordChangeValue), AllowUserPasswordChange, true);
         }
 
         private PasswordExpiryWarningValue GetPasswordExpiryWarningValue()
         {
-            return (PasswordExpiryWarningValue)Enum.Parse(typeof(PasswordExpiryWarningValue), ShowPasswordExpiryWarning);
+            return (PasswordExpiryWarningValue)Enum.Parse(typeof(PasswordExpiryWarningValue), ShowPasswordExpiryWarning, true);
         }
     }
 }
