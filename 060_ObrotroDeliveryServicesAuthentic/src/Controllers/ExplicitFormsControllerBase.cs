@@ -108,6 +108,10 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.FormsCommon.Controlle
 
             // Recover ChangePasswordResult from Session
             var changePasswordResult = (ChangePasswordResult)this.Session[ChangePasswordResultSessionKey];
+            if (changePasswordResult == null || changePasswordResult.UserInfo == null)
+            {
+                return this.FailureView();
+            }
 
             // Re-authenticate with the updated credentials.
             var authResult = this.ExplicitLogic.Authenticate(changePasswordResult.UserInfo.UserIdentity, null, changePasswordResult.UserInfo.Password);
