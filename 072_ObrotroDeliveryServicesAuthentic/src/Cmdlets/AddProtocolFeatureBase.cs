@@ -160,8 +160,13 @@ namespace Obrotro.DeliveryServices.Authentication.Services.Framework.Admin.Cmdle
                         Trace.WriteLine(string.Format("AddProtocolFeatureBase::Verify Getting parent instance from parent instance id: {0}", ParentInstanceId));
                         // new Guid throws a FormatException when ParentInstanceId is not in GUID
                         // format. When no instance has this ID, FirstOrDefault returns null, and
-                        // the ClassType check below dereferences it.
+                        // the command fails with a not-found error.
                         parent = (from f in Controller.FeatureInstances where f.Id.Equals(new Guid(ParentInstanceId)) select f).FirstOrDefault();
+                        if (parent == null)
+                        {
+                            Trace.WriteLine(string.Format("AddProtocolFeatureBase::Verify The parent instance: {0}, could not be found!", ParentInstanceId));
+                            throw new ItemNotFoundException(string.Format("The feature instance '{0}' could not be found.", ParentInstanceId));
+                        }
                         break;
                     }
                 default:
