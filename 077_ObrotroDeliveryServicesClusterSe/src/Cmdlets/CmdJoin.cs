@@ -67,7 +67,7 @@ namespace Obrotro.DeliveryServices.ClusterService.Installer.Cmdlets
         /// Gets or sets the passcode.
         /// </summary>
         [Parameter(
-            Position = 0,
+            Position = 1,
             Mandatory = true,
             HelpMessageBaseName = "Obrotro.DeliveryServices.ClusterService.Installer.Properties.Resources",
             HelpMessageResourceId = "PasscodeParameter")]
