@@ -470,21 +470,29 @@ namespace Obrotro.DeliveryServices.ConfigurationProvider
         #region GetDriveWrapperFromPath
 
         /// <summary>
-        /// Returns the first drive whose root begins the path, compared without case. When one root
-        /// is a prefix of another, the drive listed first wins.
+        /// Returns the drive whose root begins the path, compared without case. When one root
+        /// is a prefix of another, the drive with the longer root wins.
         /// </summary>
         private IDriveWrapper GetDriveWrapperFromPath(string path)
         {
             // go through all drives, find the one that the path begins with and
             // return that drive, otherwise null.
+            IDriveWrapper bestDrive = null;
+            int bestLength = -1;
             foreach (PSDriveInfo psDriveInfo in ProviderInfo.Drives)
             {
                 if (path.StartsWith(psDriveInfo.Root,
                                     StringComparison.OrdinalIgnoreCase) &&
-                    psDriveInfo is IDriveWrapper)
+                    psDriveInfo is IDriveWrapper &&
+                    psDriveInfo.Root.Length > bestLength)
                 {
-                    return (IDriveWrapper) psDriveInfo;
+                    bestDrive = (IDriveWrapper) psDriveInfo;
+                    bestLength = psDriveInfo.Root.Length;
                 }
+            }
+            if (bestDrive != null)
+            {
+                return bestDrive;
             }
 
             string error = string.Format("Cannot extract drive from path '{0}'", path);
