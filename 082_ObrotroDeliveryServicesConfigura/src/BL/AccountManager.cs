@@ -246,34 +246,34 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL
                 // Add SID revision.
                 strSid.Append(sidBytes[0].ToString());
                 // Next six bytes are SID authority value.
-                if (sidBytes[6] != 0 || sidBytes[5] != 0)
+                if (sidBytes[2] != 0 || sidBytes[3] != 0)
                 {
                     string strAuth = String.Format
-                        ("0x{0:2x}{1:2x}{2:2x}{3:2x}{4:2x}{5:2x}",
-                        (Int16)sidBytes[1],
+                        ("0x{0:x2}{1:x2}{2:x2}{3:x2}{4:x2}{5:x2}",
                         (Int16)sidBytes[2],
                         (Int16)sidBytes[3],
                         (Int16)sidBytes[4],
                         (Int16)sidBytes[5],
-                        (Int16)sidBytes[6]);
+                        (Int16)sidBytes[6],
+                        (Int16)sidBytes[7]);
                     strSid.Append("-");
                     strSid.Append(strAuth);
                 }
                 else
                 {
                     // The first six bytes are the revision, the sub-authority count and the first
-                    // four authority bytes. When authority bytes 5 and 6 are zero, the authority
-                    // is printed as a decimal number.
-                    Int64 iVal = (sidBytes[1]) +
-                        (sidBytes[2] << 8) +
-                        (sidBytes[3] << 16) +
-                        (sidBytes[4] << 24);
+                    // four authority bytes. When the top two authority bytes are zero, the low
+                    // four authority bytes are printed as a decimal number.
+                    Int64 iVal = (sidBytes[7]) +
+                        ((Int64)sidBytes[6] << 8) +
+                        ((Int64)sidBytes[5] << 16) +
+                        ((Int64)sidBytes[4] << 24);
                     strSid.Append("-");
                     strSid.Append(iVal.ToString());
                 }
 
                 // Get sub authority count...
-                var subAuthorityCount = Convert.ToInt32(sidBytes[7]);
+                var subAuthorityCount = Convert.ToInt32(sidBytes[1]);
                 for (var i = 0; i < subAuthorityCount; i++)
                 {
                     // Sub-authorities are 4-byte values that start at byte 8. For example, the
