@@ -317,7 +317,14 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL
                 byte[] exportedCert;
                 // The export includes the private key where one is exportable; the raw PFX never
                 // leaves this method unencrypted.
-                exportedCert = cert.Export(X509ContentType.Pfx);
+                try
+                {
+                    exportedCert = cert.Export(X509ContentType.Pfx);
+                }
+                catch (CryptographicException)
+                {
+                    exportedCert = cert.Export(X509ContentType.Cert);
+                }
 
                 // Encrypt and Sign the certificate for the remote host
                 var crypto = new ClusterCrypto(new ConfigurationReaderBL(), cs);
@@ -503,6 +510,10 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL
                 // InstanceFolderPath = "C:\Deployment\SecureAccess"
                 // TemplateFolder = "(^.*?[/\\\\])?SecureAccess"
                 var regex = new Regex(templateFolder);
+                if (!regex.IsMatch(templatePath))
+                {
+                    throw new ArgumentException("templatePath");
+                }
 
                 // We now have a template folder that is the actual installation path
                 // Replace it with the template path folder providing it's security context
@@ -555,10 +566,10 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL
 
             // First check if this is actually in a replicated folder
             var folders = this.FrameworkController.ReplicatedFolderNames;
-            // A file passes only if its path begins with a replicated folder name, compared
-            // ignoring case, and holds no "..". The prefix test is on raw text, so a folder
-            // "C:\Rep" also admits "C:\Replica\x".
-            var isValidReplicationFile = folders.Any(folder => file.StartsWith(folder, StringComparison.OrdinalIgnoreCase) && !file.Contains(".."));
+            // A file passes only if its path lies under a replicated folder, compared
+            // ignoring case, and holds no "..". The folder name is matched up to a path
+            // separator, so a folder "C:\Rep" does not admit "C:\Replica\x".
+            var isValidReplicationFile = folders.Any(folder => file.StartsWith(folder.TrimEnd('\\', '/') + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase) && !file.Contains(".."));
 
             if (!isValidReplicationFile)
             {
