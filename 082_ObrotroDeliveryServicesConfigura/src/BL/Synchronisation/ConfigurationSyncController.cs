@@ -465,8 +465,8 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation
             if (Thread.CurrentThread != updateThread)
             {
                 updateThread.Join();
-                updateThread = null;
             }
+            updateThread = null;
 
             ServiceState.SetLastSyncError(clusterMemberErrorMsg);
             ServiceState.SetLastSyncEndTime(SystemTime.Now);
@@ -535,6 +535,13 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation
                 var ex = new ArgumentNullException("store", Resources.ServerConfiguration_ConfigurationSyncNullIConfigurationStore);
                 Tracer.WriteError("ConfigurationSyncController::UpdateHostConfiguration: An exception occured. {0}", ex);
                 throw ex;
+            }
+
+            // An update already in progress keeps its own proxy, synchroniser and store.
+            if (!ConfigurationSafe)
+            {
+                Tracer.WriteError("ConfigurationSyncController::UpdateHostConfiguration: An update is already in progress.");
+                return UpdateStatus.Failed;
             }
 
             // The injected objects replace the static ones. ServiceState stays as the supplied
@@ -687,9 +694,16 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation
                 catch (Exception ex)
                 {
                     Tracer.WriteError("ConfigurationSyncController::Update: An exception occured. {0}", ex);
-                    // Step 11 is always above the current step, so this report cannot throw the
-                    // step-order exception while handling the original error.
-                    ProgressStepComplete(11, UpdateStatus.Failed);
+                    // This report can itself throw (step 11 already reached, or the notification
+                    // failing), so it must not stop the failure from being recorded.
+                    try
+                    {
+                        ProgressStepComplete(11, UpdateStatus.Failed);
+                    }
+                    catch (Exception notifyEx)
+                    {
+                        Tracer.WriteError("ConfigurationSyncController::Update: Progress notification failed. {0}", notifyEx);
+                    }
 
                     // The finally block sets the status back to Idle, so Failed is visible only
                     // until the finally block runs.
