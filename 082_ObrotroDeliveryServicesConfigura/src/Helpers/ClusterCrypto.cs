@@ -3,6 +3,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Helpers
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using System.Security.Cryptography;
     using System.Security.Cryptography.Pkcs;
     using System.Security.Cryptography.X509Certificates;
     using Obrotro.DeliveryServices.Diagnostics;
@@ -238,9 +239,18 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Helpers
 
             SignedCms senderSignedCms = new SignedCms();
             senderSignedCms.Decode(encodedSignedCms);
-            // Passing true checks only the signature against the given certificate and skips
-            // building and validating its chain.
+            // Passing true checks only the signature and skips building and validating the
+            // signer's chain.
             senderSignedCms.CheckSignature(new X509Certificate2Collection { signersCertificate }, true);
+
+            foreach (SignerInfo signerInfo in senderSignedCms.SignerInfos)
+            {
+                if (signerInfo.Certificate == null ||
+                    !string.Equals(signerInfo.Certificate.Thumbprint, signersCertificate.Thumbprint, StringComparison.OrdinalIgnoreCase))
+                {
+                    throw new CryptographicException("The message signer does not match the expected cluster member certificate.");
+                }
+            }
 
             // The content is the original payload that was wrapped by SignMsg on the sending side.
             origMsg = senderSignedCms.ContentInfo.Content;
@@ -266,7 +276,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Helpers
             envelopedCms.Decrypt(new X509Certificate2Collection { localCertificate });
 
             // The caller passes this result to VerifyMsg as an encoded SignedCms.
-            return envelopedCms.Encode();
+            return envelopedCms.ContentInfo.Content;
         }
 
         /// <summary>
