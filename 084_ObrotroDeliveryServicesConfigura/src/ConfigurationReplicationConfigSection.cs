@@ -81,9 +81,8 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Configuration
         /// </returns>
         public static ConfigurationReplicationConfigSection GetSection(System.Configuration.Configuration configuration)
         {
-            // The configuration argument is not used; the section is read by the same path as the
-            // parameterless overload.
-            return ConfigurationUtil.GetSection(DefaultSectionName) as ConfigurationReplicationConfigSection;
+            // The section is read from the given configuration.
+            return configuration.GetSection(DefaultSectionName) as ConfigurationReplicationConfigSection;
         }
         #endregion
 
