@@ -52,7 +52,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.PowerShell
             {
                 RefreshClusterMembers();
 
-                // The cache may be null if the cmdlet returned nothing, hence the null check.
+                // The null check guards the cache before it is read.
                 if (clusterMembers != null && clusterMembers.ContainsKey(hostname.ToLower()))
                 {
                     thumbprint = clusterMembers[hostname.ToLower()];
@@ -95,13 +95,13 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.PowerShell
                 CommandRunnerFactory commandRunnerFactory = new CommandRunnerFactory();
                 commandRunnerFactory.RegisterModule(new ConfigurationReplicationModule(commandRunnerFactory));
                 ICommandRunner runner = commandRunnerFactory.Create();
-                // If the cmdlet returns no results, ClusterMembers is null and the Count in the
-                // trace below throws.
+                // If the cmdlet returns no results, ClusterMembers is null and an empty map is
+                // cached instead.
                 runner.RunCommand(getThumbprint);
 
-                Tracer.WriteVerbose("Found {0} cluster member certs", getThumbprint.ClusterMembers.Count);
+                Tracer.WriteVerbose("Found {0} cluster member certs", getThumbprint.ClusterMembers == null ? 0 : getThumbprint.ClusterMembers.Count);
 
-                clusterMembers = getThumbprint.ClusterMembers;
+                clusterMembers = getThumbprint.ClusterMembers ?? new Dictionary<string, string>();
 
                 // Cleared only after a successful load, so a failed load is retried on the next
                 // call.
