@@ -42,7 +42,7 @@ namespace Obrotro.DeliveryServices.CoreUtilities
             using (var readLocker = new ReadLocker(readerWriterLock))
             {
                 readLocker.EnterReadLock();
-                return dictionary.GetEnumerator();
+                return dictionary.ToList().GetEnumerator();
             }
         }
 
@@ -55,7 +55,7 @@ namespace Obrotro.DeliveryServices.CoreUtilities
             using (var readLocker = new ReadLocker(readerWriterLock))
             {
                 readLocker.EnterReadLock();
-                return dictionary.GetEnumerator();
+                return dictionary.ToList().GetEnumerator();
             }
         }
 
@@ -271,7 +271,7 @@ namespace Obrotro.DeliveryServices.CoreUtilities
                 using (var readLocker = new ReadLocker(readerWriterLock))
                 {
                     readLocker.EnterReadLock();
-                    return dictionary.Keys;
+                    return dictionary.Keys.ToList().AsReadOnly();
                 }
             }
         }
@@ -286,7 +286,7 @@ namespace Obrotro.DeliveryServices.CoreUtilities
                 using (var readLocker = new ReadLocker(readerWriterLock))
                 {
                     readLocker.EnterReadLock();
-                    return dictionary.Values;
+                    return dictionary.Values.ToList().AsReadOnly();
                 }
             }
         }
