@@ -96,7 +96,7 @@ namespace Obrotro.DeliveryServices.CoreUtilities
                 case XmlNodeType.Element:
                     // Only the first child's text is returned. For an element such as
                     // <a>x<b/>y</a> the result is "x".
-                    return foundNode.FirstChild.InnerText;
+                    return foundNode.FirstChild?.InnerText;
                 case XmlNodeType.Attribute:
                     return foundNode.Value;
                 default:
