@@ -63,7 +63,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.Subscription.Interfaces
             return new SubscriptionProperty
             {
                 Key = Key,
-                Values = Values == null ? null : new List<string>(Values)
+                values = Values == null ? null : new List<string>(Values)
             };
         }
     }
