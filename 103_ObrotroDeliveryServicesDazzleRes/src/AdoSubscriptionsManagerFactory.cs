@@ -91,7 +91,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.SubscriptionAdo {
 					ProviderName, exception);
 				SubscriptionAdoLogger.LogProblemAccessingDataSourceWarning(ProviderName, ConnectionString, exception);
 			}
-			return null;
+			return UnavailableSubscriptionsManager;
 		}
 
 		/// <summary>
