@@ -383,11 +383,15 @@ namespace Obrotro.DeliveryServices.DazzleResources.SubscriptionAdo.Models.Data
             }
 
             {
-                var exportedSubscriptionInfo =
-                    SchemaDetail.CreateSchemaDetail(exportedSchemaDetails.VersionMajor, exportedSchemaDetails.VersionMinor);
-                exportedSubscriptionInfo.Details = exportedSchemaDetails.Details;
+                if (exportedSchemaDetails != null)
+                {
+                    var exportedSubscriptionInfo =
+                        SchemaDetail.CreateSchemaDetail(exportedSchemaDetails.VersionMajor, exportedSchemaDetails.VersionMinor);
+                    exportedSubscriptionInfo.Details = exportedSchemaDetails.Details;
 
-                this.data.AddToSchemaDetail(exportedSubscriptionInfo);
+                    this.data.AddToSchemaDetail(exportedSubscriptionInfo);
+                }
+
                 SaveChanges();
                 // Once the schema detail is saved and the scope completed, the scope is disposed
                 // and a fresh one opened so the manager still has a live transaction for later
@@ -643,6 +647,8 @@ namespace Obrotro.DeliveryServices.DazzleResources.SubscriptionAdo.Models.Data
                         "Ignoring error on creating user '{0}' (assume it was created in a different transaction) : {1}",
                         userName,
                         updateException.ToString());
+
+                    transaction.Dispose();
                 }
 
                 // A new scope is opened whether creation succeeded or failed, so the manager
