@@ -77,7 +77,10 @@ namespace Obrotro.DeliveryServices.Diagnostics
         {
             // TraceEvent applies the switch filter itself, so callers need not check TraceInfo
             // first.
-            TraceEvent(TraceEventType.Information, id, message, args);
+            if (args == null || args.Length == 0)
+                TraceEvent(TraceEventType.Information, id, message);
+            else
+                TraceEvent(TraceEventType.Information, id, message, args);
         }
 
         /// <summary>
@@ -98,7 +101,10 @@ namespace Obrotro.DeliveryServices.Diagnostics
         public void WriteWarning(int id, string message, params object[] args)
         {
             // Same as WriteInformation but at Warning level.
-            TraceEvent(TraceEventType.Warning, id, message, args);
+            if (args == null || args.Length == 0)
+                TraceEvent(TraceEventType.Warning, id, message);
+            else
+                TraceEvent(TraceEventType.Warning, id, message, args);
         }
 
         /// <summary>
@@ -119,7 +125,10 @@ namespace Obrotro.DeliveryServices.Diagnostics
         public void WriteError(int id, string message, params object[] args)
         {
             // Same path at Error level, which passes switches at Error and above.
-            TraceEvent(TraceEventType.Error, id, message, args);
+            if (args == null || args.Length == 0)
+                TraceEvent(TraceEventType.Error, id, message);
+            else
+                TraceEvent(TraceEventType.Error, id, message, args);
         }
 
         /// <summary>
@@ -140,7 +149,10 @@ namespace Obrotro.DeliveryServices.Diagnostics
         public void WriteVerbose(int id, string message, params object[] args)
         {
             // Verbose events are dropped unless the switch is Verbose or All.
-            TraceEvent(TraceEventType.Verbose, id, message, args);
+            if (args == null || args.Length == 0)
+                TraceEvent(TraceEventType.Verbose, id, message);
+            else
+                TraceEvent(TraceEventType.Verbose, id, message, args);
         }
     }
 }
