@@ -141,10 +141,10 @@ namespace Obrotro.DeliveryServices.Features.WebReceiver.Installer
 			/// <param name="account">the user account</param>
 			private static void SetReadPermissionOnFolder(string physicalPath, NTAccount account)
 			{
-				// InheritOnly means the rule applies to files and subfolders created under the
-				// folder, not to the folder itself; only ReadData is granted.
-				FileSystemAccessRule rule = new FileSystemAccessRule(account, FileSystemRights.ReadData, 
-					InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.InheritOnly, 
+				// The rule applies to the folder itself and to files and subfolders under it;
+				// read and execute access is granted.
+				FileSystemAccessRule rule = new FileSystemAccessRule(account, FileSystemRights.ReadAndExecute, 
+					InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.None, 
 					AccessControlType.Allow);
 				DirectorySecurity ds = Directory.GetAccessControl(physicalPath);
 				ds.AddAccessRule(rule);
