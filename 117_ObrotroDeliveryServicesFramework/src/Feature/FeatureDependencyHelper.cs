@@ -162,9 +162,10 @@ namespace Obrotro.DeliveryServices.Framework.Feature
                 AddInstanceDependencies(instanceId, instancesToDelete, dependencies);
             }
 
-            // Descendants removed in the same call are taken out of the set. Only dependents
-            // outside the removal set block the deletion.
+            // Descendants and requested instances removed in the same call are taken out of the
+            // set. Only dependents outside the removal set block the deletion.
             instancesToDelete.ExceptWith(allChildrenToRemove);
+            instancesToDelete.ExceptWith(instanceIds);
 
             if (instancesToDelete.Count > 0)
             {
@@ -173,7 +174,7 @@ namespace Obrotro.DeliveryServices.Framework.Feature
 
             // Descendants come first in the candidate list, but BuildRemovalOrder alone decides
             // the final order.
-            var remaining = allChildrenToRemove.Concat(instanceIds).ToList();
+            var remaining = allChildrenToRemove.Concat(instanceIds).Distinct().ToList();
             IList<Guid> result = BuildRemovalOrder(remaining, dependencies);
 
             TraceChildRemovalOrder(controller, result);
