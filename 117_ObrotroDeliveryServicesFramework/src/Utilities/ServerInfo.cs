@@ -108,10 +108,10 @@ namespace Obrotro.DeliveryServices.Framework.Utilities
 
         public override int GetHashCode()
         {
-            var hashCode = MachineName.GetHashCode();
+            var hashCode = StringComparer.OrdinalIgnoreCase.GetHashCode(MachineName);
             // Multiplying by the prime 397 keeps swapped values from hashing the same. For
             // example, ("A","B") and ("B","A") give different hashes.
-            hashCode = (hashCode * 397) ^ Hostname.GetHashCode();
+            hashCode = (hashCode * 397) ^ StringComparer.OrdinalIgnoreCase.GetHashCode(Hostname);
             return hashCode;
         }
 
