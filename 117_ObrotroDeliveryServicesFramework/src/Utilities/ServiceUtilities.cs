@@ -323,8 +323,9 @@ namespace Obrotro.DeliveryServices.Framework.Utilities
                         controller.Stop();
 
                         Trace.WriteLine(string.Format("Service: {0} waiting for stop and delete", serviceName));
-                        // Polls every 500 ms with no upper limit, so the call blocks until the
-                        // service control manager has removed the service.
+                        // Polls every 500 ms until the service control manager has removed the
+                        // service, throwing once timeoutPeriod has passed.
+                        var deadline = DateTime.UtcNow + timeoutPeriod;
                         for (var svc = GetService(serviceName);
                              null != svc;
                              svc = GetService(serviceName))
@@ -333,6 +334,11 @@ namespace Obrotro.DeliveryServices.Framework.Utilities
 
                             // Dispose the Service
                             svc.Dispose();
+
+                            if (DateTime.UtcNow >= deadline)
+                            {
+                                throw new Exception(string.Format(Resources.WindowsServiceNotStoppedFormat, serviceName));
+                            }
 
                             Trace.WriteLine(string.Format("Service: {0} waiting", serviceName));
                             System.Threading.Thread.Sleep(500);
@@ -671,14 +677,17 @@ namespace Obrotro.DeliveryServices.Framework.Utilities
 
             // Open the registry editor
             var registry = string.Format(@"SYSTEM\CurrentControlSet\Services\{0}", serviceName);
-            // Clearing calls DeleteSubKey on the whole service key, which fails if the key has
-            // subkeys; it does not remove only the DeleteFlag value.
+            // Clearing removes only the DeleteFlag value from the service key.
             if (!markedForDelete) {
 
                 Trace.WriteLine(string.Format("Service {0} Removing DeleteFlag", serviceName));
 
-                // The false argument means a missing key does not throw.
-                Registry.LocalMachine.DeleteSubKey(registry, false);
+                using (var key = Registry.LocalMachine.OpenSubKey(registry, true)) {
+                    if (null != key) {
+                        // The false argument means a missing value does not throw.
+                        key.DeleteValue("DeleteFlag", false);
+                    }
+                }
 
             }
             else {
