@@ -60,6 +60,11 @@ namespace Obrotro.DeliveryServices.Framework.Administration.Commands.Certificate
             {
                 try
                 {
+                    if (!ShouldProcess(X500, "New-DSCertificate"))
+                    {
+                        return;
+                    }
+
                     // Creation may return null, and in that case nothing is written to the
                     // pipeline and no error is raised.
                     var cert = SelfSignedCertificate.Create(X500, Expires, KeyLength, SigningAlgorithm, CSPType, Exportable);
