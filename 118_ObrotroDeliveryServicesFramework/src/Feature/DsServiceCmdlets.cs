@@ -164,8 +164,8 @@ namespace Obrotro.DeliveryServices.Framework.Administration.Commands.Feature
 			new Dictionary<IFeatureInstance, ServiceControllerStatus>();
 
 		/// <summary>
-		/// Each record writes the status dictionary accumulated so far, so later piped records
-		/// re-emit earlier entries.
+		/// Each record writes a new dictionary holding only the statuses gathered for that
+		/// record.
 		/// </summary>
 		protected override void ProcessRecord()
 		{
@@ -176,9 +176,10 @@ namespace Obrotro.DeliveryServices.Framework.Administration.Commands.Feature
 
 					// For the Named set this reaches the base by-name overload, which this cmdlet
 					// does not override, so Get by name reports NotSupportedException.
+					serviceStatus.Clear();
 					ProcessServices();
 
-					WriteObject(serviceStatus);
+					WriteObject(new Dictionary<IFeatureInstance, ServiceControllerStatus>(serviceStatus));
 				}
 				catch (Exception ex)
 				{
@@ -215,8 +216,8 @@ namespace Obrotro.DeliveryServices.Framework.Administration.Commands.Feature
 				var service = ServiceUtilities.GetService(sname);
 				if (service != null)
 				{
-					// Add throws if the same instance is processed twice across piped records,
-					// because the dictionary is kept for the cmdlet's lifetime.
+					// Add throws if the same instance is processed twice within one record,
+					// because the dictionary is cleared only at the start of each record.
 					serviceStatus.Add(serviceInstance, service.Status);
 				}
 				else
