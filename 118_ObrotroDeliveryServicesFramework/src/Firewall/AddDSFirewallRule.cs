@@ -33,7 +33,7 @@ namespace Obrotro.DeliveryServices.Framework.Administration.Commands.Firewall
 		/// <summary>
 		///   Gets or sets the ApplicationPath parameter of the cmdlet
 		/// </summary>
-		[Parameter(Position = 1, Mandatory = true, ValueFromPipeline = true)]
+		[Parameter(Position = 2, Mandatory = true, ValueFromPipeline = true)]
 		[ValidateNotNull]
 		public string ApplicationPath { get; set; }
 
