@@ -42,7 +42,8 @@ namespace Obrotro.DeliveryServices.Framework.Administration.Commands.Framework
 					{
 						
 						Trace.WriteLine(String.Format("Attempting to update Feature Instance: {0}", fi));
-						UpdateEnabledFlag(fi.ConfigLocation);
+						if (ShouldProcess(fi.ConfigLocation, "Set generatePublisherEvidence enabled"))
+							UpdateEnabledFlag(fi.ConfigLocation);
 					}
 				}
 				catch (Exception ex)
