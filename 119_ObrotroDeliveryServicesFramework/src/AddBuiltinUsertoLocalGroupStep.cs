@@ -56,7 +56,8 @@ namespace Obrotro.DeliveryServices.Framework.Deployment.Steps
 		{
 			Trace.WriteLine("AddBuiltinUsertoLocalGroupStep:Execute starts");
 
-			LocalGroupManager.AddMember(userName, groupName, true);
+			// Without ignoreAlreadyPresent, AddMember is true only when this call added the member.
+			addedHere = LocalGroupManager.AddMember(userName, groupName, false);
 			
 			Trace.WriteLine("AddBuiltinUsertoLocalGroupStep:Execute ends");
 		}
@@ -72,8 +73,7 @@ namespace Obrotro.DeliveryServices.Framework.Deployment.Steps
 			// already a member is left as found.
 			if (addedHere)
 			{
-				// Rollback passes the same user, group and flag as Execute, so it undoes exactly
-				// that call.
+				// Rollback passes the same user and group as Execute, so it undoes exactly that call.
 				LocalGroupManager.RemoveMember(userName, groupName, true);
 			}
 			else
