@@ -56,7 +56,8 @@ namespace Obrotro.DeliveryServices.Framework.Deployment.Steps
 		{
 			Trace.WriteLine("AddBuiltinUsertoLocalGroupStep:Execute starts");
 
-			LocalGroupManager.RemoveMember(UserName, GroupName, true);
+			// Without ignoreNotPresent, RemoveMember is true only when this call removed the member.
+			RemovedHere = LocalGroupManager.RemoveMember(UserName, GroupName, false);
 			
 			Trace.WriteLine("AddBuiltinUsertoLocalGroupStep:Execute ends");
 		}
