@@ -104,8 +104,8 @@ namespace Obrotro.DeliveryServices.Framework.FileBased.Abstractions
                 curClass.FrameworkController = this;
             }
 
-            // Here instances must not be null whenever classes is non-null, or Where throws.
-            foreach (var curInstance in instances.Where(FeatureInstanceDtoExists))
+            // A null instances list is treated as empty, so the classes stay loaded.
+            foreach (var curInstance in (instances ?? new List<FeatureInstanceDTO>()).Where(FeatureInstanceDtoExists))
             {
                 var instanceProperties = new InstanceProperties(
                     ExtractData(curInstance.Data),
