@@ -106,9 +106,12 @@ namespace Obrotro.DeliveryServices.Framework.FileBased.DataObjects
                 var dto = FrameworkSerializer.Deserialize(reader) as FrameworkDTO;
                 if (dto != null)
                 {
-                    // Assumes the features element is present. A file without it makes
-                    // dto.Features null and throws NullReferenceException, which the catch below
-                    // does not wrap.
+                    // Requires the features element. A file without it makes dto.Features null
+                    // and is reported through the catch below as a read error.
+                    if (dto.Features == null)
+                    {
+                        throw new InvalidOperationException("The features element is missing.");
+                    }
                     FrameworkDTOHelper.ValidateFeatures(dto.FrameworkProperties, dto.Features.FeatureClasses,
                                                         dto.Features.FeatureInstances);
                 }
