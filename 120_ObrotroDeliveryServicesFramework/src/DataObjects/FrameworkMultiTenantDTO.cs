@@ -62,10 +62,14 @@ namespace Obrotro.DeliveryServices.Framework.FileBased.DataObjects
                 var dto = FrameworkSerializer.Deserialize(reader) as FrameworkMultiTenantDTO;
                 if (dto != null)
                 {
-                    // A file with no tenants element leaves dto.Tenants null, and the tenant
-                    // checks then fail on tenants.Count. That failure comes out wrapped in
-                    // FeaturesDTOException.
-                    FrameworkMultiTenantDTOHelper.ValidateFeatures(dto.FrameworkProperties, dto.Tenants, dto.Features.FeatureClasses,
+                    // As in FrameworkDTO.Read, a file without the features element is a read error.
+                    if (dto.Features == null)
+                    {
+                        throw new InvalidOperationException("The features element is missing.");
+                    }
+                    // A tenants element marked nil leaves dto.Tenants null, so the tenant
+                    // checks are given an empty list instead.
+                    FrameworkMultiTenantDTOHelper.ValidateFeatures(dto.FrameworkProperties, dto.Tenants ?? new List<FrameworkTenant>(), dto.Features.FeatureClasses,
                                                         dto.Features.FeatureInstances);
                 }
                 return dto;
