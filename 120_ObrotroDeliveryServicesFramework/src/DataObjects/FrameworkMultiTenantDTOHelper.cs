@@ -29,9 +29,9 @@ namespace Obrotro.DeliveryServices.Framework.FileBased.DataObjects
             {
                 instanceDTOs = new List<FrameworkTenant>(tenants.Count);
                 // Each tenant and its certificates are rebuilt, so changes to the result never
-                // touch the source objects. A tenant with null Certificates makes
-                // CloneCertificates throw.
-                instanceDTOs.AddRange(tenants.Select(tenant => new FrameworkTenant{Name = tenant.Name,Id = tenant.Id,Certificates = CloneCertificates(tenant.Certificates)}));
+                // touch the source objects. A tenant with null Certificates keeps
+                // null Certificates in the copy.
+                instanceDTOs.AddRange(tenants.Select(tenant => new FrameworkTenant{Name = tenant.Name,Id = tenant.Id,Certificates = tenant.Certificates == null ? null : CloneCertificates(tenant.Certificates)}));
             }
             else
             {
