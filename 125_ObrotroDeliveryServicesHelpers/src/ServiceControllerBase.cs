@@ -131,12 +131,16 @@ namespace Obrotro.DeliveryServices.Helpers
                 if (Host != null)
                 {
                     // Close is attempted only from the Opened state; a host in any other state is
-                    // simply dropped by the assignment below.
+                    // aborted before the assignment below.
                     if (Host.State == CommunicationState.Opened)
                     {
                         // A TimeoutException thrown here skips the assignment to null, so Host is
                         // still set when the catch block runs.
                         Host.Close(this.CloseTimeOut);
+                    }
+                    else
+                    {
+                        Host.Abort();
                     }
 
                     this.Host = null;
