@@ -16,6 +16,7 @@ namespace Obrotro.DeliveryServices.Install.ServerSetup.Core.Mocks
             Mode = InstallMode.RoleBased;
             RoleGroups = new ObservableCollection<IRoleGroup>();
             Roles = new ObservableCollection<IRole>();
+            UpdateRoleGroups();
         }
 
         /// <summary>
