@@ -213,6 +213,10 @@ namespace Obrotro.DeliveryServices.Install.ServerSetup.UserInterface
         public void AddChild(UninstallPackageModel child)
         {
             Children.Add(child);
+            if (child.IsSelected && !SelectedChildren.Contains(child))
+            {
+                SelectedChildren.Add(child);
+            }
             // SelectedChildren follows each child's IsSelected notifications.
             child.PropertyChanged += (sender, e) =>
             {
