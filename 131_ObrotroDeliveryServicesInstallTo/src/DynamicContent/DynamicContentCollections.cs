@@ -68,10 +68,10 @@ namespace Obrotro.DeliveryServices.Install.Tools.Shared.DynamicContent
                 // In the shadow list every item counts, so the new item always goes one past its
                 // sibling.
                 allIndex++;
-                // The visible offset is 1 for a visible sibling and 2 for a hidden one. Example: a
+                // The visible offset is 1 for both a visible and a hidden sibling. Example: a
                 // hidden sibling reported at visible index 3 puts the new inner element at index
-                // 5.
-                visibleIndex += previousSibling.IsVisible ? 1 : 2;
+                // 4.
+                visibleIndex += 1;
 
                 ((System.Collections.IList)VisibleItems).Insert(visibleIndex, newItem.InnerContentElement);
                 ((System.Collections.IList)AllItems).Insert(allIndex, newItem);
