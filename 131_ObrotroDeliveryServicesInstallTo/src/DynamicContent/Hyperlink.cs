@@ -121,13 +121,20 @@ namespace Obrotro.DeliveryServices.Install.Tools.Shared.DynamicContent
         }
 
         /// <summary>
-        /// Has no change handler, so TargetName set here is never copied to the inner Hyperlink.
+        /// The change handler copies TargetName set here to the inner Hyperlink.
         /// </summary>
         public static readonly DependencyProperty TargetNameProperty =
             System.Windows.Documents.Hyperlink.TargetNameProperty.AddOwner(
                 typeof(Hyperlink),
                 new FrameworkPropertyMetadata(
-                    System.Windows.Documents.Hyperlink.TargetNameProperty.DefaultMetadata.DefaultValue));
+                    System.Windows.Documents.Hyperlink.TargetNameProperty.DefaultMetadata.DefaultValue,
+                        OnTargetNameChanged));
+
+        private static void OnTargetNameChanged(DependencyObject o, DependencyPropertyChangedEventArgs args)
+        {
+            Hyperlink h = (Hyperlink)o;
+            h.InnerElement.TargetName = h.TargetName;
+        }
 
         [Bindable(true), Localizability(LocalizationCategory.NeverLocalize), Category("Action")]
         public ICommand Command
