@@ -1,6 +1,7 @@
 namespace Obrotro.DeliveryServices.Install.Tools.Shared.PresentationModel.Collections
 {
 	using System;
+	using System.Collections.Generic;
 	using System.ComponentModel;
 	using System.Data;
 	using System.Linq;
@@ -25,6 +26,8 @@ namespace Obrotro.DeliveryServices.Install.Tools.Shared.PresentationModel.Collec
 		private readonly PropertyCollection _propertyCollection = new PropertyCollection();
 
 		private readonly Guid _guid = Guid.NewGuid();
+
+		private readonly List<string> _pendingNotices = new List<string>();
 
 		private PropertyChangedEventHandler _propertyChanged;
 
@@ -254,14 +257,22 @@ namespace Obrotro.DeliveryServices.Install.Tools.Shared.PresentationModel.Collec
 				_lock.EnterWriteLock();
 			}
 
+			string[] changedNames;
 			try
 			{
 				DuplicateInternal(other);
+				changedNames = _pendingNotices.ToArray();
 			}
 			finally
 			{
+				_pendingNotices.Clear();
 				other._lock.ExitReadLock();
 				_lock.ExitWriteLock();
+			}
+
+			foreach (var name in changedNames)
+			{
+				OnPropertyChanged(name);
 			}
 		}
 
@@ -289,7 +300,7 @@ namespace Obrotro.DeliveryServices.Install.Tools.Shared.PresentationModel.Collec
 				{
 					_propertyCollection[name] = null;
 
-					OnPropertyChanged(name);
+					_pendingNotices.Add(name);
 				}
 			}
 
@@ -299,7 +310,7 @@ namespace Obrotro.DeliveryServices.Install.Tools.Shared.PresentationModel.Collec
 				{
 					_propertyCollection[name] = other._propertyCollection[name];
 
-					OnPropertyChanged(name);
+					_pendingNotices.Add(name);
 				}
 			}
 		}
