@@ -38,7 +38,7 @@ namespace Obrotro.DeliveryServices.Install.Tools.Shared.PresentationModel.Collec
             var items = new T[Count];
             CopyTo(items, 0);
 
-            base.ClearItems();
+            Items.Clear();
 
             OnPropertyChanged(new PropertyChangedEventArgs(CountString));
             OnPropertyChanged(new PropertyChangedEventArgs(IndexerName));
