@@ -62,9 +62,13 @@ namespace Obrotro.DeliveryServices.Install.Trolley.Tasks
 					};
 
 					Process process = Process.Start(processStartInfo);
-					// The exit code is never read, so a failed or cancelled msiexec still logs as
-					// "Uninstalled" and sets no failure.
 					process.WaitForExit();
+					// A failed or cancelled msiexec sets the failure through the catch below; 3010
+					// and 1641 are successes that need (or started) a reboot.
+					if (process.ExitCode != 0 && process.ExitCode != 3010 && process.ExitCode != 1641)
+					{
+						throw new Exception(String.Format("msiexec exited with code {0}.", process.ExitCode));
+					}
 
 					VelbeliaLog.Instance.Write(
 						LogCategory.Debug,
@@ -131,6 +135,11 @@ namespace Obrotro.DeliveryServices.Install.Trolley.Tasks
 
 					Process process = Process.Start(processStartInfo);
 					process.WaitForExit();
+					// 3010 and 1641 are successes that need (or started) a reboot.
+					if (process.ExitCode != 0 && process.ExitCode != 3010 && process.ExitCode != 1641)
+					{
+						throw new Exception(String.Format("msiexec exited with code {0}.", process.ExitCode));
+					}
 
 					VelbeliaLog.Instance.Write(
 						LogCategory.Debug,
