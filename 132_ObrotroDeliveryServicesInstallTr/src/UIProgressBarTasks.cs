@@ -78,7 +78,7 @@ namespace Obrotro.DeliveryServices.Install.Trolley.Tasks
 			{
 				VelbeliaLog.Instance.Write(
 						LogCategory.Error,
-						"[UIProgressBarTasks::UpdateProgressBar] Exception caught attempting to update UI progress bar: Current {0}, Max {1}, Text '{2} {3}{4}'}",
+						"[UIProgressBarTasks::UpdateProgressBar] Exception caught attempting to update UI progress bar: Current {0}, Max {1}, Text '{2} {3}{4}'",
 						currentValue, maxValue, progressText, Environment.NewLine, e);
 
 				// The failure is reported only through the property store, so the step never
