@@ -131,6 +131,11 @@ namespace Obrotro.DeliveryServices.Framework.FileBased.Abstractions
                 featureClass.FrameworkController = this;
             }
 
+            if (instances == null)
+            {
+                return;
+            }
+
             foreach (FeatureInstanceDTO featureInstance in instances.Where(FeatureInstanceDtoExists))
             {
                 IFeatureInstance feature = LoadInstance(featureInstance,
