@@ -337,12 +337,19 @@ namespace Obrotro.DeliveryServices.Framework.FileBased.DataObjects
         /// <returns>The Guid.Empty or the id of the root parent instance</returns>
         private static Guid GetRootInstanceId(List<FeatureInstanceDTO> featureInstances, FeatureInstanceDTO featureInstance)
         {
-            // The walk has no visited set, so a cycle in Parent links, such as A→B→A, loops
-            // forever. Validation checks only that parents exist, not that they form a tree.
+            // The walk is limited to one step per instance in the list, so a cycle in Parent
+            // links, such as A→B→A, ends with Guid.Empty. Validation checks only that parents
+            // exist, not that they form a tree.
             FeatureInstanceDTO currentInstance = featureInstance;
+            int steps = 0;
 
             while (currentInstance.Parent != Guid.Empty)
             {
+                if (++steps > featureInstances.Count)
+                {
+                    return Guid.Empty;
+                }
+
                 Guid parentGuid = currentInstance.Parent;
                 currentInstance = featureInstances.FirstOrDefault(fi => fi.Id == parentGuid);
                 // A missing ancestor anywhere in the chain makes the result Guid.Empty, which
