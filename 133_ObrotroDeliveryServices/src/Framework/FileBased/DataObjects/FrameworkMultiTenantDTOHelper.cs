@@ -49,8 +49,11 @@ namespace Obrotro.DeliveryServices.Framework.FileBased.DataObjects
 
         private static List<FrameworkTenantCertificate> CloneCertificates(IEnumerable<FrameworkTenantCertificate> from)
         {
-            // Throws if a tenant's Certificates is null, because Select runs on it with no null
-            // check.
+            // A tenant whose Certificates is null keeps null in the copy.
+            if (from == null)
+            {
+                return null;
+            }
             return new List<FrameworkTenantCertificate>(from.Select(c => new FrameworkTenantCertificate(c)));
         }
 
@@ -60,6 +63,9 @@ namespace Obrotro.DeliveryServices.Framework.FileBased.DataObjects
             // The base checks run first and outside the try, so their exceptions reach the caller
             // unwrapped.
             ValidateFeatures(properties, classes, instances);
+
+            // A tenants element marked nil yields null, which is treated as no tenants.
+            tenants = tenants ?? new List<FrameworkTenant>();
 
             try
             {
