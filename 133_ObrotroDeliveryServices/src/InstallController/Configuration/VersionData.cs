@@ -175,10 +175,12 @@ namespace Obrotro.DeliveryServices.InstallController.Configuration
             backup.LoadFramework();
 
             var serviceInstances = backup.FrameworkController.GetWindowsServiceInstances();
+            try
+            {
             foreach (var serviceFeatureInstance in serviceInstances.Select(serviceInstance => serviceInstance.ReadOnlyData["WindowsServiceName"]))
             {
-                // Services are stopped before any file is copied and restarted only after the last
-                // backup step.
+                // Services are stopped before any file is copied and restarted once the backup
+                // steps finish or fail.
                 ServiceUtilities.StopService(serviceFeatureInstance);
             }
 
@@ -212,6 +214,9 @@ namespace Obrotro.DeliveryServices.InstallController.Configuration
             backup.BackupApplicationPools();
 
             backup.LoadApplicationPools();
+            }
+            finally
+            {
 
             foreach (var serviceFeatureInstance in serviceInstances.Select(serviceInstance => serviceInstance.ReadOnlyData["WindowsServiceName"]))
             {
@@ -224,6 +229,7 @@ namespace Obrotro.DeliveryServices.InstallController.Configuration
                 catch (System.Exception)
                 {
                 }
+            }
             }
 
             return backup;
@@ -512,9 +518,8 @@ namespace Obrotro.DeliveryServices.InstallController.Configuration
             }
 
             string framworkFileDestination = Path.Combine(destinationPath, "Framework.xml");
-            // Copy does not overwrite, so this throws IOException if the version folder already
-            // holds a Framework.xml.
-            File.Copy(Path.Combine(activeFrameworkPath, "Framework.xml"), framworkFileDestination);
+            // An existing Framework.xml in the version folder is overwritten.
+            File.Copy(Path.Combine(activeFrameworkPath, "Framework.xml"), framworkFileDestination, true);
             DPAPIUtils.EncryptFile(framworkFileDestination);
         }
 
