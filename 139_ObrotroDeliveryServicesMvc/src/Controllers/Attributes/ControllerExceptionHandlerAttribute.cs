@@ -73,14 +73,13 @@ namespace Obrotro.DeliveryServices.Mvc.Controllers.Attributes
             // from a server fault.
             if (timeOutException != null)
             {
-                // The exception text becomes the error reason on the result.
+                // The result carries no reason, so exception details are not returned to the client.
                 var errorResult = new HttpStatusActionResult(
-                    HttpStatusCode.ServiceUnavailable,
-                    timeOutException.ToString());
+                    HttpStatusCode.ServiceUnavailable);
 
                 TraceHelper.Tracer.WriteWarning(
                     "ControllerExceptionHandlerAttribute: Action threw a TimeoutException, translating to Service Unavailable: {0}",
-                    errorResult);
+                    timeOutException);
 
                 filterContext.Result = errorResult;
                 filterContext.ExceptionHandled = true;
