@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
@@ -98,6 +99,8 @@ namespace Obrotro.DeliveryServices.Mvc.Utilities
                 return false;
             }
 
+            candidateContentType = StripQuality(candidateContentType);
+
             // Straight match works with MIME type descriptions like type/subtype;suffix:setting;parameter=value
             if (candidateContentType.Equals(contentType))
             {
@@ -128,6 +131,15 @@ namespace Obrotro.DeliveryServices.Mvc.Utilities
         {
             var isOk = candidateToken.Equals(token) || candidateToken.Equals(TokenWildcard);
             return isOk;
+        }
+
+        /// <summary>
+        /// Removes the quality parameter, and any accept parameters after it, from an Accept entry.
+        /// </summary>
+        private static string StripQuality(string contentType)
+        {
+            var kept = contentType.Split(';').TakeWhile(part => !part.Trim().StartsWith("q=", StringComparison.OrdinalIgnoreCase));
+            return string.Join(";", kept).Trim();
         }
     }
 }
