@@ -29,9 +29,8 @@ namespace Obrotro.DeliveryServices.PeerResolutionService.Registration.Data.Repli
         
         protected RegistrationReplicationClientProxy GetClientProxy()
         {
-            // The server must present a DNS identity equal to this machine's own host name, not to
-            // the host in ClientEndpoint.Uri.
-            var registrationReplicationClientProxy = new RegistrationReplicationClientProxy(ClientEndpoint.GetBinding(), new EndpointAddress(ClientEndpoint.Uri, EndpointIdentity.CreateDnsIdentity(Dns.GetHostName())));
+            // The server must present a DNS identity equal to the host in ClientEndpoint.Uri.
+            var registrationReplicationClientProxy = new RegistrationReplicationClientProxy(ClientEndpoint.GetBinding(), new EndpointAddress(ClientEndpoint.Uri, EndpointIdentity.CreateDnsIdentity(ClientEndpoint.Uri.Host)));
             // A client certificate is attached only in mutual authentication. In other modes, the
             // credentials come from the binding alone.
             if (ClientEndpoint.AuthenticationMode == AuthenticationMode.certificate)
