@@ -141,16 +141,19 @@ namespace Obrotro.DeliveryServices.PeerResolutionService.FeatureInstance
             }
 
             // Get the original configurations directly from the properties collection.  
-            Dictionary<Guid, XmlDocument> oldInstanceConfigs = properties[ConfigurationPropertyName] as Dictionary<Guid, XmlDocument>;
+            object oldInstanceConfigsValue;
+            properties.TryGetValue(ConfigurationPropertyName, out oldInstanceConfigsValue);
+            Dictionary<Guid, XmlDocument> oldInstanceConfigs = oldInstanceConfigsValue as Dictionary<Guid, XmlDocument>;
             if (oldInstanceConfigs == null)
             {
                 Trace.WriteLine(@"PeerResolutionFeatureInstance: Failed to find old instances");
                 return;
             }
 
-            // The indexer throws if this instance had no saved configuration, so the null check
-            // catches only a stored null.
-            XmlDocument originalDoc = oldInstanceConfigs[base.Id];
+            // A missing entry for this instance leaves the document null, which the check below
+            // handles.
+            XmlDocument originalDoc;
+            oldInstanceConfigs.TryGetValue(base.Id, out originalDoc);
             if (originalDoc == null)
             {
                 Trace.WriteLine(@"PeerResolutionFeatureInstance: Failed to find existing instance configuration file");
