@@ -94,8 +94,8 @@ namespace Obrotro.DeliveryServices.PowerShell.Command.Runner
         internal static readonly object LockObject = new object();
 
         /// <summary>
-        /// These flags are static, so one check serves every factory instance. Nothing shown ever
-        /// resets them.
+        /// These flags are static, so one check serves every factory instance. Registering a new
+        /// module clears checkedPowerShellUsability, so the check runs again against it.
         /// </summary>
         private static bool checkedPowerShellUsability;
         private static bool canVerifySignatures;
@@ -254,6 +254,8 @@ namespace Obrotro.DeliveryServices.PowerShell.Command.Runner
                 {
                     CmdRunnerTraceHelper.Tracer.WriteInformation("Registered module {0}", module.GetType().FullName);
                     powershellModules.Add(module.GetType(), module);
+                    // A new module means the execution policy must be checked against it.
+                    checkedPowerShellUsability = false;
 
                     if (runspace != null)
                     {
