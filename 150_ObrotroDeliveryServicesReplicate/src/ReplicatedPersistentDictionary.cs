@@ -249,6 +249,7 @@ namespace Obrotro.DeliveryServices.ReplicatedPersistentDictionary
         protected TChannel MeshNode { get; set; }
         private DuplexChannelFactory<TChannel> channelFactory;
         private InstanceContext instanceContext;
+        private volatile bool openingMesh;
 
         public void StartReplication()
         {
@@ -289,6 +290,21 @@ namespace Obrotro.DeliveryServices.ReplicatedPersistentDictionary
         {
             // Halts scheduled synchronisation, if its running
             StopScheduledSynchronisation();
+
+            // Cancel any pending delayed start or restart
+            var startTimer = DelayedReplicationStartTimer;
+            DelayedReplicationStartTimer = null;
+            if (startTimer != null)
+            {
+                startTimer.Close();
+            }
+
+            var restartTimer = DelayedReplicationRestartTimer;
+            DelayedReplicationRestartTimer = null;
+            if (restartTimer != null)
+            {
+                restartTimer.Close();
+            }
 
             CloseMesh();
             CloseChannelFactory();
@@ -702,6 +718,12 @@ namespace Obrotro.DeliveryServices.ReplicatedPersistentDictionary
         {
             PersistentDictionaryLogger.ReplicationFaulted(DictionaryName);
 
+            // A fault raised while opening is handled by OpenMesh, which schedules the retry.
+            if (openingMesh)
+            {
+                return;
+            }
+
             // This restarts on the same callback that reported the fault. RestartReplication
             // aborts the node and then starts again, now or after a delay.
             RestartReplication();
@@ -724,6 +746,7 @@ namespace Obrotro.DeliveryServices.ReplicatedPersistentDictionary
 
         private void OpenMesh()
         {
+            openingMesh = true;
             try
             {
                 MeshNode.Open();
@@ -743,6 +766,10 @@ namespace Obrotro.DeliveryServices.ReplicatedPersistentDictionary
                 PersistentDictionaryLogger.FailedToOpenMesh(ex);
 
                 ScheduleReplicationRestart();
+            }
+            finally
+            {
+                openingMesh = false;
             }
         }
 
@@ -787,6 +814,8 @@ namespace Obrotro.DeliveryServices.ReplicatedPersistentDictionary
             {
                 return;
             }
+
+            Stop();
 
             Entries.Dispose();
             Entries = null;
