@@ -54,7 +54,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects
             {
                 // Loops over child elements only; each Deserialize call consumes one item and
                 // moves to the next node.
-                while (reader.NodeType == XmlNodeType.Element)
+                while (reader.MoveToContent() == XmlNodeType.Element)
                 {
                     retval.Add((T)serializer.Deserialize(reader));
                 }
