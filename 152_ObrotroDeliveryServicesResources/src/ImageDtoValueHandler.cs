@@ -68,11 +68,10 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects
         }
 
         /// <summary>
-        /// Static and shared by all instances, and keyed only by size and depth. Handlers with
-        /// different Namespace or ItemElementName values would share entries and get each other's
-        /// XML.
+        /// Held per instance and keyed by size and depth, so entries always match this handler's
+        /// Namespace and ItemElementName.
         /// </summary>
-        private static readonly SetOnceCache<int, string> cache = new SetOnceCache<int, string>();
+        private readonly SetOnceCache<int, string> cache = new SetOnceCache<int, string>();
 
         public void WriteToXml(XmlWriter writer, object value, XmlSerializerNamespaces namespaces)
         {
@@ -114,7 +113,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects
             {
                 // Every child element is deserialized whatever its name; anything but whitespace
                 // or the end tag before the next element stops the loop.
-                while (reader.NodeType == XmlNodeType.Element)
+                while (reader.MoveToContent() == XmlNodeType.Element)
                 {
                     retval.Add((ImageDataDto) serializer.Deserialize(reader));
                 }
