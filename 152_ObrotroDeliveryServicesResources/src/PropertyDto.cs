@@ -111,12 +111,23 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects
         }
 
         /// <summary>
-        /// Hashes the list by reference, so two equal properties with separate but matching lists
-        /// can hash differently.
+        /// Hashes the name and the list items in order, so two equal properties with separate but
+        /// matching lists hash the same.
         /// </summary>
         public override int GetHashCode()
         {
-            return ((Name != null ? Name.GetHashCode() : 0) * 397) ^ (Values != null ? Values.GetHashCode() : 0);
+            unchecked
+            {
+                int valuesHash = 0;
+                if (Values != null)
+                {
+                    foreach (string value in Values)
+                    {
+                        valuesHash = (valuesHash * 397) ^ (value != null ? value.GetHashCode() : 0);
+                    }
+                }
+                return ((Name != null ? Name.GetHashCode() : 0) * 397) ^ valuesHash;
+            }
         }
     }
 }
