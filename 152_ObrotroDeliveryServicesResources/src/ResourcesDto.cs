@@ -76,15 +76,20 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects
 
             // move back to the element on to which the attributes are attached
             reader.MoveToElement();
+            bool isEmptyElement = reader.IsEmptyElement;
 
             // Read the container element
             reader.ReadStartElement("resources", ResourcesNamespace);
 
             // read the resources
             Resources = new List<ResourceDto>();
-            // Reads consecutive resource elements in the resources namespace and stops at the
-            // first other node, so unknown siblings end the list.
-            while (reader.NodeType == XmlNodeType.Element && reader.NamespaceURI == ResourcesNamespace && reader.LocalName == "resource")
+            if (isEmptyElement)
+            {
+                return;
+            }
+            // Reads consecutive resource elements in the resources namespace, skipping whitespace,
+            // and stops at the first other content node, so unknown siblings end the list.
+            while (reader.MoveToContent() == XmlNodeType.Element && reader.NamespaceURI == ResourcesNamespace && reader.LocalName == "resource")
             {
                 var resource = new ResourceDto();
                 Resources.Add(resource);
