@@ -27,9 +27,10 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Web.ControllerAspects
             {
                 Tracer.WriteInformation("Rade Action threw exception: {0}", filterContext.Exception);
 
-                // ExceptionHandled is not set, so whether the exception still propagates depends
-                // on the rest of the MVC pipeline.
+                // ExceptionHandled is set, so the exception does not propagate further through
+                // the MVC pipeline.
                 filterContext.Result = new RadeErrorResult();
+                filterContext.ExceptionHandled = true;
             }
         }
     }
