@@ -34,6 +34,11 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
             Query enumerateSessionsQuery = BuildEnumerateAggregationSessionsQuery(Query.QuerySelectType.STRING, aggregationGroup);
             QueryResult results = ExecuteFindResourcesWing(request, enumerateSessionsQuery);
 
+            if (results.Resources.IsNullOrEmpty())
+            {
+                return new List<string>();
+            }
+
             // Several sessions on one farm yield that farm once.
             List<string> farmsWithActiveSessions = results.Resources.Select(res => res.GetNameOfSource()).Distinct().ToList();
             return farmsWithActiveSessions;
