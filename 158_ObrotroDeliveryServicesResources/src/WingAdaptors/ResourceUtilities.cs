@@ -94,9 +94,10 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
             var isAggregatedResource = aggregatedResourceId != null;
             QueryResult queryResult = null;
             var foundResult = false;
-            // A session farm is tried first, so the launch can reuse an existing session. When no
-            // such farm has a match, the query below runs across all sources instead.
-            if (isAggregatedResource)
+            // When sessions are prioritised, a session farm is tried first, so the launch can reuse
+            // an existing session. When no such farm has a match, the query below runs across all
+            // sources instead.
+            if (isAggregatedResource && prioritiseFarmsWithSessions)
             {
                 // Try to find an aggregated result for any farm that has an existing session, this is to reduce the chance
                 // that we create a new session server side
@@ -121,7 +122,8 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
 
             if (!foundResult)
             {
-                // This runs when the id is not aggregated or the session-farm query found nothing.
+                // This runs when the id is not aggregated, sessions are not prioritised, or the
+                // session-farm query found nothing.
                 // queryResult is always set after this block.
                 var resourceIdQuery = isAggregatedResource
                                           ? BuildFirstAggregatedResourceIdQueryBestFarms(
