@@ -45,6 +45,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.WingWeb.WingAdaptors
 
         private readonly GlobalConfiguration globalConfig;
         private readonly List<MPSFarmConfig> farmConfigs;
+        private readonly List<string> configuredBackupFarms;
         private readonly List<UserSiteMappingElement> userSiteMappings;
         private readonly DsProviderChainBuilder builder;
         private readonly FarmSetsContext defaultContext;
@@ -56,6 +57,8 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.WingWeb.WingAdaptors
             authConfig = BuildWingAuthConfiguration(wiConfig, configSettings);
             globalConfig = wiConfig.GlobalConfig;
             farmConfigs = wiConfig.MPSFarmConfigs;
+            // Recovery farms from the configuration stay backups whatever the user's farm sets say.
+            configuredBackupFarms = farmConfigs.Where(config => config.IsBackup).Select(config => config.Name).ToList();
             radeSessionUrl = wiConfig.AppAccessMethodConfiguration.getRADESessionUrl();
             builder = new DsProviderChainBuilder(providerChainConfig, env, wiConfig.GlobalConfig,
                 wiConfig.MPSFarmConfigs, wiConfig.DMZRoutingPolicy, wiConfig.ClientProxyPolicy);
@@ -336,9 +339,9 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.WingWeb.WingAdaptors
                 var backupFarms = mappedContext.EquivalentFarmSetElements.SelectMany(mny => mny.BackupFarmRefsElement.GetFarmNames()).Distinct().ToList();
 
                 // Now ensure all engine wing farm configs match the required setup
-                foreach (var config in farmConfigs.Where(config => backupFarms.Contains(config.Name)))
+                foreach (var config in farmConfigs)
                 {
-                    config.IsBackup = true;
+                    config.IsBackup = configuredBackupFarms.Contains(config.Name) || backupFarms.Contains(config.Name);
                 }
 
                 return mappedContext;
