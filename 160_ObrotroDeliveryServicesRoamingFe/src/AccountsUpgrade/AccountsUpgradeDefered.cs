@@ -232,9 +232,10 @@ namespace Obrotro.DeliveryServices.RoamingFeature.Installer.AccountsUpgrade
         private static gatewayType ToRuntimeGateway(XmlElement gatewayRefElement, Dictionary<string, XmlElement> gatewayLookup)
         {
             var refId = gatewayRefElement.GetAttribute("refId");
-            // Convert.ToBoolean throws on any value other than true or false (case-insensitive),
-            // including a missing attribute, which GetAttribute returns as an empty string.
-            var isDefault = Convert.ToBoolean(gatewayRefElement.GetAttribute("default"));
+            // Convert.ToBoolean throws on any value other than true or false (case-insensitive);
+            // a missing attribute, which GetAttribute returns as an empty string, is read as false.
+            var defaultValue = gatewayRefElement.GetAttribute("default");
+            var isDefault = !String.IsNullOrEmpty(defaultValue) && Convert.ToBoolean(defaultValue);
             var gatewayElement = gatewayLookup.GetOrDefault(refId);
             // References to gateways absent from the roaming document yield null and are filtered
             // out by IsNotNull, so the runtime record lists only resolvable gateways.
