@@ -143,9 +143,10 @@ namespace Obrotro.DeliveryServices.RoamingFeature.Installer.AccountsUpgrade
             string backupPath = web.GetInstanceBackupPath(previousVersion.ToString());
             if (IsExistingFolder(backupPath))
             {
-                // Path.GetFileName returns empty, not null, for an empty path, so the "web.config"
-                // default is reached only when path is null.
-                string fileName = originalFileName ?? Path.GetFileName(path) ?? "web.config";
+                // Path.GetFileName returns empty, not null, for an empty path, so an empty result
+                // also falls back to the "web.config" default.
+                string currentFileName = Path.GetFileName(path);
+                string fileName = originalFileName ?? (string.IsNullOrEmpty(currentFileName) ? "web.config" : currentFileName);
                 string originalPath = Path.Combine(backupPath, fileName);
                 if (IsExistingFile(originalPath))
                 {
