@@ -62,7 +62,7 @@ namespace Obrotro.DeliveryServices.RoamingFeature.Installer.AccountsUpgrade
             {
                 Trace.WriteLine(string.Format("RoamingFeatureInstance::InstallBaseAccountsServiceStep: Unable to find a suitable store certificate."));
                 // Returning early leaves CmdRunner and InstallDsRoamingCmd null, so Execute then
-                // throws on the null runner.
+                // skips the install.
                 return;
             }
 
@@ -127,6 +127,12 @@ namespace Obrotro.DeliveryServices.RoamingFeature.Installer.AccountsUpgrade
         public override void Execute(IDictionary<string, dynamic> propertyBag)
         {
             Trace.WriteLine("RoamingFeatureInstance::InstallBaseAccountsServiceStep: Executing step");
+
+            if (this.CmdRunner == null)
+            {
+                Trace.WriteLine("RoamingFeatureInstance::InstallBaseAccountsServiceStep: No store certificate available, skipping install.");
+                return;
+            }
 
             IFrameworkController frameworkController = DSRegistry.GetRegistry().FrameworkController;
             frameworkController.Load();
