@@ -99,10 +99,9 @@ namespace Obrotro.DeliveryServices.Security.Authentication.Configuration
         /// <returns></returns>
         private AuthenticationSettings.LogLevel GetLoggingLevel()
         {
-            // Enum.Parse here is case sensitive while the validator is not, so "all" passes
-            // validation but fails to parse; the accepted strings must match the LogLevel member
-            // names exactly.
-            return (AuthenticationSettings.LogLevel)Enum.Parse(typeof(AuthenticationSettings.LogLevel), LoggingLevel);
+            // Enum.Parse here ignores case, as the validator does, so "all" passes
+            // validation and parses to the matching LogLevel member.
+            return (AuthenticationSettings.LogLevel)Enum.Parse(typeof(AuthenticationSettings.LogLevel), LoggingLevel, true);
         }
 
         /// <summary>
