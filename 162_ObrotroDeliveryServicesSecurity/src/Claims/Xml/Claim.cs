@@ -202,10 +202,10 @@ namespace Obrotro.DeliveryServices.Security.Claims.Xml
     /// <returns>A dictionary of the properties.</returns>
     public IDictionary<string, string> PropertyDictionary()
     {
-      // Throws ArgumentException on a duplicate property name, and NullReferenceException when
+      // Throws ArgumentException on a duplicate property name; returns an empty dictionary when
       // Properties is null, as it can be after the default constructor.
       var dictionary = new Dictionary<string, string>();
-      foreach (var property in this.Properties)
+      foreach (var property in this.Properties ?? new List<ClaimProperty>())
       {
         dictionary.Add(property.Name, property.Value);
       }
