@@ -27,8 +27,8 @@ namespace Obrotro.DeliveryServices.Security.Claims.Specializations.Directory.Ser
 
             RootDirectoryEntry = new DirectoryEntry(settings.LdapRoot);
             // A single searcher is reused by every call, and GetAttributes changes its Filter and
-            // PropertiesToLoad. Concurrent calls through the multi-threaded WCF service share this
-            // state.
+            // PropertiesToLoad. Concurrent calls through the multi-threaded WCF service take
+            // SearcherLock around that use, so one call's search cannot mix with another's.
             Searcher = new DirectorySearcher(RootDirectoryEntry)
                            {
                                ReferralChasing = settings.ReferralChasing,
@@ -148,6 +148,8 @@ namespace Obrotro.DeliveryServices.Security.Claims.Specializations.Directory.Ser
             DirectoryClaimTracer.Tracer.WriteVerbose(
                 "Get Properties from directory: {0}", settings.LdapRoot);
 
+            lock (SearcherLock)
+            {
             try
             {
                 Searcher.Filter = string.Format(UserFilterFormat, EscapeFilterValue(username));
@@ -183,6 +185,7 @@ namespace Obrotro.DeliveryServices.Security.Claims.Specializations.Directory.Ser
             catch (Exception ex)
             {
                 DirectoryClaimTracer.Tracer.WriteError("Error obtaining AD attributes: {0}", ex);
+            }
             }
 
             return props;
@@ -280,6 +283,7 @@ namespace Obrotro.DeliveryServices.Security.Claims.Specializations.Directory.Ser
 
         private DirectoryEntry RootDirectoryEntry;
         private DirectorySearcher Searcher;
+        private readonly object SearcherLock = new object();
 
         readonly string UserFilterFormat;
 
