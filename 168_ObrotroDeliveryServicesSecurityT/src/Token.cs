@@ -86,7 +86,7 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Saml11
         {
             // A token with no principal is never valid, whatever its dates; the time check allows
             // for clock skew at both ends.
-            return Principal != null && SystemTime.Now.IsInRangeAllowingForClockSkew(this.Start, this.Expiry);
+            return Principal != null && SystemTime.Now.ToUniversalTime().IsInRangeAllowingForClockSkew(this.Start, this.Expiry);
         }
     }
 }
