@@ -205,7 +205,7 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Saml11
 
                     // The password claim is reissued only when it would expire before the new
                     // token does; otherwise it is copied as it is, with its old expiry.
-                    if (hasPasswordClaim != null && (HasPasswordClaim.GetExpiry(hasPasswordClaim) < instantStop))
+                    if (hasPasswordClaim != null && (HasPasswordClaim.GetExpiry(hasPasswordClaim).ToUniversalTime() < instantStop))
                     {
                         // Every other claim is re-stamped with this service as issuer, and the
                         // original issuer is kept.
@@ -219,7 +219,7 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Saml11
                                                                                   Id,
                                                                                   hasPasswordClaim.OriginalIssuer,
                                                                                   HasPasswordClaim.GetPassword(hasPasswordClaim),
-                                                                                  instantStop - SystemTime.Now));
+                                                                                  instantStop - SystemTime.Now.ToUniversalTime()));
                     }
                     else
                     {
