@@ -140,8 +140,8 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.DTO
 
 
         {
-            // Throws when Beacons is non-null but empty, because FirstOrDefault then returns null.
-            return this.Beacons.IsNotNull() ? this.Beacons.FirstOrDefault().Host : null;
+            // Returns null when Beacons is null or empty, or when its first entry is null.
+            return this.Beacons.IsNotNull() ? this.Beacons.FirstOrDefault()?.Host : null;
         }
     }
 
