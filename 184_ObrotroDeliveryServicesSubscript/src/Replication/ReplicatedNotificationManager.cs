@@ -242,14 +242,16 @@ namespace Obrotro.DeliveryServices.SubscriptionsSynchroniser.Replication
                 try
                 {
                     this.meshNode.Close(); // SRS01: Cleanup resources upon unloading
-                    // The field is cleared only when Close succeeds; if Close throws, meshNode
-                    // stays set and Start will skip rebuilding it.
+                    // If Close throws, the node is aborted and the field is still cleared so a
+                    // later Start rebuilds it.
                     this.meshNode = null;
                     SubscriptionsSynchroniserTracer.Tracer.WriteVerbose("[ReplicationserviceController] Replication node closed");
                 }
                 catch (Exception exception)
                 {
                     SubscriptionsSynchroniserTracer.Tracer.WriteError("[ReplicationserviceController] Error closing Replication node: {0}", exception);
+                    this.meshNode.Abort();
+                    this.meshNode = null;
                 }
             }
 
@@ -257,8 +259,8 @@ namespace Obrotro.DeliveryServices.SubscriptionsSynchroniser.Replication
             {
                 try
                 {
-                    // The factory is closed after the channel it created, and its field is
-                    // likewise kept if Close throws.
+                    // The factory is closed after the channel it created; its field is kept if
+                    // Close throws, and Start replaces it when it rebuilds the node.
                     this.channelFactory.Close();
                     this.channelFactory = null;
                     SubscriptionsSynchroniserTracer.Tracer.WriteVerbose("[ReplicationserviceController] Channel factory closed");
