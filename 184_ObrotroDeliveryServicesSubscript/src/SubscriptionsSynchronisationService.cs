@@ -403,6 +403,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsSynchroniser
                 // between stores.
                 var successfulClusters = new List<string>();
                 var failedClusters = new List<string>();
+                var clustersToAdvance = new HashSet<string>();
 
                 // Store names are taken once across all clusters, so each local store is written
                 // once with data from every cluster that hosts it.
@@ -446,10 +447,10 @@ namespace Obrotro.DeliveryServices.SubscriptionsSynchroniser
                             // update synchronisation state per successful cluster
                             foreach (var cluster in successfulClusters)
                             {
-                                // Only clusters listed as successful move forward. Failed clusters
-                                // keep their old time, so their changes are requested again on the
-                                // next run.
-                                SynchronisationState.SetLastClusterSynchronisationTime(cluster, now);
+                                // Clusters listed as successful are moved forward after all stores.
+                                // Clusters that failed for any store keep their old time, so their
+                                // changes are requested again on the next run.
+                                clustersToAdvance.Add(cluster);
                             }
                         }
                         catch (Exception ex)
@@ -460,6 +461,11 @@ namespace Obrotro.DeliveryServices.SubscriptionsSynchroniser
                             SubscriptionsSynchroniserLogger.LocalDataStoreError(storeName, ex);
                         }
                     }
+                }
+
+                foreach (var cluster in clustersToAdvance.Except(failedClusters))
+                {
+                    SynchronisationState.SetLastClusterSynchronisationTime(cluster, now);
                 }
 
                 SubscriptionsSynchroniserLogger.SynchronisationCompleted();
