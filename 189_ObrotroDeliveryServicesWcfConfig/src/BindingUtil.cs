@@ -207,11 +207,15 @@ namespace Obrotro.DeliveryServices.Wcf.Configuration
             WcfConfigurationTracer.Tracer.WriteVerbose(
                 "[GetHttpBinding] Creating http binding with authentication mode: {0}", mode);
 
-            // The unauthenticated http binding returns before transferMode is applied, so it
-            // always keeps the default transfer mode.
+            // The unauthenticated http binding applies transferMode when one is supplied.
             if (mode == AuthenticationMode.none)
             {
-                return new BasicHttpBinding(BasicHttpSecurityMode.None);
+                var noneBinding = new BasicHttpBinding(BasicHttpSecurityMode.None);
+                if (transferMode.HasValue)
+                {
+                    noneBinding.TransferMode = transferMode.Value;
+                }
+                return noneBinding;
             }
 
             // TransportCredentialOnly sends credentials over plain http without encrypting the
@@ -255,11 +259,13 @@ namespace Obrotro.DeliveryServices.Wcf.Configuration
 
             if (mode == AuthenticationMode.windows)
             {
+                binding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Windows;
                 binding.Security.Message.ClientCredentialType = MessageCredentialType.Windows;
             }
 
             if (mode == AuthenticationMode.certificate)
             {
+                binding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Certificate;
                 binding.Security.Message.ClientCredentialType = MessageCredentialType.Certificate;
                 // Disabling negotiation and security contexts means the service certificate must
                 // be known to the client ahead of time and each message is secured on its own.
@@ -281,11 +287,15 @@ namespace Obrotro.DeliveryServices.Wcf.Configuration
         {
             WcfConfigurationTracer.Tracer.WriteVerbose(
                 "[GetNetTcpBinding] Creating net tcp binding with authentication mode: {0}", mode);
-            // With mode none, transferMode is not applied, so the binding keeps the default
-            // transfer mode.
+            // With mode none, transferMode is applied when one is supplied.
             if (mode == AuthenticationMode.none)
             {
-                return new NetTcpBinding(SecurityMode.None) { PortSharingEnabled = portSharingEnabled};
+                var noneBinding = new NetTcpBinding(SecurityMode.None) { PortSharingEnabled = portSharingEnabled};
+                if (transferMode.HasValue)
+                {
+                    noneBinding.TransferMode = transferMode.Value;
+                }
+                return noneBinding;
             }
 
             var binding = new NetTcpBinding(SecurityMode.Transport) { PortSharingEnabled = portSharingEnabled };
