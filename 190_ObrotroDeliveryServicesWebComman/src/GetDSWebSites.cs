@@ -14,10 +14,9 @@ namespace Obrotro.DeliveryServices.Web.Commands
         public string Name { get; set; }
 
         /// <summary>
-        /// Shares position 0 with Name, so a positional value goes to one of them only by type
-        /// binding; pass SiteId by name to be sure.
+        /// Takes position 1, after Name, so a second positional value binds to SiteId.
         /// </summary>
-        [Parameter(Position = 0, Mandatory = false)]
+        [Parameter(Position = 1, Mandatory = false)]
         public long? SiteId { get; set; }
 
         protected override void ProcessRecord()
