@@ -174,7 +174,9 @@ namespace Obrotro.DeliveryServices.Web.IconCache
             {
                 using (
                     var stream = new FileStream(fileName,
-                                                FileMode.Open))
+                                                FileMode.Open,
+                                                FileAccess.Read,
+                                                FileShare.Read))
                 using (var reader = new BinaryReader(stream))
                 {
                     var iconId = reader.ReadString();
