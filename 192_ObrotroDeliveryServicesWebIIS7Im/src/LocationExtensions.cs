@@ -21,7 +21,7 @@ namespace Obrotro.DeliveryServices.Web.IIS7.Impl
                 return false;
             }
 
-            var locationSegments = location.Split('/');
+            var locationSegments = location.TrimEnd('/').Split('/');
             var subLocationSegments = subLocation.Split('/');
 
             // The prefix check guarantees subLocation has at least as many segments, so indexing
