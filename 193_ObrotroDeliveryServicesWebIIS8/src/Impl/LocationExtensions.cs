@@ -21,7 +21,7 @@ namespace Obrotro.DeliveryServices.Web.IIS8.Impl
                 return false;
             }
 
-            string[] pathLocations = location.Split('/');
+            string[] pathLocations = location.TrimEnd('/').Split('/');
             string[] pathSubLocations = subLocation.Split('/');
 
             // Every segment of location must equal the segment at the same index in subLocation,
