@@ -42,7 +42,7 @@ namespace Obrotro.DeliveryServices.Web.IIS8.Impl
         public override void SetFileAuthFlags(string path, AuthFlags flags)
         {
             // A trailing '/' leaves nothing after the last slash. The file name would be empty,
-            // and String.Replace throws when asked to replace an empty string.
+            // so the path would name a folder rather than a file.
             if (path.EndsWith("/"))
             {
                 IisTracer.Tracer.WriteError("[IIS8.WebApplication8.SetFileAuthFlags] Path: {0} should not end with '/'", path);
@@ -51,10 +51,13 @@ namespace Obrotro.DeliveryServices.Web.IIS8.Impl
 
             // Takes the text after the last '/', for example "a.aspx" from "/docs/a.aspx". With no
             // '/', LastIndexOf gives -1, so the whole path is taken as the file name.
-            string fileName = path.Substring(path.LastIndexOf("/", StringComparison.Ordinal) + 1);
-            // Removing the file name leaves the folder part, which is turned into a location path.
+            int lastSlash = path.LastIndexOf("/", StringComparison.Ordinal);
+            string fileName = path.Substring(lastSlash + 1);
+            // The text before the last '/' is the folder part ("/" when the file is at the
+            // application root), which is turned into a location path.
             // The file name is then added back after a '/'.
-            string webSitepath = string.Format(@"{0}{1}/{2}", this.WebSite.Name, GetLocationPathForAttributesSetting(path.Replace(fileName, string.Empty)), fileName);
+            string folderPath = lastSlash > 0 ? path.Substring(0, lastSlash) : path.Substring(0, lastSlash + 1);
+            string webSitepath = string.Format(@"{0}{1}/{2}", this.WebSite.Name, GetLocationPathForAttributesSetting(folderPath), fileName);
 
             IisTracer.Tracer.WriteVerbose("[IIS8.WebApplication8.SetFileAuthFlags] Virtual path: '{0}' Full path: '{1}' Flags: '{2}'", this.VirtualPath, webSitepath, flags);
             SetAuthFlags(webSitepath, flags);
