@@ -1279,7 +1279,7 @@ namespace Obrotro.DeliveryServices.Web.IIS8.Impl
                 hostSource = WebSiteBindingHostnameSource.Host;
             }
 
-            // Remove brackets for [::1], cannot construct URL with those.
+            // Remove brackets for [::1] from the host value; they are added back when building the URL.
             if (!String.IsNullOrEmpty(host) && host.StartsWith("[") && host.EndsWith("]"))
             {
                 // For example, "[::1]" becomes "::1" for the host value.
@@ -1293,7 +1293,7 @@ namespace Obrotro.DeliveryServices.Web.IIS8.Impl
                 hostSource = WebSiteBindingHostnameSource.Machine;
             }
 
-            var baseUrl = new Uri(String.Format("{0}{1}{2}:{3}", protocol, Uri.SchemeDelimiter, host, binding.EndPoint.Port));
+            var baseUrl = new Uri(String.Format("{0}{1}{2}:{3}", protocol, Uri.SchemeDelimiter, host.Contains(":") ? "[" + host + "]" : host, binding.EndPoint.Port));
             var formattedBaseUrl = String.Format("{0}{1}{2}", binding.Protocol, Uri.SchemeDelimiter, baseUrl.Authority);
 
             IisTracer.Tracer.WriteVerbose(string.Format(
