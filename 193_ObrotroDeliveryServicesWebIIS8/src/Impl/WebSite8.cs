@@ -281,9 +281,9 @@ namespace Obrotro.DeliveryServices.Web.IIS8.Impl
                         return false;
                     }
 
-                    // Virtual directories are matched by their VirtualPath here, not their
-                    // AbsoluteVirtualPath.
-                    if (application.VirtualDirectories.Any(vd => virtualPath.Equals(vd.VirtualPath, StringComparison.OrdinalIgnoreCase)))
+                    // Virtual directories are matched by their AbsoluteVirtualPath here, not their
+                    // VirtualPath.
+                    if (application.VirtualDirectories.Any(vd => virtualPath.Equals(vd.AbsoluteVirtualPath, StringComparison.OrdinalIgnoreCase)))
                     {
                         IisTracer.Tracer.WriteVerbose(string.Format("[IIS8.WebSite8.CheckIfVirtualPathIsFree] The virtual path '{0}' is in use and not available.", virtualPath));
                         return false;
