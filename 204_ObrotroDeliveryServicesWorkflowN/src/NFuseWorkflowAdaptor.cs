@@ -314,9 +314,9 @@ namespace Obrotro.DeliveryServices.Workflow.NFuse
 
                     foreach (var subscriptionState in subscriptionStates)
                     {
-                        // Farm states whose internal name matches no supplied resource, or whose
-                        // resource has no subscription, are skipped.
-                        var resource = resourcesData.FirstOrDefault(res => res.InternalName.Equals(subscriptionState.InName, StringComparison.OrdinalIgnoreCase));
+                        // Farm states whose internal name matches no supplied resource of this farm,
+                        // or whose resource has no subscription, are skipped.
+                        var resource = resourcesData.FirstOrDefault(res => res.FarmName.Equals(farm, StringComparison.CurrentCultureIgnoreCase) && res.InternalName.Equals(subscriptionState.InName, StringComparison.OrdinalIgnoreCase));
                         if (resource == null) continue;
                         
                         var sInfo = subscriptionInfo.FirstOrDefault(sub => sub.ResourceId.Equals(resource.Id));
