@@ -137,6 +137,7 @@ namespace Obrotro.DeliveryServicesClients.Authentication.AG {
                     }
                 }
 
+                using (response) {
                 // The content type must match exactly; a value with a charset parameter appended
                 // is rejected.
                 if (response.StatusCode == HttpStatusCode.OK && "application/vnd.obrotro.requesttokenresponse+xml".Equals(response.ContentType)) {
@@ -152,6 +153,7 @@ namespace Obrotro.DeliveryServicesClients.Authentication.AG {
                 e.Data["HttpStatusCode"] = response.StatusCode;
                 e.Data["ContentType"] = response.ContentType;
                 throw e;
+                }
             }//end of try
             catch (Exception exception) {
                 throw new AGAuthenticatorException("AuthenticateInternal encountered an exception.", exception);
