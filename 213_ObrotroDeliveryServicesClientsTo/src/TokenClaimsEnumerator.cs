@@ -71,8 +71,12 @@ namespace Obrotro.DeliveryServicesClients.TokenValidation
         {
             var requestParameters = CreateValidationRequestParameters();
             var response = HttpHelpers.ReceiveResponse(validationUrl, validationServiceToken, requestParameters);
-            var principle = Principal.Read(response.Response.GetResponseStream());
-            return principle;
+            using (var webResponse = response.Response)
+            using (var responseStream = webResponse.GetResponseStream())
+            {
+                var principle = Principal.Read(responseStream);
+                return principle;
+            }
         }
 
         private static HttpRequestParameters CreateValidationRequestParameters()
