@@ -14,14 +14,17 @@ namespace Obrotro.DeliveryServicesClients.Utilities
 
 		public static Dictionary<string, string> ParsePairs(string pairContainingString)
 		{
-			// Keys are case-sensitive, and a repeated key makes Add throw ArgumentException.
+			// Keys are case-sensitive, and a repeated key keeps its first value.
 			var arguments = new Dictionary<string, string>(System.StringComparer.Ordinal);
 			if (!string.IsNullOrEmpty(pairContainingString))
 			{
 				var matches = parsePairsRegex.Matches(pairContainingString);
 				foreach (Match match in matches)
 				{
-					arguments.Add(match.Groups["KeyName"].Value, match.Groups["KeyValue"].Value);
+					if (!arguments.ContainsKey(match.Groups["KeyName"].Value))
+					{
+						arguments.Add(match.Groups["KeyName"].Value, match.Groups["KeyValue"].Value);
+					}
 				}
 			}
 			return arguments;
