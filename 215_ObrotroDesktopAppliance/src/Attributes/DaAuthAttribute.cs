@@ -26,12 +26,14 @@ namespace Obrotro.DesktopAppliance.Attributes
             if (filterContext == null)
                 throw new ArgumentException("filterContext");
 
-            // The provider is kept in a field because AuthorizeCore only receives the HTTP
+            // The provider is kept in the request items because AuthorizeCore only receives the HTTP
             // context, so OnAuthorization must run first.
-            _tokenProvider = filterContext.Controller as IAuthTokenProvider;
+            var tokenProvider = filterContext.Controller as IAuthTokenProvider;
 
-            if (_tokenProvider == null)
+            if (tokenProvider == null)
                 throw new ArgumentException("filterContext.Controller");
+
+            filterContext.HttpContext.Items[typeof(DaAuthAttribute)] = tokenProvider;
 
             base.OnAuthorization(filterContext);
         }
@@ -45,7 +47,8 @@ namespace Obrotro.DesktopAppliance.Attributes
             if (!Validate)
                 return true;
 
-            var result = _tokenProvider.GetAuthToken();
+            var tokenProvider = (IAuthTokenProvider)httpContext.Items[typeof(DaAuthAttribute)];
+            var result = tokenProvider.GetAuthToken();
             return result != null && result.IsValid;
         }
 
