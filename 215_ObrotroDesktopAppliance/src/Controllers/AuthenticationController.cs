@@ -123,6 +123,7 @@ namespace Obrotro.DesktopAppliance.Controllers
         /// </summary>
         /// <returns></returns>
         [AcceptVerbs(HttpVerbs.Post)]
+        [ValidateInput(false)]
         public ActionResult ChangePasswordConfirm()
         {
             try
