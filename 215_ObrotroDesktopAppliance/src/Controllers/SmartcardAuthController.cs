@@ -132,8 +132,8 @@ namespace Obrotro.DesktopAppliance.Controllers
         }
 
         /// <summary>
-        /// Only Succeeded and InvalidPrimaryToken are acted on. Any other result state returns
-        /// without error, and Login then reports success.
+        /// Only Succeeded returns normally. InvalidPrimaryToken and any other result state throw,
+        /// and Login then reports failure.
         /// </summary>
         private void AuthenticateInternal(IMireTorAuthenticator authenticator, RequestTokenResponse tokenResponse)
         {
@@ -163,6 +163,9 @@ namespace Obrotro.DesktopAppliance.Controllers
                     // Here a missing Challenge would throw NullReferenceException, which ends up
                     // in the general failure branch.
                     throw new InvalidPrimaryTokenException(result.Challenge.Reason);
+
+                default:
+                    throw new InvalidOperationException("Federated authentication did not succeed: " + result.State);
             }
         }
 
