@@ -250,8 +250,7 @@ namespace Obrotro.Web.AuthControllers.Controllers
 
          // The request is repeated until the service stops challenging. Each challenge discards
          // the cached change-credential token and tries to get a new one from the primary token.
-         // If the new response is missing or invalid, the next pass retries with the previous
-         // token.
+         // If the new response is missing or invalid, the failure view is returned.
          do
          {
             // This is cleared on every pass so that a challenge left over from an earlier pass is
@@ -276,6 +275,10 @@ namespace Obrotro.Web.AuthControllers.Controllers
                if (primaryTokenRequestTokenResponse != null && primaryTokenRequestTokenResponse.IsValid)
                {
                   changeCredentialsToken = primaryTokenRequestTokenResponse.Token;
+               }
+               else
+               {
+                  return SetupAuthFailureView(null);
                }
             }
          } while (explicitResult.Challenge != null);
@@ -308,6 +311,7 @@ namespace Obrotro.Web.AuthControllers.Controllers
 
       [TokenManagerConsumer]
       [ProtocolEnumeratorConsumer]
+      [ValidateInput(false)]
       [ExplicitAuthenticatorConsumer]
       [AcceptVerbs(HttpVerbs.Post)]
       public ActionResult ChangePasswordConfirm()
