@@ -78,8 +78,8 @@ namespace Obrotro.Web.HttpHandlers
 
             if (frameOptions != "allow")
             {
-                // Any value other than "allow" or exactly "sameorgin" gives DENY.
-                var frameOptionsHeader = frameOptions == "sameorgin" ? "SAMEORIGIN" : "DENY";
+                // Any value other than "allow", exactly "sameorgin" or exactly "sameorigin" gives DENY.
+                var frameOptionsHeader = (frameOptions == "sameorgin" || frameOptions == "sameorigin") ? "SAMEORIGIN" : "DENY";
                                 SessTraceSource.TraceEvent(TraceEventType.Verbose, 0, "DefaultPageHandler: adding header " + frameOptionsHeader);
                 context.Response.AddHeader("X-FRAME-OPTIONS", frameOptionsHeader);
             }
