@@ -33,11 +33,13 @@ namespace Obrotro.Web.Proxy.Filters {
                 throw new ArgumentException("filterContext");
             }
 
-            this._tokenProvider = filterContext.Controller as IAuthTokenProvider;
+            var tokenProvider = filterContext.Controller as IAuthTokenProvider;
 
-            if (this._tokenProvider == null) {
+            if (tokenProvider == null) {
                 throw new ArgumentException("filterContext.Controller");
             }
+
+            filterContext.HttpContext.Items[typeof(IAuthTokenProvider)] = tokenProvider;
 
             base.OnAuthorization(filterContext);
         }
@@ -57,7 +59,13 @@ namespace Obrotro.Web.Proxy.Filters {
                 return true;
             }
 
-            var requestTokenResponse = this._tokenProvider.GetAuthToken();
+            var tokenProvider = httpContext.Items[typeof(IAuthTokenProvider)] as IAuthTokenProvider;
+
+            if (tokenProvider == null) {
+                return false;
+            }
+
+            var requestTokenResponse = tokenProvider.GetAuthToken();
 
             return requestTokenResponse != null && requestTokenResponse.IsValid;
         }
