@@ -15,8 +15,8 @@ namespace Obrotro.Web.Proxy.Filters {
     /// </summary>
     [AttributeUsage(AttributeTargets.Method | AttributeTargets.Class, Inherited = true, AllowMultiple = false)]
     public class ServiceTokenAttribute : AuthorizeAttribute {
-        private IServiceTokenProvider _tokenProvider;
-        private bool _unAuthenticated;
+        private static readonly object TokenProviderKey = new object();
+        private static readonly object UnAuthenticatedKey = new object();
 
         /// <summary>
         /// Gets or sets the Validate member that can be set to false to disable validation 
@@ -35,11 +35,13 @@ namespace Obrotro.Web.Proxy.Filters {
                 throw new ArgumentException("filterContext");
             }
 
-            this._tokenProvider = filterContext.Controller as IServiceTokenProvider;
+            var tokenProvider = filterContext.Controller as IServiceTokenProvider;
 
-            if (this._tokenProvider == null) {
+            if (tokenProvider == null) {
                 throw new ArgumentException("filterContext.Controller");
             }
+
+            filterContext.HttpContext.Items[TokenProviderKey] = tokenProvider;
 
             base.OnAuthorization(filterContext);
         }
@@ -61,10 +63,11 @@ namespace Obrotro.Web.Proxy.Filters {
 
             RequestTokenResponse requestTokenResponse;
             ObneZoChallenge obneZoChallenge;
-            this._tokenProvider.GetServiceTokenOrChallenge(out requestTokenResponse, out obneZoChallenge);
+            var tokenProvider = (IServiceTokenProvider)httpContext.Items[TokenProviderKey];
+            tokenProvider.GetServiceTokenOrChallenge(out requestTokenResponse, out obneZoChallenge);
 
             if (obneZoChallenge != null) {
-                _unAuthenticated = true;
+                httpContext.Items[UnAuthenticatedKey] = true;
                 return false;
             }
 
@@ -77,7 +80,7 @@ namespace Obrotro.Web.Proxy.Filters {
         /// <param name="filterContext">filter context</param>
         protected override void HandleUnauthorizedRequest(AuthorizationContext filterContext)
         {
-            if (_unAuthenticated) {
+            if (filterContext.HttpContext.Items.Contains(UnAuthenticatedKey)) {
                 filterContext.Result = new WebReceiverChallenge();
             } else {
                 filterContext.Result = new HttpStatusActionResult(HttpStatusCode.InternalServerError);
