@@ -37,7 +37,7 @@ namespace Obrotro.XenApp.SdkSetup.UserInterface
                         // without asking. Otherwise it closes only if Cancel() returns true.
                         e.Cancel = !viewModel.Cancel();
                     }
-                    _closing = e.Cancel;
+                    _closing = !e.Cancel;
                 };
 
             this.DataContext = viewModel;
