@@ -159,7 +159,7 @@ namespace Obrotro.Velbelia.MediaLocator
                         }
                     }
                 }
-                return _dvdRoot;
+                return _dvdRoot ?? string.Empty;
             }
             set
             {
