@@ -120,7 +120,10 @@ namespace Obrotro.Velbelia.Config
                     List<ConfigFile> includeFiles = GetAllIncludesInFile(configFile);
                     foreach (ConfigFile includeFile in includeFiles)
                     {
-                        configFiles.Add(includeFile);
+                        if (configFiles.Exists(f => Path.GetFullPath(f.Fullname) == includeFile.Fullname) == false)
+                        {
+                            configFiles.Add(includeFile);
+                        }
                     }
                 }
             }
@@ -164,7 +167,7 @@ namespace Obrotro.Velbelia.Config
                         // A relative Source is resolved against the directory of the file that
                         // includes it, not the working directory. For example, "sub\b.xml" inside
                         // C:\cfg\main.xml becomes C:\cfg\sub\b.xml.
-                        sourceFileName = Path.GetDirectoryName(configFile.Fullname) + @"\" + sourceFileName;
+                        sourceFileName = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(configFile.Fullname)), sourceFileName);
                         sourceFileName = Path.GetFullPath(sourceFileName);
                         if (File.Exists(sourceFileName))
                         {
