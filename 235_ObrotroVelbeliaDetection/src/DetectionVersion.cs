@@ -359,7 +359,7 @@ namespace Obrotro.Velbelia.Detection
                 return true;
             }
 
-            return (this.Minor == otherVersion.Minor);
+            return (Math.Max(this.Minor, 0) == Math.Max(otherVersion.Minor, 0));
         }
 
         private bool BuildPartIsEqual(DetectionVersion otherVersion)
@@ -369,7 +369,7 @@ namespace Obrotro.Velbelia.Detection
                 return true;
             }
 
-            return (this.Build == otherVersion.Build);
+            return (Math.Max(this.Build, 0) == Math.Max(otherVersion.Build, 0));
         }
 
         private bool RevisionPartIsEqual(DetectionVersion otherVersion)
@@ -379,7 +379,7 @@ namespace Obrotro.Velbelia.Detection
                 return true;
             }
 
-            return (this.Revision == otherVersion.Revision);
+            return (Math.Max(this.Revision, 0) == Math.Max(otherVersion.Revision, 0));
         }
     }
 }
