@@ -117,6 +117,7 @@ namespace Obrotro.Velbelia.Detection
 
             // Always writes a result, so a failed search overwrites any earlier "1" with "0".
             bool productFound = ProductFound();
+            IsPresent = productFound;
 
             WriteSearchResult(productFound);
         }
