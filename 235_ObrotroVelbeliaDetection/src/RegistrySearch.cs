@@ -30,8 +30,7 @@ namespace Obrotro.Velbelia.Detection
 
         public RegistrySearch(IVelbeliaEngine engine, XPathNavigator node, IDetectionRegistry reg)
         {
-            // This only becomes true once the top-level key opens; it is never reset, so a later
-            // run keeps the value from an earlier one.
+            // This only becomes true once the top-level key opens; each lookup resets it first.
             HasValidPathKey = false;
 
             _engine = engine;
@@ -253,6 +252,7 @@ namespace Obrotro.Velbelia.Detection
                 }
             }
 
+            IsPresent = foundProduct;
             WriteSearchResult(foundProduct);
         }
 
@@ -269,6 +269,7 @@ namespace Obrotro.Velbelia.Detection
         public bool ProductFound()
         {
             bool foundProduct = false;
+            HasValidPathKey = false;
             _foundValue = GetValueFromReg();
 
             // With an empty ValueName the default value is read, and a non-null value counts even
@@ -278,6 +279,10 @@ namespace Obrotro.Velbelia.Detection
                 foundProduct = true;
             }
             else if (!String.IsNullOrEmpty(_foundValue))
+            {
+                foundProduct = true;
+            }
+            else if (ValueName == null && HasValidPathKey)
             {
                 foundProduct = true;
             }
