@@ -42,8 +42,8 @@ namespace Obrotro.Velbelia.Detection
         {
             ISearch s = null;
 
-            // node.Name includes any prefix, so a prefixed element reaches the default case.
-            switch (node.Name)
+            // node.LocalName excludes any prefix, so a prefixed element still matches its case.
+            switch (node.LocalName)
             {
                 case "FileSearch":
                     s = new FileSearch(_engine, node);
