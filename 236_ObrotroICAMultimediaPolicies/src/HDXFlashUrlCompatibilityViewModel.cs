@@ -43,9 +43,11 @@ namespace Obrotro.ICA.MultimediaPolicies
                     _isRenderClientAction = true;
                     break;
                 case HDXFlashUrlCompatibilityEntry.FlashUrlActionServer:
+                    _isRenderClientAction = false;
                     _isRenderServerAction = true;
                     break;
                 case HDXFlashUrlCompatibilityEntry.FlashUrlActionBlock:
+                    _isRenderClientAction = false;
                     _isBlockAction = true;
                     break;
             }
@@ -123,8 +125,9 @@ namespace Obrotro.ICA.MultimediaPolicies
             set
             {
                 _isRenderClientAction = value;
-                // The action is written whenever this is set, whether to true or false.
-                _hdxFlashUrlCompatEntry.Action = HDXFlashUrlCompatibilityEntry.FlashUrlActionClient;
+                // The action is written only when this is set to true.
+                if (value)
+                    _hdxFlashUrlCompatEntry.Action = HDXFlashUrlCompatibilityEntry.FlashUrlActionClient;
                 OnPropertyChanged("IsRenderClientAction");
             }
         }
@@ -138,7 +141,8 @@ namespace Obrotro.ICA.MultimediaPolicies
             set
             {
                 _isRenderServerAction = value;
-                _hdxFlashUrlCompatEntry.Action = HDXFlashUrlCompatibilityEntry.FlashUrlActionServer;
+                if (value)
+                    _hdxFlashUrlCompatEntry.Action = HDXFlashUrlCompatibilityEntry.FlashUrlActionServer;
                 OnPropertyChanged("IsRenderServerAction");
             }
         }
@@ -152,7 +156,8 @@ namespace Obrotro.ICA.MultimediaPolicies
             set
             {
                 _isBlockAction = value;
-                _hdxFlashUrlCompatEntry.Action = HDXFlashUrlCompatibilityEntry.FlashUrlActionBlock;
+                if (value)
+                    _hdxFlashUrlCompatEntry.Action = HDXFlashUrlCompatibilityEntry.FlashUrlActionBlock;
                 OnPropertyChanged("IsBlockAction");
             }
         }
