@@ -207,7 +207,7 @@ namespace Obrotro.DeliveryServices.Admin.Cluster.ScopeNode.Dialogs.AddClusterMem
             if (Controller.JoinStatus.Status == ClusterJoinStatus.Success)
             {
                 CompletedTitle = string.Format(Resources.AddClusterMemberDialog_AddSuccessful, Controller.JoinStatus.RemoteServer);
-                if (PropagationProgressDetails.IsErrored)
+                if (e.Error != null || PropagationProgressDetails.IsErrored)
                 {
                     CompletedIcon = Icon.Warning;
                     CompletedMessage = Resources.AddClusterMemberDialog_PropagationFailed;
