@@ -19,6 +19,10 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Commands.AddEditRemoveList
         public override void Execute(Object parameter)
         {
             Int32 index = this.ViewModel.Items.IndexOf(this.ViewModel.SelectedItem);
+            if (index < 0)
+            {
+                return;
+            }
 
             this.ViewModel.Items.RemoveAt(index);
         }
