@@ -50,6 +50,11 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.Gateways.Commands.ClusterNodes
             // If the selected string appears more than once, the first occurrence is the one
             // removed.
             var selectedClusterNodeIndex = SelectedClusterNodeIndex();
+            if (selectedClusterNodeIndex < 0)
+            {
+                return;
+            }
+
             ViewModel.ClusterNodes.RemoveAt(selectedClusterNodeIndex);
         }
 
