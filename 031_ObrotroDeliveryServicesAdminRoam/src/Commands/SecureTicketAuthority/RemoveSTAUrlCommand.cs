@@ -42,6 +42,11 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.Gateways.Commands.SecureTicketA
         {
             // The first entry equal to the selection is the one removed.
             var selectedSTAUrlIndex = SelectedSTAUrlIndex();
+            if (selectedSTAUrlIndex < 0)
+            {
+                return;
+            }
+
             ViewModel.SecureTicketAuthorityUrls.RemoveAt(selectedSTAUrlIndex);
         }
     }
