@@ -30,8 +30,9 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.Gateways.Commands.SecureTicketA
             if (string.IsNullOrEmpty(ViewModel.SelectedSecureTicketAuthorityUrl)) { return false; }
 
             var index = SelectedSTAUrlIndex();
-            // The last entry cannot move down; for a list of 3 only indexes 0 and 1 pass.
-            return index < ViewModel.SecureTicketAuthorityUrls.Count - 1;
+            // The last entry cannot move down; for a list of 3 only indexes 0 and 1 pass, and -1
+            // for an unmatched selection fails too.
+            return index >= 0 && index < ViewModel.SecureTicketAuthorityUrls.Count - 1;
         }
 
 
