@@ -30,8 +30,9 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.Gateways.Commands.SilentAuthent
             if (string.IsNullOrEmpty(ViewModel.SelectedSilentAuthenticationUrl)) { return false; }
 
             var index = SelectedSilentAuthenticationUrlIndex();
-            // The last entry cannot move down, which keeps the insert index within range.
-            return index < ViewModel.SilentAuthenticationUrls.Count - 1;
+            // The last entry cannot move down, which keeps the insert index within range; -1 for
+            // an unmatched selection fails too.
+            return index >= 0 && index < ViewModel.SilentAuthenticationUrls.Count - 1;
         }
 
 
