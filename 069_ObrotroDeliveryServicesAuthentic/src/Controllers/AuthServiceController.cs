@@ -233,7 +233,7 @@ namespace Obrotro.DeliveryServices.Authentication.Services.Controllers
         {
             // A strict less-than: a token whose Expiry equals now to the millisecond counts as
             // expired. SystemTime is used instead of DateTime so the time source can be replaced.
-            return Obrotro.DeliveryServices.CoreUtilities.SystemTime.Now < AuthenticationToken.Expiry;
+            return Obrotro.DeliveryServices.CoreUtilities.SystemTime.Now.ToUniversalTime() < AuthenticationToken.Expiry;
         }
 
         /// <summary>
