@@ -309,7 +309,7 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Saml11
                     tokenService.VerifyAudience(new Uri(serviceUrl));
 
                     // Check that we are not expired.
-                    if (!SystemTime.Now.IsInRangeAllowingForClockSkew(start, end))
+                    if (!SystemTime.Now.ToUniversalTime().IsInRangeAllowingForClockSkew(start, end))
                     {
                         Saml11Tracer.Tracer.WriteError("The token is not in its valid range {0} to {1}", start, end);
                         throw new ExpiredException();
