@@ -108,6 +108,11 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
                         // Close with a zero timeout.
                         Host.Close(new System.TimeSpan(0));
                     }
+                    else
+                    {
+                        // A host in any other state, faulted included, is aborted to release it.
+                        Host.Abort();
+                    }
 
                     Host = null;
                 }
