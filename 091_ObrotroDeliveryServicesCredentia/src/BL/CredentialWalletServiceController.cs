@@ -124,6 +124,11 @@ namespace Obrotro.DeliveryServices.CredentialWallet.BL
                     {
                         this.Host.Close(Settings.Endpoint.CloseTimeout);
                     }
+                    else
+                    {
+                        // A host in any other state, faulted included, is aborted to release it.
+                        this.Host.Abort();
+                    }
 
                     // Clearing the host makes a repeated TerminateService a no-op.
                     this.Host = null;
