@@ -94,9 +94,11 @@ namespace Obrotro.DeliveryServices.ServiceHosting.WindowsServiceHost
         {
             try
             {
-                // Hosts that are not open, for example faulted ones, are skipped.
+                // Hosts that are not open, for example faulted ones, are aborted to release them.
                 if (serviceHost.State == CommunicationState.Opened)
                     serviceHost.Close();
+                else
+                    serviceHost.Abort();
             }
             catch (TimeoutException ex)
             {
