@@ -302,11 +302,17 @@ namespace Obrotro.DeliveryServices.Framework.FileBased.DataObjects
         private static Guid GetRootInstanceId(List<FeatureInstanceDTO> featureInstances, FeatureInstanceDTO featureInstance)
         {
             var fi = featureInstance;
+            var steps = 0;
 
-            // Walks up the Parent links to the top. A cycle in the links makes this loop never
-            // end, because nothing tracks visited instances.
+            // Walks up the Parent links to the top, at most one step per instance in the list,
+            // so a cycle in the links ends with Guid.Empty.
             while (fi.Parent != Guid.Empty)
             {
+                if (++steps > featureInstances.Count)
+                {
+                    return Guid.Empty;
+                }
+
                 var parentGuid = fi.Parent;
                 fi = featureInstances.FirstOrDefault(dr => dr.Id == parentGuid);
                 if (fi == null)
