@@ -61,9 +61,13 @@ namespace Obrotro.DeliveryServices.Framework.FileBased.DataObjects
 
                 if (frameworkDTO != null)
                 {
-                    // Features is dereferenced without a null check, so a document with no
-                    // features element fails here with a NullReferenceException. That exception is
-                    // not caught by the InvalidOperationException handler below.
+                    // A document with no features element is reported through the handler below
+                    // as a read error.
+                    if (frameworkDTO.Features == null)
+                    {
+                        throw new InvalidOperationException("The features element is missing.");
+                    }
+
                     FrameworkMultiTenantDTOHelper.ValidateFeatures(frameworkDTO.FrameworkProperties, frameworkDTO.Tenants, frameworkDTO.Features.FeatureClasses, frameworkDTO.Features.FeatureInstances);
                 }
 
