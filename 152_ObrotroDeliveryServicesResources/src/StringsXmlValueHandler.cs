@@ -42,9 +42,9 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects
             else
             {
                 reader.ReadStartElement();
-                // Reading stops at the first node that is not an item element in Namespace. Any
-                // other child then makes ReadEndElement throw.
-                while (reader.NodeType == XmlNodeType.Element &&
+                // Whitespace is skipped; reading stops at the first content node that is not an
+                // item element in Namespace. Any other child then makes ReadEndElement throw.
+                while (reader.MoveToContent() == XmlNodeType.Element &&
                        reader.LocalName == ItemElementName &&
                        reader.NamespaceURI == Namespace)
                 {
