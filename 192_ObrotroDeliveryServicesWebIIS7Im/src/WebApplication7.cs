@@ -50,11 +50,13 @@ namespace Obrotro.DeliveryServices.Web.IIS7.Impl
 
             // LastIndexOf returns -1 when there is no slash, so the whole path becomes the file
             // name.
-            string fileName = path.Substring(path.LastIndexOf("/", StringComparison.Ordinal) + 1);
-            // The folder part is found by removing every occurrence of the file name, so a folder
-            // segment that contains the file name text is altered too. For "/docs/a.aspx" on site
-            // "Default", the location becomes "Default" + location of "/docs/" + "/a.aspx".
-            string fullPath = String.Format("{0}{1}/{2}", WebSite.Name, GetLocationPathForAttributesSetting(path.Replace(fileName, string.Empty)), fileName);
+            int lastSlash = path.LastIndexOf("/", StringComparison.Ordinal);
+            string fileName = path.Substring(lastSlash + 1);
+            // The folder part is the text before the last slash ("/" for a file at the application
+            // root). For "/docs/a.aspx" on site "Default", the location becomes "Default" +
+            // location of "/docs" + "/a.aspx".
+            string folderPath = lastSlash > 0 ? path.Substring(0, lastSlash) : path.Substring(0, lastSlash + 1);
+            string fullPath = String.Format("{0}{1}/{2}", WebSite.Name, GetLocationPathForAttributesSetting(folderPath), fileName);
 
             IisTracer.Tracer.WriteVerbose("[IIS7.WebApplication7.SetFileAuthFlags] Virtual path: '{0}' Full path: '{1}' Flags: '{2}'", VirtualPath, fullPath, flags);
 
