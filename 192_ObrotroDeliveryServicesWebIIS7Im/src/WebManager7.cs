@@ -1318,7 +1318,7 @@ namespace Obrotro.DeliveryServices.Web.IIS7.Impl
                     "{0}{1}{2}:{3}",
                     protocol, // We have to replace the protocol as we be could have falled back to http
                     Uri.SchemeDelimiter,
-                    hostname,
+                    hostname.Contains(":") ? "[" + hostname + "]" : hostname, // IPv6 needs its brackets back
                     binding.EndPoint.Port));
             string baseUrl = string.Format("{0}{1}{2}", binding.Protocol, Uri.SchemeDelimiter, uri.Authority);
 
