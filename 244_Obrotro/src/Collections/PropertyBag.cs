@@ -117,12 +117,15 @@ namespace Obrotro.Collections
 
             // The flag is cleared before the pending list is flushed. If it were cleared
             // afterwards, OnPropertyChanged would only re-queue each name and nothing would ever
-            // fire.
-            _initializationPhase = false;
+            // fire. Cleared under _sync, so no other thread queues a name once the loop starts.
+            lock (_sync)
+            {
+                _initializationPhase = false;
+            }
             try
             {
-                // This loop runs outside the _sync lock. A handler that calls Set here would
-                // change _pendingChanges mid-loop, which makes the foreach throw.
+                // This loop runs outside the _sync lock; with the flag cleared, other threads no
+                // longer add to _pendingChanges while it runs.
                 foreach (string name in _pendingChanges)
                 {
                     OnPropertyChanged(name);
@@ -406,14 +409,18 @@ namespace Obrotro.Collections
         {
             // A name that is already pending moves to the end, so each name fires once, in the
             // order of its latest change.
-            if (_initializationPhase)
+            lock (_sync)
             {
-                // _pendingChanges is changed here without taking _sync, even though other threads
-                // may call Set during the phase.
-                _pendingChanges.Remove(name);
-                _pendingChanges.Add(name);
+                if (_initializationPhase)
+                {
+                    // Changed under _sync, since other threads may call Set during the phase.
+                    _pendingChanges.Remove(name);
+                    _pendingChanges.Add(name);
+                    return;
+                }
             }
-            else if (_propertyChanged!=null)
+
+            if (_propertyChanged!=null)
             {
                 // Handlers run synchronously on the caller's thread. During the phase that may not
                 // be the dispatcher thread.
