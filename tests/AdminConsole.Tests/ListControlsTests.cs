@@ -3,13 +3,16 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using Obrotro.Console.Common;
+using Obrotro.Console.Common.StateManagement;
 using Obrotro.Console.CommonControls.ListControls;
 using Xunit;
 
 namespace AdminConsole.Tests
 {
     /// <summary>
-    /// Sorting and filtering of the Obrotro list view's items, with group headers among them.
+    /// Sorting and filtering of the Obrotro list view's items, with group headers among them, and the
+    /// console's common collections and editable properties behind the lists.
     /// </summary>
     public class ListControlsTests
     {
@@ -52,6 +55,33 @@ namespace AdminConsole.Tests
             Assert.True(filter.FilterFunction(new Server("c", 1, null)));
             Assert.True(filter.FilterFunction(collapsed));
             Assert.False(filter.FilterFunction(new Header("Site", "x")));
+        }
+
+        [Fact]
+        public void ReassigningAKeyDropsItsOldValueFromTheReverseMap()
+        {
+            var map = new TwoWayDictionary<string, int>();
+            map.Add("a", 1);
+
+            map["a"] = 2;
+
+            Assert.False(map.ContainsKey(1));
+            Assert.Equal("a", map.GetKeyFromValue(2));
+        }
+
+        [Fact]
+        public void EditedValuesAreKeptAndAValueClearedToNullIsStale()
+        {
+            var servers = new EditableCollectionProperty<string>();
+            servers.SetValue(new[] { "a" }, PropertyValueType.Base);
+            servers.SetValue(new[] { "a", "b" }, PropertyValueType.Editable);
+            var name = new EditableProperty<string>();
+            name.SetValue("x", PropertyValueType.Base);
+            name.SetValue(null, PropertyValueType.Editable);
+
+            Assert.Equal(new[] { "a", "b" }, servers.GetValue(PropertyValueType.Editable));
+            Assert.True(servers.IsStale);
+            Assert.True(name.IsStale);
         }
 
         public class Server : ICanBeGrouped

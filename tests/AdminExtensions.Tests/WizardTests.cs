@@ -3,6 +3,7 @@ using Obrotro.DeliveryServices.Admin.Presentation.Model.Wizard;
 using Obrotro.DeliveryServices.Admin.Presentation.WizardDialog;
 using Obrotro.DeliveryServices.Admin.Presentation.WizardDialog.ViewModels;
 using Obrotro.DeliveryServices.Admin.Roaming.Gateways.ViewModels;
+using Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.Extensions;
 using Obrotro.DeliveryServices.Admin.RoamingModel.DTO;
 using Xunit;
 
@@ -10,7 +11,8 @@ namespace AdminExtensions.Tests
 {
     /// <summary>
     /// The add-gateway wizard's pages in the wizard dialog's view model, stepped with its Next
-    /// command on input made here, as the wizard dialog shows them.
+    /// command on input made here, as the wizard dialog shows them, and the gateway that it makes as
+    /// a store takes it.
     /// </summary>
     public class WizardTests
     {
@@ -47,6 +49,16 @@ namespace AdminExtensions.Tests
             general.UpdateIsValidFlags();
             Assert.False(general.IsValid);
             Assert.Equal("Display name already in use.", general.InvalidReason);
+        }
+
+        [Fact]
+        public void AGatewayGivenToAStoreKeepsItsAddressNotItsIPAddress()
+        {
+            var gateway = new GatewayDTO { ID = "gw", Name = "Gateway", Address = "https://gateway.example.test/", IPAddress = "10.0.0.1" };
+
+            var converted = StoresNodeExtension.ConvertToStoreFormat(gateway);
+
+            Assert.Equal("https://gateway.example.test/", converted.Address);
         }
     }
 }

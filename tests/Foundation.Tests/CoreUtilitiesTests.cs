@@ -52,6 +52,14 @@ namespace Foundation.Tests
         }
 
         [Fact]
+        public void PairParserKeepsTheFirstValueOfARepeatedKey()
+        {
+            var pairs = PairParser.ParsePairs("realm=\"Store\", reason='a', realm=\"Other\"");
+            Assert.Equal(2, pairs.Count);
+            Assert.Equal("Store", pairs["realm"]);
+        }
+
+        [Fact]
         public void CollectionsKeepTheirEntries()
         {
             var dictionary = new MultiReadWriteDictionary<string, int> { { "a", 1 } };
@@ -62,6 +70,22 @@ namespace Foundation.Tests
             var reverse = new ReverseDictionary<string, int> { { 1, "one" } };
             Assert.Equal("one", reverse[1]);
             Assert.Throws<System.ArgumentException>(() => reverse.Add(1, "uno"));
+        }
+
+        [Fact]
+        public void MultiReadWriteDictionaryCanBeWrittenWhileEnumerated()
+        {
+            var dictionary = new MultiReadWriteDictionary<string, int> { { "a", 1 }, { "b", 2 } };
+            foreach (var pair in dictionary)
+            {
+                dictionary[pair.Key + "2"] = pair.Value * 2;
+            }
+            foreach (var key in dictionary.Keys)
+            {
+                dictionary[key + "!"] = 0;
+            }
+
+            Assert.Equal(8, dictionary.Count);
         }
     }
 }

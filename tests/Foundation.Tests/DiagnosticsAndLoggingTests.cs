@@ -40,6 +40,28 @@ namespace Foundation.Tests
         }
 
         [Fact]
+        public void TracerWritesBracesLiterallyWhenGivenNoArguments()
+        {
+            var tracer = TracerManager.GetTracer("Obrotro.DeliveryServices.Tests.Braces");
+            tracer.Switch.Level = SourceLevels.All;
+            var listener = new CollectingListener();
+            TracerManager.AttachTraceListener(listener);
+            try
+            {
+                tracer.WriteInformation("settings {url} read");
+                tracer.WriteWarning("settings {url} stale");
+                tracer.WriteError("settings {url} missing");
+                tracer.WriteVerbose("settings {url} checked");
+            }
+            finally
+            {
+                TracerManager.DetachTraceListener(listener);
+            }
+
+            Assert.Equal(new[] { "settings {url} read", "settings {url} stale", "settings {url} missing", "settings {url} checked" }, listener.Lines);
+        }
+
+        [Fact]
         public void LoggerFromConfigurationWritesEntriesAndSuppressesRepeats()
         {
             var logFile = Path.Combine(Path.GetTempPath(), "foundation-tests-" + Guid.NewGuid() + ".log");

@@ -102,6 +102,21 @@ namespace Framework.Tests
         }
 
         [Fact]
+        public void RepositoryWithoutFeaturesIsAReadError()
+        {
+            const string noFeatures = "<framework xmlns=\"http://obrotro.com/delivery-services/2-0/framework/\"></framework>";
+            Directory.CreateDirectory(repository);
+            File.WriteAllText(Path.Combine(repository, "Framework.xml"), noFeatures);
+            var framework = new FrameworkController(new Dictionary<string, object> { { "DirectoryPath", repository } });
+            // The exception type is in both Framework.FileBased and InstallController, so it is matched by name.
+            Assert.Equal("FeaturesDTOException", Assert.ThrowsAny<Exception>(() => framework.Load()).GetType().Name);
+            using (var stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(noFeatures)))
+            {
+                Assert.Equal("FeaturesDTOException", Assert.ThrowsAny<Exception>(() => Obrotro.DeliveryServices.Framework.FileBased.DataObjects.FrameworkDTO.Read(stream)).GetType().Name);
+            }
+        }
+
+        [Fact]
         public void SnapshotsOlderThanAVersionAreDeletedAndThenTheEmptyRoot()
         {
             foreach (string version in new[] { "1.0.0.0", "1.2.99.0", "3.0.0.0" })

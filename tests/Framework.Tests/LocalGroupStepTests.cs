@@ -39,5 +39,29 @@ namespace Framework.Tests
             Assert.False(File.Exists(Path.Combine(groups, "StoreUsers")));
             Assert.True(File.Exists(Path.Combine(groups, "StoreAdmins")));
         }
+
+        [Fact]
+        public void MemberStepsRollBackOnlyWhatTheyChanged()
+        {
+            string groups = Path.Combine(host.Root, "groups");
+            Environment.SetEnvironmentVariable("LOCAL_GROUPS_ROOT", groups);
+            LocalGroupManager.CreateGroup("StoreUsers", "Store users", false);
+            LocalGroupManager.AddMember(@"HOST\alice", "StoreUsers", false);
+            var present = new AddBuiltinUsertoLocalGroupStep(@"HOST\alice", "StoreUsers");
+            var added = new AddBuiltinUsertoLocalGroupStep(@"HOST\bob", "StoreUsers");
+            present.Execute(null);
+            added.Execute(null);
+            added.RollBack();
+            present.RollBack();
+            Assert.Equal(new[] { "Store users", @"HOST\alice" }, File.ReadAllLines(Path.Combine(groups, "StoreUsers")));
+
+            var removed = new RemoveBuiltinUserfromLocalGroupStep(@"HOST\alice", "StoreUsers");
+            var absent = new RemoveBuiltinUserfromLocalGroupStep(@"HOST\carol", "StoreUsers");
+            removed.Execute(null);
+            absent.Execute(null);
+            absent.RollBack();
+            removed.RollBack();
+            Assert.Equal(new[] { "Store users", @"HOST\alice" }, File.ReadAllLines(Path.Combine(groups, "StoreUsers")));
+        }
     }
 }

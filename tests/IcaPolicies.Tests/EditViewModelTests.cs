@@ -35,6 +35,20 @@ namespace IcaPolicies.Tests
         }
 
         [Fact]
+        public void FlashUrlEditKeepsTheChosenActionWhenTheOldRadioClears()
+        {
+            var entry = new HDXFlashUrlCompatibilityEntry { Action = HDXFlashUrlCompatibilityEntry.FlashUrlActionServer, UrlPattern = "http://a.example/*" };
+            var viewModel = new HDXFlashUrlCompatibilityViewModel(entry);
+            Assert.False(viewModel.IsRenderClientAction);
+            Assert.True(viewModel.IsRenderServerAction);
+
+            viewModel.IsBlockAction = true;
+            viewModel.IsRenderServerAction = false;
+
+            Assert.Equal(HDXFlashUrlCompatibilityEntry.FlashUrlActionBlock, viewModel.HDXFlashUrlCompatEntry.Action);
+        }
+
+        [Fact]
         public void ProGraphicsMinimumAndMaximumShareTheSettingValue()
         {
             var setting = new ProGraphicsObj { State = Obrotro.RalveVan.ProGraphics.StateDefault.Enabled, Value = (100 << 16) | 10 };

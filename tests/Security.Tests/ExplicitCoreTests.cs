@@ -89,5 +89,13 @@ namespace Security.Tests
             Assert.Equal(AuthenticationStatus.FailedSecretExpired, logic.Authenticate("bob", "CORP", "Old1").AuthenticationStatus);
             Assert.Throws<InvalidOperationException>(() => logic.ChangeExpiredPassword("Old1", "New1"));
         }
+
+        [Fact]
+        public void ThePasswordChangeSettingIsReadWhateverItsCase()
+        {
+            var logic = CreateExplicit("never");
+
+            Assert.Equal(AuthenticationStatus.FailedSecretExpired, logic.Authenticate("bob", "CORP", "Old1").AuthenticationStatus);
+        }
     }
 }

@@ -109,5 +109,24 @@ namespace Security.Tests
 
             Assert.Throws<InvalidAudienceException>(() => service.Deserialize(foreign));
         }
+
+        [Fact]
+        public void TokenIsReadBackAndValidInAZoneAheadOfUtc()
+        {
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            try
+            {
+                Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+                TimeZoneInfo.ClearCachedData();
+                Assert.InRange(DateTime.Now - DateTime.UtcNow, TimeSpan.FromHours(8.9), TimeSpan.FromHours(9.1));
+
+                Assert.True(service.Deserialize(Issue()).IsValid());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
     }
 }

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Xml;
+using Microsoft.Win32;
 using Microsoft.Practices.Unity;
 using Obrotro.DeliveryServices.Install.ServerSetup;
 using Obrotro.DeliveryServices.Install.ServerSetup.Core;
@@ -124,6 +126,28 @@ namespace Setup.Tests
             engine.Shutdown();
         }
 
+        [Fact]
+        public void RegistrySearchWithoutValueNameFindsAnExistingKey()
+        {
+            string key = "SetupTests" + Guid.NewGuid().ToString("N");
+            Registry.LocalMachine.CreateSubKey(@"SOFTWARE\" + key).Close();
+            var engine = new Engine();
+            var document = new XmlDocument();
+            document.LoadXml("<RegistrySearch xmlns='" + DetectionExtension.VelbeliaNamespace + "' Id='K' Hive='LocalMachine' Path='SOFTWARE' Key='" + key + "'><ResultProperty>KeyFound</ResultProperty></RegistrySearch>");
+            var search = new RegistrySearch(engine, document.DocumentElement.CreateNavigator(), new LocalDetectionRegistry());
+
+            search.Execute();
+            Assert.Equal("1", engine.PropertyStore["KeyFound"]);
+            Assert.True(search.IsPresent);
+
+            // Once the key is gone, a later run no longer finds it.
+            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\" + key);
+            search.Execute();
+            Assert.Equal("0", engine.PropertyStore["KeyFound"]);
+            Assert.False(search.IsPresent);
+            engine.Shutdown();
+        }
+
         /// <summary>
         /// The engine with the extensions of the setup's program folder, on a copy of the media, as
         /// a silent install starts it (/install, or /install:role adds that role to the defaults).
@@ -144,6 +168,28 @@ namespace Setup.Tests
             }
             engine.AddConfigFile(Path.Combine(media, "Velbelia", "Setup.xml"));
             return engine;
+        }
+
+        /// <summary>
+        /// The detection registry on Mono's registry: Mono has no OpenRemoteBaseKey, so the hive is
+        /// opened on this machine and its keys are read through the setup's DetectionRegistry.
+        /// </summary>
+        private sealed class LocalDetectionRegistry : IDetectionRegistry
+        {
+            public RegistryHive Hive { get; set; }
+
+            public IDetectionRegistry OpenRemoteBaseKey(RegistryHive hive)
+            {
+                return new DetectionRegistry { Hive = hive, RegKey = RegistryKey.OpenBaseKey(hive, RegistryView.Default) };
+            }
+
+            public IDetectionRegistry OpenRemoteBaseKey(RegistryHive hive, string machineName) { return OpenRemoteBaseKey(hive); }
+            public IDetectionRegistry GetNewDetectionRegistry() { return new LocalDetectionRegistry(); }
+            public IDetectionRegistry OpenSubKey(string path) { throw new NotSupportedException(); }
+            public string[] GetSubKeyNames() { throw new NotSupportedException(); }
+            public object GetValue(string name) { throw new NotSupportedException(); }
+            public object GetValue(string name, object defaultValue) { throw new NotSupportedException(); }
+            public void Close() { }
         }
     }
 }

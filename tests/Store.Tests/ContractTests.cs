@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml;
 using Obrotro.DeliveryServices.CoreUtilities;
 using Obrotro.DeliveryServices.DazzleResources.Contract;
 using Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects;
@@ -48,6 +51,32 @@ namespace Store.Tests
             Assert.Equal(new[] { "Auto", "Featured" }, readResource.GetKeywords());
             Assert.Equal(SubscriptionStatusDto.Subscribed, readResource.GetSubscriptionStatus());
             Assert.Null(readResource.GetEnabled());
+        }
+
+        [Fact]
+        public void IndentedPropertyListReadsEveryItem()
+        {
+            const string ns = "http://obrotro.com/delivery-services/2-0/resources";
+            var handler = new DtosXmlValueHandler<PropertyDto>(ns, "properties", "property");
+            var reader = XmlReader.Create(new StringReader("<properties xmlns=\"" + ns + "\">\n  <property propertyId=\"a\"><value>1</value></property>\n  <property propertyId=\"b\"><value>2</value></property>\n</properties>"));
+            reader.MoveToContent();
+
+            var properties = (List<PropertyDto>)handler.ReadFromXml(reader, null);
+
+            Assert.Equal(new[] { "a", "b" }, properties.Select(p => p.Name));
+        }
+
+        [Fact]
+        public void EmptyResourcesElementLeavesTheParentsNextNode()
+        {
+            var reader = XmlReader.Create(new StringReader("<wrapper><resources xmlns=\"http://obrotro.com/delivery-services/2-0/resources\"/><after/></wrapper>"));
+            reader.ReadStartElement("wrapper");
+            var resources = new ResourcesDto();
+
+            resources.ReadXml(reader);
+
+            Assert.Empty(resources.Resources);
+            Assert.Equal("after", reader.LocalName);
         }
     }
 }

@@ -126,6 +126,17 @@ namespace StoreWing.Tests
             }
         }
 
+        [Fact]
+        public void UnauthenticatedEndpointKeepsItsStreamedTransfer()
+        {
+            var tcp = Endpoint(new Uri("net.tcp://127.0.0.1:9017/Obrotro/Subscriptions/SubscriptionsSynchroniser"), TransferMode.Streamed);
+            var http = Endpoint(new Uri("http://127.0.0.1:9018/Obrotro/SubscriptionsStore/Store"), TransferMode.Streamed);
+            tcp.AuthenticationMode = http.AuthenticationMode = AuthenticationMode.none;
+
+            Assert.Equal(TransferMode.Streamed, ((NetTcpBinding)tcp.GetBinding()).TransferMode);
+            Assert.Equal(TransferMode.Streamed, ((BasicHttpBinding)http.GetBinding()).TransferMode);
+        }
+
         /// <summary>
         /// The installation that the services look the store up in: the platform's registry values
         /// (Mono's registry) and a file-based framework repository holding the store's web application.

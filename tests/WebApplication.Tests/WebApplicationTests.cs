@@ -28,5 +28,17 @@ namespace WebApplication.Tests
                 Assert.Equal(HttpStatusCode.OK, server.Get("/").StatusCode);
             }
         }
+
+        [Fact]
+        public void AnAcceptEntryWithAQualityValueStillNegotiates()
+        {
+            using (var server = new WebServer())
+            {
+                var response = server.Get("/endpoints/v1", "text/html, " + MimeTypes.EndPointsContentType + ";q=0.9, */*;q=0.8");
+
+                Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+                Assert.Equal(MimeTypes.EndPointsContentType, response.Content.Headers.ContentType.MediaType);
+            }
+        }
     }
 }
