@@ -77,10 +77,7 @@ namespace Obrotro.DeliveryServices.Diagnostics
         {
             // TraceEvent applies the switch filter itself, so callers need not check TraceInfo
             // first.
-            if (args == null || args.Length == 0)
-                TraceEvent(TraceEventType.Information, id, message);
-            else
-                TraceEvent(TraceEventType.Information, id, message, args);
+            Write(TraceEventType.Information, id, message, args);
         }
 
         /// <summary>
@@ -101,10 +98,7 @@ namespace Obrotro.DeliveryServices.Diagnostics
         public void WriteWarning(int id, string message, params object[] args)
         {
             // Same as WriteInformation but at Warning level.
-            if (args == null || args.Length == 0)
-                TraceEvent(TraceEventType.Warning, id, message);
-            else
-                TraceEvent(TraceEventType.Warning, id, message, args);
+            Write(TraceEventType.Warning, id, message, args);
         }
 
         /// <summary>
@@ -125,10 +119,7 @@ namespace Obrotro.DeliveryServices.Diagnostics
         public void WriteError(int id, string message, params object[] args)
         {
             // Same path at Error level, which passes switches at Error and above.
-            if (args == null || args.Length == 0)
-                TraceEvent(TraceEventType.Error, id, message);
-            else
-                TraceEvent(TraceEventType.Error, id, message, args);
+            Write(TraceEventType.Error, id, message, args);
         }
 
         /// <summary>
@@ -149,10 +140,19 @@ namespace Obrotro.DeliveryServices.Diagnostics
         public void WriteVerbose(int id, string message, params object[] args)
         {
             // Verbose events are dropped unless the switch is Verbose or All.
+            Write(TraceEventType.Verbose, id, message, args);
+        }
+
+        /// <summary>
+        ///     Writes a trace line; with no format arguments the message is written as it is, so
+        ///     literal braces in it need no doubling.
+        /// </summary>
+        private void Write(TraceEventType eventType, int id, string message, object[] args)
+        {
             if (args == null || args.Length == 0)
-                TraceEvent(TraceEventType.Verbose, id, message);
+                TraceEvent(eventType, id, message);
             else
-                TraceEvent(TraceEventType.Verbose, id, message, args);
+                TraceEvent(eventType, id, message, args);
         }
     }
 }
