@@ -63,12 +63,8 @@ namespace Obrotro.DeliveryServices.Install.Trolley.Tasks
 
 					Process process = Process.Start(processStartInfo);
 					process.WaitForExit();
-					// A failed or cancelled msiexec sets the failure through the catch below; 3010
-					// and 1641 are successes that need (or started) a reboot.
-					if (process.ExitCode != 0 && process.ExitCode != 3010 && process.ExitCode != 1641)
-					{
-						throw new Exception(String.Format("msiexec exited with code {0}.", process.ExitCode));
-					}
+					// A failed or cancelled msiexec sets the failure through the catch below.
+					ThrowIfMsiexecFailed(process.ExitCode);
 
 					VelbeliaLog.Instance.Write(
 						LogCategory.Debug,
@@ -135,11 +131,8 @@ namespace Obrotro.DeliveryServices.Install.Trolley.Tasks
 
 					Process process = Process.Start(processStartInfo);
 					process.WaitForExit();
-					// 3010 and 1641 are successes that need (or started) a reboot.
-					if (process.ExitCode != 0 && process.ExitCode != 3010 && process.ExitCode != 1641)
-					{
-						throw new Exception(String.Format("msiexec exited with code {0}.", process.ExitCode));
-					}
+					// A failed or cancelled msiexec sets the failure through the catch below.
+					ThrowIfMsiexecFailed(process.ExitCode);
 
 					VelbeliaLog.Instance.Write(
 						LogCategory.Debug,
@@ -160,5 +153,17 @@ namespace Obrotro.DeliveryServices.Install.Trolley.Tasks
 		}
 
 		// [PDE_END] Velbelia_MsiActions_UninstallMsi
+
+		/// <summary>
+		/// Throws for an msiexec exit code that is a failure; 3010 and 1641 are successes that need
+		/// (or started) a reboot.
+		/// </summary>
+		private static void ThrowIfMsiexecFailed(int exitCode)
+		{
+			if (exitCode != 0 && exitCode != 3010 && exitCode != 1641)
+			{
+				throw new Exception(String.Format("msiexec exited with code {0}.", exitCode));
+			}
+		}
 	}
 }
