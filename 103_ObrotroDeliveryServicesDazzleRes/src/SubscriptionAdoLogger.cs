@@ -64,7 +64,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.SubscriptionAdo {
 		/// <summary>
 		/// Returns the connection string with any password replaced, for use in log output.
 		/// </summary>
-		internal static string MaskConnectionString(string connectionString)
+		public static string MaskConnectionString(string connectionString)
 		{
 			// Null or empty input is returned unchanged so callers can log it without a check.
 			if (String.IsNullOrEmpty(connectionString)) {

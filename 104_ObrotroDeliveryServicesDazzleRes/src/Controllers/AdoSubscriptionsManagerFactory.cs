@@ -1,8 +1,8 @@
 using System;
 using System.Configuration;
-using System.Data.Common;
 using System.Web;
 using Obrotro.DeliveryServices.DazzleResources.Subscription.Interfaces;
+using Obrotro.DeliveryServices.DazzleResources.SubscriptionAdo;
 using Obrotro.DeliveryServices.DazzleResources.SubscriptionAdo.Models.Data;
 using Obrotro.DeliveryServices.DazzleResources.Subscription.PerformanceCounters;
 using Obrotro.DeliveryServices.DazzleResources.Subscription.Models.Data;
@@ -86,32 +86,19 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
             }
             catch (SubscriptionsDataSourceUnavailableException ex)
             {
-                Tracer.WriteWarning("Data source unavailable using connection string '{0}' and provider '{1}': {2}", WithoutCredentials(ConnectionString), ProviderName, ex);
-                ResourcesLogger.LogProblemAccessingDataSourceWarning(ProviderName, WithoutCredentials(ConnectionString), ex);
+                var connectionString = SubscriptionAdoLogger.MaskConnectionString(ConnectionString);
+                Tracer.WriteWarning("Data source unavailable using connection string '{0}' and provider '{1}': {2}", connectionString, ProviderName, ex);
+                ResourcesLogger.LogProblemAccessingDataSourceWarning(ProviderName, connectionString, ex);
                 return unavailableSubscriptionsManager;
             }
             catch (SubscriptionsManagerException ex)
             {
-                Tracer.WriteWarning("Problem accessing data source using connection string '{0}' and provider '{1}': {2}", WithoutCredentials(ConnectionString), ProviderName, ex);
-                ResourcesLogger.LogProblemAccessingDataSourceWarning(ProviderName, WithoutCredentials(ConnectionString), ex);
+                var connectionString = SubscriptionAdoLogger.MaskConnectionString(ConnectionString);
+                Tracer.WriteWarning("Problem accessing data source using connection string '{0}' and provider '{1}': {2}", connectionString, ProviderName, ex);
+                ResourcesLogger.LogProblemAccessingDataSourceWarning(ProviderName, connectionString, ex);
             }
             // Reached only after a general manager error; callers then get the unavailable manager.
             return unavailableSubscriptionsManager;
-        }
-
-        private static string WithoutCredentials(string connectionString)
-        {
-            try
-            {
-                var builder = new DbConnectionStringBuilder { ConnectionString = connectionString };
-                builder.Remove("Password");
-                builder.Remove("Pwd");
-                return builder.ConnectionString;
-            }
-            catch (ArgumentException)
-            {
-                return string.Empty;
-            }
         }
 
         private static ConnectionStringSettings GetConnectionStringSettings(ConnectionStringsSection section, string name)
