@@ -14,8 +14,6 @@ namespace Obrotro.Web.Proxy.Filters {
     /// </summary>
     [AttributeUsage(AttributeTargets.Method | AttributeTargets.Class, Inherited = true, AllowMultiple = false)]
     public class AuthTokenAttribute : AuthorizeAttribute {
-        private IAuthTokenProvider _tokenProvider;
-
         /// <summary>
         /// Gets or sets the Validate member that can be set to false to disable validation 
         /// </summary>

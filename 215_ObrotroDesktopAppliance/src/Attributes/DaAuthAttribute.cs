@@ -18,7 +18,6 @@ namespace Obrotro.DesktopAppliance.Attributes
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method, Inherited = true, AllowMultiple = false)]
     public class DaAuthAttribute : AuthorizeAttribute
     {
-        private IAuthTokenProvider _tokenProvider;
         public bool Validate = true;
 
         public override void OnAuthorization(AuthorizationContext filterContext)
