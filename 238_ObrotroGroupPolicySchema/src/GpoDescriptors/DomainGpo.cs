@@ -106,7 +106,7 @@ namespace Obrotro.GroupPolicy.Schema.GpoDescriptors
             }
             gpoDn += "DC=" + domain.Split('.').Aggregate((a, b) => a + ",DC=" + b);
 
-            var gpo = new System.DirectoryServices.DirectorySearcher(gpoDn)
+            var gpo = new System.DirectoryServices.DirectorySearcher(new System.DirectoryServices.DirectoryEntry(gpoDn))
                           {
                               // ReSharper disable once LocalizableElement
                               Filter =
