@@ -89,9 +89,9 @@ namespace Obrotro.Collections
         /// <param name="item">The mapping to remove.</param>
         bool ICollection<KeyValuePair<TSecond, TFirst>>.Remove(KeyValuePair<TSecond, TFirst> item)
         {
-            // Only item.Key decides what is removed. Unlike the ICollection contract, a pair whose
-            // value does not match is still removed.
-            return InternalRemove(item.Value, item.Key);
+            // The pair is removed only when both its key and its value match a stored mapping.
+            return ((ICollection<KeyValuePair<TSecond, TFirst>>) _dictionary).Contains(item)
+                && InternalRemove(item.Value, item.Key);
         }
 
         /// <summary>Adds an element to this <see cref="ReverseDictionary{TFirst,TSecond}"/>.</summary>
