@@ -70,7 +70,7 @@ namespace Obrotro.Velbelia.UserInterface.Wpf.Controls
         {
             // Only first-time assignments are recorded; replacing one command with another adds
             // nothing.
-            if (args.OldValue == null)
+            if (args.Property == CommandProperty && args.OldValue == null)
             {
                 _commands.Add((ICommand)args.NewValue);
             }
