@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using System.Windows;
+using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Controls.Primitives;
 using System.Collections;
@@ -60,7 +61,23 @@ namespace Obrotro.Velbelia.UserInterface.Wpf.Helpers
 							localEventArgs.ContinueRouting = false;
 							localEventArgs.CanExecute = false;
 							localEventArgs.Handled = true;
-						})
+						}),
+					CreateBlockingBinding(ApplicationCommands.Cut),
+					CreateBlockingBinding(EditingCommands.ToggleBold),
+					CreateBlockingBinding(EditingCommands.ToggleItalic),
+					CreateBlockingBinding(EditingCommands.ToggleUnderline),
+					CreateBlockingBinding(EditingCommands.ToggleSubscript),
+					CreateBlockingBinding(EditingCommands.ToggleSuperscript),
+					CreateBlockingBinding(EditingCommands.IncreaseFontSize),
+					CreateBlockingBinding(EditingCommands.DecreaseFontSize),
+					CreateBlockingBinding(EditingCommands.AlignLeft),
+					CreateBlockingBinding(EditingCommands.AlignCenter),
+					CreateBlockingBinding(EditingCommands.AlignRight),
+					CreateBlockingBinding(EditingCommands.AlignJustify),
+					CreateBlockingBinding(EditingCommands.ToggleBullets),
+					CreateBlockingBinding(EditingCommands.ToggleNumbering),
+					CreateBlockingBinding(EditingCommands.IncreaseIndentation),
+					CreateBlockingBinding(EditingCommands.DecreaseIndentation)
 				};
 
 				var naviCommandBindingContext = new IsReadOnlyExContext { CommandBindings = commandBindings };
@@ -101,6 +118,21 @@ namespace Obrotro.Velbelia.UserInterface.Wpf.Helpers
 		private static void MarkEventAsHandled(object sender, RoutedEventArgs e)
 		{
 			e.Handled = true;
+		}
+
+		private static CommandBinding CreateBlockingBinding(ICommand command)
+		{
+			return new CommandBinding(
+				command,
+				(localSender, localEventArgs) =>
+				{
+				},
+				(localSender, localEventArgs) =>
+				{
+					localEventArgs.ContinueRouting = false;
+					localEventArgs.CanExecute = false;
+					localEventArgs.Handled = true;
+				});
 		}
 	}
 }
