@@ -352,8 +352,12 @@ namespace Obrotro.GroupPolicy.DataModel
                     break;
             }
 
-            // The cached priority becomes index + 1, which is 0 once the set is gone.
-            this.PropertyBag.Set("Priority", index + 1);
+            // The cached priority becomes index + 1, which is 0 once the set is gone. An editable
+            // copy keeps its pending priority.
+            if (!(this is MutableFilterSet))
+            {
+                this.PropertyBag.Set("Priority", index + 1);
+            }
         }
 
         private static int IndexByName(string name, IEnumerable<FilterSetBase> sets)
