@@ -130,7 +130,7 @@ namespace Obrotro.GroupPolicy.DataModel.ResultantSetOfPolicy
                         // FindByIdentity returns null for an unknown user; the resulting exception
                         // is swallowed along with any lookup failure, leaving evidence partly or
                         // wholly unset.
-                        componentFactory.AddFilterEvidence(RSOPSECURITYGROUPS, user.GetAuthorizationGroups().Select(g => g.Sid).ToArray());
+                        componentFactory.AddFilterEvidence(RSOPSECURITYGROUPS, user.GetAuthorizationGroups().Select(g => g.Sid.Value).ToArray());
                     }
                     catch (Exception)
                     {
@@ -180,8 +180,14 @@ namespace Obrotro.GroupPolicy.DataModel.ResultantSetOfPolicy
                 
                 var report = disposer.Add(reportDoc.GenerateRsopReport((uint)(format == RsopFormat.Html ? flags.ReportTypeHtml : flags.ReportTypeGpmcXml), result));
                 
-                // Output always goes through the HTML translator, including when the XML report
-                // type was requested.
+                // The XML report type goes through the instance translator; the HTML report type
+                // uses the HTML translator.
+                if (format != RsopFormat.Html)
+                {
+                    var translator = new CGPReportTranslator();
+                    return translator.TranslateRsopReport(report.Report);
+                }
+
                 return CGPReportTranslator.TranslateRsopHtmlReport(report.Report);
             }
         }
