@@ -173,6 +173,9 @@ namespace Obrotro.GroupPolicy.DataModel
             catch (Exception ex)
             {
                 System.Diagnostics.Trace.WriteLine(ex);
+                _writableFilterSets = null;
+                _readOnlyFilterSets = null;
+                throw;
             }
         }
 
