@@ -188,6 +188,13 @@ namespace Obrotro.GroupPolicy.DataModel.Templates
                 {
                     templates.Add(template);
                 }
+
+                // Documents whose groups were all skipped back no template, so they are not kept.
+                foreach (var file in _documents.Keys.Except(templates.Where(t => !t.ReadOnly).Select(t => t.FileName)).ToArray())
+                {
+                    ComDisposer.Release(_documents[file]);
+                    _documents.Remove(file);
+                }
             }
             catch (DirectoryNotFoundException)
             {
@@ -307,7 +314,7 @@ namespace Obrotro.GroupPolicy.DataModel.Templates
             }
         }
 
-        private static void SaveDocument(IGPF gpf, IGPFDocument doc, IEnumerable<Template> templates)
+        private void SaveDocument(IGPF gpf, IGPFDocument doc, IEnumerable<Template> templates)
         {
             using (var swallower = new ComDisposer())
             {
@@ -321,7 +328,9 @@ namespace Obrotro.GroupPolicy.DataModel.Templates
 
                 // Groups in the document with no matching template, compared case-insensitively,
                 // are removed along with their settings so deleted templates vanish from the file.
-                var empties = swallower.Unwrap<IGPFGroup>(doc.Groups).Where(g => !templates.Any(t => SelbeVelExtensions.DecodeName(g).Equals(t.Name, StringComparison.OrdinalIgnoreCase))).ToArray();
+                // A group skipped at load for an embedded template of the same name is kept.
+                var empties = swallower.Unwrap<IGPFGroup>(doc.Groups).Where(g => !templates.Any(t => SelbeVelExtensions.DecodeName(g).Equals(t.Name, StringComparison.OrdinalIgnoreCase))
+                    && !_templates.Any(t => t.ReadOnly && t.Name == SelbeVelExtensions.DecodeName(g))).ToArray();
                 foreach (IGPFGroup group in empties)
                 {
                     foreach (var setting in swallower.Unwrap<IGPFSetting>(group.Settings))
