@@ -227,7 +227,7 @@ namespace Obrotro.Velbelia.Common
                 switch (exprTokens[1])
                 {
                     case "&lt;&gt;":
-                        result = !left.Equals(right);
+                        result = !object.Equals(left, right);
                         break;
                     case "&lt;=":
                         // Ordering operators need two strings, compared with the current culture,
@@ -305,7 +305,7 @@ namespace Obrotro.Velbelia.Common
                         break;
                     case "=":
                         // Equality is type-sensitive. Int 3 does not equal string "3".
-                        result = left.Equals(right);
+                        result = object.Equals(left, right);
                         break;
                     default:
                         sb.AppendLine("Expression:  Invalid term, unrecognized operation.");
