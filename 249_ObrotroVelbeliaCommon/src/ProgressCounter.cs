@@ -242,7 +242,8 @@ namespace Obrotro.Velbelia.Common
             // gets passed up to the parent.
             _increment = progress - _progress;
             _progress = progress;
-            if (_total != total)
+            bool totalChanged = _total != total;
+            if (totalChanged)
             {
                 _total = total;
                 // Reset runs the parents' re-sum handlers, so a change of total spreads up the
@@ -255,7 +256,7 @@ namespace Obrotro.Velbelia.Common
             {
                 Finish();
             }
-            if (_composed)
+            if (_composed && !totalChanged)
             {
                 // Passes only the delta upward so the parent can add it to its own progress.
                 _parent.Increment(_increment);
