@@ -59,9 +59,9 @@ namespace Obrotro.Velbelia.PowerShell
 
                 if (info != null && info.IsGettable)
                 {
-                    // If a property exists but its value is null, this throws a
-                    // NullReferenceException instead of returning "".
-                    return info.Value.ToString();
+                    // If a property exists but its value is null, "" is returned.
+                    object value = info.Value;
+                    return value != null ? value.ToString() : "";
                 }
             }
 

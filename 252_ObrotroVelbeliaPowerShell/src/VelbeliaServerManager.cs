@@ -288,8 +288,6 @@ namespace Obrotro.Velbelia.PowerShell
 
             foreach (VelbeliaPSObject ps in result.Output)
             {
-                // The Get(string) calls used here throw if one of these properties exists but has
-                // a null value.
                 sb.AppendLine("\t\tSuccess: " + ps.Get("Success"));
                 sb.AppendLine("\t\tRestartNeeeded: " + ps.Get("RestartNeeded"));
                 sb.AppendLine("\t\tExitCode: " + ps.Get("ExitCode"));
