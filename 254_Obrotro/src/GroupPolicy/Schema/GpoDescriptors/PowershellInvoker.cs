@@ -155,6 +155,11 @@ namespace Obrotro.GroupPolicy.Schema.GpoDescriptors
             // the stream is checked here and only the first error is surfaced.
             if (pipeline.Error.Count != 0)
             {
+                Runspace cached;
+                if (m_runspaces.TryGetValue(string.Empty, out cached) && cached == runspace)
+                {
+                    m_runspaces.Remove(string.Empty);
+                }
                 throw new InvalidOperationException(pipeline.Error.Read().ToString());
             }
 
