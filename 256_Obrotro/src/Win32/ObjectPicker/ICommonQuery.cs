@@ -12,6 +12,7 @@ namespace Obrotro.Win32.ObjectPicker
         /// Without PreserveSig, a failing HRESULT here surfaces as an exception rather than a
         /// return code.
         /// </summary>
+        [PreserveSig]
         int OpenQueryWindow(IntPtr hwdnParent, ref OpenQueryWindow pQueryWnd, out IDataObject ppDataObj);
     }
 }
