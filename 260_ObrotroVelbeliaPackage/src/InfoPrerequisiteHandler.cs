@@ -27,7 +27,7 @@ namespace Obrotro.Velbelia.Package
 
         /// <summary>
         /// A package with a detection string is only checked, never installed. If the check passes,
-        /// the result stays NotSpecified and no event is raised.
+        /// the installed event is raised and the result is Success.
         /// </summary>
         public override InstallResult Install()
         {
@@ -55,6 +55,11 @@ namespace Obrotro.Velbelia.Package
                     // prerequisite is missing.
                     Events.OnPackageFailed(Package, string.Empty);
                     result = InstallResult.Failed;
+                }
+                else
+                {
+                    Events.OnPackageInstalled(Package, string.Empty);
+                    result = InstallResult.Success;
                 }
             }
 
