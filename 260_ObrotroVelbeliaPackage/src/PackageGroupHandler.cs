@@ -143,6 +143,7 @@ namespace Obrotro.Velbelia.Package
                 if (!InstallAllowed(package))
                 {
                     handler.Skip();
+                    pckResults[i] = InstallResult.Skipped;
                     ExitCode = -1;
                     if (continueOnFail == false) 
                     {
