@@ -111,7 +111,7 @@ namespace Obrotro.Velbelia.Package
             : base(node)
         {
             // UpgradeCode takes precedence over UninstallKey. If neither is present, _detectMode
-            // keeps its default value, which is the first enum member.
+            // is Registry.
             if (GetChildValue(node, "UpgradeCode", out _upgradeCode))
             {
                 _detectMode = DetectionMode.WindowsInstaller;
@@ -119,6 +119,10 @@ namespace Obrotro.Velbelia.Package
             else if (GetChildValue(node, "UninstallKey", out _uninstallSubKey))
             {
                 _detectMode = DetectionMode.AddRemove;
+            }
+            else
+            {
+                _detectMode = DetectionMode.Registry;
             }
 
             // An empty or missing ProductVersion makes the package report NotInstalled and skips
