@@ -144,8 +144,8 @@ namespace Obrotro.Velbelia.Package.WindowsFeatureManagement
         }
 
         /// <summary>
-        /// Only Success is used here; RestartNeeded is logged but RebootRequired is never set from
-        /// it.
+        /// Success picks the result; on success RestartNeeded sets RebootRequired and gives
+        /// SuccessRebootRequired.
         /// </summary>
         private InstallResult ProcessResult(WindowsFeatureResult innerResult)
         {
@@ -154,8 +154,9 @@ namespace Obrotro.Velbelia.Package.WindowsFeatureManagement
             {
                 // Success is recorded as AlreadyInstalled, so a later Install call on the same
                 // prerequisite returns early.
+                RebootRequired = innerResult.RestartNeeded;
                 SetPackageState(PackageState.AlreadyInstalled);
-                hr = InstallResult.Success;
+                hr = innerResult.RestartNeeded ? InstallResult.SuccessRebootRequired : InstallResult.Success;
             }
             else
             {
