@@ -195,7 +195,17 @@ namespace Obrotro.GroupPolicy.Filters
                 return false;
             }
 
-            return Contains(o.Start) || Contains(o.End);
+            if (Start == null)
+            {
+                ValidateRange(FilterValue, true);
+            }
+
+            if (o.Start == null)
+            {
+                o.ValidateRange(o.FilterValue, true);
+            }
+
+            return Contains(o.Start) || Contains(o.End) || o.Contains(Start);
         }
 
         /// <summary>
