@@ -167,7 +167,7 @@ namespace Obrotro.GroupPolicy.Filters
             XmlSerializer serializer = CreateSerializer();
             serializer.Serialize(writer, items.ToArray());
             stream.Position = 0;
-            return stream.GetBuffer();
+            return stream.ToArray();
         }
 
         public virtual void Deserialize(byte[] contents)
