@@ -18,7 +18,7 @@ namespace Obrotro.GroupPolicy.Filters
         /// <summary>
         /// Pipeline objects that carry a Uuid property bind to this parameter by name.
         /// </summary>
-        [Parameter(Mandatory = false, Position = 10, ValueFromPipelineByPropertyName = true)]
+        [Parameter(Mandatory = false, ValueFromPipelineByPropertyName = true)]
         public Guid Uuid { get; set; }
 
         /// <summary>
