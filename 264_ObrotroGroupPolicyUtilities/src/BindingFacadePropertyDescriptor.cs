@@ -45,14 +45,14 @@ namespace Obrotro.GroupPolicy.Utilities
                         // the expression funcs don't work because we're closing over the Subject property
                         // of the Facade, so we have to make a new function that evaluates this particular
                         // subexpression
-                        object subject = Expression.Lambda<Func<object>>(memberExpression.Expression).Compile().Invoke();
+                        object subject = Expression.Lambda<Func<TComponent, object>>(Expression.Convert(memberExpression.Expression, typeof(object)), readTransform.Parameters).Compile().Invoke(BindingFacade<TComponent>.GetWrappedItem(facade));
                         PropertyDescriptor innerPropertyDescriptor = TypeDescriptor.GetProperties(subject)[memberExpression.Member.Name];
                         if (innerPropertyDescriptor.SupportsChangeEvents)
                         {
                             innerPropertyDescriptor.AddValueChanged(subject, ReplacedDescriptorValueChanged);
-                            // This returns from the whole method, so no referenced property after
-                            // the first hooked one is wired.
-                            return;
+                            // This leaves the switch only, so every referenced property after
+                            // the first hooked one is wired too.
+                            break;
                         }
                         else
                         {
@@ -60,7 +60,7 @@ namespace Obrotro.GroupPolicy.Utilities
                             if (inpd != null)
                             {
                                 inpd.PropertyChanged += inpd_PropertyChanged;
-                                return;
+                                break;
                             }
                         }
                         break;
@@ -131,7 +131,7 @@ namespace Obrotro.GroupPolicy.Utilities
 
             // coerce it to work if the value supplied is of the wrong type but congruent
             // don't use as casts because it doesn't coerce value types
-            TProperty tvalue = (value.GetType() == PropertyType) ? (TProperty)value :
+            TProperty tvalue = (value == null || value.GetType() == PropertyType) ? (TProperty)value :
                 (TProperty)Converter.ConvertFrom(value);
 
             // Throws when the property was added without a write action.
