@@ -40,8 +40,8 @@ namespace Obrotro.GroupPolicy.Utilities
         {
             // Only members read from a parameter or from another member access are kept, so in
             // x.A.B both A and B are recorded, while static members and members of constants are
-            // skipped. A static member has a null Expression, so reading its NodeType throws.
-            if ((m.Expression.NodeType == ExpressionType.MemberAccess) || (m.Expression.NodeType == ExpressionType.Parameter)) // Handle things like X.Y.Z
+            // skipped. A static member has a null Expression, so that is checked before its NodeType.
+            if ((m.Expression != null) && ((m.Expression.NodeType == ExpressionType.MemberAccess) || (m.Expression.NodeType == ExpressionType.Parameter))) // Handle things like X.Y.Z
             {
                 // Fields get past the check above but are not recorded; only properties count as
                 // dependencies.
