@@ -28,11 +28,12 @@ namespace Obrotro.GroupPolicy.Utilities.Transactions
         {
             get
             {
-                // A bag created here is not subscribed to PropertiesPropertyChanged, so its
-                // changes are not forwarded unless it is later assigned through the setter.
+                // A bag created here is subscribed to PropertiesPropertyChanged, so its
+                // changes are forwarded just as for a bag assigned through the setter.
                 if (_properties == null)
                 {
                     _properties = new TransactionalPropertyBag();
+                    _properties.PropertyChanged += PropertiesPropertyChanged;
                 }
                 return _properties;
             }
