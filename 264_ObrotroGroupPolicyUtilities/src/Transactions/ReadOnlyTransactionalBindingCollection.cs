@@ -12,7 +12,7 @@ namespace Obrotro.GroupPolicy.Utilities.Transactions
     /// </summary>
     /// <typeparam name="T">The type of collection items.</typeparam>
     public class ReadOnlyTransactionalBindingCollection<T>
-        : ReadOnlyCollection<object>
+        : ReadOnlyCollection<object>, INotifyCollectionChanged, INotifyPropertyChanged
     {
         private TransactionalCollection<T> _coll;
         private Collection<object> _list;
