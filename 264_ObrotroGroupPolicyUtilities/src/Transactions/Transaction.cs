@@ -77,6 +77,7 @@ namespace Obrotro.GroupPolicy.Utilities.Transactions
         /// <summary>
         /// The active transaction on this thread.
         /// </summary>
+        [ThreadStatic]
         private static Transaction _current;
 
         /// <summary>
@@ -87,7 +88,7 @@ namespace Obrotro.GroupPolicy.Utilities.Transactions
             [DebuggerStepThrough]
             get
             {
-                return _current;
+                return _current ?? DummyTransaction;
             }
 
             [DebuggerStepThrough]
