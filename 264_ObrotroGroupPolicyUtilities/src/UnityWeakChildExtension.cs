@@ -61,8 +61,8 @@ namespace Obrotro.GroupPolicy.Utilities
 
         private static IUnityContainer GetParentContainer(IUnityContainer container)
         {           
-            // The weak-child parent wins. Otherwise the search climbs Unity's Parent chain until a
-            // container with this extension is found, and gives null when there is none.
+            // The weak-child parent wins. Otherwise Unity's Parent is returned, and null when the
+            // container has no parent.
             var ext = container.Configure<UnityWeakChildExtension>();
             if (ext != null)
             {
@@ -70,7 +70,7 @@ namespace Obrotro.GroupPolicy.Utilities
             }
             else if (container.Parent != null)
             {
-                return UnityWeakChildExtension.GetParentContainer(container.Parent);
+                return container.Parent;
             }
 
             return null;
