@@ -21,7 +21,7 @@ namespace Obrotro.WindowsInstaller
 
             IntPtr original = windowHandle;
             // The call returns the previous UI level, which is kept so Dispose can restore it.
-            _originalLevel = (InstallUILevel)UnsafeNativeMethods.MsiSetInternalUI((UnsafeNativeMethods.INSTALLUILEVEL)level, original);
+            _originalLevel = (InstallUILevel)UnsafeNativeMethods.MsiSetInternalUI((UnsafeNativeMethods.INSTALLUILEVEL)level, ref original);
             _originalWindowHandle = original;
         }
 
@@ -60,7 +60,7 @@ namespace Obrotro.WindowsInstaller
                 {
                     IntPtr handle = _originalWindowHandle;
                     // Failures are only traced so that disposal does not throw.
-                    UnsafeNativeMethods.MsiSetInternalUI((UnsafeNativeMethods.INSTALLUILEVEL)_originalLevel, handle);
+                    UnsafeNativeMethods.MsiSetInternalUI((UnsafeNativeMethods.INSTALLUILEVEL)_originalLevel, ref handle);
                 }
                 catch (Exception exception)
                 {

@@ -133,7 +133,7 @@ namespace Obrotro.WindowsInstaller
         internal static extern INSTALLUI_HANDLER MsiSetExternalUI(INSTALLUI_HANDLER puiHandler, int dwMessageFilter, IntPtr pvContext);
 
         [DllImport(MsiDll)]
-        internal static extern INSTALLUILEVEL MsiSetInternalUI(INSTALLUILEVEL dwUILevel, IntPtr phWnd);
+        internal static extern INSTALLUILEVEL MsiSetInternalUI(INSTALLUILEVEL dwUILevel, ref IntPtr phWnd);
 
         [DllImport(MsiDll)]
         internal static extern int MsiCloseHandle(int hAny);
