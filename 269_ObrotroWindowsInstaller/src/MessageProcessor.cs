@@ -177,7 +177,7 @@ namespace Obrotro.WindowsInstaller
 
             int subMessageType = 0;
 
-            if (!GetIntegerField(message, "1:", out subMessageType))
+            if (!GetIntegerField(message, "1: ", out subMessageType))
             {
                 return MakeResult();
             }
@@ -190,7 +190,7 @@ namespace Obrotro.WindowsInstaller
 
                 // A nonzero field 2 means cancel should be enabled. A missing or unparsable field
                 // raises no event.
-                if (GetIntegerField(message, "2:", out cancelState))
+                if (GetIntegerField(message, "2: ", out cancelState))
                 {
                     OnCancelState(cancelState != 0);
                 }
