@@ -603,6 +603,7 @@ namespace Obrotro.WindowsInstaller
             {
                 throw new Win32Exception(err);
             }
+            this._executeHandle = this._handle;
             // The returned enumerable holds only the view. Each GetEnumerator call keeps fetching
             // from the same executed view without running the query again, so a fresh pass needs
             // another Execute.
