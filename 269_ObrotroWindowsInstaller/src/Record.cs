@@ -152,6 +152,13 @@ namespace Obrotro.WindowsInstaller
 
             int error = UnsafeNativeMethods.MsiRecordGetString(_handle, fieldIndex, resultValue, ref dataSize);
 
+            if (error == 234) // ERROR_MORE_DATA
+            {
+                dataSize++; // add space for a null terminator
+                resultValue = new StringBuilder(dataSize);
+                error = UnsafeNativeMethods.MsiRecordGetString(_handle, fieldIndex, resultValue, ref dataSize);
+            }
+
             if (error != 0) // ERROR_SUCCESS
             {
                 throw new Win32Exception(error);
@@ -171,25 +178,7 @@ namespace Obrotro.WindowsInstaller
                 return defaultValue;
             }
 
-            int dataSize = UnsafeNativeMethods.MsiRecordDataSize(_handle, fieldIndex);
-
-            if (dataSize == 0)
-            {
-                return string.Empty; // empty string
-            }
-
-            dataSize++; // add space for a null terminator
-            
-            StringBuilder resultValue = new StringBuilder(dataSize);
-
-            int error = UnsafeNativeMethods.MsiRecordGetString(_handle, fieldIndex, resultValue, ref dataSize);
-
-            if (error != 0) // ERROR_SUCCESS
-            {
-                throw new Win32Exception(error);
-            }
-
-            return resultValue.ToString();
+            return GetStringValue(fieldIndex);
         }
 
         //--------------------------------------------------
