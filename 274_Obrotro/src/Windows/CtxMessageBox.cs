@@ -193,9 +193,11 @@ namespace Obrotro.Windows
                 options |= System.Windows.Forms.MessageBoxOptions.ServiceNotification;
 
             // Passing the handle as owner parents the box to that window instead of to whichever
-            // window is active.
+            // window is active. WinForms allows no owner with the service or desktop-only options.
             var result = System.Windows.Forms.MessageBox.Show(
-                new Win32Window(parentHandle),
+                (options & (System.Windows.Forms.MessageBoxOptions.ServiceNotification | System.Windows.Forms.MessageBoxOptions.DefaultDesktopOnly)) != 0
+                    ? null
+                    : new Win32Window(parentHandle),
                 Text,
                 Caption,
                 WinFormsButtonsMap[Buttons],
