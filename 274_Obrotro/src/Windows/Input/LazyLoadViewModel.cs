@@ -36,6 +36,9 @@ public abstract class LazyLoadViewModel : ActivateAwareViewModel {
     /// </summary>
     protected virtual void EndLoad(bool success) {
         HasBeenLazyLoaded = success;
+        if (!success && IsActive) {
+            LazyLoad();
+        }
         ProcessNextItem();
     }
 
