@@ -72,7 +72,7 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.Copy
                         Delete(dest.DestinationParent, exactMatch);
                     }
                 }
-                var copies = Create(child, dest.DestinationParent, destName);
+                var copies = Create(child, dest.DestinationParent, destName).ToArray();
                 copied = true;
                 
                 if (Context.Move)

@@ -11,6 +11,9 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.Copy
     /// </summary>
     internal class ListCopy : CopyHandler<IList, object>
     {
+        private IList _insertedInto;
+        private Action _placeInserted;
+
         public ListCopy(CopyContext context)
             : base(context)
         {
@@ -47,6 +50,12 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.Copy
         protected override void Delete(IList parent, object toDelete)
         {
             parent.Remove(toDelete);
+            if (parent == _insertedInto)
+            {
+                // A move within one list: the copy went in first, so it is now moved as its Index
+                // setter moves an item, to the given index of the list without the original.
+                _placeInserted();
+            }
         }
 
         protected override IEnumerable<object> Create(object child, IList newParent, object newName)
@@ -57,7 +66,10 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.Copy
             }
 
             // The name is converted back to an internal index before inserting at that position.
-            newParent.InsertPSObject(newName.ToString().InternalIndex(), child);
+            int index = newName.ToString().InternalIndex();
+            newParent.InsertPSObject(index, child);
+            _insertedInto = newParent;
+            _placeInserted = () => ListExtensions.MoveItemAction(newParent, child)(index + 1);
             yield return child;
         }
 
