@@ -75,8 +75,8 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.Copy
 
         private static object KeyFor(IDictionary parent, object child)
         {
-            // Looks up by reference; Single throws if the same object is stored under two keys.
-            return parent.Keys.Cast<object>().Single(k => parent[k] == child);
+            // Looks up by reference, or by value for value types; Single throws if the same object is stored under two keys.
+            return parent.Keys.Cast<object>().Single(k => child is ValueType ? child.Equals(parent[k]) : parent[k] == child);
         }
     }
 }
