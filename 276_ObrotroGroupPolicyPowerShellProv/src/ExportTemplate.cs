@@ -66,26 +66,26 @@ namespace Obrotro.GroupPolicy.PowerShellProvider
 
             // Figure out what to do with the path - it may or may not be partially resolved,
             // make sure any "." is handled properly.
-            this.Path = this.GetUnresolvedProviderPathFromPSPath(this.Path ?? string.Empty);
+            string path = this.GetUnresolvedProviderPathFromPSPath(this.Path ?? string.Empty);
 
             // Templates can be exported as a file or to a directory. If it's a dir, we need to expand
             // a "default" filename and append it to the path.
-            if (Directory.Exists(this.Path))
+            if (Directory.Exists(path))
             {
                 // Exporting to a folder names the file after the template, for example "C:\out"
                 // becomes "C:\out\Base.gpt".
-                this.Path = System.IO.Path.Combine(this.Path, template.Name + ".gpt");
+                path = System.IO.Path.Combine(path, template.Name + ".gpt");
             }
             // if Path has no extension, add .gpt
-            else if (String.IsNullOrEmpty(System.IO.Path.GetExtension(this.Path)))
+            else if (String.IsNullOrEmpty(System.IO.Path.GetExtension(path)))
             {
                 // A path with no extension gets ".gpt" appended. For example, "C:\out\x" becomes
                 // "C:\out\x.gpt", but "a.b" keeps its extension.
-                this.Path += ".gpt";
+                path += ".gpt";
             }
 
             // Check for, and handle, existing file at the path specified
-            if (File.Exists(this.Path))
+            if (File.Exists(path))
             {
                 // NoClobber wins even when -Force is also given.
                 if (this.NoClobber)
@@ -94,27 +94,27 @@ namespace Obrotro.GroupPolicy.PowerShellProvider
                         new UnauthorizedAccessException(Resources.Strings.ErrorFileExists(this.TemplateName)),
                         "NoClobber",
                         ErrorCategory.ResourceExists,
-                        this.Path));
+                        path));
                     return;
                 }
 
                 // Without -Force, a read-only file is left as it is and Export may then fail to
                 // write it.
-                if (this.Force && ((File.GetAttributes(this.Path) & FileAttributes.ReadOnly) != 0))
+                if (this.Force && ((File.GetAttributes(path) & FileAttributes.ReadOnly) != 0))
                 {
                     // Only the read-only bit is cleared. All other attributes are kept.
-                    File.SetAttributes(this.Path, File.GetAttributes(this.Path) & ~FileAttributes.ReadOnly);
+                    File.SetAttributes(path, File.GetAttributes(path) & ~FileAttributes.ReadOnly);
                 }
             }
 
             // With -WhatIf, the read-only attribute has already been cleared before this check.
-            if (!ShouldProcess(Resources.Strings.ExportTarget(template.Name, this.Path), Resources.Strings.ExportTemplate))
+            if (!ShouldProcess(Resources.Strings.ExportTarget(template.Name, path), Resources.Strings.ExportTemplate))
             {
                 return;
             }
 
             // Export the template - done!
-            TemplateManager.Export(this.Path, template);
+            TemplateManager.Export(path, template);
         }
     }
 }
