@@ -50,7 +50,7 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.PathWalking
         public static object ExternalObject(this IDictionary dictionary, object key)
         {
             object child = dictionary[key];
-            if (Utilities.IsIgnoredType(child.GetType()))
+            if (child == null || Utilities.IsIgnoredType(child.GetType()))
             {
                 var arguments = dictionary.GetType().GetGenericArguments();
                 if (arguments.Length == 0)
@@ -135,14 +135,14 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.PathWalking
         #region Properties
 
         /// <summary>
-        /// Found by reference search on each access. Single throws when no key, or more than one
-        /// key, holds this value.
+        /// Found by reference search, or by value for a value type, on each access. Single throws
+        /// when no key, or more than one key, holds this value.
         /// </summary>
         public object Key
         {
             get
             {
-                return _dict.Keys.Cast<object>().Single(k => _dict[k] == _item);
+                return _dict.Keys.Cast<object>().Single(k => _item is ValueType ? _item.Equals(_dict[k]) : _dict[k] == _item);
             }
             // The old entry is removed before adding under the converted new key, so the value is
             // never held under two keys.
