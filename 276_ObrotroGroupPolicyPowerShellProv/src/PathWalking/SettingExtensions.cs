@@ -57,7 +57,7 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.PathWalking
                 Utilities.Process(parentPath, name, visitor, external, external);
 
                 // Ignored types are treated as leaf values and are not expanded into properties.
-                if (!visitor.Recurse || setting.GetType().IsIgnoredType())
+                if (!visitor.Recurse || setting == null || setting.GetType().IsIgnoredType())
                 {
                     Tracer.Provider.Exit(Accessibility.Internal, "SettingExtensions", "ResolveSettingItem !recurse or ignored");
                     return;
@@ -89,8 +89,8 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.PathWalking
         [SuppressMessage("Microsoft.Usage", "CA1801:ReviewUnusedParameters", MessageId = "path")]
         public static bool IsValidPath(this SettingDefinition definition, VersionToken supportedVersions, Queue<string> path)
         {
-            // Returns true only when the definition's versions do not match; the path is not used.
-            return !supportedVersions.Match(definition.SupportedVersions);
+            // Returns true only when the definition's versions match; the path is not used.
+            return supportedVersions.Match(definition.SupportedVersions);
         }
         #endregion
         
