@@ -62,6 +62,7 @@ namespace Obrotro.GroupPolicy.PowerShellProvider
         private Provider _provider;
         private IEnumerable<WildcardPattern> _includePatterns = new WildcardPattern[0];
         private IEnumerable<WildcardPattern> _excludePatterns = new WildcardPattern[0];
+        private WildcardPattern _filterPattern;
 
         private Dictionary<Type,Delegate> _handlers = new Dictionary<Type, Delegate>();
 
@@ -90,10 +91,9 @@ namespace Obrotro.GroupPolicy.PowerShellProvider
             }
             if (!string.IsNullOrEmpty(_provider.Filter))
             {
-                // The provider's Filter becomes one more include pattern. AcceptItem requires
-                // every include pattern to match, so an item must satisfy both Filter and each
-                // Include pattern.
-                _includePatterns = _includePatterns.Concat(new WildcardPattern[] { new WildcardPattern(_provider.Filter, WildcardOptions.Compiled | WildcardOptions.IgnoreCase) });
+                // The provider's Filter is kept apart from the include patterns, so an item must
+                // satisfy Filter and also match at least one Include pattern.
+                _filterPattern = new WildcardPattern(_provider.Filter, WildcardOptions.Compiled | WildcardOptions.IgnoreCase);
             }
             if (exclude != null && exclude.Count > 0)
             {
@@ -205,13 +205,17 @@ namespace Obrotro.GroupPolicy.PowerShellProvider
         }
 
         /// <summary>
-        /// An item must match all include patterns and no exclude pattern. With no patterns, every
+        /// An item must match the filter, any include pattern and no exclude pattern. With no patterns, every
         /// item passes. ShouldProcess is asked last, so the user is never prompted for items
         /// already filtered out.
         /// </summary>
         public bool AcceptItem(string parentPath, string item)
         {
-            if (_includePatterns.Any(p => !p.IsMatch(item)))
+            if (_filterPattern != null && !_filterPattern.IsMatch(item))
+            {
+                return false;
+            }
+            if (_includePatterns.Any() && !_includePatterns.Any(p => p.IsMatch(item)))
             {
                 return false;
             }
