@@ -88,7 +88,7 @@ namespace Obrotro.XenAppPolicy.VirtualIP
 
             // Values has no setter, so this is the only place the collection entry is stored.
             // Callers change its contents through the collection itself, not by replacing it.
-            _properties.Set("Values", initialValues);
+            _properties.Set("Values", initialValues ?? new TransactionalCollection<string>());
         }
 
         /// <summary>
@@ -207,7 +207,7 @@ namespace Obrotro.XenAppPolicy.VirtualIP
             _properties.Preparing += delegate { this.Validate();  };
 
             // This is the only write of "Values", because the collection is exposed read-only.
-            _properties.Set("Values", initialValues);
+            _properties.Set("Values", initialValues ?? new TransactionalCollection<string>());
         }
 
         /// <summary>
@@ -322,7 +322,7 @@ namespace Obrotro.XenAppPolicy.VirtualIP
 
             // The collection entry is stored once here, and later edits go through the returned
             // collection.
-            _properties.Set("Values", initialValues);
+            _properties.Set("Values", initialValues ?? new TransactionalCollection<string>());
         }
 
         /// <summary>
