@@ -189,7 +189,7 @@ namespace Obrotro.Velbelia.Core
             IEnumerator<KeyValuePair<TKey, TValue>> retVal = null;
             lock (threadLock)
             {
-                retVal = dict.GetEnumerator();
+                retVal = new List<KeyValuePair<TKey, TValue>>(dict).GetEnumerator();
             }
             return retVal;
         }
