@@ -329,9 +329,9 @@ namespace Obrotro.Velbelia.Registration
         {
             string path = root + @"\" + package.Id;
 
-            // Only these two states are written. A package in any other state is skipped, and so
+            // Only the installed state is written. A package in any other state is skipped, and so
             // are all of its sub-packages.
-            if (package.InstallState == PackageState.NotInstalled || package.InstallState == PackageState.Installed)
+            if (package.InstallState == PackageState.Installed)
             {
                 WriteLog(LogCategory.Info, "Registering component {0} at '{1}'.", package.Id, path);
                 WritePackageData(path, package.ToDictionary());
