@@ -108,11 +108,21 @@ namespace Obrotro.ICAPolicies
                 CgpPort2 = int.Parse(x[2]);
                 CgpPort2Priority = (MultiPortPolicyPriority)int.Parse(x[3]);
             }
+            else
+            {
+                CgpPort2 = 0;
+                CgpPort2Priority = MultiPortPolicyPriority.None;
+            }
 
             if (x.Length >= 6)
             {
                 CgpPort3 = int.Parse(x[4]);
                 CgpPort3Priority = (MultiPortPolicyPriority)int.Parse(x[5]);
+            }
+            else
+            {
+                CgpPort3 = 0;
+                CgpPort3Priority = MultiPortPolicyPriority.None;
             }
         }
 
