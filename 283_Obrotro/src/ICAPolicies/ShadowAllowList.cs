@@ -38,6 +38,21 @@ namespace Obrotro.ICAPolicies
         {
             Values.InternalCollectionChanged += new NotifyCollectionChangedEventHandler(Values_CollectionChanged);
             _displayValues.CollectionChanged += new NotifyCollectionChangedEventHandler(_displayValues_CollectionChanged);
+            foreach (var val in Values)
+            {
+                try
+                {
+                    var userName = ConvUtils.ConvertSidString2Name(val);
+                    if (!_displayValues.Contains(userName))
+                    {
+                        _displayValues.Add(userName);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Trace.WriteLine(ex.Message + ": " + ex.Source);
+                }
+            }
         }
         #endregion
 
@@ -114,6 +129,7 @@ namespace Obrotro.ICAPolicies
                 // Exceptions are traced and not rethrown, so a failed conversion leaves both
                 // collections as they were at that point.
                 Trace.WriteLine(ex.Message + ": " + ex.Source);
+                enableValuesChangedHandler = true;
             }
         }
 
