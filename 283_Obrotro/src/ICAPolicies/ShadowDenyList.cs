@@ -57,8 +57,8 @@ namespace Obrotro.ICAPolicies
         #region Constructor
 
         /// <summary>
-        /// The given collection becomes the Values entry as it stands. Names are only filled into
-        /// DisplayValues by later changes to Values.
+        /// The given collection becomes the Values entry as it stands, and its names are filled into
+        /// DisplayValues.
         /// </summary>
         public ShadowDenyList(TransactionalCollection<string> initialValues)
         {
@@ -95,6 +95,21 @@ namespace Obrotro.ICAPolicies
         {
             this.Values.InternalCollectionChanged += new NotifyCollectionChangedEventHandler(Values_CollectionChanged);
             this._displayValues.CollectionChanged += new NotifyCollectionChangedEventHandler(_displayValues_CollectionChanged);
+            foreach (string sid in this.Values)
+            {
+                try
+                {
+                    string userName = ConvUtils.ConvertSidString2Name(sid);
+                    if (!this._displayValues.Contains(userName))
+                    {
+                        this._displayValues.Add(userName);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Trace.WriteLine(ex.Message + ": " + ex.Source);
+                }
+            }
         }
 
         /// <summary>
@@ -165,6 +180,7 @@ namespace Obrotro.ICAPolicies
             }
             catch( Exception ex)
             {
+                enableValuesChangedHandler = true;
                 Trace.WriteLine(ex.Message + ": " + ex.Source);
             }
         }
