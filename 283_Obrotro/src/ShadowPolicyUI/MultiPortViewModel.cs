@@ -36,23 +36,26 @@ namespace Obrotro.ShadowPolicyUI
            
             // Port 2's options are the three priorities minus whatever port 1 holds. When port 1
             // maps to no option, the helper returns early, so port 2 keeps its empty list.
-            // Indexing [0] on the next line would then throw.
+            // The selection below is then skipped.
             InitCgpPriorityOptions(CGPPort2PriorityOptions, CGPPort1PriorityOptions, CGPPort1PrioritySelected);
 
-            // The first remaining option becomes port 2's priority. This overwrites any stored
-            // CgpPort2Priority on every construction.
-            CGPPort2PrioritySelected = CGPPort2PriorityOptions[0];
+            // The first remaining option becomes port 2's priority only when the stored
+            // CgpPort2Priority matches none of the options.
+            if (CGPPort2PrioritySelected == null && CGPPort2PriorityOptions.Count > 0)
+                CGPPort2PrioritySelected = CGPPort2PriorityOptions[0];
 
             // Port 3's options are built from port 2's list. They leave out port 2's pick, so port
             // 3 excludes port 2's choice but may repeat port 1's.
             InitCgpPriorityOptions(CGPPort3PriorityOptions, CGPPort2PriorityOptions, CGPPort2PrioritySelected);
 
-            // Overwrites any stored CgpPort3Priority with the first remaining option. For example,
-            // with port 1 at VeryHigh, port 2 becomes Medium and port 3 becomes VeryHigh.
-            CGPPort3PrioritySelected = CGPPort3PriorityOptions[0];
+            // Replaces a stored CgpPort3Priority that matches no option with the first remaining
+            // option. For example, with port 1 at VeryHigh and nothing else stored, port 2 becomes
+            // Medium and port 3 becomes Low.
+            if (CGPPort3PrioritySelected == null && CGPPort3PriorityOptions.Count > 0)
+                CGPPort3PrioritySelected = CGPPort3PriorityOptions[0];
 
             cgpPort1Enabled = true;
-            // Enabled state comes from the stored priorities, which were just rewritten above.
+            // Enabled state comes from the stored priorities, which may have been filled in above.
             // Port 3 is therefore enabled whenever port 2's options were rebuilt.
             cgpPort2Enabled = _dataObject.CgpPort1Priority != MultiPortPolicyPriority.None ? true : false;
             cgpPort3Enabled = _dataObject.CgpPort2Priority != MultiPortPolicyPriority.None ? true : false;
