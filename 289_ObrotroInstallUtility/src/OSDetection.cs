@@ -8,9 +8,9 @@ namespace Obrotro.Install.Utility
     {
         public static void GetIsWoW64(IVelbeliaEngine engine)
         {
-            // This tests the pointer size of the current process, so a 32-bit process on a 64-bit
-            // OS gets "No".
-            if(IntPtr.Size == 8)
+            // This tests the bitness of the operating system, so a 32-bit process on a 64-bit
+            // OS gets "Yes".
+            if(Environment.Is64BitOperatingSystem)
             {
                 // 64bit OS
                 engine.PropertyStore["64bitOSDetected"] = "Yes";
