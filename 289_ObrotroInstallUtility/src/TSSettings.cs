@@ -25,11 +25,10 @@ namespace Obrotro.Install.Utility
             try
             {
                 //First Check to see if Remote Desktop is already enabled.
-                if( TSSettings.RemoteDesktopAlreadyEnabled() ||
-                    (TSSettings.EnableRemoteDesktop() && TSSettings.EnableUserAuthentication() ))
+                if( (TSSettings.RemoteDesktopAlreadyEnabled() || TSSettings.EnableRemoteDesktop()) &&
+                    TSSettings.EnableUserAuthentication() )
                 {
-                    // When already enabled, Network Level Authentication is not changed, so "1"
-                    // does not promise it is required.
+                    // "1" is reported only when Network Level Authentication is also required.
                     engine.PropertyStore[ResultProperty] = "1";
                 }                
             }
@@ -101,8 +100,8 @@ namespace Obrotro.Install.Utility
         /// <returns>True if the operation sucessfully completes, otherwise False</returns>
         private static bool EnableUserAuthentication()
         {
-            // This runs only after SetAllowTSConnections succeeded, because of the short-circuit
-            // && in the caller.
+            // This runs only once Terminal Services connections are allowed, because of the
+            // short-circuit && in the caller.
             bool result = false;
 
             ManagementScope scope = new ManagementScope(@"\root\cimv2\TerminalServices");
