@@ -27,7 +27,7 @@ namespace com.obrotro.sslsdk.dotnet
             new X509EnhancedKeyUsageExtension().Oid.FriendlyName;
 
         private const String netscapeExtensionOID = "2.16.840.1.113730.1.1";
-        private const int MINIMUM_KEY_LENGTH = 512;
+        private const int MINIMUM_KEY_LENGTH = 1024;
 
         /**
          * Netscape certificate types recognised by SSLTunnel module.
@@ -563,8 +563,7 @@ namespace com.obrotro.sslsdk.dotnet
                 new RSAPKCS1SignatureDeformatter();
             if (certificate.SignatureAlgorithm.Value.Equals(Certificate.algorithmMD5RSA))
             {
-                hashAlgorithm = new MD5CryptoServiceProvider();
-                formatter.SetHashAlgorithm("MD5");
+                return false;
 
             }
             else if (certificate.SignatureAlgorithm.Value.Equals(Certificate.algorithmSHARSA))
