@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 
 namespace com.obrotro.sslsdk.dotnet
@@ -140,7 +141,15 @@ namespace com.obrotro.sslsdk.dotnet
 
         private bool checkCertificateRootTrust(Certificate certificate)
         {
-            return trustedRootCertificates.Contains(certificate.X509Certificate2);
+            byte[] raw = certificate.X509Certificate2.RawData;
+            foreach (X509Certificate2 root in trustedRootCertificates)
+            {
+                if (root.RawData.SequenceEqual(raw))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         private void checkCertificateDates(Certificate cert)
