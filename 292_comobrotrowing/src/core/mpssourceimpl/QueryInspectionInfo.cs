@@ -140,9 +140,9 @@ namespace com.obrotro.wing.core.mpssourceimpl
                     resourceTypesNeeded.IntersectWith(DISPLAYABLE_RESOURCE_TYPES);
                 }
 
-                // The comparison is reversed here: the rule must cover the disconnected-state
-                // rule, not be covered by it.
-                if (queryRule.isSuperSet(DISCONNECTED_SESSION_RULE))
+                // The rule must be covered by the disconnected-state rule to limit the query to
+                // disconnected sessions.
+                if (DISCONNECTED_SESSION_RULE.isSuperSet(queryRule))
                 {
                     isDisconnectedOnly = true;
                 }
