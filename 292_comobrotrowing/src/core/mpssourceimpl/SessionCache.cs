@@ -44,9 +44,9 @@ namespace com.obrotro.wing.core.mpssourceimpl
         public AppSet getSessions(bool active)
         {
             cacheLock.EnterReadLock();
-            // Returns the set only when active sessions are asked for and the cached set includes
-            // them. In every other case, including active set to false, it returns null.
-            AppSet result = (active && hasActiveSessions) ? sessions : null;
+            // Returns the cached set when inactive sessions are asked for, or when active sessions
+            // are asked for and the cached set includes them. Otherwise it returns null.
+            AppSet result = (!active || hasActiveSessions) ? sessions : null;
             cacheLock.ExitReadLock();
             return result;
         }
