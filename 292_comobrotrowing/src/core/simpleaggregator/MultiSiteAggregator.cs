@@ -55,7 +55,8 @@ namespace com.obrotro.wing.core.simpleaggregator
                                                 ag.PrimaryFarmCollections.SelectMany(fc => fc.Farms))
                                         .DistinctPreservingOrder()
                                         .ToList();
-            var backupFarms = aggregationGroupings.SelectMany(ag => ag.BackupFarms.Farms)
+            var backupFarms = aggregationGroupings.Where(ag => ag.BackupFarms != null)
+                                        .SelectMany(ag => ag.BackupFarms.Farms)
                                         .DistinctPreservingOrder()
                                         .ToList();
             // Backups follow primaries; a farm in both lists appears twice here because only each
