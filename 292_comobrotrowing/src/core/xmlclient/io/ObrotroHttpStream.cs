@@ -63,6 +63,11 @@ namespace com.obrotro.wing.core.xmlclient.io
                 WingTraceHelper.NetworkTracer.WriteError("ObrotroHttpStream: exception={0}", e);
                 throw new com.obrotro.wing.core.xmlclient.types.WireException(com.obrotro.wing.core.xmlclient.types.WireException.ErrorId_ConnectionRefused, new object[] { obrotroServer, obrotroServerPort });
             }
+            catch (System.Net.Sockets.SocketException e)
+            {
+                WingTraceHelper.NetworkTracer.WriteError("ObrotroHttpStream: exception={0}", e);
+                throw new com.obrotro.wing.core.xmlclient.types.WireException(com.obrotro.wing.core.xmlclient.types.WireException.ErrorId_ConnectionRefused, new object[] { obrotroServer, obrotroServerPort });
+            }
         }
 
         /// <summary>
@@ -162,6 +167,11 @@ namespace com.obrotro.wing.core.xmlclient.io
 
                 // Unlike the direct constructors, an IO failure here names the relay host and port
                 // rather than the target, and uses the SSL connection-failure id.
+                throw new com.obrotro.wing.core.xmlclient.types.WireException(com.obrotro.wing.core.xmlclient.types.WireException.ErrorId_ConnectionFailedSsl, new object[] { relayServer, relayServerPort });
+            }
+            catch (System.Net.Sockets.SocketException e)
+            {
+                WingTraceHelper.NetworkTracer.WriteError("ObrotroHttpStream (relay): IoE={0}", e);
                 throw new com.obrotro.wing.core.xmlclient.types.WireException(com.obrotro.wing.core.xmlclient.types.WireException.ErrorId_ConnectionFailedSsl, new object[] { relayServer, relayServerPort });
             }
         }
