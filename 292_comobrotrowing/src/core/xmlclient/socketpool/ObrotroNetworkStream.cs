@@ -110,9 +110,9 @@ namespace com.obrotro.wing.core.xmlclient.socketpool
         /// </remarks>
         public override void Close()
         {
-            // Only the current inner stream is closed; the base NetworkStream was built without
+            // The current inner stream is only flushed, never closed; the base NetworkStream was built without
             // socket ownership, so the pooled socket itself stays open.
-            inStream.Close();
+            Flush();
         }
 
         /// <summary>
