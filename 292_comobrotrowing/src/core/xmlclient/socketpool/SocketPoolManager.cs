@@ -10,10 +10,11 @@ namespace com.obrotro.wing.core.xmlclient.socketpool
     internal class SocketPoolManager
     {
         /// <summary>
-        /// Static, so every manager instance shares the same pools. A dispose on any manager clears
-        /// them for all.
+        /// Static, so every manager instance shares the same pools. Disposing the last live manager
+        /// clears them for all.
         /// </summary>
         private static readonly Dictionary<SocketKey, SocketPool> keyToPoolMap = new Dictionary<SocketKey, SocketPool>();
+        private static int liveManagers = 0;
         private static readonly ReaderWriterLockSlim keyMapLock = new ReaderWriterLockSlim();
         private const int WAIT_TIME = 10000;
         internal int minimumPoolSize;
@@ -31,6 +32,7 @@ namespace com.obrotro.wing.core.xmlclient.socketpool
         {
             minimumPoolSize = minPooledSockets;
             this.socketTimeoutMillis = socketTimeoutMillis;
+            Interlocked.Increment(ref liveManagers);
             if (!threadStarted)
             {
                 threadStarted = true;
@@ -176,11 +178,14 @@ namespace com.obrotro.wing.core.xmlclient.socketpool
             try
             {
                 keyMapLock.EnterWriteLock();
-                foreach (KeyValuePair<SocketKey, SocketPool> keyValue in keyToPoolMap)
+                if (!disposed && Interlocked.Decrement(ref liveManagers) == 0)
                 {
-                    keyValue.Value.dispose();
+                    foreach (KeyValuePair<SocketKey, SocketPool> keyValue in keyToPoolMap)
+                    {
+                        keyValue.Value.dispose();
+                    }
+                    keyToPoolMap.Clear();
                 }
-                keyToPoolMap.Clear();
                 disposed = true;
             }
             finally
