@@ -129,6 +129,11 @@ namespace com.obrotro.wing.core.xmlclient.transactions
                 trTransport.closeStream(IsRecoverableNetworkError(e));
                 throw;
             }
+            catch (Exception)
+            {
+                trTransport.closeStream(false);
+                throw;
+            }
         }
 
         /// <summary>
