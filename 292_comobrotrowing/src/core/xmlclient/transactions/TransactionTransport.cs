@@ -37,12 +37,11 @@ namespace com.obrotro.wing.core.xmlclient.transactions {
 
         protected internal abstract void initializeTransport();
         /// <summary>
-        /// Only resolves ObrotroServer, whatever hostAddress is passed, so the ssl branch checks
-        /// the server rather than the relay. A resolution failure surfaces as an exception that
-        /// callers turn into a WireException.
+        /// Resolves hostAddress, so the ssl branch checks the relay. A resolution failure surfaces
+        /// as an exception that callers turn into a WireException.
         /// </summary>
         protected void CheckHostVisible(string hostAddress) {
-            Dns.GetHostAddresses(ObrotroServer);
+            Dns.GetHostAddresses(hostAddress);
         }
         protected void setRequestURL(bool isIntegrated) {
             if (transport == null) {
@@ -431,10 +430,11 @@ namespace com.obrotro.wing.core.xmlclient.transactions {
 
                     if (webException.Response is HttpWebResponse)
                     {
-                        HttpWebResponse httpResponse = (HttpWebResponse)webException.Response;
-                        WingTraceHelper.NetworkTracer.WriteError("receiveResponsePacketImpl: status code={0}, description={1}",
-                            httpResponse.StatusCode, httpResponse.StatusDescription);
-                        handleHttpErrorPacket((int)httpResponse.StatusCode, httpResponse.StatusDescription);  //throws WireException
+                        using (HttpWebResponse httpResponse = (HttpWebResponse)webException.Response) {
+                            WingTraceHelper.NetworkTracer.WriteError("receiveResponsePacketImpl: status code={0}, description={1}",
+                                httpResponse.StatusCode, httpResponse.StatusDescription);
+                            handleHttpErrorPacket((int)httpResponse.StatusCode, httpResponse.StatusDescription);  //throws WireException
+                        }
                     }
                     else
                     {
