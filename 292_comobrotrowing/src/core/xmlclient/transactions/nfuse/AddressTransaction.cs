@@ -273,7 +273,8 @@ namespace com.obrotro.wing.core.xmlclient.transactions.nfuse {
             // identity on the launch token.
             var sharingSupported = MPSService.Capabilities.Contains(MPSServiceCapabilityType.SESSION_SHARING)
                                    && ClientType.ICA_30.Equals(ClientType)
-                                   && (LaunchOverride != null) && (LaunchOverride.AccessToken.AccountIdentity != null);
+                                   && (LaunchOverride != null) && (LaunchOverride.AccessToken != null)
+                                   && (LaunchOverride.AccessToken.AccountIdentity != null);
             return sharingSupported;
         }
     }
