@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -574,11 +575,10 @@ namespace com.obrotro.wing.core.xmlclient.types
 		/// </returns>
 		public override int GetHashCode ()
 		{
-			// The hash uses appName with case, while Equals ignores case. Apps whose names differ
-			// only in case are equal but can hash differently, so take care when using App as a
-			// dictionary key.
+			// The hash ignores case in appName, as Equals does, so apps whose names differ only in
+			// case hash the same.
 			return 13 ^
-			       (appName == null ? 0 : appName.GetHashCode()) ^
+			       (appName == null ? 0 : StringComparer.CurrentCultureIgnoreCase.GetHashCode(appName)) ^
 			       (sequenceNum.GetHashCode());
 		}
 
