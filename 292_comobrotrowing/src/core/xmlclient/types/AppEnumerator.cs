@@ -321,6 +321,7 @@ namespace com.obrotro.wing.core.xmlclient.types {
 						currentFolderNodeForFlatAppEnum.folders[currentFolderNodeForFlatAppEnum.currentFolder - 1];
 					currentFolderNodeForFlatAppEnum.currentApp = 0;
 					currentFolderNodeForFlatAppEnum.currentFolder = 0;
+					currentFolderNodeForFlatAppEnum.isFlatEnumStart = false;
 				}
 				else {
 					// Stops at the folder the walk started from, so its parent and siblings are
