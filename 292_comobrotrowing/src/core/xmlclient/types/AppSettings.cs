@@ -578,9 +578,9 @@ namespace com.obrotro.wing.core.xmlclient.types {
 				WindowType = newSettings.WindowType;
 			}
 			if ((validSettings & VALID_PERCENT) != 0) {
-				// Reads through the getter, which returns 0 unless the source window type is
-				// exactly "percent", so a scale set with another type is copied as 0.
-				WindowPercentage = newSettings.WindowPercentage;
+				// Copies the stored scale directly, since the getter returns 0 unless the source
+				// window type is exactly "percent".
+				WindowPercentage = newSettings.windowScale;
 			}
 			if ((validSettings & VALID_PIXELS) != 0) {
 				// Goes through setWindowPixels, so a source with non-positive sizes leaves this
