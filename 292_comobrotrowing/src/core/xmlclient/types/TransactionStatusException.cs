@@ -251,7 +251,7 @@ namespace com.obrotro.wing.core.xmlclient.types
 
         public bool HasSuggestedResolution(ErrorResolution resolution)
         {
-            return SuggestedResolutions.ToList().Contains(resolution);
+            return SuggestedResolutions != null && SuggestedResolutions.ToList().Contains(resolution);
         }
 
         #endregion
