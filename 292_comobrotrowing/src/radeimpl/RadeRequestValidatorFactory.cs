@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using com.obrotro.wing.config;
@@ -64,7 +65,7 @@ namespace com.obrotro.wing.radeimpl
                 {"InName", new Regex(@"^[^\x00-\x1f]{0,512}$")},
                 {"LicenseType", new Regex(@"^(online|offline)$")},
                 {"Reason", new Regex(@"^[^\x00-\x1f]{0,512}$")},
-                {"Routing", new Regex(@"^((WIFarm|IMAHostId):.{1,512}){0,32}(WIFarm|IMAHostId):.{1,512}$")},
+                {"Routing", new Regex(@"^((WIFarm|IMAHostId):.{1,512}){0,32}(WIFarm|IMAHostId):.{1,512}$", RegexOptions.None, TimeSpan.FromSeconds(1))},
                 {"SessionId", new Regex(@"^[^\x00-\x1f]{0,512}$")},
                 {"ServerAddress", new Regex(@"^[^\x00-\x1f]{0,512}$")},
                 {"addresstype", new Regex(@"^uri$")},
