@@ -150,10 +150,14 @@ namespace Utilities
                 catch (Exception e) {
                     tracer.WriteWarning("Error opening socket: {0}", e);
                     anyException = e;
+                    if (localSocket != null) {
+                        localSocket.Close();
+                        localSocket = null;
+                    }
                 }
             }
-            // A socket that failed to connect is still assigned here, so a total failure with any
-            // attempted socket returns that socket instead of throwing.
+            // A socket that failed to connect is closed and cleared in the catch, so a total
+            // failure always throws.
             if (localSocket == null) {
                 tracer.WriteInformation("Unable to create socket");
                 throw anyException ?? new Exception("could not create socket");
@@ -175,7 +179,7 @@ namespace Utilities
             if (!sock.Connected) {
                 sock.Close();
                 tracer.WriteInformation("Socket creation timed out");
-                throw new Exception("Socket creation timed out!");
+                throw new IOException("Socket creation timed out!");
             }
         }
 
