@@ -207,15 +207,29 @@ namespace com.obrotro.wi.config.auth
             int result = 1;
             result = 31 * result + ((authToICAServer == null) ? 0 : authToICAServer.GetHashCode());
             result = 31 * result + ((credentialFormat == null) ? 0 : credentialFormat.GetHashCode());
-            // Hashes the list object itself, not its contents, so two lists with equal contents
-            // can give different hashes.
-            result = 31 * result + ((domains == null) ? 0 : domains.GetHashCode());
+            // Hashes the list contents in order, so two lists with equal contents give the same
+            // hash.
+            result = 31 * result + ListHashCode(domains);
             // 1231 and 1237 keep true and false distinct in the combined hash.
             result = 31 * result + ((domainsRestricted) ? 1231 : 1237);
             result = 31 * result + ((twoFactor == null) ? 0 : twoFactor.GetHashCode());
-            result = 31 * result + ((upnSuffixes == null) ? 0 : upnSuffixes.GetHashCode());
+            result = 31 * result + ListHashCode(upnSuffixes);
             result = 31 * result + ((wiAuthType == null) ? 0 : wiAuthType.GetHashCode());
             return result;
+        }
+
+        private static int ListHashCode(List<string> list)
+        {
+            if (list == null)
+            {
+                return 0;
+            }
+            int h = 1;
+            foreach (string s in list)
+            {
+                h = 31 * h + ((s == null) ? 0 : s.GetHashCode());
+            }
+            return h;
         }
 
         /// <summary>
