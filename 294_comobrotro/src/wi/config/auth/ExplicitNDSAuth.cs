@@ -54,13 +54,14 @@ namespace com.obrotro.wi.config.auth
             {
                 throw new ArgumentException("Cannot check for null context");
             }
-            // Only one leading dot is removed, so ".ou.org" is checked as "ou.org". The match is
-            // case-sensitive, unlike the domain checks.
+            // Only one leading dot is removed, so ".ou.org" is checked as "ou.org" and as given. The
+            // match is case-sensitive, unlike the domain checks.
+            string given = c;
             if (c.StartsWith("."))
             {
                 c = c.Substring(1);
             }
-            return (contextList.Contains(c));
+            return (contextList.Contains(c) || contextList.Contains(given));
         }
 
         /// <summary>
@@ -73,8 +74,7 @@ namespace com.obrotro.wi.config.auth
             {
                 throw new ArgumentException("Cannot add null context");
             }
-            // Stored as given, with no dot removal and no duplicate check. A context added with a
-            // leading dot can never be found by isValidContext.
+            // Stored as given, with no dot removal and no duplicate check.
             contextList.Add(c);
         }
 
@@ -141,8 +141,7 @@ namespace com.obrotro.wi.config.auth
         }
 
         /// <summary>
-        /// The lists are hashed by reference. Equal configurations with separate list instances may
-        /// hash differently.
+        /// The lists are hashed by their contents, in order.
         /// </summary>
         public override int GetHashCode()
         {
@@ -153,11 +152,11 @@ namespace com.obrotro.wi.config.auth
             }
             if (contextList != null)
             {
-                result ^= contextList.GetHashCode();
+                result ^= ListHash(contextList);
             }
             if (serverList != null)
             {
-                result ^= serverList.GetHashCode();
+                result ^= ListHash(serverList);
             }
             if (useLoadBalancing)
             {
@@ -165,6 +164,16 @@ namespace com.obrotro.wi.config.auth
                 result ^= 0x7CA01EF8;
             }
             return result;
+        }
+
+        private static int ListHash(List<string> list)
+        {
+            int h = 0;
+            foreach (string s in list)
+            {
+                h = unchecked(h * 31 + (s == null ? 0 : s.GetHashCode()));
+            }
+            return h;
         }
 
         public override bool getDomainsRestricted()
