@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace com.obrotro.wi.config.auth
 {
@@ -10,8 +11,7 @@ namespace com.obrotro.wi.config.auth
     {
         private bool domainFieldHidden;
         /// <summary>
-        /// This list is not used by Equals or GetHashCode, so configurations that differ only in
-        /// this list compare equal.
+        /// This list is compared by Equals but is not used by GetHashCode.
         /// </summary>
         private List<string> domainSelection = new List<string>();
 
@@ -78,6 +78,11 @@ namespace com.obrotro.wi.config.auth
             }
 
             if (domainFieldHidden != euda.domainFieldHidden)
+            {
+                return false;
+            }
+
+            if (!domainSelection.SequenceEqual(euda.domainSelection))
             {
                 return false;
             }
