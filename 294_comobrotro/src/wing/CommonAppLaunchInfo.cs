@@ -95,6 +95,7 @@ namespace com.obrotro.wing {
             parameters[key_nameOfSource] = (String)"";
             parameters[key_commandLine] = (String)null;
             parameters[key_showDesktopViewer] = false;
+            parameters[key_id] = (String)null;
             parameters[key_hasClientHostedApps] = (bool?)null;
             parameters[key_useRTWIMode] = (bool?)null;
             parameters[key_useConnectionBar] = (bool?)null;
