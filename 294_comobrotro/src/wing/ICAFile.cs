@@ -130,7 +130,7 @@ namespace com.obrotro.wing
                 }
 
                 // Check for section header
-                if (line.StartsWith("[") && !(isLegacyTemplateFormat && line.StartsWith(TAG_NFUSE_PREFIX)))
+                if (line.StartsWith("[") && !(isLegacyTemplateFormat && line.StartsWith(TAG_NFUSE_PREFIX) && line != TAG_NFUSE_APPNAME))
                 {
                     var endLeft = line.LastIndexOf(']');
                     if (endLeft < 1)
@@ -139,7 +139,7 @@ namespace com.obrotro.wing
                     }
                     currentSection = line.Substring(1, endLeft - 1);
 
-                    if (isLegacyTemplateFormat && TAG_NFUSE_APPNAME == currentSection)
+                    if (isLegacyTemplateFormat && (TAG_NFUSE_APPNAME == currentSection || TAG_NFUSE_APPNAME == line))
                     {
                         currentSection = ICAConstants.SECTION_APPLICATION;
                     }
@@ -264,7 +264,7 @@ namespace com.obrotro.wing
             removeSection(ICAConstants.SECTION_APPSERVERS);
 
             // Clear the application section
-            removeSection(name);
+            removeSection(ICAConstants.SECTION_APPLICATION);
 
             // Set the appropriate values
             setValue(ICAConstants.SECTION_APPSERVERS, name, "");
@@ -687,8 +687,7 @@ namespace com.obrotro.wing
                 return;
             }
 
-            var commandLineBytes = ICAFile.utf8Encoding.GetBytes(commandLine);
-            var chunks = CtxArrays.Chunk(commandLineBytes, ICAFile.ICA_LONG_COMMAND_LINE_CHUNK_SIZE);
+            var chunks = chunkByUtf8Bytes(commandLine, ICAFile.ICA_LONG_COMMAND_LINE_CHUNK_SIZE);
             if (chunks.Length > LONG_COMMAND_LINE_MAX_INSTANCES)
             {
                 throw new ArgumentException("commandLine exceeded the maximum permitted length");
@@ -701,9 +700,39 @@ namespace com.obrotro.wing
                 {
                     entryName = getLongCommandLineValueName(i - 1);
                 }
-                var commandLinePart = ICAFile.utf8Encoding.GetString(chunks[i]);
+                var commandLinePart = chunks[i];
                 setValue(ICAConstants.SECTION_APPLICATION, entryName, commandLinePart);
             }
+        }
+
+        /// <summary>
+        /// Splits a string into parts at character boundaries, each at most maxBytes long after UTF-8 encoding.
+        /// </summary>
+        private static string[] chunkByUtf8Bytes(string s, int maxBytes)
+        {
+            var result = new List<string>();
+            var chars = s.ToCharArray();
+            int start = 0;
+            int bytes = 0;
+            int i = 0;
+            while (i < chars.Length)
+            {
+                int len = (char.IsHighSurrogate(chars[i]) && i + 1 < chars.Length && char.IsLowSurrogate(chars[i + 1])) ? 2 : 1;
+                int n = ICAFile.utf8Encoding.GetByteCount(chars, i, len);
+                if (bytes + n > maxBytes && i > start)
+                {
+                    result.Add(new string(chars, start, i - start));
+                    start = i;
+                    bytes = 0;
+                }
+                bytes += n;
+                i += len;
+            }
+            if (i > start)
+            {
+                result.Add(new string(chars, start, i - start));
+            }
+            return result.ToArray();
         }
 
         /// <summary>
