@@ -202,9 +202,8 @@ namespace com.obrotro.wing.types
 		/// <returns>the hash code.</returns>
 		public override int GetHashCode()
 		{
-		    // Hashing case-sensitively while Equals ignores case lets equal addresses with
-		    // differently cased hosts hash differently.
-		    int hostHash = Host != HOST_UNSPECIFIED ? Host.GetHashCode() : 0;
+		    // Host names are hashed without regard to case, matching Equals.
+		    int hostHash = Host != HOST_UNSPECIFIED ? StringComparer.OrdinalIgnoreCase.GetHashCode(Host) : 0;
 		    return Port ^ hostHash;
 		}
 	}
