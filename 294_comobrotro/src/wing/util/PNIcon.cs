@@ -80,8 +80,14 @@ namespace com.obrotro.wing.util
 			}
 			// find the first unused color that we can use for transparency
 			for (i = 0; i < 16 && palette[i] != 0; i++) {}
-			// When all 16 colours are used this is 16, which is outside the 16-entry palette.
+			// When all 16 colours are used this is 16, so the palette is widened to hold it.
 			transparentColor = i;
+			if (transparentColor >= 16)
+			{
+				uint[] widePalette = new uint[32];
+				Array.Copy(palette, widePalette, 16);
+				palette = widePalette;
+			}
 			for (i = 0; i < pixels; i++) 
 			{
 				if ((image[i] & 0xff) == 0xff) {
