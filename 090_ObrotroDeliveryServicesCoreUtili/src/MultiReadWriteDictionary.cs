@@ -124,9 +124,9 @@ namespace Obrotro.DeliveryServices.CoreUtilities
         }
 
         /// <summary>
-        /// Removes the value associated with key from this dictionary.
+        /// Removes the pair from this dictionary when both its key and its value match.
         /// </summary>
-        /// <returns>Returns true if the key was found and removed, otherwise returns false.</returns>
+        /// <returns>Returns true if the pair was found and removed, otherwise returns false.</returns>
         public bool Remove(KeyValuePair<TKey, TValue> item)
         {
             using (var writeLocker = new WriteLocker(readerWriterLock))
@@ -135,8 +135,7 @@ namespace Obrotro.DeliveryServices.CoreUtilities
                 {
                     throw new TimeoutException();
                 }
-                // Only the key is used. The value in item is not compared before removal.
-                return dictionary.Remove(item.Key);
+                return ((ICollection<KeyValuePair<TKey, TValue>>)dictionary).Remove(item);
             }
         }
 
