@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using com.obrotro.wing.core.xmlclient.util;
@@ -55,7 +56,7 @@ namespace Obrotro.DeliveryServices.WING.Rade
             RadeRegexMap["InName"] = new Regex(MaxLength512);
             RadeRegexMap["LicenseType"] = new Regex(OnlineOrOfflineOnly);
             RadeRegexMap["Reason"] = new Regex(MaxLength512);
-            RadeRegexMap["Routing"] = new Regex(RouteSpecifier);
+            RadeRegexMap["Routing"] = new Regex(RouteSpecifier, RegexOptions.None, TimeSpan.FromSeconds(1));
             RadeRegexMap["SessionId"] = new Regex(MaxLength512);
             RadeRegexMap["ServerAddress"] = new Regex(MaxLength512);
             RadeRegexMap["addresstype"] = new Regex(UriOnly);
