@@ -427,8 +427,8 @@ namespace Obrotro.GroupPolicy.Filters
                 }
 
                 version = versions.First();
-                // The empty key is cached before the snap-in is added. If Add-PSSnapin then fails,
-                // later calls with a null version get this runspace without the snap-in.
+                // The empty key is cached before the snap-in is added, and dropped again if
+                // Add-PSSnapin fails.
                 _runspaces[string.Empty] = runspace;
             }
 
@@ -442,6 +442,11 @@ namespace Obrotro.GroupPolicy.Filters
             // error stream has to be checked.
             if (pipeline.Error.Count != 0)
             {
+                Runspace cached;
+                if (_runspaces.TryGetValue(string.Empty, out cached) && cached == runspace)
+                {
+                    _runspaces.Remove(string.Empty);
+                }
                 throw new InvalidOperationException(pipeline.Error.Read().ToString());
             }
 
