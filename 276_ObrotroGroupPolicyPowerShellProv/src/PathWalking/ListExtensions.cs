@@ -42,14 +42,15 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.PathWalking
         public static object ExternalObject(this IList list, int index)
         {
             var child = list[index];
+            var type = child == null ? list.GetValueType() : child.GetType();
 
             // Values of ignored types are wrapped in a ListItem<T> through its non-public (IList,
             // T) constructor, so they get Index and Value members.
-            if (Utilities.IsIgnoredType(child.GetType()))
+            if (child == null || Utilities.IsIgnoredType(type))
             {
                 return
-                    typeof(ListItem<>).MakeGenericType(child.GetType())
-                        .GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(IList), child.GetType() }, null)
+                    typeof(ListItem<>).MakeGenericType(type)
+                        .GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(IList), type }, null)
                         .Invoke(new[] { list, child });
             }
 
