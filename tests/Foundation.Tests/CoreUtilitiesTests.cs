@@ -73,6 +73,16 @@ namespace Foundation.Tests
         }
 
         [Fact]
+        public void ReverseDictionaryRemovesAPairOnlyWhenItsValueMatches()
+        {
+            ICollection<KeyValuePair<int, string>> reverse = new ReverseDictionary<string, int> { { 1, "one" } };
+            Assert.False(reverse.Remove(new KeyValuePair<int, string>(1, "uno")));
+            Assert.Single(reverse);
+            Assert.True(reverse.Remove(new KeyValuePair<int, string>(1, "one")));
+            Assert.Empty(reverse);
+        }
+
+        [Fact]
         public void MultiReadWriteDictionaryCanBeWrittenWhileEnumerated()
         {
             var dictionary = new MultiReadWriteDictionary<string, int> { { "a", 1 }, { "b", 2 } };

@@ -64,6 +64,20 @@ $filters = Get-ChildItem UPol:/User/Branch/Filters/ClientIP
         }
 
         [Fact]
+        public void AStoreOfANewerVersionIsRefusedAndLeftUnchanged()
+        {
+            string file = Path.Combine(host.Root, "User.gpf");
+            File.WriteAllText(file, "<PolicyDocument target=\"gpfUserTargeting\"><MetaData name=\"Version\">9.0.0.0</MetaData>"
+                + "<Group name=\"ctxgroup_00_4272616e6368\" /></PolicyDocument>");
+
+            string output = host.Pwsh(Mount("UPol", "User.gpf", "User") + @"
+try { New-Item UPol:/User/Sales | Out-Null; 'saved' } catch { 'refused:' + $_.Exception.GetType().Name }");
+
+            Assert.Contains("refused:InvalidDataException", output);
+            Assert.Contains("ctxgroup_00_4272616e6368", File.ReadAllText(file));
+        }
+
+        [Fact]
         public void TemplatesAreExportedAndImportedBesideTheBuiltInOnes()
         {
             string exported = Path.Combine(host.Root, "branch");
@@ -80,6 +94,62 @@ $imported = Import-CtxGPTemplate -Path '" + exported + @".gpt'
             Assert.Contains("refused:DuplicateName Branch" + Environment.NewLine, output);
             Assert.Contains("imported:Branch0", output);
             Assert.Contains("builtin:7", output);
+        }
+
+        [Fact]
+        public void TemplateFilesNamedLikeBuiltInOnesAreKeptWhenTemplatesAreSaved()
+        {
+            // Two user files whose only group has a built-in template's name, which hides it.
+            host.Pwsh(@"
+$dir = [Environment]::GetFolderPath('LocalApplicationData') + '\Obrotro\GroupPolicy\Templates'
+$doc = '<PolicyDocument target=""GPFTarget_RESULTANT""><Group name=""ctxgroup_00_' + (-join ([Text.Encoding]::UTF8.GetBytes('XenApp_HDX_User_High_Scalability') | ForEach-Object { $_.ToString('x2') })) + '"" /></PolicyDocument>'
+[IO.Directory]::CreateDirectory($dir) | Out-Null
+[IO.File]::WriteAllText([IO.Path]::Combine($dir, 'old.gpt'), $doc)
+[IO.File]::WriteAllText([IO.Path]::Combine($dir, 'templates.gpt'), $doc)");
+
+            // A new template is saved into templates.gpt.
+            string output = host.Pwsh(Mount("UPol", "User.gpf", "User") + @"
+New-Item UPol:/User/Branch | Out-Null
+New-Item Templates:/Branch -Value (Get-Item UPol:/User/Branch) | Out-Null
+$dir = [Environment]::GetFolderPath('LocalApplicationData') + '\Obrotro\GroupPolicy\Templates'
+'old:' + [IO.File]::Exists([IO.Path]::Combine($dir, 'old.gpt'))
+'groups:' + ([regex]::Matches([IO.File]::ReadAllText([IO.Path]::Combine($dir, 'templates.gpt')), '<Group ')).Count");
+
+            Assert.Contains("old:True", output);
+            Assert.Contains("groups:2", output);
+        }
+
+        [Fact]
+        public void TemplatesPipedToOneFolderAreEachExportedToTheirOwnFile()
+        {
+            string folder = Path.Combine(host.Root, "out");
+            Directory.CreateDirectory(folder);
+            host.Pwsh(Mount("UPol", "User.gpf", "User") + @"
+New-Item UPol:/User/Branch | Out-Null
+New-Item Templates:/First -Value (Get-Item UPol:/User/Branch) | Out-Null
+New-Item Templates:/Second -Value (Get-Item UPol:/User/Branch) | Out-Null
+'First', 'Second' | ForEach-Object { [pscustomobject]@{ TemplateName = $_ } } | Export-CtxGPTemplate -Path '" + folder + "'");
+
+            Assert.True(File.Exists(Path.Combine(folder, "First.gpt")));
+            Assert.True(File.Exists(Path.Combine(folder, "Second.gpt")));
+        }
+
+        [Fact]
+        public void MoveOntoATakenNameKeepsThePolicyAndMoveWithinAListReorders()
+        {
+            string output = host.Pwsh(Mount("UPol", "User.gpf", "User") + @"
+New-Item UPol:/User/Sales | Out-Null
+New-Item UPol:/User/Branch | Out-Null
+try { Move-Item UPol:/User/Sales UPol:/User/Branch } catch { 'refused:' + $_.Exception.Message }
+'policies:' + ((Get-ChildItem UPol:/User | ForEach-Object Name) -join ',')
+$values = 'UPol:/User/Unfiltered/Settings/ICA/USBDevices/UsbDeviceRedirectionRules/Values'
+'A', 'B', 'C' | ForEach-Object { New-Item ""$values/9"" -Value $_ | Out-Null }
+Move-Item ""$values/3"" ""$values/1""
+'values:' + ((Get-ChildItem $values | ForEach-Object Value) -join ',')");
+
+            Assert.Contains("refused:DuplicateName Branch", output);
+            Assert.Contains("policies:Unfiltered,Sales,Branch" + Environment.NewLine, output);
+            Assert.Contains("values:C,A,B" + Environment.NewLine, output);
         }
     }
 }

@@ -38,7 +38,7 @@ namespace Installer.Tests
                 key.Flush();
             }
             // On a 64-bit system the Java check reads the 32-bit registry view.
-            string java = IntPtr.Size == 8 ? @"Software\WoW6432Node\JavaSoft" : @"Software\JavaSoft";
+            string java = Environment.Is64BitOperatingSystem ? @"Software\WoW6432Node\JavaSoft" : @"Software\JavaSoft";
             using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(java + @"\Java Runtime Environment\1.8"))
             {
                 key.SetValue("JavaHome", "/usr/lib/jvm/java-8");
@@ -54,7 +54,7 @@ namespace Installer.Tests
             Assert.Equal(new[] { "Obrotro Runtime", "Obrotro Tools" }, products.Select(p => p.Split('\t')[3]).OrderBy(n => n));
             Assert.Contains(products, p => p.Contains("INSTALLDIR=\"" + installDir + "\""));
             Assert.Equal("2.1.0", Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\Obrotro\Roles\Tools", "ProductVersion", null));
-            Assert.Equal("configured Runtime=1 NetFx=1 x64=" + (IntPtr.Size == 8 ? "Yes" : "No") + " JRE=Yes OnlyInstance=Yes Domain=",
+            Assert.Equal("configured Runtime=1 NetFx=1 x64=" + (Environment.Is64BitOperatingSystem ? "Yes" : "No") + " JRE=Yes OnlyInstance=Yes Domain=",
                 File.ReadAllText(Path.Combine(installDir, "configured.txt")).Trim());
 
             // The media is found again through the location the install registered.
@@ -77,6 +77,35 @@ namespace Installer.Tests
             // 2 (file not found): no media at DVDRoot and none registered.
             Assert.Equal(2, Run(emptyRegistry, "/install", "DVDRoot=" + Path.Combine(_folder, "nomedia")));
             Assert.False(File.Exists(Path.Combine(_folder, "msi", "products")));
+        }
+
+        [Fact]
+        public void PrerequisiteAlreadyPresentLetsTheRestOfItsGroupInstall()
+        {
+            string media = CopyMedia(
+                "<PackageGroup Id='Suite' Default='true'><Contains>" +
+                "<Prerequisite Id='Java' Type='info' Default='true'><DetectionString>[JREDetected] = \"Yes\"</DetectionString></Prerequisite>" +
+                "<Package Id='Runtime' Type='msi' Source='[DVDRoot]/Packages/Runtime.msi' Default='true'><DisplayName>Obrotro Runtime</DisplayName></Package>" +
+                "</Contains></PackageGroup>" +
+                "<ExecuteSequence Id='Main' IsStartingSequence='yes'><InstallPackage Package='Suite' /></ExecuteSequence>");
+
+            Assert.Equal(0, Run(Path.Combine(_folder, "registry"), "/install", "DVDRoot=" + media, "JREDetected=Yes"));
+            Assert.Contains("Obrotro Runtime", File.ReadAllText(Path.Combine(_folder, "msi", "products")));
+        }
+
+        [Fact]
+        public void GroupWhoseRequiredPackageIsNotSelectedFails()
+        {
+            // Tools is required in the group but not selected, so it is skipped.
+            string media = CopyMedia(
+                "<PackageGroup Id='Suite' Default='true'><Contains>" +
+                "<Package Id='Runtime' Type='msi' Source='[DVDRoot]/Packages/Runtime.msi' Default='true'><DisplayName>Obrotro Runtime</DisplayName></Package>" +
+                "<Package Id='Tools' Type='msi' Source='[DVDRoot]/Packages/Tools.msi'><DisplayName>Obrotro Tools</DisplayName></Package>" +
+                "</Contains></PackageGroup>" +
+                "<ExecuteSequence Id='Main' IsStartingSequence='yes'><InstallPackage Package='Suite' /></ExecuteSequence>");
+
+            // -1: the group's exit code for a package it skipped.
+            Assert.Equal(255, Run(Path.Combine(_folder, "registry"), "/install", "DVDRoot=" + media));
         }
 
         private int Run(string registry, params string[] args)
@@ -112,6 +141,17 @@ namespace Installer.Tests
             // The post-install program keeps its execute permission.
             Process.Start("chmod", "+x \"" + Path.Combine(target, "Tools", "configure.exe") + "\"").WaitForExit();
             return target;
+        }
+
+        /// <summary>
+        /// A copy of the example media whose installation configuration holds the given elements.
+        /// </summary>
+        private string CopyMedia(string configuration)
+        {
+            string media = CopyMedia();
+            File.WriteAllText(Path.Combine(media, "Velbelia", "Setup.xml"),
+                "<VELBELIA xmlns='http://www.obrotro.com/velbelia/velbelia-1.0'>" + configuration + "</VELBELIA>");
+            return media;
         }
 
         private static string ProgramFolder()

@@ -54,6 +54,31 @@ namespace Wing.Tests
             }
         }
 
+        [Fact]
+        public void DisposingOnePoolingFactoryLeavesTheOthersPooledSockets()
+        {
+            using (var farm = new StandInFarm())
+            {
+                var kept = new IOConfig(5000, 5000, 1, true, 0, new Site());
+                var other = new IOConfig(5000, 5000, 1, true, 0, new Site());
+                try
+                {
+                    IWingSocket first = kept.SocketFactory.createSocket("127.0.0.1", farm.Server.Port);
+                    var connection = first.UnderlyingNetSocket;
+                    first.Close();
+                    other.dispose();
+
+                    IWingSocket second = kept.SocketFactory.createSocket("127.0.0.1", farm.Server.Port);
+                    Assert.Same(connection, second.UnderlyingNetSocket);
+                    kept.SocketFactory.destroySocket(second);
+                }
+                finally
+                {
+                    kept.dispose();
+                }
+            }
+        }
+
         /// <summary>
         /// True when the second socket asked for is the connection of the first, closed before.
         /// </summary>

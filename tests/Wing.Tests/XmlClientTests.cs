@@ -110,6 +110,26 @@ namespace Wing.Tests
         }
 
         [Fact]
+        public void AQueryForSessionsInEitherStateFindsTheActiveOneToo()
+        {
+            using (var farm = new StandInFarm())
+            {
+                var sessions = new Query
+                {
+                    Rules =
+                    {
+                        new QueryRule("Obrotro.ResourceType", QueryOperator.EXACTLY_MATCHING, "Obrotro.MPS.Session"),
+                        new QueryRule("Obrotro.MPS.SessionState", QueryOperator.EXACTLY_MATCHING, MPSSessionState.ACTIVE, MPSSessionState.DISCONNECTED)
+                    }
+                };
+
+                QueryResult result = farm.Source().findResources(sessions, new UserContext(StandInFarm.Alice()));
+
+                Assert.Equal(new[] { "Calculator", "Notepad" }, result.Resources.Select(r => r.GetIdAtSource()).OrderBy(n => n));
+            }
+        }
+
+        [Fact]
         public void LoggingOffTheUsersSessionsEndsThem()
         {
             using (var farm = new StandInFarm())
