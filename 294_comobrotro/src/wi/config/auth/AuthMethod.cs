@@ -218,7 +218,7 @@ namespace com.obrotro.wi.config.auth
             return result;
         }
 
-        private static int ListHashCode(List<string> list)
+        protected static int ListHashCode(List<string> list)
         {
             if (list == null)
             {

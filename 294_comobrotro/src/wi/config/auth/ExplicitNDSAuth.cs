@@ -152,11 +152,11 @@ namespace com.obrotro.wi.config.auth
             }
             if (contextList != null)
             {
-                result ^= ListHash(contextList);
+                result ^= ListHashCode(contextList);
             }
             if (serverList != null)
             {
-                result ^= ListHash(serverList);
+                result ^= ListHashCode(serverList);
             }
             if (useLoadBalancing)
             {
@@ -164,16 +164,6 @@ namespace com.obrotro.wi.config.auth
                 result ^= 0x7CA01EF8;
             }
             return result;
-        }
-
-        private static int ListHash(List<string> list)
-        {
-            int h = 0;
-            foreach (string s in list)
-            {
-                h = unchecked(h * 31 + (s == null ? 0 : s.GetHashCode()));
-            }
-            return h;
         }
 
         public override bool getDomainsRestricted()
