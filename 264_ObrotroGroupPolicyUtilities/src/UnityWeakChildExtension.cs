@@ -68,12 +68,8 @@ namespace Obrotro.GroupPolicy.Utilities
             {
                 return ext.parent;
             }
-            else if (container.Parent != null)
-            {
-                return container.Parent;
-            }
 
-            return null;
+            return container.Parent;
         }
 
         private static ExtensionContext GetContainerContext(IUnityContainer container)
