@@ -32,7 +32,7 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.Copy
 
         protected override object DefaultChildName(IDictionary parent, object child)
         {
-            return KeyFor(parent, child);
+            return parent.KeyFor(child);
         }
 
         protected override IEnumerable<object> GetChildren(IDictionary parent)
@@ -42,12 +42,12 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.Copy
 
         protected override string GetChildName(IDictionary parent, object child)
         {
-            return KeyFor(parent, child).ToString();
+            return parent.KeyFor(child).ToString();
         }
 
         protected override void Delete(IDictionary parent, object toDelete)
         {
-            parent.Remove(KeyFor(parent, toDelete));
+            parent.Remove(parent.KeyFor(toDelete));
         }
 
         protected override IEnumerable<object> Create(object child, IDictionary newParent, object newName)
@@ -71,12 +71,6 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.Copy
         protected override object ConvertToExternalForm(object created)
         {
             return created;
-        }
-
-        private static object KeyFor(IDictionary parent, object child)
-        {
-            // Looks up by reference, or by value for value types; Single throws if the same object is stored under two keys.
-            return parent.Keys.Cast<object>().Single(k => child is ValueType ? child.Equals(parent[k]) : parent[k] == child);
         }
     }
 }

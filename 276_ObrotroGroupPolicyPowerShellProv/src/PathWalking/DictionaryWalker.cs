@@ -89,6 +89,15 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.PathWalking
             return dictionary.Contains(Utilities.Convert(keyType, key));
         }
 
+        /// <summary>
+        /// Looks up by reference, or by value for value types; Single throws when no key, or more
+        /// than one key, holds the value.
+        /// </summary>
+        public static object KeyFor(this IDictionary dictionary, object child)
+        {
+            return dictionary.Keys.Cast<object>().Single(k => child is ValueType ? child.Equals(dictionary[k]) : dictionary[k] == child);
+        }
+
         public static Type GetKeyType(this IDictionary dictionary)
         {
             return dictionary.GetType().GetGenericArguments().ElementAtOrDefault(0) ?? typeof(object);
@@ -135,14 +144,13 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.PathWalking
         #region Properties
 
         /// <summary>
-        /// Found by reference search, or by value for a value type, on each access. Single throws
-        /// when no key, or more than one key, holds this value.
+        /// Found by KeyFor on each access.
         /// </summary>
         public object Key
         {
             get
             {
-                return _dict.Keys.Cast<object>().Single(k => _item is ValueType ? _item.Equals(_dict[k]) : _dict[k] == _item);
+                return _dict.KeyFor(_item);
             }
             // The old entry is removed before adding under the converted new key, so the value is
             // never held under two keys.
