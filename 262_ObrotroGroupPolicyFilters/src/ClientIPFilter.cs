@@ -137,14 +137,7 @@ namespace Obrotro.GroupPolicy.Filters
         /// <returns>A string representation of this filter.</returns>
         public override string Expression()
         {
-            // A null Start means the filter was deserialized from its string alone. The parse here
-            // fills Start and End, and it throws if the stored string is no longer valid.
-            if (Start == null)
-            {
-                // We were deserialized and so the filter value was deserialized as just a string.
-                // Parse it here to populate Start and End
-                ValidateRange(FilterValue, true);
-            }
+            ParseRestoredValue();
 
             Expr.FABoolean expr = Expr.And(
                 Expr.RegistryValueExists(RegistryValue),
@@ -195,16 +188,8 @@ namespace Obrotro.GroupPolicy.Filters
                 return false;
             }
 
-            if (Start == null)
-            {
-                ValidateRange(FilterValue, true);
-            }
-
-            if (o.Start == null)
-            {
-                o.ValidateRange(o.FilterValue, true);
-            }
-
+            ParseRestoredValue();
+            o.ParseRestoredValue();
             return Contains(o.Start) || Contains(o.End) || o.Contains(Start);
         }
 
@@ -241,6 +226,20 @@ namespace Obrotro.GroupPolicy.Filters
             // IPv6 range, and an IPv6 address never falls inside an IPv4 range, because the
             // lengths differ.
             return LessThanOrEqual(Start, address) && LessThanOrEqual(address, End);
+        }
+
+        /// <summary>
+        /// A null Start means the filter was deserialized from its string alone. The parse here
+        /// fills Start and End, and it throws if the stored string is no longer valid.
+        /// </summary>
+        private void ParseRestoredValue()
+        {
+            if (Start == null)
+            {
+                // We were deserialized and so the filter value was deserialized as just a string.
+                // Parse it here to populate Start and End
+                ValidateRange(FilterValue, true);
+            }
         }
 
         /// <summary>
