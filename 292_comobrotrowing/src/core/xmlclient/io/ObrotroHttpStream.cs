@@ -55,16 +55,11 @@ namespace com.obrotro.wing.core.xmlclient.io
                 httpSocket = ioConfig.SocketFactory.createSocket(obrotroServer, obrotroServerPort);
                 setupSocket(false);
             }
-            catch (System.IO.IOException e)
+            catch (System.Exception e) when (e is System.IO.IOException || e is System.Net.Sockets.SocketException)
             {
                 // The two- and three-argument constructors open plain sockets only. The IO failure
                 // is traced in full and rethrown as ConnectionRefused naming the target server and
                 // port.
-                WingTraceHelper.NetworkTracer.WriteError("ObrotroHttpStream: exception={0}", e);
-                throw new com.obrotro.wing.core.xmlclient.types.WireException(com.obrotro.wing.core.xmlclient.types.WireException.ErrorId_ConnectionRefused, new object[] { obrotroServer, obrotroServerPort });
-            }
-            catch (System.Net.Sockets.SocketException e)
-            {
                 WingTraceHelper.NetworkTracer.WriteError("ObrotroHttpStream: exception={0}", e);
                 throw new com.obrotro.wing.core.xmlclient.types.WireException(com.obrotro.wing.core.xmlclient.types.WireException.ErrorId_ConnectionRefused, new object[] { obrotroServer, obrotroServerPort });
             }
@@ -161,17 +156,12 @@ namespace com.obrotro.wing.core.xmlclient.io
                 com.obrotro.wing.core.xmlclient.types.WireException myWireE = new com.obrotro.wing.core.xmlclient.types.WireException(com.obrotro.wing.core.xmlclient.types.WireException.ErrorId_SocksErrorGeneralError) { RootCause = e, RootCauseMessage = e.getLocalizedMessage() };
                 throw myWireE;
             }
-            catch (System.IO.IOException e)
+            catch (System.Exception e) when (e is System.IO.IOException || e is System.Net.Sockets.SocketException)
             {
                 WingTraceHelper.NetworkTracer.WriteError("ObrotroHttpStream (relay): IoE={0}", e);
 
                 // Unlike the direct constructors, an IO failure here names the relay host and port
                 // rather than the target, and uses the SSL connection-failure id.
-                throw new com.obrotro.wing.core.xmlclient.types.WireException(com.obrotro.wing.core.xmlclient.types.WireException.ErrorId_ConnectionFailedSsl, new object[] { relayServer, relayServerPort });
-            }
-            catch (System.Net.Sockets.SocketException e)
-            {
-                WingTraceHelper.NetworkTracer.WriteError("ObrotroHttpStream (relay): IoE={0}", e);
                 throw new com.obrotro.wing.core.xmlclient.types.WireException(com.obrotro.wing.core.xmlclient.types.WireException.ErrorId_ConnectionFailedSsl, new object[] { relayServer, relayServerPort });
             }
         }
