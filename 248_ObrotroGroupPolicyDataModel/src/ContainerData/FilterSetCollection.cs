@@ -1,16 +1,10 @@
 using Obrotro.GroupPolicy.Utilities.Transactions;
 
-namespace Obrotro.GroupPolicy.DataModel.ContainerData
-{
+namespace Obrotro.GroupPolicy.DataModel.ContainerData {
     /// <summary>
-    /// Transactional collection limited to filter sets.
+    /// Holds filter sets with transactional add and remove behaviour.
     /// </summary>
-    internal class FilterSetCollection<T>
-        : TransactionalCollection<T> where T : FilterSetBase
-    {
-        public FilterSetCollection()
-            : base()
-        {
-        }
+    class FilterSetCollection : TransactionalCollection<FilterSet> {
+        public FilterSetCollection() { }
     }
 }
