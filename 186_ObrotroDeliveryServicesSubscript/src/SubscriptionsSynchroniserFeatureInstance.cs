@@ -33,7 +33,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsSynchroniser.FeatureInstance
             try
             {
                 // Stop the store service to release locks on the config files:
-                // TFS 47744, otherwise, the store does not initialize - it starts, but hangs.
+                // otherwise, the store does not initialize - it starts, but hangs.
                 priorStatus = ShutDownSubscriptionStore();
 
                 // Checked after the store has been stopped, so the finally block still restarts it
