@@ -38,13 +38,11 @@ namespace Obrotro.DeliveryServices.AccountsService
             // The summary flag is inverted here: summary=true means details are left out.
             var dto = ConvertToDto(accountsConfig, summary == false);
 
-            var result = new XmlResult
+            return new XmlResult
             {
                 ContentType = "application/vnd.obrotro.roamingaccounts+xml",
                 Data = dto
             };
-
-            return result;
         }
 
         [AcceptVerbs(HttpVerbs.Get)]
@@ -75,13 +73,11 @@ namespace Obrotro.DeliveryServices.AccountsService
             // Same inversion as the list action: details are kept only when summary is false.
             var dto = ConvertToDto(account, summary == false);
 
-            var result = new XmlResult
+            return new XmlResult
             {
                 ContentType = "application/vnd.obrotro.roamingaccount+xml",
                 Data = dto
             };
-
-            return result;
         }
 
         #endregion Actions

@@ -56,8 +56,7 @@ namespace Obrotro.DeliveryServices.Admin.Authentication.Model
         {
             unchecked
             {
-                int result = (MerchandisingServers != null ? MerchandisingServers.GetHashCode() : 0);
-                return result;
+                return (MerchandisingServers != null ? MerchandisingServers.GetHashCode() : 0);
             }
         }
     }

@@ -136,8 +136,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.ClientProxy
             try
             {
                 clientProxy = this.GetClientProxy();
-                string result = clientProxy.GetFeatureConfigurationFile(instanceId);
-                return result;
+                return clientProxy.GetFeatureConfigurationFile(instanceId);
             }
             catch (Exception ex)
             {
@@ -157,8 +156,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.ClientProxy
             try
             {
                 clientProxy = this.GetClientProxy();
-                FrameworkTenantsInfo result = clientProxy.GetFrameworkTenants();
-                return result;
+                return clientProxy.GetFrameworkTenants();
             }
             catch (Exception ex)
             {
@@ -178,8 +176,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.ClientProxy
             try
             {
                 clientProxy = this.GetClientProxy();
-                string result = clientProxy.GetVersion();
-                return result;
+                return clientProxy.GetVersion();
             }
             catch (Exception ex)
             {
@@ -198,8 +195,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.ClientProxy
             try
             {
                 clientProxy = this.GetClientProxy();
-                FeatureClassesInfo result = clientProxy.GetInstalledFeatureClasses();
-                return result;
+                return clientProxy.GetInstalledFeatureClasses();
             }
             catch (Exception ex)
             {
@@ -218,8 +214,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.ClientProxy
             try
             {
                 clientProxy = this.GetClientProxy();
-                FeatureInstancesInfo result = clientProxy.GetInstantiatedFeatureClasses();
-                return result;
+                return clientProxy.GetInstantiatedFeatureClasses();
             }
             catch (Exception ex)
             {
@@ -266,8 +261,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.ClientProxy
             Tracer.WriteVerbose("EndUpdateConfiguration");
             try
             {
-                UpdateStatus result = this.asyncClientProxyInstance.EndUpdateConfiguration(asyncResult);
-                return result;
+                return this.asyncClientProxyInstance.EndUpdateConfiguration(asyncResult);
             }
             catch (Exception ex)
             {
@@ -305,8 +299,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.ClientProxy
             try
             {
                 clientProxy = this.GetClientProxy();
-                SynchronisationState result = clientProxy.GetServiceState();
-                return result;
+                return clientProxy.GetServiceState();
             }
             catch (Exception ex)
             {
@@ -329,8 +322,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.ClientProxy
             try
             {
                 clientProxy = this.GetClientProxy();
-                CertificatesInfo result = clientProxy.GetMissingStoreCertificates(excludeCertThumbprints);
-                return result;
+                return clientProxy.GetMissingStoreCertificates(excludeCertThumbprints);
             }
             catch (Exception ex)
             {
@@ -390,8 +382,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.ClientProxy
             try
             {
                 clientProxy = this.GetClientProxy();
-                FrameworkLevelProperties result = clientProxy.GetFrameworkLevelProperies();
-                return result;
+                return clientProxy.GetFrameworkLevelProperies();
             }
             catch (Exception ex)
             {
@@ -411,8 +402,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.ClientProxy
             try
             {
                 clientProxy = this.GetClientProxy();
-                ReplicationFileInfo result = clientProxy.GetInstanceFile(instanceId, templatePath);
-                return result;
+                return clientProxy.GetInstanceFile(instanceId, templatePath);
             }
             catch (Exception ex)
             {
@@ -433,8 +423,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.ClientProxy
             try
             {
                 clientProxy = this.GetClientProxy();
-                ReplicationFileInfo result = clientProxy.GetReplicationFile(file);
-                return result;
+                return clientProxy.GetReplicationFile(file);
             }
             catch (Exception ex)
             {

@@ -77,16 +77,14 @@ namespace Obrotro.DeliveryServices.CoreUtilities
             var foundNode = xmlNode?.SelectSingleNode(xpath, nsMgr);
             // Returns null when nothing matches, when the node itself is null, or when the match
             // is neither an element nor an attribute.
-            var text = foundNode != null ? ExtractText(foundNode) : null;
-            return text;
+            return foundNode != null ? ExtractText(foundNode) : null;
         }
 
         public static string SelectText(this XmlNode xmlNode, [Localizable(false)] string xpathFormat, params object[] args)
         {
             var xpath = string.Format(xpathFormat, args);
             var foundNode = xmlNode?.SelectSingleNode(xpath);
-            var text = foundNode != null ? ExtractText(foundNode) : null;
-            return text;
+            return foundNode != null ? ExtractText(foundNode) : null;
         }
 
         private static string ExtractText(XmlNode foundNode)

@@ -22,8 +22,7 @@ namespace Obrotro.DeliveryServices.GenericApplications.Configuration
         /// <returns>true if objects of type <paramref name="type"/> can be validated; otherwise, false.</returns>
         public override bool CanValidate(Type type)
         {
-            bool result = typeof(GenericApplicationCollection).IsAssignableFrom(type);
-            return result;
+            return typeof(GenericApplicationCollection).IsAssignableFrom(type);
         }
 
         /// <summary>

@@ -69,10 +69,9 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources
                 StringComparer.Ordinal);
             // Deferred query: each enumeration re-evaluates against the sets captured here.
             // Resources that do not need a subscription are always kept.
-            var result = resources.Resources.Where(resource =>
+            return resources.Resources.Where(resource =>
                                                    !resourcesRequiringSubscription.Contains(resource) ||
                                                    subscriptionInfos.Contains(resource.Id));
-            return result;
         }
 
         public void VerifyResourceHasSubscriptionIfRequired(ResourceWrapper resource, string userSid, IRequestWrapper requestWrapper)

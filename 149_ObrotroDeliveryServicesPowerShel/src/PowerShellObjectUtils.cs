@@ -181,8 +181,7 @@ namespace Obrotro.DeliveryServices.PowerShell.Command.RunnerInterfaces
                 if (psObject.BaseObject is T)
                     return (T)psObject.BaseObject;
 
-            T result = objectOrPSObject as T;
-            return result;
+            return objectOrPSObject as T;
         }
     }
 }

@@ -137,7 +137,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsStoreService.FeatureInstance
         {
             // A negative timeout of minus one minute is passed to every stop and start step below.
             var stopTimeoutPeriod = TimeSpan.FromMinutes(-1);
-            var result = new List<DeploymentStep>
+            return new List<DeploymentStep>
                        {
                            // Remove the service from Windows service management
                            new RemoveServiceStep(Constants.SubscriptionStoreWindowsServiceName),
@@ -158,8 +158,6 @@ namespace Obrotro.DeliveryServices.SubscriptionsStoreService.FeatureInstance
                            new StartServiceStep(WindowsProcessActivationServiceName, stopTimeoutPeriod),
                            new StartServiceStep(WWWPublishingServiceName, stopTimeoutPeriod),
                        };
-
-            return result;
         }
 
         /// <summary>

@@ -20,8 +20,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsSynchroniser
 
         public static SettingInfo FromDbSetting(this SettingEntry dbSetting)
         {
-            var returnValue = new SettingInfo { PayloadData = dbSetting.PayloadData, PayloadSerializer = dbSetting.PayloadSerializer };
-            return returnValue;
+            return new SettingInfo { PayloadData = dbSetting.PayloadData, PayloadSerializer = dbSetting.PayloadSerializer };
         }
 
         /// <summary>
@@ -29,8 +28,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsSynchroniser
         /// </summary>
         public static SettingEntry CreateDbSetting(this SettingInfo setting)
         {
-            var returnValue = new SettingEntry { PayloadData = setting.PayloadData, PayloadSerializer = setting.PayloadSerializer };
-            return returnValue;
+            return new SettingEntry { PayloadData = setting.PayloadData, PayloadSerializer = setting.PayloadSerializer };
         }
     }
 }

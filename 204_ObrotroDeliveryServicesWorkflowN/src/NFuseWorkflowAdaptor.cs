@@ -229,8 +229,7 @@ namespace Obrotro.DeliveryServices.Workflow.NFuse
         {
             var newSubscription = new SubscriptionData(
                 subscription.Id, status, subscription.Properties);
-            var result = new SubscriptionResult(newSubscription, new ImmutableStringProperties());
-            return result;
+            return new SubscriptionResult(newSubscription, new ImmutableStringProperties());
         }
 
         /// <summary>

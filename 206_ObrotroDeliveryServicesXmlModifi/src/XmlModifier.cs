@@ -142,8 +142,7 @@ namespace Obrotro.DeliveryServices.Xml.Modifier
                             break;
 
                         default:
-                            var exition = new XmlModifierException(UnrecognisedElementErrorKey) {Element = instruction};
-                            throw exition;
+                            throw new XmlModifierException(UnrecognisedElementErrorKey) {Element = instruction};
                     }
                 }
             }
@@ -333,8 +332,7 @@ namespace Obrotro.DeliveryServices.Xml.Modifier
                 }
                 else
                 {
-                    var exition = new XmlModifierException(InvalidAttributeValueErrorKey) { Attribute = ensureXpathAttribute, Element = instructionNode };
-                    throw exition;
+                    throw new XmlModifierException(InvalidAttributeValueErrorKey) { Attribute = ensureXpathAttribute, Element = instructionNode };
                 }
             }
 
@@ -376,8 +374,7 @@ namespace Obrotro.DeliveryServices.Xml.Modifier
             }
             catch (ArgumentException exception)
             {
-                var exition = new XmlModifierException(UnableToSetAttributeErrorKey, exception) { Attribute = valueAttribute, Element = instructionNode };
-                throw exition;
+                throw new XmlModifierException(UnableToSetAttributeErrorKey, exception) { Attribute = valueAttribute, Element = instructionNode };
             }
         }
 
@@ -424,14 +421,12 @@ namespace Obrotro.DeliveryServices.Xml.Modifier
                     }
                     catch(ArgumentException exception)
                     {
-                        var exition = new XmlModifierException(UnableToRemoveElementErrorKey, exception) { Attribute = xpathAttribute, Element = instructionNode };
-                        throw exition;
+                        throw new XmlModifierException(UnableToRemoveElementErrorKey, exception) { Attribute = xpathAttribute, Element = instructionNode };
                     }
                 }
                 else
                 {
-                    var exition = new XmlModifierException(NoElementIdentifiedErrorKey){Attribute = xpathAttribute, Element = instructionNode };
-                    throw exition;
+                    throw new XmlModifierException(NoElementIdentifiedErrorKey){Attribute = xpathAttribute, Element = instructionNode };
                 }
             }
         }
@@ -508,8 +503,7 @@ namespace Obrotro.DeliveryServices.Xml.Modifier
             // attribute.
             if (beforeAttribute != null && afterAttribute != null)
             {
-                var exition = new XmlModifierException(BeforeAndAfterSpecifiedErrorKey) { Attribute = xpathAttribute, Element = instructionNode };
-                throw exition;
+                throw new XmlModifierException(BeforeAndAfterSpecifiedErrorKey) { Attribute = xpathAttribute, Element = instructionNode };
             }
 
             string collisionValue;
@@ -529,8 +523,7 @@ namespace Obrotro.DeliveryServices.Xml.Modifier
             // append adds a duplicate on purpose, so it cannot be combined with key matching.
             if (keyAttribute != null && collisionValue.Equals(AppendCollisionValue, StringComparison.InvariantCultureIgnoreCase))
             {
-                var exition = new XmlModifierException(InvalidAttributeValueErrorKey) { Attribute = collisionAttribute, Element = instructionNode };
-                throw exition;
+                throw new XmlModifierException(InvalidAttributeValueErrorKey) { Attribute = collisionAttribute, Element = instructionNode };
             }
 
             if (ensureXpathAttribute != null)
@@ -554,8 +547,7 @@ namespace Obrotro.DeliveryServices.Xml.Modifier
                 }
                 else
                 {
-                    var exition = new XmlModifierException(InvalidAttributeValueErrorKey) { Attribute = ensureXpathAttribute, Element = instructionNode };
-                    throw exition;
+                    throw new XmlModifierException(InvalidAttributeValueErrorKey) { Attribute = ensureXpathAttribute, Element = instructionNode };
                 }
             }
 
@@ -607,8 +599,7 @@ namespace Obrotro.DeliveryServices.Xml.Modifier
             }
             catch (XPathException exception)
             {
-                var exition = new XmlModifierException(NoElementIdentifiedErrorKey, exception) { AttributeName = XpathAttributeName, AttributeValue = elementXpath, Element = instructionNode };
-                throw exition;
+                throw new XmlModifierException(NoElementIdentifiedErrorKey, exception) { AttributeName = XpathAttributeName, AttributeValue = elementXpath, Element = instructionNode };
             }
 
             if (elementToUpdate != null)
@@ -622,8 +613,7 @@ namespace Obrotro.DeliveryServices.Xml.Modifier
                     case ErrorCollisionValue:
                         {
                             // Element points at the colliding source node, not at the instruction.
-                            var exition = new XmlModifierException(ElementAlreadyExistsErrorKey) { Attribute = xpathAttribute, Element = elementToUpdate };
-                            throw exition;
+                            throw new XmlModifierException(ElementAlreadyExistsErrorKey) { Attribute = xpathAttribute, Element = elementToUpdate };
                         }
                     case OverwriteCollisionValue:
 
@@ -635,8 +625,7 @@ namespace Obrotro.DeliveryServices.Xml.Modifier
                         }
                         catch (Exception exception)
                         {
-                            var exition = new XmlModifierException(UnableToAddElementErrorKey, exception) { Attribute = xpathAttribute, Element = instructionNode };
-                            throw exition;
+                            throw new XmlModifierException(UnableToAddElementErrorKey, exception) { Attribute = xpathAttribute, Element = instructionNode };
                         }
 
                         return;
@@ -732,8 +721,7 @@ namespace Obrotro.DeliveryServices.Xml.Modifier
                     {
                         // When the attribute is missing the default is valid, so this path always
                         // has a real attribute to report.
-                        var exition = new XmlModifierException(InvalidAttributeValueErrorKey) { Attribute = collisionAction };
-                        throw exition;
+                        throw new XmlModifierException(InvalidAttributeValueErrorKey) { Attribute = collisionAction };
                     }
 
             }
@@ -759,8 +747,7 @@ namespace Obrotro.DeliveryServices.Xml.Modifier
                 {
                     if (!attrName.Value.Optional)
                     {
-                        var exition = new XmlModifierException(MissingAttributeErrorKey) { Element = xmlNode, AttributeName = attrName.Key };
-                        throw exition;
+                        throw new XmlModifierException(MissingAttributeErrorKey) { Element = xmlNode, AttributeName = attrName.Key };
                     }
                 }
                 else
@@ -771,8 +758,7 @@ namespace Obrotro.DeliveryServices.Xml.Modifier
                     {
                         if (!attrName.Value.CanBeEmpty)
                         {
-                            var exition = new XmlModifierException(InvalidAttributeValueErrorKey) { Element = xmlNode, Attribute = attr };
-                            throw exition;
+                            throw new XmlModifierException(InvalidAttributeValueErrorKey) { Element = xmlNode, Attribute = attr };
                         }
                     }
                     else if (attrName.Value.IsXpath)
@@ -783,8 +769,7 @@ namespace Obrotro.DeliveryServices.Xml.Modifier
                         }
                         catch (XPathException ex)
                         {
-                            var exition = new XmlModifierException(InvalidAttributeValueErrorKey, ex) { Element = xmlNode, Attribute = attr  };
-                            throw exition;
+                            throw new XmlModifierException(InvalidAttributeValueErrorKey, ex) { Element = xmlNode, Attribute = attr  };
                         }
                     }
 
@@ -800,8 +785,7 @@ namespace Obrotro.DeliveryServices.Xml.Modifier
                 {
                     if (!expectedAttrNames.ContainsKey(attr.LocalName))
                     {
-                        var exition = new XmlModifierException(UnexpectedAttributeErrorKey) { Element = xmlNode, Attribute = attr  };
-                        throw exition;
+                        throw new XmlModifierException(UnexpectedAttributeErrorKey) { Element = xmlNode, Attribute = attr  };
                     }
                 }
             }

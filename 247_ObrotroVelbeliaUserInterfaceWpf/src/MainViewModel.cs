@@ -233,14 +233,12 @@ namespace Obrotro.Velbelia.UserInterface.Wpf
         /// </summary>
         object CreatePageContent(string contentTemplateName)
         {
-            var result = new ContentControl
+            return new ContentControl
                 {
                     Content = this,
                     ContentTemplate = (DataTemplate)GetResource(contentTemplateName),
                     Focusable = false
                 };
-
-            return result;
         }
 
         public IResourceProvider ResourceProvider

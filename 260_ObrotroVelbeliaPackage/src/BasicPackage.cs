@@ -446,15 +446,13 @@ namespace Obrotro.Velbelia.Package
         private bool IsUserVisible(string property)
         {
             var userProp = string.Format(CultureInfo.InvariantCulture, PropertyUserVisibleName, Id, property);
-            var result = Engine.PropertyStore.ContainsKey(userProp);
-            return result;
+            return Engine.PropertyStore.ContainsKey(userProp);
         }
 
         private bool IsExternal(string property)
         {
             var outProp = string.Format(CultureInfo.InvariantCulture, PropertyExternalName, Id, property);
-            var result = Engine.PropertyStore.ContainsKey(outProp);
-            return result;
+            return Engine.PropertyStore.ContainsKey(outProp);
         }
 
         private bool ModeIsUninstall

@@ -72,8 +72,7 @@ namespace Obrotro.Console.Common.StateManagement
         /// <returns>The desired property value.</returns>
         public TPropertyType GetValue(PropertyValueType valueType)
         {
-            var result = valueType == PropertyValueType.Base ? _value : _editableValue;
-            return result;
+            return valueType == PropertyValueType.Base ? _value : _editableValue;
         }
 
         /// <summary>

@@ -100,11 +100,9 @@ namespace Obrotro.DeliveryServices.Admin.Stores.PowerShell.Commands
         {
             // Unlike Servers, a null "Farms" member is not guarded and will throw.
             var farmObjects = (object[])PowerShellObjectUtils.GetMemberValue(psObject, "Farms");
-            var result = farmObjects.Cast<PSObject>()
+            return farmObjects.Cast<PSObject>()
                 .Select(farm => GetFarm(farm))
                 .ToList();
-            
-            return result;
         }
 
         private static FarmSettings GetFarm(PSObject wingFarm)

@@ -523,13 +523,11 @@ namespace Obrotro.DeliveryServices.Authentication.Kerberos.Native
                     break;
             }
 
-            var result = new AuthenticationResult
+            return new AuthenticationResult
             {
                 AuthenticationStatus = authResult,
                 WindowsErrorCode = winErrorCode
             };
-
-            return result;
         }
 
         /// <summary>

@@ -72,8 +72,7 @@ namespace Obrotro.DeliveryServices.ConfigurationProvider.Model
 
         public static bool IsValidRoot(string root)
         {
-            var result = Regex.IsMatch(root, DriveRootRegexPattern, RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
-            return result;
+            return Regex.IsMatch(root, DriveRootRegexPattern, RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
         }
 
         public static bool IsValidDriveNameAndRoot(string driveName, string driveRoot)

@@ -806,9 +806,7 @@ namespace Obrotro.DeliveryServices.Framework.Feature
 
             // A missing folder gives null, not an empty list. A present folder expands its entries
             // relative to fromPath.
-            var result = folder == null ? null : folder.GetFullFileList(fromPath);
-
-            return result;
+            return folder == null ? null : folder.GetFullFileList(fromPath);
         } 
         #endregion 
     }

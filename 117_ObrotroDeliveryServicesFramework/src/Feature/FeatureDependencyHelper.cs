@@ -44,8 +44,7 @@ namespace Obrotro.DeliveryServices.Framework.Feature
             Dictionary<Guid, HashSet<FeatureDependency>> dependencies = GetInstanceDependencyMap(controller);
             // Every known instance is ordered here, not only the roots that were traced above.
             var remainingGuids = new HashSet<Guid>(controller.FeatureInstances.Select(fi => fi.Id));
-            IList<Guid> result = BuildRemovalOrder(remainingGuids, dependencies);
-            return result;
+            return BuildRemovalOrder(remainingGuids, dependencies);
         }
 
         /// <summary>
@@ -59,8 +58,7 @@ namespace Obrotro.DeliveryServices.Framework.Feature
 
             var remainingGuids = new HashSet<Guid>(controller.FeatureClasses.Select(fc => fc.Type));
 
-            IList<Guid> result = BuildRemovalOrder(remainingGuids, dependencies);
-            return result;
+            return BuildRemovalOrder(remainingGuids, dependencies);
         }
 
         /// <summary>
@@ -75,8 +73,7 @@ namespace Obrotro.DeliveryServices.Framework.Feature
 
             var remainingGuids = new HashSet<Guid>(classesToInstall);
 
-            IList<Guid> result = BuildRemovalOrder(remainingGuids, dependencies);
-            return result;
+            return BuildRemovalOrder(remainingGuids, dependencies);
         }
 
         /// <summary>

@@ -42,8 +42,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Authentication.Controllers
             // 500.
             if (xmlMessage == null)
             {
-                var returnValue = new PnaErrorResult() {ErrorId = PnaAuthenticationLogic.CharlotteError};
-                return returnValue;
+                return new PnaErrorResult() {ErrorId = PnaAuthenticationLogic.CharlotteError};
             }
 
             try

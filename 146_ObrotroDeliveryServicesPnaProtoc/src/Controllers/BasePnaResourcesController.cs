@@ -46,8 +46,7 @@ namespace Obrotro.DeliveryServices.PnaProtocol.Resources.Controllers
                 string response = logic.Enumerate(xmlMessage);
                 // Unlike the other actions this skips PnaContent. Content type and encoding are
                 // left to PreSerializedXmlActionResult's defaults.
-                var result = new PreSerializedXmlActionResult(response);
-                return result;
+                return new PreSerializedXmlActionResult(response);
             }
             catch (PnaResourcesException e)
             {

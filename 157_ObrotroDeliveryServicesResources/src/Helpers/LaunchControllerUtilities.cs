@@ -427,7 +427,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Web.Helpers
                             };
             // ReSharper restore PossibleInvalidOperationException
 
-            var result = new LaunchResultDto
+            return new LaunchResultDto
                              {
                                  Status = LaunchResultDto.LaunchStatus.Retry,
                                  ResultDetail = new LaunchResultDetailDto
@@ -436,8 +436,6 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Web.Helpers
                                                         RemedyHints = delayed.RemedyHints
                                                     }
                              };
-
-            return result;
         }
     }
 }

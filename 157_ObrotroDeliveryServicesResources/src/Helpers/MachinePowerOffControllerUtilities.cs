@@ -48,14 +48,12 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Web.Helpers
             {
                 // Only the client name and address are carried over; any other DTO content is not
                 // read here.
-                MachinePowerOffSettings result =
+                return 
                     new MachinePowerOffSettings
                     {
                         ClientName = powerOffParameters.ClientName,
                         ClientAddress = powerOffParameters.ClientAddress
                     };
-
-                return result;
             }
 
             return null;

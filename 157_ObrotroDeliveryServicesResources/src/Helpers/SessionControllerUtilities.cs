@@ -63,9 +63,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Web.Helpers
 		public static SessionResultDto ConvertToDto(SessionResult sessionResults)
 		{
 			// Only the status is copied into the DTO.
-			SessionResultDto result = new SessionResultDto { Status = ConvertToDto(sessionResults.Status) };
-
-			return result;
+			return new SessionResultDto { Status = ConvertToDto(sessionResults.Status) };
 		}
 
 		/// <summary>

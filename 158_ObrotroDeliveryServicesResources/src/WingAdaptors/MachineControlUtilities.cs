@@ -334,8 +334,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
 					exception);
 			}
 
-			var result = MachinePowerOffResult.CreateFailed(errorId);
-			return result;
+			return MachinePowerOffResult.CreateFailed(errorId);
 		}
 
 		private static String GetMachinePowerOffErrorId(Exception exception)
@@ -373,8 +372,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
 					exception);
 			}
 
-			var result = DesktopAssignmentResult.CreateFailed(errorId);
-			return result;
+			return DesktopAssignmentResult.CreateFailed(errorId);
 		}
 
 		private static String GetErrorId(Exception exception, Dictionary<string, string> errorCodeDictionary)

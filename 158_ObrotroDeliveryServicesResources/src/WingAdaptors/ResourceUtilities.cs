@@ -40,12 +40,11 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
                 var resourcesQueryResult = EnumerateWingResources(request, queryForWrappingClientVisibleResources);
                 var wrappedResources = WrapResources(resourcesQueryResult.Resources);
 
-                var result = new ResourcesEnumerationResult
+                return new ResourcesEnumerationResult
                                  {
                                      Resources = new Collection<ResourceWrapper>(wrappedResources),
                                      EnumerationType = resourcesQueryResult.Status.ToEnumerationType()
                                  };
-                return result;
             }
         }
 

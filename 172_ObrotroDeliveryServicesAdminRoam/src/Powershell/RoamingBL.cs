@@ -162,8 +162,7 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.Powershell
         /// <returns>GetRoamingSite result</returns>
         public RoamingSiteSummary GetRoamingSite()
         {
-            var result = RunGetRoamingSite().Summary;
-            return result;
+            return RunGetRoamingSite().Summary;
         }
 
         #endregion
@@ -579,16 +578,15 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.Powershell
             var gatewayLookup = gateways.ToDictionary(gateway => gateway.ID);
             // References whose RefId matches no configured gateway are skipped without error. The
             // Default flag comes from the reference, not from the gateway itself.
-            var result = gatewayRefs.Select(gatewayRef => new { Ref = gatewayRef, Details = gatewayLookup.GetOrDefault(gatewayRef.RefId) })
+            return gatewayRefs.Select(gatewayRef => new { Ref = gatewayRef, Details = gatewayLookup.GetOrDefault(gatewayRef.RefId) })
                                     .Where(x => x.Details != null)
                                     .Select(x => ToGateway(x.Details, x.Ref.Default))
                                     .ToArray();
-            return result;
         }
 
         private static gatewayType ToGateway(GatewayDTO gateway, bool isDefault)
         {
-            var result =
+            return 
                 new gatewayType
                 {
                     Auth =
@@ -604,7 +602,6 @@ namespace Obrotro.DeliveryServices.Admin.RoamingModel.Powershell
                     RewriteMode =
                         ToRewriteMode(gateway.RWMode)
                 };
-            return result;
         }
 
         /// <summary>

@@ -141,8 +141,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsSynchroniser.Helpers
 
         private SettingInfo GetSettingData(string key)
         {
-            SettingInfo result = this.replicatedSettings.GetSettingData(key);
-            return result;
+            return this.replicatedSettings.GetSettingData(key);
         }
 
         private void AddSettingData(string keyName, Object objectData)

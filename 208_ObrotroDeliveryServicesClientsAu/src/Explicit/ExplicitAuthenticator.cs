@@ -270,8 +270,7 @@ namespace Obrotro.DeliveryServicesClients.Authentication.Explicit
             var webException = ex as System.Net.WebException;
             if (webException != null && ObneZoChallenge.IsObneZoChallenge(webException))
             {
-                var result = ObneZoChallenge.Parse(webException, new Uri(serviceUrl));
-                return result;
+                return ObneZoChallenge.Parse(webException, new Uri(serviceUrl));
             }
             // Rethrowing with "throw ex" resets the stack trace to this method.
             throw ex;

@@ -153,11 +153,9 @@ namespace Obrotro.Web.StoreProxy.Controllers
                 return true;
             }
 
-            bool result = proxyState.ResourcesCache.Any(
+            return proxyState.ResourcesCache.Any(
                 pair => ((pair.Value.ResourceInfo.Id.EndsWith(session.InitialApp)) &&
                          (resourceTypes.Contains(pair.Value.ResourceInfo.Type))));
-
-            return result;
         }
 
         /// <summary>

@@ -87,14 +87,12 @@ namespace com.obrotro.wing.facadesupport
 
         private bool canContinueWhenFarmIsDown()
         {
-            bool ret = multiFarmAuthMode == MultiFarmAuthMode.ANY || multiFarmAuthMode == MultiFarmAuthMode.ALL;
-            return ret;
+            return multiFarmAuthMode == MultiFarmAuthMode.ANY || multiFarmAuthMode == MultiFarmAuthMode.ALL;
         }
 
         private bool shallStopProcessing(bool hasSuccess)
         {
-            bool ret = hasSuccess || (multiFarmAuthMode != MultiFarmAuthMode.ANY);
-            return ret;
+            return hasSuccess || (multiFarmAuthMode != MultiFarmAuthMode.ANY);
         }
     }
 }

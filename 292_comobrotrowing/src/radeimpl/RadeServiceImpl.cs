@@ -311,15 +311,13 @@ namespace com.obrotro.wing.radeimpl
             XmlMessage nestedMessage = (XmlMessage) (message.getObjectField(ELEMENT_APPINFO));
             // Only the listed AppInfo fields are required here, not every field of the nested
             // message.
-            string result = (nestedMessage == null) ? (ELEMENT_APPINFO) : (validateFieldsAvailable(nestedMessage, MANDATORY_APPINFO_ELEMENTS));
-            return result;
+            return (nestedMessage == null) ? (ELEMENT_APPINFO) : (validateFieldsAvailable(nestedMessage, MANDATORY_APPINFO_ELEMENTS));
         }
 
         private string partValidateUserId(XmlMessage message)
         {
             XmlMessage nestedMessage = (XmlMessage)(message.getObjectField(ELEMENT_USERID));
-            string result = (nestedMessage == null) ? (ELEMENT_USERID) : (validateFieldsAvailable(nestedMessage, MANDATORY_USERID_ELEMENTS));
-            return result;
+            return (nestedMessage == null) ? (ELEMENT_USERID) : (validateFieldsAvailable(nestedMessage, MANDATORY_USERID_ELEMENTS));
         }
 
         private XmlMessage doGenericRadeTransaction(XmlMessage radeRequest, ServiceContext serviceContext)

@@ -13,8 +13,7 @@ namespace Utilities
                 throw new ArgumentException("max");
 
             // Returns a value from 0 up to max-1.
-            var result = RandomNumberGenerator.Next(0, max);
-            return result;
+            return RandomNumberGenerator.Next(0, max);
         }
 
         public static IEnumerable<T> GetInRandomOrder<T>(IEnumerable<T> values, Func<int, int> randomNumberGenerator = null)

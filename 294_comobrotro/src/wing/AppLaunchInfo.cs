@@ -425,11 +425,10 @@ namespace com.obrotro.wing
             string comPortMappingEnabled = ICAConstants.boolToIcaConstant(COMPortMappingEnabled, "");
             string clientPrinterPortMapping = ICAConstants.boolToIcaConstant(ClientPrinterPortMapping, "");
             string clientPrinterSpooling = ICAConstants.boolToIcaConstant(ClientPrinterSpooling, "");
-            string result = colorDepthStr + "-" + encryptionLevelStr + "-" + audioQualityStr + "-" + 
+            return colorDepthStr + "-" + encryptionLevelStr + "-" + audioQualityStr + "-" + 
                             identityDomain + "-" + identityName + "-" + publisherNameStr + "-" + 
                             specialFolderRedEnabled + "-" + virtualCOMPortEnabled + "-" + comPortMappingEnabled + "-" + 
                             clientPrinterPortMapping + "-" + clientPrinterSpooling; 
-            return result;
         }
         
         private readonly HashSet<string> protectedAttributes = new HashSet<string>();

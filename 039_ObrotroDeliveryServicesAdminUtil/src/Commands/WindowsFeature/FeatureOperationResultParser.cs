@@ -31,12 +31,11 @@ namespace Obrotro.DeliveryServices.Admin.Utils.PowerShell.Commands.WindowsFeatur
                 var success = psObject.GetBoolMemberValue(successParameterName);
                 RestartNeeded restart = psObject.GetEnumValue<RestartNeeded>(restartParameterName);
 
-                var result = new FeatureOperationResult
+                return new FeatureOperationResult
                                  {
                                      Success = success,
                                      Restart = restart
                                  };
-                return result;
             }
             catch (Exception ex)
             {

@@ -24,8 +24,7 @@ namespace Obrotro.DeliveryServices.Security.Certificates.Configuration
         {
             get
             {
-                var result = this[CertificatesCollectionName] as CertificateCollection;
-                return result;
+                return this[CertificatesCollectionName] as CertificateCollection;
             }
         }
 

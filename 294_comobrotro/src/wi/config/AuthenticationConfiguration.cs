@@ -21,9 +21,8 @@ namespace com.obrotro.wi.config {
             if (a == null) return false;
             // A null auth point equals only another null auth point, as Object.Equals handles
             // nulls on both sides.
-            bool ret = Object.Equals(authPoint, a.authPoint) && (autoLoginDefault == a.autoLoginDefault) &&
+            return Object.Equals(authPoint, a.authPoint) && (autoLoginDefault == a.autoLoginDefault) &&
                 (allowCustomizeAutoLogin == a.allowCustomizeAutoLogin) && (hideAccountLockedDisabledErrors == a.hideAccountLockedDisabledErrors);
-            return ret;
         }
 
         public bool getAutoLoginDefault() {

@@ -53,8 +53,7 @@ namespace com.obrotro.wing.config
         public override bool Equals(Object o)
         {
             AddressMaskCondition that = o as AddressMaskCondition;
-            bool result = that != null && subnet.Equals(that.subnet) && mask.Equals(that.mask);
-            return result;
+            return that != null && subnet.Equals(that.subnet) && mask.Equals(that.mask);
         }
 
         public override int GetHashCode()

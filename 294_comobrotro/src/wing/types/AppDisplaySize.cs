@@ -221,8 +221,7 @@ namespace com.obrotro.wing.types
 			public override bool Equals(object o)
 			{
 				PercentageImpl other = o as PercentageImpl;
-				bool result = other != null && percentage == other.percentage;
-				return result;
+				return other != null && percentage == other.percentage;
 			}
 
 			public override int GetHashCode()

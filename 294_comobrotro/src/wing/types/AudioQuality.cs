@@ -114,8 +114,7 @@ namespace com.obrotro.wing.types
 		{
 			// The hash comes from name, the same field Equals compares, so equal instances hash
 			// alike.
-			int result = 47 * name.GetHashCode();
-			return result;
+			return 47 * name.GetHashCode();
 		}
 
 		public override bool Equals(object o)

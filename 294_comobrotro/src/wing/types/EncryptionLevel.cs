@@ -167,8 +167,7 @@ namespace com.obrotro.wing.types
 		public override int GetHashCode()
 		{
 			// Consistent with Equals, which compares the exact name.
-			int result = 67 * name.GetHashCode();
-			return result;
+			return 67 * name.GetHashCode();
 		}
 
 		/// <summary>

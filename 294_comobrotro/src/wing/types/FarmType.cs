@@ -56,8 +56,7 @@ namespace com.obrotro.wing.types
         {
             // Consistent with Equals, which compares names case-sensitively, whereas fromString
             // matches without regard to case.
-            int result = 53 * name.GetHashCode();
-            return result;
+            return 53 * name.GetHashCode();
         }
 
         /// <inheritdoc />

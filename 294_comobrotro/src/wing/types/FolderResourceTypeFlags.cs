@@ -119,8 +119,7 @@ namespace com.obrotro.wing.types
             }
             // With no flags set, the result is an empty string; 0x5, for example, gives "Folders |
             // Apps".
-            var result = String.Join(" | ", parts.ToArray());
-            return result;
+            return String.Join(" | ", parts.ToArray());
         }
     
         /// <summary>

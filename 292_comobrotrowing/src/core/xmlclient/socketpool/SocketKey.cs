@@ -39,8 +39,7 @@ namespace com.obrotro.wing.core.xmlclient.socketpool
             }
 
             SocketKey k = (SocketKey)o;
-            bool retval = host == k.host && port == k.port;
-            return retval;
+            return host == k.host && port == k.port;
         }
 
         public override int GetHashCode()
@@ -96,8 +95,7 @@ namespace com.obrotro.wing.core.xmlclient.socketpool
 
             // base.Equals passes because it compares exact runtime types and mssk has the same
             // type as this.
-            bool retval = base.Equals(mssk) && proxy == mssk.proxy && proxyPort == mssk.proxyPort && model.Equals(mssk.model);
-            return retval;
+            return base.Equals(mssk) && proxy == mssk.proxy && proxyPort == mssk.proxyPort && model.Equals(mssk.model);
         }
 
         public override int GetHashCode()

@@ -35,8 +35,7 @@ namespace com.obrotro.wing.core.xmlclient.socketpool
             }
 
             // base.Equals also requires the exact same runtime type.
-            bool retval = base.Equals(key) && model.Equals(key.model);
-            return retval;
+            return base.Equals(key) && model.Equals(key.model);
         }
 
         public override int GetHashCode()

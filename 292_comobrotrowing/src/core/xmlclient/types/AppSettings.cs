@@ -677,11 +677,9 @@ namespace com.obrotro.wing.core.xmlclient.types {
 		/// <param name="windowType">The new window type</param>
 		public static bool validateWindowType(string windowType) {
 			// Case-insensitive, unlike the "percent" compare in WindowPercentage.
-			bool result = Strings.EqualsIgnoreCase("fullscreen", windowType) ||
+			return Strings.EqualsIgnoreCase("fullscreen", windowType) ||
 			       Strings.EqualsIgnoreCase("pixels", windowType) || Strings.EqualsIgnoreCase("seamless", windowType)
 			       || Strings.EqualsIgnoreCase("percent", windowType);
-
-			return result;
 		}
 
 		/// <summary> validate the encryption level string</summary>
@@ -695,9 +693,7 @@ namespace com.obrotro.wing.core.xmlclient.types {
 		/// <summary> validate the sound type</summary>
 		/// <param name="soundType">The sound type</param>
 		public static bool validateSoundType(string soundType) {
-			bool result = Strings.EqualsIgnoreCase("none", soundType) || Strings.EqualsIgnoreCase("basic", soundType);
-
-			return result;
+			return Strings.EqualsIgnoreCase("none", soundType) || Strings.EqualsIgnoreCase("basic", soundType);
 		}
 
 		/// <summary> validate the window color depth</summary>
@@ -744,10 +740,9 @@ namespace com.obrotro.wing.core.xmlclient.types {
 		}
 
 		public static bool validateDesktopAssignmentType(String desktopAssignmentType) {
-			bool result = Strings.EqualsIgnoreCase("shared", desktopAssignmentType)
+			return Strings.EqualsIgnoreCase("shared", desktopAssignmentType)
 			       || Strings.EqualsIgnoreCase("assigned", desktopAssignmentType)
 			       || Strings.EqualsIgnoreCase("assign-on-first-use", desktopAssignmentType);
-			return result;
 		}
 	}
 }

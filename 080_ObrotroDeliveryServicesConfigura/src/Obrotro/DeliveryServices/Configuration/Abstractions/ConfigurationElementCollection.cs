@@ -137,8 +137,7 @@ namespace Obrotro.DeliveryServices.Configuration.Abstractions
         /// <returns>Dictionary of items</returns>
         public IDictionary<string, string> ToDictionary()
         {
-            var result = DictionaryProviderHelper.GetDictionary(this);
-            return result;
+            return DictionaryProviderHelper.GetDictionary(this);
         }
 
         #endregion
