@@ -67,7 +67,7 @@ namespace Obrotro.Console.CommonControls
             // call. The selection first snaps back to the old tab, so a rejected switch leaves the
             // user on it. Only an accepted switch moves both _currentTab and SelectedIndex to the
             // new tab.
-            Dispatcher.BeginInvoke((Action)(() =>
+            Dispatcher.BeginInvoke(() =>
             {
                 _updatingSelection = true;
 
@@ -88,7 +88,7 @@ namespace Obrotro.Console.CommonControls
 
                     _updatingSelection = false;
                 }
-            }));
+            });
         }
 
         /// <summary>

@@ -292,7 +292,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core
             {
                 // The stored password comes from the hasPassword claim; if there is none it is
                 // null and the old-password comparison fails.
-                var userInfo = new UserInfo {UserIdentity = ((IIdentity)principal).Name, Password = GetPassword(principal)};
+                var userInfo = new UserInfo {UserIdentity = principal.Name, Password = GetPassword(principal)};
 
                 // Elective changes need AllowUserPasswordChange set to Always, stricter than the
                 // expired-password path.

@@ -56,7 +56,7 @@ namespace Obrotro.DeliveryServices.CredentialWallet.FeatureInstance
             Instance                  = instance;
             // This dereferences the class before the null check in the trace below, so a null
             // class fails here first.
-            FeatureClass              = Instance.FrameworkController.GetClass(((FeatureInstanceBase)Instance).ClassType);
+            FeatureClass              = Instance.FrameworkController.GetClass(Instance.ClassType);
             TemplateFolder            = new DirectoryInfo(Path.Combine(FeatureClass.DirectoryPath, FeatureClass.TemplateFiles.Name));
             ServiceInstaller          = Path.Combine(DeployDirectory, Constants.ServiceExe);
 

@@ -117,7 +117,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.Workflow
             if (clientTypes == null) throw new ArgumentNullException("clientTypes");
             if (keywords == null) throw new ArgumentNullException("keywords");
             if (properties == null) throw new ArgumentNullException("properties");
-            if (Behaviors != null && Behaviors.Count > 0 && (object)requestContext == null) throw new ArgumentNullException("requestContext");
+            if (Behaviors != null && Behaviors.Count > 0 && requestContext == null) throw new ArgumentNullException("requestContext");
             
             this.Id = id;
             this.Title = title;

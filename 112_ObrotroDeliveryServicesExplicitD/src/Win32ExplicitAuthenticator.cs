@@ -175,7 +175,7 @@ namespace Obrotro.DeliveryServices.Explicit.Delegated.Server.Win32
 
 				if (policy.MaximumPasswordAge != TimeqForever)
 				{
-					long secondsLeft = (long)policy.MaximumPasswordAge - account.PasswordAge;
+					long secondsLeft = policy.MaximumPasswordAge - account.PasswordAge;
 					passwordInfo.PasswordExpiryWarning = new PasswordExpiryWarning((int)(secondsLeft / SecondsPerDay));
 				}
 

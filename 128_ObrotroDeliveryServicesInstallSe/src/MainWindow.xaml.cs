@@ -81,7 +81,7 @@ namespace Obrotro.DeliveryServices.Install.ServerSetup
 				}
 				else
 				{
-					e.Result = (VelbeliaMessageBoxResult)this.Dispatcher.Invoke(new Func<VelbeliaMessageBoxResult>(() => this.ShowMessageBox(e)));
+					e.Result = this.Dispatcher.Invoke(new Func<VelbeliaMessageBoxResult>(() => this.ShowMessageBox(e)));
 				}
 				return;
 			};

@@ -37,7 +37,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects
 
                 // ReadString returns an empty string rather than null for an empty element, so
                 // bool.Parse may throw on such input.
-                retval = str != null ? (bool?)bool.Parse(str) : null;
+                retval = str != null ? bool.Parse(str) : null;
             }
             return retval;
         }

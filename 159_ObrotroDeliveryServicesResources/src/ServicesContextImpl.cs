@@ -72,15 +72,15 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.WingWeb.WingAdaptors
         {
             // Compares by reference, so only the CacheType instances themselves match; any other
             // value throws.
-            if ((object)CacheType.OPERATION == (object)type)
+            if (CacheType.OPERATION == type)
             {
                 return OperationCache;
             }
-            else if ((object)CacheType.SCREEN == (object)type)
+            else if (CacheType.SCREEN == type)
             {
                 return ScreenCache;
             }
-            else if ((object)CacheType.SESSION == (object)type)
+            else if (CacheType.SESSION == type)
             {
                 // The session cache lives in the user environment, so it is the only cache not
                 // created by this context.

@@ -104,8 +104,8 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Saml11
                     throw new ArgumentNullException("token");
                 }
 
-                // The principal is cast to IIdentity further down to take the subject name, so it
-                // must be present before any attribute is built.
+                // The subject name is taken from the principal further down, so it must be
+                // present before any attribute is built.
                 if (token.Principal == null)
                 {
                     Saml11Tracer.Tracer.WriteError("The specified token does not contain a claims principal.");
@@ -133,9 +133,9 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Saml11
 
                 #region Building claims and other custom attributes
 
-                // The subject name comes from the principal itself cast to IIdentity, not from a
-                // separate identity object.
-                SamlSubject subject = new SamlSubject(SamlConstants.UserNameNamespace, SamlConstants.UserName, ((IIdentity)token.Principal).Name);
+                // The subject name comes from the principal itself, not from a separate identity
+                // object.
+                SamlSubject subject = new SamlSubject(SamlConstants.UserNameNamespace, SamlConstants.UserName, token.Principal.Name);
                 
                 List<SamlAttribute> attributes = new List<SamlAttribute>(ExpectedNumberOfAssertions);
 

@@ -54,12 +54,12 @@ namespace Obrotro.DeliveryServices.SubscriptionsManagement.Client
 
         public void AddOrUpdateSubscriptions(string storeServiceRef, IList<SubscriptionInfoWithUserName> subscriptions)
         {
-            PerformOperation("AddOrUpdateSubscriptions", (PerformOperationNoResultDelegate)(p => p.AddOrUpdateSubscriptions(storeServiceRef, subscriptions)));
+            PerformOperation("AddOrUpdateSubscriptions", p => p.AddOrUpdateSubscriptions(storeServiceRef, subscriptions));
         }
 
         public void MarkSubscriptionsDeleted(string storeServiceRef, IList<string> subscriptionsKeys)
         {
-            PerformOperation("MarkSubscriptionsDeleted", (PerformOperationNoResultDelegate)(p => p.MarkSubscriptionsDeleted(storeServiceRef, subscriptionsKeys)));
+            PerformOperation("MarkSubscriptionsDeleted", p => p.MarkSubscriptionsDeleted(storeServiceRef, subscriptionsKeys));
         }
 
         public IList<SubscriptionInfoWithUserName> GetSubscriptionsByKeys(string storeServiceRef, IList<string> subscriptionsKeys)

@@ -113,11 +113,10 @@ namespace Obrotro.DeliveryServices.WebApplication
             
             // The token manager is built by the SAML 1.1 factory from the token settings, the
             // claims principal factory and the certificate manager. Each of these must be
-            // resolvable when the token manager is first created. The factory is cast to its base
-            // type before the manager is created.
+            // resolvable when the token manager is first created.
             container.Register(Component.For<ITokenManager>()
                 .Named("tokenManager")
-                .UsingFactoryMethod(() => ((TokenManagerFactoryBase)new Saml11TokenManagerFactory(ServiceLocation.GetInstance<ITokenManagerSettings>(), ServiceLocation.GetInstance<IClaimsPrincipalFactory>(), ServiceLocation.GetInstance<ICertificateManager>())).CreateTokenManager())
+                .UsingFactoryMethod(() => new Saml11TokenManagerFactory(ServiceLocation.GetInstance<ITokenManagerSettings>(), ServiceLocation.GetInstance<IClaimsPrincipalFactory>(), ServiceLocation.GetInstance<ICertificateManager>()).CreateTokenManager())
             );
 
             container.Register(Component.For<ICredentialWalletClientSettings>()

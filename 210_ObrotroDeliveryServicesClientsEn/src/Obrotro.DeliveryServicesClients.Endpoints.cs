@@ -28,7 +28,7 @@ namespace Obrotro.DeliveryServicesClients.Endpoints
             WebResponseWrapper webResponse = RequestHandler.List(serviceUrl);
             // The reply body is read as XML regardless of status, so a non-XML reply fails here
             // during deserialization.
-            Obrotro.DeliveryServices.Mvc.Contract.EndpointsDto endpointsDto = (Obrotro.DeliveryServices.Mvc.Contract.EndpointsDto)Serialization.DeserializeXml<Obrotro.DeliveryServices.Mvc.Contract.EndpointsDto>(webResponse.Contents);
+            Obrotro.DeliveryServices.Mvc.Contract.EndpointsDto endpointsDto = Serialization.DeserializeXml<Obrotro.DeliveryServices.Mvc.Contract.EndpointsDto>(webResponse.Contents);
             return endpointsDto;
         }        
     }

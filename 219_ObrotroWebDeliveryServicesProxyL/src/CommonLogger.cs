@@ -24,7 +24,7 @@ namespace Obrotro.Web.DeliveryServicesProxy.Logging
             // Only the trace output gets the exception text appended after a newline; the central
             // logger receives the message and exception separately.
             var trace = message + ((exception != null) ? "\n" + exception : "");
-			_traceSource.TraceEvent(TraceMessageType[severity],(int)eventId,trace);
+			_traceSource.TraceEvent(TraceMessageType[severity], eventId, trace);
             Obrotro.DeliveryServices.Logging.Common.Logger.LogMessage(eventId,categoryId,severity,exception,message);
         }
 

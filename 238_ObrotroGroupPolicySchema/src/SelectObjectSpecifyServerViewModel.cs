@@ -106,7 +106,7 @@ namespace Obrotro.GroupPolicy.Schema
 			// the constructor before touching bound properties.
 			if (!this._dispatcher.CheckAccess())
 			{
-				this._dispatcher.Invoke((System.Action)(() => this._host_Completed(sender, e)), new object[0]);
+				this._dispatcher.Invoke(() => this._host_Completed(sender, e), new object[0]);
 			}
 			else
 			{

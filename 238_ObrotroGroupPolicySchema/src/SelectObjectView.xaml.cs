@@ -12,7 +12,7 @@ namespace Obrotro.GroupPolicy.Schema
 		public SelectObjectView(SelectObjectViewViewModel model)
 		{
 			this.InitializeComponent();
-			this.DataContext = (object) model;
+			this.DataContext = model;
 		}
 	}
 }

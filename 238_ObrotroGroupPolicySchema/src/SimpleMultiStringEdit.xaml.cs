@@ -99,7 +99,7 @@ namespace Obrotro.GroupPolicy.Schema
                     // Deferred to Loaded priority because the box cannot take focus until layout
                     // has made it visible.
                     this.Dispatcher.BeginInvoke(
-                        (Action)delegate()
+                        delegate ()
                         {
                             editTextBox.Focus();
                         },

@@ -267,7 +267,7 @@ namespace Obrotro.GroupPolicy.DataModel
                 return false;
             }
 
-            Dispatcher.Invoke((Action)delegate { Refresh(true); });
+            Dispatcher.Invoke(delegate { Refresh(true); });
             return true;
         }
 

@@ -158,7 +158,7 @@ namespace Obrotro.GroupPolicy.DataModel
 							var r = from i in com.Unwrap<IGPFInput>(_gpfSetting.Inputs)
 								from p in com.Unwrap<IGPFParameter>(i.Parameters)
 								where Definition.SettingType.GetProperty(p.Name) != null
-								select new { p.Name, Value = (object)p.Value };
+								select new { p.Name, Value = p.Value };
 
 							parameters = new ReadOnlyDictionary<string, object>(r.ToDictionary(p => p.Name, p => p.Value));
 						}
@@ -265,7 +265,7 @@ namespace Obrotro.GroupPolicy.DataModel
 			using (var com = new ComDisposer())
 			{
 				var visited = new List<IGPFSetting>();
-				var gpfSettings = ((System.Collections.IEnumerable)gpfGroup.Settings).Cast<IGPFSetting>().ToArray();
+				var gpfSettings = gpfGroup.Settings.Cast<IGPFSetting>().ToArray();
 
 				var joinSettings =
 					settings.GroupJoin(gpfSettings,
@@ -335,7 +335,6 @@ namespace Obrotro.GroupPolicy.DataModel
 					select new { p.Name, Value =
 						p.Value is byte[]
 							? new System.Collections.ObjectModel.ReadOnlyCollection<string>(Encoding.Unicode.GetString((byte[])p.Value).Split(new char[] { '\0' }, StringSplitOptions.RemoveEmptyEntries))
-								as object
 							: p.Value };
 
 				var parameters = r.ToDictionary(p => p.Name, p => p.Value);

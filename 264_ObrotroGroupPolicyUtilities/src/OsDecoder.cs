@@ -81,7 +81,7 @@ namespace Obrotro.GroupPolicy.Utilities
                 // versions, the result is true. Any hidden version also keeps the result from
                 // reaching false.
                 return ProductVersions.All(pv => !pv.IsVisible || pv.IsSelected) ? true :
-                    (ProductVersions.Any(pv => !pv.IsVisible || pv.IsSelected) ? null : (bool?)false);
+                    (ProductVersions.Any(pv => !pv.IsVisible || pv.IsSelected) ? null : false);
             }
 
             set

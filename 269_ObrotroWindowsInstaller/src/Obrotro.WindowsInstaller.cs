@@ -370,8 +370,8 @@ namespace Obrotro.WindowsInstaller
             // The low word goes through uint so a value with its top bit set is not sign-extended.
             // For example, dwLowDateTime of -1 becomes 4294967295 instead of all ones, so OR-ing
             // it with high << 32 leaves the high word intact.
-            Int64 low = (Int64)(uint)ftValue.dwLowDateTime;
-            Int64 high = (Int64)ftValue.dwHighDateTime;
+            Int64 low = (uint)ftValue.dwLowDateTime;
+            Int64 high = ftValue.dwHighDateTime;
             long lFiletime = (high << 32) | low;
             // FromFileTime returns local time. The DateTime setter's ToFileTime converts local
             // time back to UTC, so a value that is read and written back keeps its instant.

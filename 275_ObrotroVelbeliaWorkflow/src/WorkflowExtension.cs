@@ -424,7 +424,7 @@ namespace Obrotro.Velbelia.Workflow
                     Dictionary<string, ITaskProvider> tasks = extensionTask.FindTasks();
                     foreach (KeyValuePair<string, ITaskProvider> task in tasks)
                     {
-                        AddWorkflowItemProvider(task.Key, (ITaskProvider)task.Value);
+                        AddWorkflowItemProvider(task.Key, task.Value);
                     }
                 }
             }

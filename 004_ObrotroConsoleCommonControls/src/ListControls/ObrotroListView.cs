@@ -614,9 +614,7 @@ DependencyProperty.RegisterAttached("PropagateColumnProperties",
                     GridViewColumnHeader columnHeader = VisualTreeHelper.GetChild(parent, i) as GridViewColumnHeader;
                     if (columnHeader != null && columnHeader.Column != null)
                     {
-                        // The cast to ListSortDirection? gives both branches of the conditional
-                        // the same type, so null can be one of the results.
-                        SetColumnSortDirection(columnHeader.Column, columnHeader.Column == header.Column ? (ListSortDirection?)newDir : null);
+                        SetColumnSortDirection(columnHeader.Column, columnHeader.Column == header.Column ? newDir : null);
                     }
                 }
             }

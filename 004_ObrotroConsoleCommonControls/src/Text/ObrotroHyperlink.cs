@@ -64,7 +64,7 @@ namespace Obrotro.Console.CommonControls.Text
         {
             // The update is queued at Loaded priority, and each queued call reads the current
             // Text, so several quick changes end on the latest value.
-            Dispatcher.BeginInvoke((Action)UpdateText, DispatcherPriority.Loaded);
+            Dispatcher.BeginInvoke(UpdateText, DispatcherPriority.Loaded);
         }
 
         private void UpdateText()

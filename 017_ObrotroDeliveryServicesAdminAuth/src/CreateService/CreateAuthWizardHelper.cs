@@ -36,10 +36,10 @@ namespace Obrotro.DeliveryServices.Admin.Authentication.CreateService
                   Error = new ErrorViewModel()
               };
 
-            viewModel.Creating = (CreatingViewModel)this.BuildCreatingViewModel(viewModel);
+            viewModel.Creating = this.BuildCreatingViewModel(viewModel);
             // The cast with as yields null if Creating is not a CreatingAuthServiceViewModel, and
             // the summary is then built from null.
-            viewModel.Summary = (SummaryViewModelBase)BuildSummaryViewMode(viewModel.Creating as CreatingAuthServiceViewModel);
+            viewModel.Summary = BuildSummaryViewMode(viewModel.Creating as CreatingAuthServiceViewModel);
 
             return viewModel;
         }

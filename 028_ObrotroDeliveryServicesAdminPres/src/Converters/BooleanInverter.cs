@@ -13,7 +13,7 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Converters
       {
          // Works on the value's text, so true and "True" both give false. Text that is not a
          // boolean throws FormatException.
-         return value == null ? null : (object)!Boolean.Parse(value.ToString());
+         return value == null ? null : !Boolean.Parse(value.ToString());
       }
 
       public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -130,7 +130,7 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.WizardDialog
             // The result is set before the window closes. WizardDialogHost then closes the Form
             // with this value.
             Host.DialogResult = DialogResult.OK;
-            Window.Dispatcher.Invoke((Action) (() => Window.Close()));
+            Window.Dispatcher.Invoke(() => Window.Close());
         }
 
         private void ViewModel_Cancel(object sender, EventArgs e)
@@ -138,7 +138,7 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.WizardDialog
             System.Diagnostics.Trace.WriteLine("Wizard cancel");
 
             Host.DialogResult = DialogResult.Cancel;
-            Window.Dispatcher.Invoke((Action)(() => Window.Close()));
+            Window.Dispatcher.Invoke(() => Window.Close());
         }
 
         private void OnWizardDialogControlLoaded(object sender, RoutedEventArgs e)

@@ -288,7 +288,7 @@ namespace Obrotro.DeliveryServices.Admin.SnapIn.Root
 
             foreach (IPluggableScopeNode pluggableNode in orderedPluginNodes)
             {
-                ((IPluggableScopeNodeFramework)(pluggableNode)).InitializeScopeNodeData();
+                pluggableNode.InitializeScopeNodeData();
             }
 
             {
@@ -334,7 +334,7 @@ namespace Obrotro.DeliveryServices.Admin.SnapIn.Root
             // SetupChildren.
             foreach (IPluggableScopeNode pluggableNode in orderedPluginNodes)
             {
-                ((IPluggableScopeNodeFramework)(pluggableNode)).OnRefresh(status);
+                pluggableNode.OnRefresh(status);
             }
         }
 

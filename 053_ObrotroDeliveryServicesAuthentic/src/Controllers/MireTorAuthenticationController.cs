@@ -84,9 +84,9 @@ namespace Obrotro.DeliveryServices.Authentication.MireTor.Controllers
             var directoryClaim = originalClaims.FirstOrDefault(DirectoryClaim.IsDirectoryClaim);
             if (directoryClaim == null)
             {
-                // The principal is cast to IIdentity to read the user name. If this returns null,
+                // The user name is read from the principal. If this returns null,
                 // the token is issued without a directory claim.
-                directoryClaim = GetDirectoryClaim(((IIdentity)this.ClaimsPrincipal).Name, this.TokenIssuingService.Id);
+                directoryClaim = GetDirectoryClaim(ClaimsPrincipal.Name, this.TokenIssuingService.Id);
                 if (directoryClaim != null)
                 {
                     claims.Add(directoryClaim);
@@ -95,7 +95,7 @@ namespace Obrotro.DeliveryServices.Authentication.MireTor.Controllers
 
             // Issue the new token
             return this.TokenIssuingService.TokenForService(
-                this.TokenIssuingService.ClaimsPrincipalFactory.CreatePrincipal((IIdentity)this.ClaimsPrincipal, claims),
+                this.TokenIssuingService.ClaimsPrincipalFactory.CreatePrincipal(ClaimsPrincipal, claims),
                 new RequestToken() { RequestedLifetime = TimeSpan.Parse(this.RequestToken.RequestedLifetime).ToString(), ServiceId = this.RequestToken.ServiceId, RequestTokenTemplate = this.RequestToken.RequestTokenTemplate, ServiceUrl = this.RequestToken.ServiceUrl });
 
         }

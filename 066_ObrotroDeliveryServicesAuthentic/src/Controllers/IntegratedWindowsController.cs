@@ -107,8 +107,7 @@ namespace Obrotro.DeliveryServices.Authentication.IntegratedWindows.Controllers
 				LogHelper.LogAuthenticationSuccess(RequestUserIdentity.Name);
 			}
 			
-			// The cast to object picks the Xml overload that takes a content type.
-			return Xml((object)CreateResponseToken(tokenIssuingService), RequestTokenResponse.ContentType);
+			return Xml(CreateResponseToken(tokenIssuingService), RequestTokenResponse.ContentType);
 		}
 
 

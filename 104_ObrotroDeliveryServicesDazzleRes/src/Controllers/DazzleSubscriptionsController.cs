@@ -425,7 +425,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
         {
             // The account and authority for the workflow UserData come from the identity name.
             // They are kept separate from the canonical Username used as the store key.
-            var claimedUser = ((IIdentity)this.ClaimsPrincipal).Name;
+            var claimedUser = ClaimsPrincipal.Name;
             string account, authority;
             AccessTokenConverter.ParseAcountName(claimedUser, out account, out authority);
 

@@ -89,7 +89,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
             {
                 // The request wrapper is required only when the resource has a workflow; otherwise
                 // context is passed as null.
-                behaviors.Add(MPSBehaviorName.WORKFLOW, (com.obrotro.wing.core.Behavior)workflow);
+                behaviors.Add(MPSBehaviorName.WORKFLOW, workflow);
                 if (requestWrapper == null)
                     throw new ArgumentNullException("requestWrapper");
             }

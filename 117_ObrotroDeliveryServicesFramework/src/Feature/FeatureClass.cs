@@ -400,7 +400,7 @@ namespace Obrotro.DeliveryServices.Framework.Feature
             Trace.WriteLine("FeatureClass::CreateInstance called");
             // This check runs before any parent validation, so a missing factory is reported ahead
             // of parent errors.
-            if ((object)this.InstanceFactory == null)
+            if (InstanceFactory == null)
             {
                 throw new FeatureInstanceFactoryNotFoundException();
             }
@@ -474,7 +474,7 @@ namespace Obrotro.DeliveryServices.Framework.Feature
         {
             // Unlike CreateInstance, this method does no parent checks. The parent arrives as a
             // Guid and is handed to the factory without validation.
-            if ((object)this.InstanceFactory == null)
+            if (InstanceFactory == null)
             {
                 throw new FeatureInstanceFactoryNotFoundException();
             }

@@ -696,9 +696,9 @@ namespace Obrotro.DeliveryServices.Framework.Utilities
 
                     if (null != key) {
 
-                        Trace.WriteLine(string.Format("Service {0} Set DeleteFlag {1}", serviceName, (int)1));
+                        Trace.WriteLine(string.Format("Service {0} Set DeleteFlag {1}", serviceName, 1));
 
-                        key.SetValue("DeleteFlag", (int)1, RegistryValueKind.DWord);
+                        key.SetValue("DeleteFlag", 1, RegistryValueKind.DWord);
 
                     }
                     else {

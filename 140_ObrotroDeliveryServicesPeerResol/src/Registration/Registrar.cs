@@ -253,7 +253,7 @@ namespace Obrotro.DeliveryServices.PeerResolutionService.Registration
                 //
                 // select 2 * MaxAddresses and keep MaxAddresses...
                 //
-                var index = (int)RandomNumberGenerator.Next(0, addresses.Count);
+                var index = RandomNumberGenerator.Next(0, addresses.Count);
                 var addr = addresses[index];
                 // Drawing the same index twice yields the same object, which Contains finds, so
                 // the result never holds the same entry twice.

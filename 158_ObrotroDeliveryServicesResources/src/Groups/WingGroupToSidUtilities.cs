@@ -50,9 +50,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.Groups
             {
                 try
                 {
-                    // The cast throws InvalidCastException if a farm does not implement
-                    // AccountFormatConverter, and that exception is not caught here.
-                    wingFullAccountInfoResponse = ((AccountFormatConverter) farm).getFullAccountInfo(wingRequestFormat);
+                    wingFullAccountInfoResponse = farm.getFullAccountInfo(wingRequestFormat);
                 }
                 catch (SourceUnavailableException ex)
                 {

@@ -89,9 +89,8 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
         /// <param name="request">The request.</param>
         public static GatewayState GetGateway(this IRequestWrapper request)
         {
-            // Returns null when no gateway has been stored for this operation. OperationCache must
-            // be a Dictionary<string, object>, or the cast throws.
-            return (GatewayState)((Dictionary<string, object>)request.Context.OperationCache).GetOrDefault(GatewayState.GatewayStateKey);
+            // Returns null when no gateway has been stored for this operation.
+            return (GatewayState)request.Context.OperationCache.GetOrDefault(GatewayState.GatewayStateKey);
         }
 
         /// <summary>
@@ -101,7 +100,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
         /// <param name="value">The value.</param>
         public static void SetGateway(this IRequestWrapper request, GatewayState value)
         {
-            ((Dictionary<string, object>)request.Context.OperationCache)[GatewayState.GatewayStateKey] = value;
+            request.Context.OperationCache[GatewayState.GatewayStateKey] = value;
         }
 
         /// <summary>

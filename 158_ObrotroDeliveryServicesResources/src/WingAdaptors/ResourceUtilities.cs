@@ -63,7 +63,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
             // does not merge unrelated plain resources.
             var primaryResourceWrappers =
                 unaggregatedResources.Where(g => String.IsNullOrEmpty(g.Key.AggregationId))
-                    .SelectMany(g => (IEnumerable<Resource>)g)
+                    .SelectMany(g => g)
                     .Select(r => new ResourceWrapper(r)).ToList();
 
             // Create single aggregated resource wrapper from all resources in an aggregation group

@@ -137,7 +137,7 @@ namespace Obrotro.DeliveryServices.RoamingFeature.Installer.AccountsUpgrade
             {
                 // Without a configurable instance the backup path is taken from the feature
                 // instance itself, and path stays empty.
-                web = (IFeatureInstance)instance;
+                web = instance;
             }
 
             string backupPath = web.GetInstanceBackupPath(previousVersion.ToString());

@@ -35,9 +35,9 @@ namespace Obrotro.DeliveryServices.Wcf.Configuration.Abstractions
                 // return throttling settings whose properties are set to a number greater than 0
                 return new ThrottlingSettings
                 {
-                    MaxConcurrentCalls = maxConcurrentCalls >= 1 ? (int?)maxConcurrentCalls : null,
-                    MaxConcurrentInstances = maxConcurrentInstances >= 1 ? (int?)maxConcurrentInstances : null,
-                    MaxConcurrentSessions = maxConcurrentSessions >= 1 ? (int?)maxConcurrentSessions : null
+                    MaxConcurrentCalls = maxConcurrentCalls >= 1 ? maxConcurrentCalls : null,
+                    MaxConcurrentInstances = maxConcurrentInstances >= 1 ? maxConcurrentInstances : null,
+                    MaxConcurrentSessions = maxConcurrentSessions >= 1 ? maxConcurrentSessions : null
                 };
             }
 

@@ -94,7 +94,7 @@ namespace Obrotro.IconConverter.ImageProcessing {
                     return i;
                 }
                 if (paletteDistance < d) {
-                    d = (int)paletteDistance;
+                    d = paletteDistance;
                     paletteIndex = i;
                 }
             }

@@ -51,7 +51,7 @@ namespace Obrotro.Velbelia.UserInterface.Wpf.Controls
         }
         public static object GetCommandParameter(DependencyObject target)
         {
-            return (object)target.GetValue(CommandParameterProperty);
+            return target.GetValue(CommandParameterProperty);
         }
         public static void SetCommandParameter(DependencyObject target, object value)
         {

@@ -11,7 +11,7 @@ namespace Obrotro.Velbelia.UserInterface.Wpf.Controls
         /// </summary>
         public static readonly DependencyProperty SelectFirstProperty =
            DependencyProperty.RegisterAttached("SelectFirst", typeof(bool), typeof(ListViewExtensions),
-           new FrameworkPropertyMetadata((bool)false, new PropertyChangedCallback((sender, e) =>
+           new FrameworkPropertyMetadata(false, new PropertyChangedCallback((sender, e) =>
            {
                var lv = sender as ListView;
 

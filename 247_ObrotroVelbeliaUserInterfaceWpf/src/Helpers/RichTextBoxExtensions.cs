@@ -28,7 +28,7 @@ namespace Obrotro.Velbelia.UserInterface.Wpf.Helpers
 
 		public static readonly DependencyProperty IsReadOnlyExProperty =
 			 DependencyProperty.RegisterAttached("IsReadOnlyEx", typeof(bool), typeof(RichTextBoxExtensions),
-			new FrameworkPropertyMetadata((bool)false, FrameworkPropertyMetadataOptions.AffectsRender, new PropertyChangedCallback(IsReadOnlyExChanged)));
+			new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsRender, new PropertyChangedCallback(IsReadOnlyExChanged)));
 
 		public static bool GetIsReadOnlyEx(DependencyObject dependencyObject)
 		{

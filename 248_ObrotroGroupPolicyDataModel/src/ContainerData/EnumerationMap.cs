@@ -115,7 +115,7 @@ namespace Obrotro.GroupPolicy.DataModel.ContainerData
                         // are kept; the (int) cast throws for enums whose underlying type cannot
                         // unbox to int.
                         var enums = from m in members
-                                    join e in Enum.GetValues(enumType).Cast<object>() on m.Value equals (object)(int)e
+                                    join e in Enum.GetValues(enumType).Cast<object>() on m.Value equals (int)e
                                     select e;
                         // The table must be built by reflection because T is only known at run
                         // time.

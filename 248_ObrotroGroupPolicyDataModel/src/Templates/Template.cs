@@ -97,7 +97,7 @@ namespace Obrotro.GroupPolicy.DataModel.Templates
             {
                 // Null marks "not yet resolved". Once resolved, the value is cached in the
                 // property bag and reused.
-                var localizedName = PropertyBag.Get<string>("LocalizedName", (string)null);
+                var localizedName = PropertyBag.Get<string>("LocalizedName", null);
                 if (localizedName == null)
                 {
                     // A built-in template looks up "<Name>_Name" in its assembly resources. Any

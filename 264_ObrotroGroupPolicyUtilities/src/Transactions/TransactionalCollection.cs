@@ -213,7 +213,7 @@ namespace Obrotro.GroupPolicy.Utilities.Transactions
 
             // The copy takes the items, not the source's handlers, so listeners on the outer copy
             // are not told about changes in the nested one.
-            return new InternalTransactionalCollection<T>((IEnumerable<T>)source);
+            return new InternalTransactionalCollection<T>(source);
         }
 
         /// <summary>

@@ -48,7 +48,7 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.Copy
 
         protected override void Delete(FilterCollection parent, FilterNode toDelete)
         {
-            ((TransactionalCollection<FilterNode>)parent).Remove(toDelete);
+            parent.Remove(toDelete);
         }
 
         protected override IEnumerable<FilterNode> Create(FilterNode child, FilterCollection newParent, object newName)

@@ -46,7 +46,7 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.Copy
 
         protected override void Delete(FilterType parent, FilterNode toDelete)
         {
-            ((TransactionalCollection<FilterNode>)parent.ParentCollection).Remove(toDelete);
+            parent.ParentCollection.Remove(toDelete);
         }
 
         protected override IEnumerable<FilterNode> Create(FilterNode child, FilterType newParent, object newName)

@@ -131,7 +131,7 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.PathWalking
         static public PSObject ConvertToPSObject(this IFilter filter)
         {
             var obj = new PSObject();
-            var type = ((object) filter).GetType();
+            var type = filter.GetType();
 
             foreach(var property in type.GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {

@@ -103,7 +103,7 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.PathWalking
         public static PSObject ConvertToPSObject(this SettingInstance setting)
         {
             var obj = new PSObject();
-            var type = ((object)setting.DataObject).GetType();
+            var type = setting.DataObject.GetType();
 
             foreach(var property in type.GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {

@@ -387,8 +387,8 @@ namespace com.obrotro.wing
                 bool? spool = this.ClientPrinterSpooling;
 
                 return (ppm.HasValue || spool.HasValue)
-                    ? (Nullable<bool>)((ppm.HasValue && ppm.Value) || (spool.HasValue && spool.Value)) 
-                    : (Nullable<bool>)null;
+                    ? (ppm.HasValue && ppm.Value) || (spool.HasValue && spool.Value)
+                    : null;
                 
             }
         }

@@ -89,16 +89,16 @@ namespace com.obrotro.wing {
         /// KeyNotFoundException.
         /// </summary>
         protected CommonAppLaunchInfo() {
-            parameters[key_internalName] = (String)null;
-            parameters[key_friendlyName] = (String)null;
-            parameters[key_publisherName] = (String)"";
-            parameters[key_nameOfSource] = (String)"";
-            parameters[key_commandLine] = (String)null;
+            parameters[key_internalName] = null;
+            parameters[key_friendlyName] = null;
+            parameters[key_publisherName] = "";
+            parameters[key_nameOfSource] = "";
+            parameters[key_commandLine] = null;
             parameters[key_showDesktopViewer] = false;
-            parameters[key_id] = (String)null;
-            parameters[key_hasClientHostedApps] = (bool?)null;
-            parameters[key_useRTWIMode] = (bool?)null;
-            parameters[key_useConnectionBar] = (bool?)null;
+            parameters[key_id] = null;
+            parameters[key_hasClientHostedApps] = null;
+            parameters[key_useRTWIMode] = null;
+            parameters[key_useConnectionBar] = null;
         }
 
         protected internal virtual void setParameter(string key, object value) {

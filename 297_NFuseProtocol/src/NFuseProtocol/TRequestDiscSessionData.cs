@@ -24,7 +24,7 @@ public sealed class TRequestDiscSessionData : BaseXmlMessage, com.obrotro.xml.rt
     , 
    new FieldDescriptor("Credentials", FieldType.UM_STRUCT, XmlType.UM_CURRENT_ELEMENT_NAME)
   };
-  private static readonly Dictionary<string,FieldDescriptor> fieldLookup = ((IEnumerable<FieldDescriptor>) fields).ToDictionary<FieldDescriptor, string>((Func<FieldDescriptor, string>) (field => field.XmlTag));
+  private static readonly Dictionary<string,FieldDescriptor> fieldLookup = fields.ToDictionary<FieldDescriptor, string>(field => field.XmlTag);
   public TScope Scope;
   public string ClientName;
   public string DeviceId;

@@ -37,7 +37,7 @@ public sealed class TRequestDisconnectUserSessions : BaseXmlMessage, com.obrotro
   /// ToDictionary throws on a duplicate XmlTag, so two descriptors sharing a tag would fail the
   /// type initializer and make the class unusable.
   /// </summary>
-  private static readonly Dictionary<string,FieldDescriptor> fieldLookup = ((IEnumerable<FieldDescriptor>) fields).ToDictionary<FieldDescriptor, string>((Func<FieldDescriptor, string>) (field => field.XmlTag));
+  private static readonly Dictionary<string,FieldDescriptor> fieldLookup = fields.ToDictionary<FieldDescriptor, string>(field => field.XmlTag);
   public TCredentials Credentials;
   public string ClientName;
   public string DeviceId;

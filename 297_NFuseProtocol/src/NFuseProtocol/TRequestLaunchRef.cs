@@ -30,7 +30,7 @@ public sealed class TRequestLaunchRef : BaseXmlMessage, com.obrotro.xml.rt.XmlMe
     , 
    new FieldDescriptor("TimetoLive", FieldType.UM_INT, XmlType.UM_TEXT_VALUE)
   };
-  private static readonly Dictionary<string,FieldDescriptor> fieldLookup = ((IEnumerable<FieldDescriptor>) fields).ToDictionary<FieldDescriptor, string>((Func<FieldDescriptor, string>) (field => field.XmlTag));
+  private static readonly Dictionary<string,FieldDescriptor> fieldLookup = fields.ToDictionary<FieldDescriptor, string>(field => field.XmlTag);
   public string LaunchRefType;
   public string TicketTag;
   public string DeviceId;

@@ -13,7 +13,7 @@ public sealed class TRequestProtocolInfo : BaseXmlMessage, com.obrotro.xml.rt.Xm
   private static readonly FieldDescriptor[] fields = new FieldDescriptor[1] {
    new FieldDescriptor("ServerAddress", FieldType.UM_STRUCT, XmlType.UM_CURRENT_ELEMENT_NAME)
   };
-  private static readonly Dictionary<string,FieldDescriptor> fieldLookup = ((IEnumerable<FieldDescriptor>) fields).ToDictionary<FieldDescriptor, string>((Func<FieldDescriptor, string>) (field => field.XmlTag));
+  private static readonly Dictionary<string,FieldDescriptor> fieldLookup = fields.ToDictionary<FieldDescriptor, string>(field => field.XmlTag);
   public TServerAddress ServerAddress;
   public FieldDescriptor[] Fields { get { return fields; } }
   public Dictionary<string,FieldDescriptor> FieldLookup { get { return fieldLookup; } }

@@ -30,7 +30,7 @@ public sealed class TRequestReconnectSessionData : BaseXmlMessage, com.obrotro.x
     , 
    new FieldDescriptor("SessionContext", FieldType.UM_STRUCT, XmlType.UM_CURRENT_ELEMENT_NAME)
   };
-  private static readonly Dictionary<string,FieldDescriptor> fieldLookup = ((IEnumerable<FieldDescriptor>) fields).ToDictionary<FieldDescriptor, string>((Func<FieldDescriptor, string>) (field => field.XmlTag));
+  private static readonly Dictionary<string,FieldDescriptor> fieldLookup = fields.ToDictionary<FieldDescriptor, string>(field => field.XmlTag);
   public TCredentials Credentials;
   public string ClientName;
   public string DeviceId;

@@ -20,7 +20,7 @@ public sealed class TRequestServerData : BaseXmlMessage, com.obrotro.xml.rt.XmlM
     , 
    new FieldDescriptor("ClientType", FieldType.UM_STRING, XmlType.UM_TEXT_VALUE)
   };
-  private static readonly Dictionary<string,FieldDescriptor> fieldLookup = ((IEnumerable<FieldDescriptor>) fields).ToDictionary<FieldDescriptor, string>((Func<FieldDescriptor, string>) (field => field.XmlTag));
+  private static readonly Dictionary<string,FieldDescriptor> fieldLookup = fields.ToDictionary<FieldDescriptor, string>(field => field.XmlTag);
   public string ServerType;
   public string ClientType;
   public FieldDescriptor[] Fields { get { return fields; } }

@@ -13,7 +13,7 @@ public sealed class TRequestServerFarmData : BaseXmlMessage, com.obrotro.xml.rt.
   private static readonly FieldDescriptor[] fields = new FieldDescriptor[1] {
    new FieldDescriptor("Nil", FieldType.UM_STRING, XmlType.UM_TEXT_VALUE)
   };
-  private static readonly Dictionary<string,FieldDescriptor> fieldLookup = ((IEnumerable<FieldDescriptor>) fields).ToDictionary<FieldDescriptor, string>((Func<FieldDescriptor, string>) (field => field.XmlTag));
+  private static readonly Dictionary<string,FieldDescriptor> fieldLookup = fields.ToDictionary<FieldDescriptor, string>(field => field.XmlTag);
   public string Nil;
   public FieldDescriptor[] Fields { get { return fields; } }
   public Dictionary<string,FieldDescriptor> FieldLookup { get { return fieldLookup; } }

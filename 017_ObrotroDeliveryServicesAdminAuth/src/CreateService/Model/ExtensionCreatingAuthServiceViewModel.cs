@@ -23,8 +23,8 @@ namespace Obrotro.DeliveryServices.Admin.Authentication.CreateService.Model
         {
             
             this.wizardViewModel = wizardHelper.GetViewModel();
-            ((WizardPageViewModelBase) this.wizardViewModel.Creating).Completed += OnComplete;
-            ((WizardPageViewModelBase) this.wizardViewModel.Creating).Errored += OnError;
+            wizardViewModel.Creating.Completed += OnComplete;
+            wizardViewModel.Creating.Errored += OnError;
             this.wizardViewModel.Creating.OnShow();
         }
 

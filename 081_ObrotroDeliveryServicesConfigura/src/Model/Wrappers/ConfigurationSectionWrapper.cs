@@ -54,7 +54,7 @@ namespace Obrotro.DeliveryServices.ConfigurationProvider.Model.Wrappers
             {
                 object value = propertyInfo.GetValue(ConfigurationSection, null);
                 IItemWrapper wrapper = ItemWrapperFactory.Create(value, propertyInfo.Name);
-                return wrapper as IItemWrapper; 
+                return wrapper; 
             }
 
             return null;

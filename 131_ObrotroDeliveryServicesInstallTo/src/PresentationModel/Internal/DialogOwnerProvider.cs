@@ -53,7 +53,7 @@ namespace Obrotro.DeliveryServices.Install.Tools.Shared.PresentationModel.Intern
             }
 
             // The application is running in a different thread, lets use the dispatcher ...
-            return (Window) app.Dispatcher.Invoke(new System.Func<Window>(GetActiveWindow));
+            return app.Dispatcher.Invoke(new System.Func<Window>(GetActiveWindow));
         }
     }
 }

@@ -91,7 +91,7 @@ namespace Obrotro.DeliveryServices.Install.Tools.Shared.PresentationModel.Intern
             }
 
             // Marshals to the UI thread and blocks the caller until the box is closed.
-            return (MessageBoxResult) dispatcher.Invoke(new Func<MessageBoxResult>(() => ShowCore(messageBoxText, caption, button, icon, defaultResult, options)));
+            return dispatcher.Invoke(new Func<MessageBoxResult>(() => ShowCore(messageBoxText, caption, button, icon, defaultResult, options)));
         }
     }
 }

@@ -34,7 +34,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors.Icons
             if (fullIconData != null)
             {
                 var ico = new WingIco(fullIconData);
-                return icons == null ? (IImageCollection)ico : new WingCombinedImageCollection(ico, new WingImageCollection(icons));
+                return icons == null ? ico : new WingCombinedImageCollection(ico, new WingImageCollection(icons));
             }
 
             return icons == null ? null : new WingImageCollection(icons);

@@ -13,7 +13,7 @@ namespace Obrotro.DeliveryServices.Security.Cryptography.Algorithm
     /// <summary>
     /// The sample range is taken as uint.MaxValue, 4294967295.
     /// </summary>
-    private const ulong fullRange = (ulong)uint.MaxValue;
+    private const ulong fullRange = uint.MaxValue;
 
     public RandomNumberGenerator Algorithm
     {

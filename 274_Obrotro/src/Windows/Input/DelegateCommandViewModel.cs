@@ -62,7 +62,7 @@ public sealed class DelegateCommandViewModel : ICommandViewModel, INotifyPropert
         set {
             // Compares references, so two boxed copies of the same enum value count as different
             // and still raise the change.
-            if ((object)_imageId == (object)value) {
+            if (_imageId == value) {
                 return;
             }
             _imageId = value;

@@ -27,24 +27,24 @@ namespace Private.Logging
         /// <summary>
         /// Event ID used only by the obsolete LogErrorMessage, which has no dedicated entry.
         /// </summary>
-        private const short TODO_REMOVE_ME = (short)0;
+        private const short TODO_REMOVE_ME = 0;
 
         #region ConfReader
 
         /// <summary>
         /// Configuration reader events occupy the 1001–1011 range.
         /// </summary>
-        private const short ConfParseError = (short)1001;
-        private const short ConfLoadError = (short)1002;
-        private const short PNAClientConfLoadError = (short)1003;
-        private const short ConfReloaded = (short)1004;
-        private const short ConfDuplicateEntry = (short)1005;
-        private const short UnknownAuthPoint = (short)1006;
-        private const short AnonymousAuthAndRoamingUserEnabled = (short)1007;
-        private const short NDSUnsupported = (short)1008;
-        private const short SSOUnsupported = (short)1009;
-        private const short TwoFactorConfigError = (short)1010;
-        private const short NoAuthenticationMethods = (short)1011;
+        private const short ConfParseError = 1001;
+        private const short ConfLoadError = 1002;
+        private const short PNAClientConfLoadError = 1003;
+        private const short ConfReloaded = 1004;
+        private const short ConfDuplicateEntry = 1005;
+        private const short UnknownAuthPoint = 1006;
+        private const short AnonymousAuthAndRoamingUserEnabled = 1007;
+        private const short NDSUnsupported = 1008;
+        private const short SSOUnsupported = 1009;
+        private const short TwoFactorConfigError = 1010;
+        private const short NoAuthenticationMethods = 1011;
         #endregion
 
         #region SignFilter
@@ -52,17 +52,17 @@ namespace Private.Logging
         /// <summary>
         /// Signing filter events occupy 1201–1206.
         /// </summary>
-        private const short NoIFSForJSP = (short)1201;
-        private const short NoIFSForLegacyClientSupport = (short)1202;
-        private const short NoIFSForStreamingOnlySite = (short)1203;
-        private const short NoIFSForNonNativeClient = (short)1204;
-        private const short ICAFileSigningFailed = (short)1205;
-        private const short ICAFileSigningSecurityAccessDenied = (short)1206;
+        private const short NoIFSForJSP = 1201;
+        private const short NoIFSForLegacyClientSupport = 1202;
+        private const short NoIFSForStreamingOnlySite = 1203;
+        private const short NoIFSForNonNativeClient = 1204;
+        private const short ICAFileSigningFailed = 1205;
+        private const short ICAFileSigningSecurityAccessDenied = 1206;
         #endregion
 
         #region NFusePTS
 
-        private const short PTSConfigurationError = (short)1101;
+        private const short PTSConfigurationError = 1101;
         #endregion
 
         #region WfClient
@@ -70,212 +70,212 @@ namespace Private.Logging
         /// <summary>
         /// Client detection events occupy 11001–11004.
         /// </summary>
-        private const short InvalidRedirectUrl = (short)11001;
-        private const short NoClientToDetect = (short)11002;
-        private const short UnsupportedOS = (short)11003;
-        private const short NullUserAgent = (short)11004;
+        private const short InvalidRedirectUrl = 11001;
+        private const short NoClientToDetect = 11002;
+        private const short UnsupportedOS = 11003;
+        private const short NullUserAgent = 11004;
         #endregion
 
         #region Suppressions
-        private const short LogSuppressionInformation = (short)1201;
-        private const short LogSuppressionWarning = (short)1202;
-        private const short NoEventLogIds = (short)1203;
-        private const short InvalidEventLogId = (short)1204;
+        private const short LogSuppressionInformation = 1201;
+        private const short LogSuppressionWarning = 1202;
+        private const short NoEventLogIds = 1203;
+        private const short InvalidEventLogId = 1204;
         #endregion
         #region pna
-        private const short WebServiceSslError = (short)1301;
-        private const short CannotGetGroupSIDs = (short)1302;
+        private const short WebServiceSslError = 1301;
+        private const short CannotGetGroupSIDs = 1302;
         #endregion
 
         #region RSA
-        private const short RSADLLProblem = (short)1401;
-        private const short RSADLLVersionProblem = (short)1402;
-        private const short SafewordDLLProblem = (short)1403;
-        private const short RSASetPasswordFailed = (short)1404;
-        private const short RSAGetPasswordFailed = (short)1405;
-        private const short SafewordAuthenticatorError = (short)1406;
-        private const short RSADLLIncorrectBitness = (short)1407;
+        private const short RSADLLProblem = 1401;
+        private const short RSADLLVersionProblem = 1402;
+        private const short SafewordDLLProblem = 1403;
+        private const short RSASetPasswordFailed = 1404;
+        private const short RSAGetPasswordFailed = 1405;
+        private const short SafewordAuthenticatorError = 1406;
+        private const short RSADLLIncorrectBitness = 1407;
         #endregion
 
         #region ClientVersionController
-        private const short FailedClientVersionDetect = (short)1501;
-        private const short InvalidMarkerFile = (short)1502;
-        private const short CannotAccessDirectory = (short)1503;
-        private const short MissingLanguagePackVersion = (short)1504;
-        private const short InvalidLanguagePackVersion = (short)1505;
-        private const short DefaultLocaleFallback = (short)1506;
+        private const short FailedClientVersionDetect = 1501;
+        private const short InvalidMarkerFile = 1502;
+        private const short CannotAccessDirectory = 1503;
+        private const short MissingLanguagePackVersion = 1504;
+        private const short InvalidLanguagePackVersion = 1505;
+        private const short DefaultLocaleFallback = 1506;
         #endregion
 
         #region RadiusAuthenticator
-        private const short SecretReadError = (short)1601;
-        private const short SecretEmpty = (short)1602;
-        private const short RadiusAuthenticatorError = (short)1603;
-        private const short NASIdentifierOrIPAddressRequired = (short)1604;
+        private const short SecretReadError = 1601;
+        private const short SecretEmpty = 1602;
+        private const short RadiusAuthenticatorError = 1603;
+        private const short NASIdentifierOrIPAddressRequired = 1604;
         #endregion
 
         #region NDSAuthenticator
-        private const short NDSServerFailedContextSearch = (short)1701;
-        private const short NDSAllServersFailed = (short)1702;
+        private const short NDSServerFailedContextSearch = 1701;
+        private const short NDSAllServersFailed = 1702;
         #endregion
 
         #region AuthenticationServiceAccessInfoAndLogout
-        private const short AuthSvcUnknownAccessInfoError = (short)1801;
-        private const short AuthSvcUnknownLogoutError = (short)1802;
-        private const short AuthSvcAccessInfoFailed = (short)1803;
-        private const short AuthSvcLogoutFailed = (short)1804;
-        private const short AuthSvcBadURL = (short)1805;
-        private const short ProtocolTransitionFailed = (short)1806;
-        private const short AGChangePasswordNotSupported = (short)1807;
+        private const short AuthSvcUnknownAccessInfoError = 1801;
+        private const short AuthSvcUnknownLogoutError = 1802;
+        private const short AuthSvcAccessInfoFailed = 1803;
+        private const short AuthSvcLogoutFailed = 1804;
+        private const short AuthSvcBadURL = 1805;
+        private const short ProtocolTransitionFailed = 1806;
+        private const short AGChangePasswordNotSupported = 1807;
         #endregion
 
         #region CdmServiceRequests
-        private const short DisconnectInternalError = (short)1901;
-        private const short ReconnectInternalError = (short)1902;
+        private const short DisconnectInternalError = 1901;
+        private const short ReconnectInternalError = 1902;
         #endregion
 
         #region CdmService 
-        private const short CPMServiceUnknownError = (short)2001;
-        private const short CPMServiceBadURL = (short)2002;
+        private const short CPMServiceUnknownError = 2001;
+        private const short CPMServiceBadURL = 2002;
         #endregion
 
         #region RcoModuleProvider
-        private const short JavaFatalError = (short)2101;
-        private const short DotNetFatalError = (short)2102;
-        private const short ErrorCreatingFileWatcher = (short)2103;
-        private const short UnderscoreInDomainName = (short)2104;
-        private const short ICOClientLaunchFailed = (short)2105;
-        private const short RCOClientLaunchFailed = (short)2106;
+        private const short JavaFatalError = 2101;
+        private const short DotNetFatalError = 2102;
+        private const short ErrorCreatingFileWatcher = 2103;
+        private const short UnderscoreInDomainName = 2104;
+        private const short ICOClientLaunchFailed = 2105;
+        private const short RCOClientLaunchFailed = 2106;
         #endregion
 
         #region ClientDetectorAndLaunchSpecs
         
-        private const short NoJavaClientOnServer = (short)2201;
+        private const short NoJavaClientOnServer = 2201;
         #endregion
 
         #region NSapi
-        private const short DACIcaLaunchError = (short)2301;
-        private const short DACObjectLaunchZoneError = (short)2302;
-        private const short DACInvalidAuthConfig = (short)2303;
-        private const short DACMoreThanOneDesktop = (short)2304;
-        private const short DACInvalidEmbeddedAuthConfig = (short)2305;
-        private const short DACInvalidMultiAuthConfig = (short)2306;
+        private const short DACIcaLaunchError = 2301;
+        private const short DACObjectLaunchZoneError = 2302;
+        private const short DACInvalidAuthConfig = 2303;
+        private const short DACMoreThanOneDesktop = 2304;
+        private const short DACInvalidEmbeddedAuthConfig = 2305;
+        private const short DACInvalidMultiAuthConfig = 2306;
         #endregion
 
         #region ADFSAuthLibrary
-        private const short ADFSUnauthenticatedUser = (short)2401;
-        private const short UnauthenticatedUser = (short)2402;
+        private const short ADFSUnauthenticatedUser = 2401;
+        private const short UnauthenticatedUser = 2402;
         #endregion
 
         #region NFWire
         /// <summary>
         /// Wire-level transport events occupy 3001–3031; 3007 is not assigned here.
         /// </summary>
-        private const short WireException_ServerReadError = (short)3001;
-        private const short WireException_ServerWriteError = (short)3002;
-        private const short WireException_ConnectionRefused = (short)3003;
-        private const short WireException_UnknownHost = (short)3004;
-        private const short WireException_BadHTTPSyntax = (short)3005;
-        private const short WireException_BadCharlotteSyntax = (short)3006;
-        private const short WireException_PrematurePacketEnd = (short)3008;
-        private const short WireException_HttpErrorPacket = (short)3009;
-        private const short WireException_CharlotteErrorNoServerAvailable = (short)3010;
-        private const short WireException_CharlotteErrorOther = (short)3011;
-        private const short WireException_CharlotteErrorVersionMismatch = (short)3012;
-        private const short WireException_CharlotteErrorBadRequest = (short)3013;
-        private const short WireException_CharlotteErrorParserError = (short)3014;
-        private const short WireException_CharlotteErrorServiceUnavailable = (short)3015;
-        private const short WireException_HttpErrorPacket404 = (short)3016;
-        private const short WireException_HttpErrorPacket405 = (short)3017;
-        private const short WireException_HttpErrorPacket406 = (short)3018;
-        private const short WireException_HttpErrorPacket411 = (short)3019;
-        private const short WireException_HttpErrorPacket409 = (short)3020;
-        private const short WireException_HttpErrorPacket413 = (short)3021;
-        private const short WireException_HttpErrorPacket503 = (short)3022;
-        private const short WireException_XmlParserErrorGeneric = (short)3023;
-        private const short WireException_XmlParserErrorBadXml = (short)3024;
-        private const short WireException_ServerReadErrorSsl = (short)3025;
-        private const short WireException_ConnectionFailedSsl = (short)3026;
-        private const short WireException_NFuseServerLowerVersion = (short)3027;
-        private const short WireException_UnknownRelayServer = (short)3028;
-        private const short WireException_SslErrorGeneralError = (short)3029;
-        private const short WireException_SocksErrorGeneralError = (short)3030;
-        private const short WireException_CapabilityNotSupported = (short)3031;
+        private const short WireException_ServerReadError = 3001;
+        private const short WireException_ServerWriteError = 3002;
+        private const short WireException_ConnectionRefused = 3003;
+        private const short WireException_UnknownHost = 3004;
+        private const short WireException_BadHTTPSyntax = 3005;
+        private const short WireException_BadCharlotteSyntax = 3006;
+        private const short WireException_PrematurePacketEnd = 3008;
+        private const short WireException_HttpErrorPacket = 3009;
+        private const short WireException_CharlotteErrorNoServerAvailable = 3010;
+        private const short WireException_CharlotteErrorOther = 3011;
+        private const short WireException_CharlotteErrorVersionMismatch = 3012;
+        private const short WireException_CharlotteErrorBadRequest = 3013;
+        private const short WireException_CharlotteErrorParserError = 3014;
+        private const short WireException_CharlotteErrorServiceUnavailable = 3015;
+        private const short WireException_HttpErrorPacket404 = 3016;
+        private const short WireException_HttpErrorPacket405 = 3017;
+        private const short WireException_HttpErrorPacket406 = 3018;
+        private const short WireException_HttpErrorPacket411 = 3019;
+        private const short WireException_HttpErrorPacket409 = 3020;
+        private const short WireException_HttpErrorPacket413 = 3021;
+        private const short WireException_HttpErrorPacket503 = 3022;
+        private const short WireException_XmlParserErrorGeneric = 3023;
+        private const short WireException_XmlParserErrorBadXml = 3024;
+        private const short WireException_ServerReadErrorSsl = 3025;
+        private const short WireException_ConnectionFailedSsl = 3026;
+        private const short WireException_NFuseServerLowerVersion = 3027;
+        private const short WireException_UnknownRelayServer = 3028;
+        private const short WireException_SslErrorGeneralError = 3029;
+        private const short WireException_SocksErrorGeneralError = 3030;
+        private const short WireException_CapabilityNotSupported = 3031;
         #endregion
 
         #region NFtran
         /// <summary>
         /// Transaction status events occupy 3101–3120.
         /// </summary>
-        private const short TransactionStatusException_ChangePasswordConsistencyCheck = (short)3101;
-        private const short TransactionStatusException_CharlotteErrorUnspecified = (short)3102;
-        private const short TransactionStatusException_CharlotteErrorNoAlternateAddress = (short)3103;
-        private const short TransactionStatusException_CharlotteAppHostUnreachable = (short)3104;
-        private const short TransactionStatusException_WorkspaceControlNotTrusted = (short)3105;
-        private const short TransactionStatusException_NotLicensed = (short)3106;
-        private const short TransactionStatusException_CharlotteMFServerOverloaded = (short)3107;
-        private const short TransactionStatusException_TicketingDisabled = (short)3108;
-        private const short TransactionStatusException_NotRegistered = (short)3109;
-        private const short TransactionStatusException_IMAError = (short)3110;
-        private const short TransactionStatusException_UnsupportedAddressType = (short)3111;
-        private const short TransactionStatusException_NoAvailableWorkstation = (short)3112;
-        private const short TransactionStatusException_ConnectionRefused = (short)3113;
-        private const short TransactionStatusException_SidEnumerationDenied = (short)3114;
-        private const short TransactionStatusException_SidEnumerationFailed = (short)3115;
-        private const short TransactionStatusException_WorkstationInMaintenance = (short)3116;
-        private const short TransactionStatusException_OperationNotSupported = (short)3117;
-        private const short TransactionStatusException_ServerTimedOut = (short)3118;
-        private const short TransactionStatusException_WorkstationInMaintenancePowerOff = (short)3119;
-        private const short TransactionStatusException_UserNotFound = (short)3120;
+        private const short TransactionStatusException_ChangePasswordConsistencyCheck = 3101;
+        private const short TransactionStatusException_CharlotteErrorUnspecified = 3102;
+        private const short TransactionStatusException_CharlotteErrorNoAlternateAddress = 3103;
+        private const short TransactionStatusException_CharlotteAppHostUnreachable = 3104;
+        private const short TransactionStatusException_WorkspaceControlNotTrusted = 3105;
+        private const short TransactionStatusException_NotLicensed = 3106;
+        private const short TransactionStatusException_CharlotteMFServerOverloaded = 3107;
+        private const short TransactionStatusException_TicketingDisabled = 3108;
+        private const short TransactionStatusException_NotRegistered = 3109;
+        private const short TransactionStatusException_IMAError = 3110;
+        private const short TransactionStatusException_UnsupportedAddressType = 3111;
+        private const short TransactionStatusException_NoAvailableWorkstation = 3112;
+        private const short TransactionStatusException_ConnectionRefused = 3113;
+        private const short TransactionStatusException_SidEnumerationDenied = 3114;
+        private const short TransactionStatusException_SidEnumerationFailed = 3115;
+        private const short TransactionStatusException_WorkstationInMaintenance = 3116;
+        private const short TransactionStatusException_OperationNotSupported = 3117;
+        private const short TransactionStatusException_ServerTimedOut = 3118;
+        private const short TransactionStatusException_WorkstationInMaintenancePowerOff = 3119;
+        private const short TransactionStatusException_UserNotFound = 3120;
         #endregion
 
         #region ObrotroXmlServiceDiscovery
-        private const short STAClientImpl_InvalidSTAAddress = (short)3201;
-        private const short STAClientImpl_V4TicketsNotSupported = (short)3202;
-        private const short STAClientImpl_BadTicket = (short)3203;
-        private const short STAClientImpl_STAFailed = (short)3204;
-        private const short STAClientImpl_AllSTAsFailed = (short)3205;
+        private const short STAClientImpl_InvalidSTAAddress = 3201;
+        private const short STAClientImpl_V4TicketsNotSupported = 3202;
+        private const short STAClientImpl_BadTicket = 3203;
+        private const short STAClientImpl_STAFailed = 3204;
+        private const short STAClientImpl_AllSTAsFailed = 3205;
         #endregion
 
         #region CtxTransactionTransport
-        private const short CtxTransactionTransport_UnexpectedClosedConnection = (short)3301;
+        private const short CtxTransactionTransport_UnexpectedClosedConnection = 3301;
         #endregion
 
         #region ObrotroHttp
-        private const short ObrotroHttpStream_PooledSocketDestroyed = (short)3401;
+        private const short ObrotroHttpStream_PooledSocketDestroyed = 3401;
         #endregion
 
         #region MPSFarmFacade
         /// <summary>
         /// Farm facade XML service events occupy 4001–4009.
         /// </summary>
-        private const short MPSFarmFacade_XMLService_Log_XmlServiceFailed = (short)4001;
-        private const short MPSFarmFacade_XMLService_Log_XmlServiceTried = (short)4002;
-        private const short MPSFarmFacade_XMLService_Log_AllXMLServicesFailed = (short)4003;
-        private const short MPSFarmFacade_XMLService_Log_AccessStatusCodeConversionFailed = (short)4004;
-        private const short MPSFarmFacade_XMLService_Log_PartialEnumeration = (short)4005;
-        private const short MPSFarmFacade_XMLService_Log_LogInLicenseError = (short)4006;
-        private const short MPSFarmFacade_XMLService_Log_WorkspaceControlNotLicensed = (short)4007;
-        private const short MPSFarmFacade_XMLService_Log_LaunchNotLicensed = (short)4008;
-        private const short MPSFarmFacade_XMLService_Log_ErrorRetrievingAccountInfo = (short)4009;
+        private const short MPSFarmFacade_XMLService_Log_XmlServiceFailed = 4001;
+        private const short MPSFarmFacade_XMLService_Log_XmlServiceTried = 4002;
+        private const short MPSFarmFacade_XMLService_Log_AllXMLServicesFailed = 4003;
+        private const short MPSFarmFacade_XMLService_Log_AccessStatusCodeConversionFailed = 4004;
+        private const short MPSFarmFacade_XMLService_Log_PartialEnumeration = 4005;
+        private const short MPSFarmFacade_XMLService_Log_LogInLicenseError = 4006;
+        private const short MPSFarmFacade_XMLService_Log_WorkspaceControlNotLicensed = 4007;
+        private const short MPSFarmFacade_XMLService_Log_LaunchNotLicensed = 4008;
+        private const short MPSFarmFacade_XMLService_Log_ErrorRetrievingAccountInfo = 4009;
         #endregion
         #region MPSSource
-        private const short MPSSource_AppData_SessionWithNoApp = (short)4101;
+        private const short MPSSource_AppData_SessionWithNoApp = 4101;
         #endregion
         #region MPSLaunch
-        private const short MPSLaunch_Launch_TicketingNotSupported = (short)4201;
-        private const short MPSLaunch_Launch_LaunchedDisabledApp = (short)4202;
-        private const short MPSLaunch_Launch_LaunchReferencesNotSupported = (short)4203;
+        private const short MPSLaunch_Launch_TicketingNotSupported = 4201;
+        private const short MPSLaunch_Launch_LaunchedDisabledApp = 4202;
+        private const short MPSLaunch_Launch_LaunchReferencesNotSupported = 4203;
         #endregion
         #region MPSFacades
-        private const short MPSFarmFacade_Config_Log_InvalidFarmConfig = (short)4301;
-        private const short MPSFarmFacade_MoreThanOneServerAddressReturned = (short)4302;
-        private const short MPSFarmFacade_UnsupportedAddressReturned = (short)4303;
-        private const short MPSFarmFacade_NoServerAddressReturned = (short)4304;
+        private const short MPSFarmFacade_Config_Log_InvalidFarmConfig = 4301;
+        private const short MPSFarmFacade_MoreThanOneServerAddressReturned = 4302;
+        private const short MPSFarmFacade_UnsupportedAddressReturned = 4303;
+        private const short MPSFarmFacade_NoServerAddressReturned = 4304;
         #endregion
         #region PNAgentBuilder
-        private const short PNAgentBuilder_Config_Log_NoFarms = (short)5001;
-        private const short PNAgentBuilder_Config_Log_ConfigParseError = (short)5002;
-        private const short PNAgentBuilder_Config_Log_SystemError = (short)5003;
+        private const short PNAgentBuilder_Config_Log_NoFarms = 5001;
+        private const short PNAgentBuilder_Config_Log_ConfigParseError = 5002;
+        private const short PNAgentBuilder_Config_Log_SystemError = 5003;
 
         #endregion
 
@@ -283,31 +283,31 @@ namespace Private.Logging
         /// <summary>
         /// Rade service events occupy 6001–6007.
         /// </summary>
-        private const short RadeService_XMLService_Log_XmlServiceFailed = (short)6001;
-        private const short RadeService_XMLService_Log_XmlServiceTried = (short)6002;
-        private const short RadeService_XMLService_Log_AllXMLServicesFailed = (short)6003;
-        private const short RadeService_Config_Log_InvalidFarmConfig = (short)6004;
-        private const short RadeBuilder_Config_Log_NoFarms = (short)6005;
-        private const short RadeService_Config_Log_NoValidationRulesFile = (short)6006;
-        private const short RadeService_Config_Log_InvalidValidationRule = (short)6007;
+        private const short RadeService_XMLService_Log_XmlServiceFailed = 6001;
+        private const short RadeService_XMLService_Log_XmlServiceTried = 6002;
+        private const short RadeService_XMLService_Log_AllXMLServicesFailed = 6003;
+        private const short RadeService_Config_Log_InvalidFarmConfig = 6004;
+        private const short RadeBuilder_Config_Log_NoFarms = 6005;
+        private const short RadeService_Config_Log_NoValidationRulesFile = 6006;
+        private const short RadeService_Config_Log_InvalidValidationRule = 6007;
         #endregion
 
         #region WebRadeBuilder
-        private const short WebPNBuilder_Config_Log_NoFarms = (short)7001;
-        private const short WebPNBuilder_Config_Log_ConfigParseError = (short)7002;
-        private const short WebPNBuilder_Config_Log_SystemError = (short)7003;
+        private const short WebPNBuilder_Config_Log_NoFarms = 7001;
+        private const short WebPNBuilder_Config_Log_ConfigParseError = 7002;
+        private const short WebPNBuilder_Config_Log_SystemError = 7003;
         #endregion
 
         #region NFTran
-        private const short EnumerateXMLProtocolError = (short)8001;
-        private const short LaunchXMLProtocolError = (short)8002;
-        private const short ReconnectXMLProtocolError = (short)8003;
+        private const short EnumerateXMLProtocolError = 8001;
+        private const short LaunchXMLProtocolError = 8002;
+        private const short ReconnectXMLProtocolError = 8003;
         #endregion
 
         #region PNAServiceImpl
-        private const short NonexistentPNAConfigRequested = (short)8004;
-        private const short PNALaunchError = (short)8005;
-        private const short DesktopControlXMLProtocolError = (short) 8006;
+        private const short NonexistentPNAConfigRequested = 8004;
+        private const short PNALaunchError = 8005;
+        private const short DesktopControlXMLProtocolError = 8006;
         #endregion
 
         /// <summary>

@@ -101,9 +101,9 @@ namespace com.obrotro.wing.core.mpssourceimpl {
 
         private static DesktopUnavailableException convertToDesktopException(TransactionStatusException tse) {
             DesktopUnavailableErrorType type = ERROR_TYPE_MAP.GetOrDefault(tse.ErrorId);
-            // Cast to object so the test is a reference null check; a missing key from
-            // GetOrDefault yields null and means the error is not a desktop-availability case.
-            if ((object)type != null) {
+            // A missing key from GetOrDefault yields null and means the error is not a
+            // desktop-availability case.
+            if (type != null) {
                 return new DesktopUnavailableException(type, tse);
             }
             return null;

@@ -258,7 +258,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
             // details are not passed on.
             if (!av.ValidationResult.IsSuccess)
             {
-                throw new SourceIOException("UserNotFound", (Exception) null);
+                throw new SourceIOException("UserNotFound", null);
             }
         }
 
@@ -325,7 +325,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
                         "Access token exception in subscription status", accessToken, Name, this, this);
                     // Token problems become access exceptions; any other transaction status
                     // becomes a SourceIOException.
-                    throw accessException != null ? (Exception)accessException : new SourceIOException(e);
+                    throw accessException != null ? accessException : new SourceIOException(e);
                 }
             }
         }

@@ -145,8 +145,8 @@ namespace com.obrotro.wing.util
 			dos.WriteByte((byte)(GLOBAL_COLOR_TABLE_BIT |
 			                             (colorResolution << COLOR_RESOLUTION_OFFSET) |
 			                             globalColorTableSize));
-			dos.WriteByte((byte) 0);
-			dos.WriteByte((byte) 0);
+			dos.WriteByte(0);
+			dos.WriteByte(0);
 
 			// Palette entries are written first and the rest of the 2^(size+1) table is padded
 			// with black.
@@ -158,7 +158,7 @@ namespace com.obrotro.wing.util
 				WriteRgb(dos, globalColorTable[k++]);
 			}
 
-			buffer[0] = buffer[1] = buffer[2] = (byte) 0;
+			buffer[0] = buffer[1] = buffer[2] = 0;
 
 			while (k++ < j) {
 				dos.Write(buffer, 0, 3);

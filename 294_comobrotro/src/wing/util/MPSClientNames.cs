@@ -157,8 +157,8 @@ namespace com.obrotro.wing.util
                     cc = (cc ^ (cc >> 8)) & 0xff;
                     if (cc < 0)
                         cc += 256;
-                    uc ^= (uint) cc;
-                    us += (uint) cc;
+                    uc ^= cc;
+                    us += cc;
                     bits += cc & 1;
                     bits += (cc & 2) >> 1;
                     bits += (cc & 4) >> 2;
@@ -173,8 +173,8 @@ namespace com.obrotro.wing.util
                     uint cc = domain[i];
                     if (cc < 0)
                         cc += 256;
-                    uc ^= (uint) cc;
-                    us += (uint) cc;
+                    uc ^= cc;
+                    us += cc;
                     bits += cc & 1;
                     bits += (cc & 2) >> 1;
                     bits += (cc & 4) >> 2;

@@ -64,7 +64,7 @@ namespace com.obrotro.wing.util
 				// first.
 				if((data[maskByte] & mask) != 0) 
 				{
-					image[i] = (byte) 0xff; // transparent
+					image[i] = 0xff; // transparent
 				}
 				else 
 				{
@@ -155,9 +155,9 @@ namespace com.obrotro.wing.util
 							else 
 							{
 								uint rgb = palette[color];
-								red += (uint) ((rgb & RED_MASK) >> 16);
-								green += (uint) ((rgb & GREEN_MASK) >> 8);
-								blue += (uint) (rgb & BLUE_MASK);
+								red += (rgb & RED_MASK) >> 16;
+								green += (rgb & GREEN_MASK) >> 8;
+								blue += rgb & BLUE_MASK;
 							}
 						}
 					}

@@ -241,7 +241,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors.Icons.Ico
                 return null;
             }
 
-            var requiredBytes = (long)bi.biSize + ((long)imageWidth * 4L * imageHeight);
+            var requiredBytes = bi.biSize + (imageWidth * 4L * imageHeight);
             if ((long)bi.biSize < 0 || requiredBytes > entry.DataLength)
             {
                 return null;

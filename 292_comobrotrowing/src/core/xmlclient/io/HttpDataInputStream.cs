@@ -367,7 +367,7 @@ namespace com.obrotro.wing.core.xmlclient.io
             while (filled < len)
             {
                 if (filled == bytes.Length)
-                    Array.Resize(ref bytes, (int)Math.Min((long)len, (long)bytes.Length * 2));
+                    Array.Resize(ref bytes, (int)Math.Min(len, (long)bytes.Length * 2));
                 // doRead fills exactly the requested count or throws, so filled can safely advance
                 // by toRead.
                 int toRead = bytes.Length - filled;

@@ -175,7 +175,7 @@ namespace com.obrotro.wing.core.xmlclient.socketpool
                 int total = used + available;
                 // An empty pool gives 0/0 = NaN, but the minPoolSize check below returns before
                 // NaN is compared.
-                double ratio = ((double) available/(double) total);
+                double ratio = (available / (double) total);
 
                 WingTraceHelper.SocketPoolTracer.WriteInformation("AdjustPoolSize() stats: in use ({0}), available ({1}), ratio ({2})", used, available, ratio);
 

@@ -174,7 +174,7 @@ namespace com.obrotro.wing.core.xmlclient.transactions {
             WingTraceHelper.NetworkTracer.WriteVerbose("CtxTransactionTransport.initializeTransport()");
             if (Strings.EqualsIgnoreCase(transport, "http") || Strings.EqualsIgnoreCase(transport, "https")) {
                 try {
-                    CheckHostVisible((String)ObrotroServer);
+                    CheckHostVisible(ObrotroServer);
                 }
                 catch (Exception e) {
                     WingTraceHelper.NetworkTracer.WriteError("initializeTransport: exception=", e);
@@ -294,7 +294,7 @@ namespace com.obrotro.wing.core.xmlclient.transactions {
 
             if (Strings.EqualsIgnoreCase(transport, "http") || Strings.EqualsIgnoreCase(transport, "https")) {
                 try {
-                    CheckHostVisible((String)ObrotroServer);
+                    CheckHostVisible(ObrotroServer);
                 }
                 catch (Exception e) {
                     WingTraceHelper.Tracer.WriteError("initializeTransport: exception={0}", e);
@@ -311,12 +311,12 @@ namespace com.obrotro.wing.core.xmlclient.transactions {
         protected internal override void sendRequestPacket (XmlMarshall marshaller, XmlMessage xmlRequest, AccessToken accessToken) {
            
             // This URL is rebuilt again once the credentials are known.
-            setRequestURL(useIntegratedUrl && (object)accessToken != null);
+            setRequestURL(useIntegratedUrl && accessToken != null);
             
             String xmlArray = marshaller.MarshallMessageUTF8(xmlRequest);
             byte[] xmlArrayBytes = encoding.GetBytes(xmlArray);
 
-            WingTraceHelper.NetworkTracer.WriteError("sendRequestPacket: accessToken={0}", (object)accessToken == null ? null : accessToken.GetType().Name);
+            WingTraceHelper.NetworkTracer.WriteError("sendRequestPacket: accessToken={0}", accessToken == null ? null : accessToken.GetType().Name);
             WingTraceHelper.NetworkTracer.WriteError("sendRequestPacket: xmlArrayLength={0}", xmlArrayBytes.Length);
 
             try {
@@ -325,7 +325,7 @@ namespace com.obrotro.wing.core.xmlclient.transactions {
                 try {
                     // Credentials are built only for the three token types below. Any other token
                     // type sends the request without credentials to the non-integrated path.
-                    if (useIntegratedUrl && (object)accessToken != null) {
+                    if (useIntegratedUrl && accessToken != null) {
                         if (accessToken is UPNCredentials) {
                             WingTraceHelper.NetworkTracer.WriteVerbose("sendRequestPacket: UPNCredentials");
                             UPNCredentials upnCredentials = (UPNCredentials)accessToken;

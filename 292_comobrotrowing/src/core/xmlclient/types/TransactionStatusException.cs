@@ -148,7 +148,7 @@ namespace com.obrotro.wing.core.xmlclient.types
         {
         }
 
-        public TransactionStatusException(string errorId, XmlServiceErrorInfo errorInfo) : base(errorId, (object[])errorInfo.Arguments)
+        public TransactionStatusException(string errorId, XmlServiceErrorInfo errorInfo) : base(errorId, errorInfo.Arguments)
         {
             this.InternalErrorType = errorInfo.InternalErrorType;
             this.InternalError = errorInfo.InternalErrorValue;

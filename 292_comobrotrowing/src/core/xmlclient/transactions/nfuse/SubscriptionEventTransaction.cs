@@ -77,7 +77,7 @@ namespace com.obrotro.wing.core.xmlclient.transactions.nfuse
         {
             if (response.ErrorId != null)
             {
-                handleResponseError((XmlMessage) response);
+                handleResponseError(response);
             }
 
             // These are copied even when the response carried an error, if handleResponseError did

@@ -71,7 +71,7 @@ namespace com.obrotro.wing.core.xmlclient.transactions.nfuse
             // Status entries are only read if handleResponseError returns instead of throwing.
             if (response.ErrorId != null)
             {
-                handleResponseError((XmlMessage) response);
+                handleResponseError(response);
             }
 
             if (response.Status != null)

@@ -232,7 +232,7 @@ namespace com.obrotro.xml.rt {
 
     private static string GetBoolString(bool value) {
       // XML wants lowercase, while bool.ToString() would give "True" and "False".
-      return (value) ? (string)"true" : "false";
+      return (value) ? "true" : "false";
     }
 
     /// <summary>

@@ -93,7 +93,7 @@ namespace com.obrotro.xml.rt {
         if (field.FieldType == FieldType.UM_STRUCT || field.FieldType == FieldType.UM_ARRAY_STRUCT) {
           XmlMessage value = ParseMessage(child);
           if (value != null) {
-            message.setField(field.XmlTag, (object)value);
+            message.setField(field.XmlTag, value);
           }
         } else {
           SetValue(message, field, child.Value);
@@ -112,7 +112,7 @@ namespace com.obrotro.xml.rt {
           message.setField(field.XmlTag, "true".Equals(text.Trim(), StringComparison.OrdinalIgnoreCase));
           break;
         default:
-          message.setField(field.XmlTag, (object)text);
+          message.setField(field.XmlTag, text);
           break;
       }
     }
