@@ -8,9 +8,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Helpers
     using System.Runtime.CompilerServices;
 
     /// <summary>
-    /// Event codes for this service, all logged under the category value 0xaf1. Each method below
-    /// passes its code as a literal, so changing a constant here does not change what is logged;
-    /// update the literal in the matching method too.
+    /// Event codes for this service, all logged under the ConfigurationReplication category.
     /// </summary>
     [LoggingConstantsClassAttribute]
     public class ConfigurationReplicationLogger
@@ -61,7 +59,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Helpers
         public static void AllServerUpdateFailure(Exception ex)
         {
             ConfigurationReplicationTracer.Tracer.WriteError("An all server update failed", new object[0]);
-            Logger.LogMessage(0x1f, 0xaf1, MessageType.Error, ex, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.AllServerUpdateExceptionOccured);
+            Logger.LogMessage(AllServerUpdate, ConfigurationReplication, MessageType.Error, ex, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.AllServerUpdateExceptionOccured);
         }
 
         /// <summary>
@@ -73,13 +71,13 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Helpers
             ConfigurationReplicationTracer.Tracer.WriteInformation("Completed the configuration replication after notification from: {0}", new object[] { serverName });
             // string.Format throws if the resource text is null, so a missing resource key turns
             // this logging call into an exception for the caller.
-            Logger.LogMessage(0x19, 0xaf1, MessageType.Information, null, string.Format(Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ConfigurationReplicationEnd, serverName));
+            Logger.LogMessage(ReplicationStopCode, ConfigurationReplication, MessageType.Information, null, string.Format(Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ConfigurationReplicationEnd, serverName));
         }
 
         internal static void ConfigurationReplicationStart(string serverName)
         {
             ConfigurationReplicationTracer.Tracer.WriteInformation("Starting the configuration replication after notification from: {0}", new object[] { serverName });
-            Logger.LogMessage(0x18, 0xaf1, MessageType.Information, null, string.Format(Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ConfigurationReplicationStart, serverName));
+            Logger.LogMessage(ReplicationStartCode, ConfigurationReplication, MessageType.Information, null, string.Format(Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ConfigurationReplicationStart, serverName));
         }
 
         /// <summary>
@@ -89,7 +87,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Helpers
         internal static void ConfigurationUpdateEnded(Exception exception)
         {
             ConfigurationReplicationTracer.Tracer.WriteError("Failed to execute the end update configuration process: {0}", new object[] { exception });
-            Logger.LogMessage(0x13, 0xaf1, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ServiceEndConfigurationUpdateFailure);
+            Logger.LogMessage(EndUpdateConfigurationCode, ConfigurationReplication, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ServiceEndConfigurationUpdateFailure);
         }
 
         /// <summary>
@@ -98,55 +96,55 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Helpers
         internal static void ConfigurationUpdateStarted(Exception exception)
         {
             ConfigurationReplicationTracer.Tracer.WriteError("Failed to execute the begin update configuration process: {0}", new object[] { exception });
-            Logger.LogMessage(20, 0xaf1, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ServiceBeginConfigurationUpdateFailure);
+            Logger.LogMessage(BeginUpdateConfigurationCode, ConfigurationReplication, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ServiceBeginConfigurationUpdateFailure);
         }
 
         public static void DeliveryServicesUnavailable(Exception exception)
         {
             ConfigurationReplicationTracer.Tracer.WriteError("Failed to find Delivery Services installation: {0}", new object[] { exception });
-            Logger.LogMessage(11, 0xaf1, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.DSUnavailable);
+            Logger.LogMessage(DeliveryServicesUnavailableCode, ConfigurationReplication, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.DSUnavailable);
         }
 
         public static void NotifyConfigurationUpdate(Exception exception)
         {
             ConfigurationReplicationTracer.Tracer.WriteError("Failed to be notified of a configuration update: {0}", new object[] { exception });
-            Logger.LogMessage(12, 0xaf1, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ConfigurationUpdateFailure);
+            Logger.LogMessage(NotifyConfigurationUpdateCode, ConfigurationReplication, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ConfigurationUpdateFailure);
         }
 
         internal static void RefreshClusterMemberCache(Exception ex)
         {
             ConfigurationReplicationTracer.Tracer.WriteError("Failed to refresh the cluster member cache: {0}", new object[] { ex });
-            Logger.LogMessage(0x15, 0xaf1, MessageType.Error, ex, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.RefreshClusterMemberFailure);
+            Logger.LogMessage(RefreshClusterMemberCacheCode, ConfigurationReplication, MessageType.Error, ex, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.RefreshClusterMemberFailure);
         }
 
         internal static void RemoteSyncEnded(string serverName)
         {
             ConfigurationReplicationTracer.Tracer.WriteInformation("Finished Synchronising to: {0}", new object[] { serverName });
-            Logger.LogMessage(0x1d, 0xaf1, MessageType.Information, null, string.Format(Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.RemoteSyncEnd, serverName));
+            Logger.LogMessage(RemoteSyncFinish, ConfigurationReplication, MessageType.Information, null, string.Format(Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.RemoteSyncEnd, serverName));
         }
 
         internal static void RemoteSyncStarted(string serverName)
         {
             ConfigurationReplicationTracer.Tracer.WriteInformation("Started Synchronising to: {0}", new object[] { serverName });
-            Logger.LogMessage(0x1c, 0xaf1, MessageType.Information, null, string.Format(Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.RemoteSyncStart, serverName));
+            Logger.LogMessage(RemoteSyncStart, ConfigurationReplication, MessageType.Information, null, string.Format(Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.RemoteSyncStart, serverName));
         }
 
         internal static void RetreiveAdhocDirectoryFile(Exception exception)
         {
             ConfigurationReplicationTracer.Tracer.WriteError("Failed to get the adhoc file: {0}", new object[] { exception });
-            Logger.LogMessage(7, 0xaf1, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.AdhocDirectoryReplicationFileFailure);
+            Logger.LogMessage(RetrieveDirectoryAdhocFileFileCode, ConfigurationReplication, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.AdhocDirectoryReplicationFileFailure);
         }
 
         internal static void RetreiveFeatureInstanceFile(Exception exception)
         {
             ConfigurationReplicationTracer.Tracer.WriteError("Failed to get the feature instance file: {0}", new object[] { exception });
-            Logger.LogMessage(0x11, 0xaf1, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.FeatureInstanceFileFailure);
+            Logger.LogMessage(RetrieveFeatureInstanceFileCode, ConfigurationReplication, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.FeatureInstanceFileFailure);
         }
 
         internal static void RetreiveFrameworkLevelProperties(Exception exception)
         {
             ConfigurationReplicationTracer.Tracer.WriteError("Failed to aquire the Framework properties: {0}", new object[] { exception });
-            Logger.LogMessage(0x10, 0xaf1, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.FrameworkPropertiesFailure);
+            Logger.LogMessage(RetrieveFrameworkLevelPropertiesCode, ConfigurationReplication, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.FrameworkPropertiesFailure);
         }
 
         /// <summary>
@@ -156,7 +154,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Helpers
         internal static void RetreiveServiceStatus(Exception exception)
         {
             ConfigurationReplicationTracer.Tracer.WriteError("Failed to get the feature instance file: {0}", new object[] { exception });
-            Logger.LogMessage(0x12, 0xaf1, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ServiceStatusFailure);
+            Logger.LogMessage(RetrieveServiceStatusCode, ConfigurationReplication, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ServiceStatusFailure);
         }
 
         /// <summary>
@@ -165,31 +163,31 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Helpers
         public static void RetreiveStoreCertificates(Exception exception)
         {
             ConfigurationReplicationTracer.Tracer.WriteWarning("Failed to aquire the Delivery Services certificates: {0}", new object[] { exception });
-            Logger.LogMessage(13, 0xaf1, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.CertificatesFailure);
+            Logger.LogMessage(RetrieveDeliveryServicesCertsCode, ConfigurationReplication, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.CertificatesFailure);
         }
 
         public static void RetrieveFeatureConfiguration(Exception exception)
         {
             ConfigurationReplicationTracer.Tracer.WriteError("Failed to aquire the Feature configuration file: {0}", new object[] { exception });
-            Logger.LogMessage(10, 0xaf1, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ConfigurationFileFailure);
+            Logger.LogMessage(RetrieveFeatureConfigurationCode, ConfigurationReplication, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ConfigurationFileFailure);
         }
 
         public static void RetrieveInstalledFeatureClasses(Exception exception)
         {
             ConfigurationReplicationTracer.Tracer.WriteError("Failed to resolve installed Features: {0}", new object[] { exception });
-            Logger.LogMessage(8, 0xaf1, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.FeaturesInstalledFailure);
+            Logger.LogMessage(RetrieveInstalledFeatureClassesCode, ConfigurationReplication, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.FeaturesInstalledFailure);
         }
 
         public static void RetrieveInstantiatedFeatureClasses(Exception exception)
         {
             ConfigurationReplicationTracer.Tracer.WriteError("Failed to resolve Feature instances: {0}", new object[] { exception });
-            Logger.LogMessage(9, 0xaf1, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.FeaturesInstantiatedFailure);
+            Logger.LogMessage(RetrieveInstantiatedFeatureClassesCode, ConfigurationReplication, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.FeaturesInstantiatedFailure);
         }
 
         public static void ServiceClosing()
         {
             ConfigurationReplicationTracer.Tracer.WriteInformation("The WCF service is closing.", new object[0]);
-            Logger.LogMessage(5, 0xaf1, MessageType.Information, null, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ServiceClosing);
+            Logger.LogMessage(ServiceClosingCode, ConfigurationReplication, MessageType.Information, null, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ServiceClosing);
         }
 
         /// <summary>
@@ -199,19 +197,19 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Helpers
         internal static void ServiceControlStartFailure(Exception ex, string serviceName)
         {
             ConfigurationReplicationTracer.Tracer.WriteError("Failed to start the Windows service feature: {0}, {1}", new object[] { serviceName, ex });
-            Logger.LogMessage(0x16, 0xaf1, MessageType.Error, ex, string.Format(Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ServiceControlStartFailure, serviceName));
+            Logger.LogMessage(ServiceControlStartCode, ConfigurationReplication, MessageType.Error, ex, string.Format(Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ServiceControlStartFailure, serviceName));
         }
 
         internal static void ServiceControlStopFailure(Exception ex, string serviceName)
         {
             ConfigurationReplicationTracer.Tracer.WriteError("Failed to stop the Windows service feature: {0}, {1}", new object[] { serviceName, ex });
-            Logger.LogMessage(0x17, 0xaf1, MessageType.Error, ex, string.Format(Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ServiceControlStopFailure, serviceName));
+            Logger.LogMessage(ServiceControlStopCode, ConfigurationReplication, MessageType.Error, ex, string.Format(Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ServiceControlStopFailure, serviceName));
         }
 
         public static void ServiceFaulted()
         {
             ConfigurationReplicationTracer.Tracer.WriteError("The WCF service faulted", new object[0]);
-            Logger.LogMessage(6, 0xaf1, MessageType.Error, null, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ServiceFaulted);
+            Logger.LogMessage(ServiceFaultedCode, ConfigurationReplication, MessageType.Error, null, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ServiceFaulted);
         }
 
         /// <summary>
@@ -221,13 +219,13 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Helpers
         public static void ServiceOpened(Uri address)
         {
             ConfigurationReplicationTracer.Tracer.WriteInformation("The WCF service opened at: {0}.", new object[] { address });
-            Logger.LogMessage(1, 0xaf1, MessageType.Information, null, string.Format(Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ServiceOpenedFormat, new object[] { address }));
+            Logger.LogMessage(ServiceOpenedCode, ConfigurationReplication, MessageType.Information, null, string.Format(Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ServiceOpenedFormat, new object[] { address }));
         }
 
         public static void ServiceTerminating()
         {
             ConfigurationReplicationTracer.Tracer.WriteInformation("Terminating the WCF service.", new object[0]);
-            Logger.LogMessage(2, 0xaf1, MessageType.Information, null, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.TerminatingService);
+            Logger.LogMessage(ServiceTerminatingCode, ConfigurationReplication, MessageType.Information, null, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.TerminatingService);
         }
 
         /// <summary>
@@ -237,13 +235,13 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Helpers
         public static void StartUpdateAllServers(Exception ex)
         {
             ConfigurationReplicationTracer.Tracer.WriteError("Failed to start the all-server config update", new object[0]);
-            Logger.LogMessage(14, 0xaf1, MessageType.Error, ex, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.UnableToStartAllServerUpdate);
+            Logger.LogMessage(StartUpdateAllServersCode, ConfigurationReplication, MessageType.Error, ex, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.UnableToStartAllServerUpdate);
         }
 
         public static void StartUpdateServer(Exception ex)
         {
             ConfigurationReplicationTracer.Tracer.WriteError("Failed to start config update from cluster", new object[0]);
-            Logger.LogMessage(15, 0xaf1, MessageType.Error, ex, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.UnableToStartServerUpdate);
+            Logger.LogMessage(StartUpdateCode, ConfigurationReplication, MessageType.Error, ex, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.UnableToStartServerUpdate);
         }
 
         /// <summary>
@@ -253,19 +251,19 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Helpers
         internal static void SyncNotfificationEndFailure(Exception ex, string serverName)
         {
             ConfigurationReplicationTracer.Tracer.WriteInformation("Failure occured during sync end notification: {0}", new object[] { serverName });
-            Logger.LogMessage(0x1b, 0xaf1, MessageType.Error, ex, string.Format(Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.RemoteSyncEndNotfiyError, serverName));
+            Logger.LogMessage(NotifyRemoteFinishError, ConfigurationReplication, MessageType.Error, ex, string.Format(Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.RemoteSyncEndNotfiyError, serverName));
         }
 
         internal static void SyncNotfificationProgressFailure(Exception ex, string serverName)
         {
             ConfigurationReplicationTracer.Tracer.WriteInformation("Failure occured during sync progress notification: {0}", new object[] { serverName });
-            Logger.LogMessage(30, 0xaf1, MessageType.Error, ex, string.Format(Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.RemoteSyncNotfiyProgressError, serverName));
+            Logger.LogMessage(NotifyRemoteProgressError, ConfigurationReplication, MessageType.Error, ex, string.Format(Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.RemoteSyncNotfiyProgressError, serverName));
         }
 
         internal static void SyncNotfificationStartFailure(Exception ex, string serverName)
         {
             ConfigurationReplicationTracer.Tracer.WriteInformation("Failure occured during sync start notification: {0}", new object[] { serverName });
-            Logger.LogMessage(0x1a, 0xaf1, MessageType.Error, ex, string.Format(Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.RemoteSyncStartNotfiyError, serverName));
+            Logger.LogMessage(NotfiyRemoteStartError, ConfigurationReplication, MessageType.Error, ex, string.Format(Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.RemoteSyncStartNotfiyError, serverName));
         }
 
         /// <summary>
@@ -278,13 +276,13 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Helpers
             ConfigurationReplicationTracer.Tracer.WriteInformation("Timeout occured waiting '{0}' minutes for remote server to report the notification status: {1}", new object[] { minutesTimeout.ToString(), serverName });
             // No exception is attached: a timeout is reported from the elapsed wait, not from a
             // thrown error.
-            Logger.LogMessage(0x1f, 0xaf1, MessageType.Error, null, string.Format(Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.SynchronisationTimeout, serverName, minutesTimeout));
+            Logger.LogMessage(NotificationTimeoutCode, ConfigurationReplication, MessageType.Error, null, string.Format(Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.SynchronisationTimeout, serverName, minutesTimeout));
         }
 
         public static void TerminationError(Exception exception)
         {
             ConfigurationReplicationTracer.Tracer.WriteError("The following error occurred whilst terminating the WCF service: {0}", new object[] { exception });
-            Logger.LogMessage(4, 0xaf1, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.TerminateException);
+            Logger.LogMessage(TerminateExceptionCode, ConfigurationReplication, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.TerminateException);
         }
 
         /// <summary>
@@ -294,7 +292,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Helpers
         public static void TerminationTimeout(Exception exception)
         {
             ConfigurationReplicationTracer.Tracer.WriteError("Timeout during WCF Service termination: {0}", new object[] { exception });
-            Logger.LogMessage(3, 0xaf1, MessageType.Error, null, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.TerminateTimeout);
+            Logger.LogMessage(TerminateTimeoutCode, ConfigurationReplication, MessageType.Error, null, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.TerminateTimeout);
         }
     }
 }

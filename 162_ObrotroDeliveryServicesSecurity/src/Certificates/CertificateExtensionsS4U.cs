@@ -310,8 +310,8 @@ namespace Obrotro.DeliveryServices.Security.Certificates
             }
 
             // Only the first three characters are set; the rest stay '\0' so the array keeps the
-            // required length of 8.
-            tokenSource.Name = new char[8];
+            // required length.
+            tokenSource.Name = new char[TOKEN_SOURCE.TOKEN_SOURCE_LENGTH];
             tokenSource.Name[0] = 'C';
             tokenSource.Name[1] = 'D';
             tokenSource.Name[2] = 'S';
