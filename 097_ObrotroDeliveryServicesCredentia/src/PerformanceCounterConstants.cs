@@ -17,7 +17,7 @@ namespace Obrotro.DeliveryServices.CredentialWallet.PerformanceCounters {
         /// Names must be unique within the category or creating the category fails.
         /// </summary>
         public const string EntryCountName = "Entry Count";
-        public const string PurgeCountName = "Purge Entries Time (Microseconds)";
+        public const string PurgeTimeName = "Purge Entries Time (Microseconds)";
         public const string PurgeMissedCountName = "Number of missed purge cycles";
         public const string MaxGenerationToPurgeCountName = "The maximum generation of entries to purge";
 

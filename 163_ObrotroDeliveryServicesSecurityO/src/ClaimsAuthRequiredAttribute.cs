@@ -320,9 +320,9 @@ namespace Obrotro.DeliveryServices.Security.ObneZo
         }
 
         /// <summary>
-        /// Returns true when the token passes. Despite its name, missedAnyClaim holds the pass
-        /// flag. Example: with types {a,b}, OR mode and only b present, the result is true. With
-        /// RequireAllClaimTypes set, a is missing and the result is false.
+        /// Returns true when the token passes. Example: with types {a,b}, OR mode and only b
+        /// present, the result is true. With RequireAllClaimTypes set, a is missing and the
+        /// result is false.
         /// </summary>
         private bool CheckRequiredClaimTypes(IToken token)
         {
@@ -331,7 +331,7 @@ namespace Obrotro.DeliveryServices.Security.ObneZo
             bool useAndOperator = this.RequireAllClaimTypes || (this.claimTypes.Count <= 1);
             // AND starts passing and fails on the first absent type. OR starts failing and passes
             // on the first present type.
-            bool missedAnyClaim = useAndOperator;
+            bool passed = useAndOperator;
             foreach (string claimType in this.claimTypes)
             {
                 // token.Principal is dereferenced, so a valid token must carry a principal. A null
@@ -342,18 +342,18 @@ namespace Obrotro.DeliveryServices.Security.ObneZo
                     if (useAndOperator)
                     {
                         ObneZoTracer.Tracer.WriteWarning("[ClaimsAuthRequiredAttribute] One of the required Claim types was not found.");
-                        missedAnyClaim = false;
+                        passed = false;
                         break;
                     }
                 }
                 else if (!useAndOperator)
                 {
-                    missedAnyClaim = true;
+                    passed = true;
                     break;
                 }
             }
 
-            if (!missedAnyClaim)
+            if (!passed)
             {
                 if (!useAndOperator)
                 {

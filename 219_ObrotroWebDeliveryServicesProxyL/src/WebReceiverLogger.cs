@@ -80,13 +80,9 @@ namespace Obrotro.Web.DeliveryServicesProxy.Logging
 			_logger.LogMessage(VersionDetectionFailureId, WebReceiverExeCategoryId, MessageType.Warning, null, message);
 		}
 
-		/// <summary>
-		/// The parameter is named pluginPath, but it fills the placeholder for the HTML5 launch URL
-		/// location.
-		/// </summary>
-		public void LogMissingHTML5LaunchURL(string pluginPath)
+		public void LogMissingHTML5LaunchURL(string launchUrlLocation)
 		{
-			var message = String.Format(Resources.MissingHTML5LaunchURLMessage, pluginPath);
+			var message = String.Format(Resources.MissingHTML5LaunchURLMessage, launchUrlLocation);
 			_logger.LogMessage(MissingHTML5LaunchURLId, WebReceiverExeCategoryId, MessageType.Warning, null, message);
 		}
 

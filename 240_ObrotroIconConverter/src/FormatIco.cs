@@ -25,7 +25,7 @@ namespace Obrotro.IconConverter {
 
         /// <summary>
         /// Frames of ico2 are appended only when ico1 holds no frame of the same format, so ico1
-        /// wins on duplicates; despite its name, notFound is true when a match exists.
+        /// wins on duplicates.
         /// </summary>
         public static void CombineIcos(Stream ico1, Stream ico2, Stream outputStream) {
             if (ico1 == null) throw new ArgumentNullException("ico1");
@@ -34,14 +34,14 @@ namespace Obrotro.IconConverter {
             var iconDir1 = IconDir.FromStream(ico1);
             var iconDir2 = IconDir.FromStream(ico2);
             foreach (var iconInfo in iconDir2.IconList) {
-                var notFound = false;
+                var found = false;
                 foreach (var compareIconInfo in iconDir1.IconList) {
                     if (compareIconInfo.IsSameFormat(iconInfo)) {
-                        notFound = true;
+                        found = true;
                         break;
                     }
                 }
-                if (!notFound) iconDir1.AddIcon(iconInfo);
+                if (!found) iconDir1.AddIcon(iconInfo);
             }
             iconDir1.ConvertToIco(outputStream);
         }

@@ -81,19 +81,18 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Helpers
         }
 
         /// <summary>
-        /// Despite the name, this is only called for failures: it always logs at Error level and
-        /// requires the exception that stopped the end-update step.
+        /// Logs at Error level the exception that stopped the end-update step.
         /// </summary>
-        internal static void ConfigurationUpdateEnded(Exception exception)
+        internal static void ConfigurationUpdateEndFailure(Exception exception)
         {
             ConfigurationReplicationTracer.Tracer.WriteError("Failed to execute the end update configuration process: {0}", new object[] { exception });
             Logger.LogMessage(EndUpdateConfigurationCode, ConfigurationReplication, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ServiceEndConfigurationUpdateFailure);
         }
 
         /// <summary>
-        /// Error counterpart of the begin-update step, logged under code 20.
+        /// Error counterpart of the begin-update step, logged under BeginUpdateConfigurationCode.
         /// </summary>
-        internal static void ConfigurationUpdateStarted(Exception exception)
+        internal static void ConfigurationUpdateStartFailure(Exception exception)
         {
             ConfigurationReplicationTracer.Tracer.WriteError("Failed to execute the begin update configuration process: {0}", new object[] { exception });
             Logger.LogMessage(BeginUpdateConfigurationCode, ConfigurationReplication, MessageType.Error, exception, Obrotro.DeliveryServices.ConfigurationReplication.Properties.Resources.ServiceBeginConfigurationUpdateFailure);

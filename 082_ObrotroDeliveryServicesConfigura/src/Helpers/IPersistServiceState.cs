@@ -22,11 +22,8 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.Helpers
         DateTime GetLastSyncStartTime();
         DateTime GetServerLastSyncStartTime(string server);
         
-        /// <summary>
-        /// The parameter is named lastStart, but it carries the end time for this setter.
-        /// </summary>
-        void SetLastSyncEndTime(DateTime lastStart);
-        void SetServerLastSyncEndTime(string server, DateTime lastStart);
+        void SetLastSyncEndTime(DateTime lastEnd);
+        void SetServerLastSyncEndTime(string server, DateTime lastEnd);
 
         /// <summary>
         /// Notification time exists only per server. There is no form without a server argument.

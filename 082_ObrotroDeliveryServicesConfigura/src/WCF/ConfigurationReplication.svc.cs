@@ -332,7 +332,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
             }
             catch(Exception ex)
             {
-                ConfigurationReplicationLogger.ConfigurationUpdateStarted(ex);
+                ConfigurationReplicationLogger.ConfigurationUpdateStartFailure(ex);
                 HandleLocalReplicationError(ex);
             }
             finally
@@ -368,7 +368,7 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
             }
             catch (Exception ex)
             {
-                ConfigurationReplicationLogger.ConfigurationUpdateEnded(ex);
+                ConfigurationReplicationLogger.ConfigurationUpdateEndFailure(ex);
                 HandleLocalReplicationError(ex);
             }
             finally

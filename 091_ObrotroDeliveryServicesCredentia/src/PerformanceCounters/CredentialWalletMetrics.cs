@@ -14,7 +14,7 @@ namespace Obrotro.DeliveryServices.CredentialWallet.PerformanceCounters
         private AveragingRateTotalCounter storeEntryCounter = new AveragingRateTotalCounter(PerformanceCounterConstants.Category, PerformanceCounterConstants.StoreCounterBaseName);
         private AveragingRateTotalCounter retrieveEntryCounter = new AveragingRateTotalCounter(PerformanceCounterConstants.Category, PerformanceCounterConstants.RetrieveCounterBaseName);
         private Int64ItemsCounter entryCountPerfCounter = new Int64ItemsCounter(PerformanceCounterConstants.Category, PerformanceCounterConstants.EntryCountName);
-        private MicrosecondTimeCounter purgeTimePerfCounter = new MicrosecondTimeCounter(PerformanceCounterConstants.Category, PerformanceCounterConstants.PurgeCountName);
+        private MicrosecondTimeCounter purgeTimePerfCounter = new MicrosecondTimeCounter(PerformanceCounterConstants.Category, PerformanceCounterConstants.PurgeTimeName);
         private Int64ItemsCounter purgeMissedCountPerfCounter = new Int64ItemsCounter(PerformanceCounterConstants.Category, PerformanceCounterConstants.PurgeMissedCountName);
         private Int64ItemsCounter maxGenerationToPurgeCountPerfCounter = new Int64ItemsCounter(PerformanceCounterConstants.Category, PerformanceCounterConstants.MaxGenerationToPurgeCountName);
         private Int64ItemsCounter gcGeneration0CollectionCountPerfCounter = new Int64ItemsCounter(PerformanceCounterConstants.Category, PerformanceCounterConstants.GCGeneration0CollectionCountName);

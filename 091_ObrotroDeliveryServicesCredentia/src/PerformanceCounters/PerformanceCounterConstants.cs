@@ -11,7 +11,7 @@ namespace Obrotro.DeliveryServices.CredentialWallet.PerformanceCounters
         public const string StoreCounterBaseName = "Store Entry";
         public const string RetrieveCounterBaseName = "Retrieve Entry";
         public const string EntryCountName = "Entry Count";
-        public const string PurgeCountName = "Purge Entries Time (Microseconds)";
+        public const string PurgeTimeName = "Purge Entries Time (Microseconds)";
         public const string PurgeMissedCountName = "Number of missed purge cycles";
         public const string MaxGenerationToPurgeCountName = "The maximum generation of entries to purge";
         public const string GCGeneration0CollectionCountName = "The GC Generation 0 collection count";

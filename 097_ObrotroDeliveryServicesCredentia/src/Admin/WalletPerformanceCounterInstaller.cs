@@ -45,10 +45,9 @@ namespace Obrotro.DeliveryServices.CredentialWallet.PerformanceCounters.Admin {
                 Int64ItemsCounter.CreateCounterCreationData(
                     PerformanceCounterConstants.EntryCountName));
 
-            // This counter is named by PurgeCountName but holds purge time, not a purge count.
             countersInstaller.Counters.AddRange(
                 MicrosecondTimeCounter.CreateCounterCreationData(
-                    PerformanceCounterConstants.PurgeCountName));
+                    PerformanceCounterConstants.PurgeTimeName));
 
             countersInstaller.Counters.AddRange(
                 Int64ItemsCounter.CreateCounterCreationData(

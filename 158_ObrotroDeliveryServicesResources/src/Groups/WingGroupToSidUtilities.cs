@@ -40,9 +40,9 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.Groups
 
             Dictionary<AccountInformation, FullAccountInfo> wingFullAccountInfoResponse = null;
             SourceIOException lastFarmException = null;
-            // Despite its name, this stays true only while every failure is
-            // SourceUnavailableException; one SourceIOException clears it.
-            bool atLeastOneSourceExceptionProduced = true;
+            // Stays true only while every failure is SourceUnavailableException; one
+            // SourceIOException clears it.
+            bool everyFailedFarmUnavailable = true;
             var wingRequestFormat = ConvertGroupNamesToWingRequestFormat(groupNames);
             // Farms are tried in order, and the first one that answers without either exception
             // ends the loop.
@@ -62,7 +62,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.Groups
                 {
                     Tracer.WriteInformation("Farm '{0}' unable to retrieve group information: {1}", farm.Name, ex);
                     lastFarmException = ex;
-                    atLeastOneSourceExceptionProduced = false;
+                    everyFailedFarmUnavailable = false;
                     continue;
                 }
 
@@ -73,7 +73,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.Groups
             // farms at all lastFarmException stays null.
             if(wingFullAccountInfoResponse == null)
             {
-                if (atLeastOneSourceExceptionProduced)
+                if (everyFailedFarmUnavailable)
                 {
                     Tracer.WriteError("No available farms, last exception: {0}", lastFarmException);
                     ResourcesLogger.LogNoFarmsAvailableError(lastFarmException);
