@@ -64,7 +64,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core
                 // so the Add calls below never hit a null.
                 deployer.Steps = deployer.GetDefaultDeploymentSteps() ?? new List<DeploymentStep>();
 
-                //ERR0057361 - Create local Obrotro groups at build step
+                // Create local Obrotro groups at build step
                 System.Diagnostics.Trace.WriteLine(String.Format("Adding step to create Local Group: {0} [{1}]", CredentialWalletReadGroup, Resources.CWReadGroupDescription));
                 // The group-creation steps are added before any early return below, so both
                 // credential-wallet groups are created even when no app pool account can be found.
@@ -105,17 +105,17 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core
                 // if no account then shouldn't continue
                 if (string.IsNullOrEmpty(appPoolAccount)) return;
 
-                //ERR0057361 - Add user to read group step
+                // Add user to read group step
                 System.Diagnostics.Trace.WriteLine(String.Format("Adding step to add user {0} Local Group: {1}", appPoolAccount, CredentialWalletReadGroup));
                 // These steps run after the create-group steps added above, so both
                 // credential-wallet groups exist before the account is added to them.
                 deployer.Steps.Add(new AddBuiltinUsertoLocalGroupStep(appPoolAccount, CredentialWalletReadGroup));
 
-                //ERR0057361 - Add user to write group step
+                // Add user to write group step
                 System.Diagnostics.Trace.WriteLine(String.Format("Adding step to add user {0} Local Group: {1}", appPoolAccount, CredentialWalletWriteGroup));
                 deployer.Steps.Add(new AddBuiltinUsertoLocalGroupStep(appPoolAccount, CredentialWalletWriteGroup));
 
-                //ERR0059168 - Add user to DelegatedAuthenticators read group step
+                // Add user to DelegatedAuthenticators read group step
                 System.Diagnostics.Trace.WriteLine(String.Format("Adding step to add user {0} Local Group: {1}", appPoolAccount, DelegatedAuthenticatorAccessGroup));
                 // No step in this method creates this group, so it has to exist on the machine
                 // before this step runs.

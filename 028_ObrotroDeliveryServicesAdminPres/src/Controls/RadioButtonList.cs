@@ -82,7 +82,7 @@ namespace Obrotro.DeliveryServices.Admin.Presentation.Controls
             // listBox may be null in some test cases
             if (listBox != null)
             {
-                // 109290: prevent context menu from appearing over the radio button panel for every row whose context menu isn't
+                // Prevent context menu from appearing over the radio button panel for every row whose context menu isn't
                 // handled locally
                 listBox.PreviewMouseRightButtonDown += (sender, args) => args.Handled = true;
             }

@@ -155,7 +155,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers
         [SuppressMessage("ReSharper", "SuggestBaseTypeForParameter")] // Ease mocking in tests
         private void PopulateDesktopInfo(ResourceDto resourceDto, ResourceWrapper resourceInfo)
         {
-            // CTX135548 - In some certain calls to DaaS, DesktopShared could just be absent but still AppDesktop in Resources REST APIs. Only populate Desktop info when this happens.
+            // In some calls to DaaS, DesktopShared could just be absent but still AppDesktop in Resources REST APIs. Only populate Desktop info when this happens.
             string hostname = resourceInfo.DesktopHostname;
             var assignmentType = ConvertModelToContract(resourceInfo.DesktopAssignmentType);
             // Desktop info is set only when there is a hostname or a recognised assignment type.

@@ -75,7 +75,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsSynchroniser.Replication
             // This occurs when notifications are intended only be received in the local process.
             if (notificationReplicationSettings.Replicate)
             {
-                // SRS01 Implement authentication and authorization on request messages
+                // Implement authentication and authorization on request messages
                 // If authenticationMode == Anonymous only check that the requester is in role
                 // otherwise Impersonate and check the are in role.
                 this.ApplyReplicationSecurity = notificationReplicationSettings.Endpoint.AuthenticationSettings.Mode != AuthenticationMode.none;
@@ -241,7 +241,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsSynchroniser.Replication
             {
                 try
                 {
-                    this.meshNode.Close(); // SRS01: Cleanup resources upon unloading
+                    this.meshNode.Close(); // Cleanup resources upon unloading
                     // If Close throws, the node is aborted and the field is still cleared so a
                     // later Start rebuilds it.
                     this.meshNode = null;
