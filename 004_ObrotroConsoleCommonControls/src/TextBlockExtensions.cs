@@ -43,8 +43,8 @@ namespace Obrotro.Console.CommonControls
       }
 
       // Without a trimming mode the flag is always false.
-      var t = textBlock.TextTrimming != TextTrimming.None && CalculateIsTextTrimmed(textBlock);
-      textBlock.SetValue(IsTextTrimmedKey, t);
+      var isTextTrimmed = textBlock.TextTrimming != TextTrimming.None && CalculateIsTextTrimmed(textBlock);
+      textBlock.SetValue(IsTextTrimmedKey, isTextTrimmed);
     }
 
     private static bool CalculateIsTextTrimmed(TextBlock textBlock)

@@ -28,11 +28,11 @@ namespace Obrotro.DeliveryServices.Admin.Authentication
         /// </summary>
         public static void RefreshAuthenticationSites()
         {
-            var esevent = IoC.Resolve<IEventAggregator>();
+            var eventAggregator = IoC.Resolve<IEventAggregator>();
 
             try
             {
-                esevent.GetEvent<ServiceRefreshStartedEvent>().Publish(new ServiceRefreshEventArgs("Authentication"));
+                eventAggregator.GetEvent<ServiceRefreshStartedEvent>().Publish(new ServiceRefreshEventArgs("Authentication"));
 
                 var bl = IoC.Resolve<IAuthenticationBL>();
                 // Only the first summary is used. A null or empty list still publishes a changed
@@ -45,14 +45,14 @@ namespace Obrotro.DeliveryServices.Admin.Authentication
                     summary = summaries[0];
                 }
                 
-                esevent.GetEvent<ServiceChangedNotificationEvent>().Publish(new ServiceChangedEventArgs("Authentication", summary));
+                eventAggregator.GetEvent<ServiceChangedNotificationEvent>().Publish(new ServiceChangedEventArgs("Authentication", summary));
             }
             catch (Exception e)
             {
                 Logger.LogException(e, Resources.AuthenticationController_RefreshAuthenticationSites_An_error_occured_during_refresh);
                 // Failures reach listeners as a refresh-failed event, so the caller never sees the
                 // exception.
-                RaiseErrorEvent(esevent, e);
+                RaiseErrorEvent(eventAggregator, e);
             }
         }
 

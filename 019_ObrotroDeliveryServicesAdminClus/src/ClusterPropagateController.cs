@@ -251,9 +251,9 @@ namespace Obrotro.DeliveryServices.Admin.Cluster.ScopeNode
                     return SummarySynchronizationState.Errored;
                 default:
                     // Serverstate which is not in progress is deemed as completed if the endtime has changed.
-                    var compQeustate = lastEndTime != compareEndTime ? SummarySynchronizationState.Completed : SummarySynchronizationState.Unknown;
-                    Logger.TraceInfo("Synchronization state? {0} " + "(currentState.LastEndTime {1}, lastSyncEndTime {2}).", compQeustate, lastEndTime, compareEndTime);
-                    return compQeustate;
+                    var notInProgressState = lastEndTime != compareEndTime ? SummarySynchronizationState.Completed : SummarySynchronizationState.Unknown;
+                    Logger.TraceInfo("Synchronization state? {0} " + "(currentState.LastEndTime {1}, lastSyncEndTime {2}).", notInProgressState, lastEndTime, compareEndTime);
+                    return notInProgressState;
             }
 
         }

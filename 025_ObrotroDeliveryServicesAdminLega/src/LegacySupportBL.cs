@@ -76,11 +76,11 @@ namespace Obrotro.DeliveryServices.Admin.LegacySupport.PowerShell
         {
             Logger.TraceInfo(LegacySupport.PowerShell.Properties.Resources.LegacySupportBL_GetDefaultPnaConfigUrl, siteId);
 
-            GetDefaultPnaConfigUrlCommand setDefaultPnaStoreCommand = new GetDefaultPnaConfigUrlCommand(siteId);
+            GetDefaultPnaConfigUrlCommand getDefaultPnaConfigUrlCommand = new GetDefaultPnaConfigUrlCommand(siteId);
             // Runs the command, then reads its property, which SetResult filled during the run; it
             // is null when the cmdlet returned no result.
-            this.CommandRunnerFactory.Create().RunCommand(setDefaultPnaStoreCommand);
-            return setDefaultPnaStoreCommand.DefaultPnaConfigUrl;
+            this.CommandRunnerFactory.Create().RunCommand(getDefaultPnaConfigUrlCommand);
+            return getDefaultPnaConfigUrlCommand.DefaultPnaConfigUrl;
         }
 
         public void SetPasswordChangeOptionForAllPnaStore(bool allowUserPasswordChange)

@@ -98,10 +98,10 @@ namespace Obrotro.DeliveryServices.Admin.LegacySupportExtension
             Logger.TraceInfo("Legacy Support: Called OnStoreCreated for store named: '{0}'", newStoreName);
 
             // enable pna support on the newly created store
-            bool passwordChangeExpired = LegacySupportUtilities.GetAllowUserToChangeExpiredPassword(newStoreSummary.IISSiteDetails);
+            bool allowUserToChangeExpiredPassword = LegacySupportUtilities.GetAllowUserToChangeExpiredPassword(newStoreSummary.IISSiteDetails);
             // Support is enabled before the default check, and unlike setting the default, a
             // failure here is not caught and goes to the event publisher.
-            legacySupportBL.EnablePnaSupport(newStoreSummary.IISSiteDetails, passwordChangeExpired);
+            legacySupportBL.EnablePnaSupport(newStoreSummary.IISSiteDetails, allowUserToChangeExpiredPassword);
 
             // check if we should make this store to the default for legacy support
             long siteId = newStoreSummary.IISSiteDetails.Id;

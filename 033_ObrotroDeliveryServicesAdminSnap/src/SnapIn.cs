@@ -245,10 +245,10 @@ namespace Obrotro.DeliveryServices.Admin.SnapIn
                 if (Convert.ToBoolean(CustomDataService.GetValue(MscDataKey.RalveVanSideBySideDeployment)))
                 {
                     Logger.TraceInfo("AdminConsoleSnapIn.SetConsoleEnabledState: RalveVan side-by-side - checking for external configuration...");
-                    OperationMode enableStatus = FrameworkBL.GetAdminConsoleOperationMode();
+                    OperationMode operationMode = FrameworkBL.GetAdminConsoleOperationMode();
                     // In side-by-side mode the console is usable only in IsolatedForPortalPages
                     // mode; every other mode disables it.
-                    enableConsole = enableStatus == OperationMode.IsolatedForPortalPages;
+                    enableConsole = operationMode == OperationMode.IsolatedForPortalPages;
                     if (!enableConsole)
                     {
                         var consoleDisabledViewModel = IoC.Resolve<ConsoleDisabledViewModel>();
@@ -343,9 +343,9 @@ namespace Obrotro.DeliveryServices.Admin.SnapIn
             }
 
             // The operation mode is read only after PowerShell is known to be usable.
-            OperationMode enabledStatus = FrameworkBL.GetAdminConsoleOperationMode();
+            OperationMode operationMode = FrameworkBL.GetAdminConsoleOperationMode();
             // Multi-tenant mode always disables the console, whatever the side-by-side setting.
-            if (enabledStatus == OperationMode.MultiTenant)
+            if (operationMode == OperationMode.MultiTenant)
             {
                 IsEnabled = false;
                 var consoleDisabledViewModel = IoC.Resolve<ConsoleDisabledViewModel>();
@@ -354,7 +354,7 @@ namespace Obrotro.DeliveryServices.Admin.SnapIn
             }
 
             // Outside multi-tenant mode, the result depends on the registry side-by-side flag.
-            IsEnabled = CheckXDSideBySideMode(enabledStatus);
+            IsEnabled = CheckXDSideBySideMode(operationMode);
         }
 
 
@@ -600,11 +600,11 @@ namespace Obrotro.DeliveryServices.Admin.SnapIn
             Logger.TraceInfo("Decoded Xml information ready to deserialize\n{0}", xmlString);
 
             MscFileData contents;
-            using (StringReader r = new StringReader(xmlString))
-            using (XmlReader xmlReader = XmlReader.Create(r, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
+            using (StringReader reader = new StringReader(xmlString))
+            using (XmlReader xmlReader = XmlReader.Create(reader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
             {
-                var x = new System.Xml.Serialization.XmlSerializer(typeof(MscFileData));
-                contents = (MscFileData)x.Deserialize(xmlReader);
+                var serializer = new System.Xml.Serialization.XmlSerializer(typeof(MscFileData));
+                contents = (MscFileData)serializer.Deserialize(xmlReader);
             }
 
             Logger.TraceInfo("Exit MscFileData.FromBytes");
@@ -624,12 +624,12 @@ namespace Obrotro.DeliveryServices.Admin.SnapIn
             byte[] data;
             // Invariant culture keeps the serialized values independent of the user's locale, so a
             // file saved under one culture loads under another.
-            using (StringWriter r = new StringWriter(CultureInfo.InvariantCulture))
+            using (StringWriter writer = new StringWriter(CultureInfo.InvariantCulture))
             {
-                var x = new System.Xml.Serialization.XmlSerializer(typeof(MscFileData));
-                x.Serialize(r, instance);
+                var serializer = new System.Xml.Serialization.XmlSerializer(typeof(MscFileData));
+                serializer.Serialize(writer, instance);
 
-                string xmlString = r.ToString();
+                string xmlString = writer.ToString();
                 Logger.TraceInfo("Serialized Xml information ready to encode\n{0}", xmlString);
 
                 // Saved as UTF-8 bytes to match the decoding in FromBytes. The XML declaration

@@ -213,9 +213,9 @@ namespace Obrotro.DeliveryServices.Admin.Stores
                 }
                 if (Mode == OperationMode.Full)
                 {
-                    FullConfigControl view2 = new FullConfigControl();
-                    view2.Initialize(this, view);
-                    return view2;
+                    FullConfigControl fullConfigControl = new FullConfigControl();
+                    fullConfigControl.Initialize(this, view);
+                    return fullConfigControl;
                 }
             }
             return null;
@@ -429,14 +429,14 @@ namespace Obrotro.DeliveryServices.Admin.Stores
         private void SetupIcon()
         {
             // Set our icon (for the node)
-            var uri = ImageUtils.GetBitmapFromPackUri("pack://application:,,,/Obrotro.Console.CommonControls;Component/DeliveryServicesImages/001_Stores_h32bit_16.png");
+            var smallIcon = ImageUtils.GetBitmapFromPackUri("pack://application:,,,/Obrotro.Console.CommonControls;Component/DeliveryServicesImages/001_Stores_h32bit_16.png");
             // The same index serves as both the normal and the selected icon.
-            int imageIndex = SnapIn.SmallImages.AddStrip(uri);
+            int imageIndex = SnapIn.SmallImages.AddStrip(smallIcon);
             ImageIndex = imageIndex;
             SelectedImageIndex = imageIndex;
 
-            var uri32 = ImageUtils.GetBitmapFromPackUri("pack://application:,,,/Obrotro.Console.CommonControls;Component/DeliveryServicesImages/001_Stores_h32bit_32.png");
-            SnapIn.LargeImages.AddStrip(uri32);
+            var largeIcon = ImageUtils.GetBitmapFromPackUri("pack://application:,,,/Obrotro.Console.CommonControls;Component/DeliveryServicesImages/001_Stores_h32bit_32.png");
+            SnapIn.LargeImages.AddStrip(largeIcon);
         }
 
         /// <summary>

@@ -63,9 +63,9 @@ namespace Obrotro.DeliveryServices.Admin.WebReceiver.PowerShell
         {
             Logger.TraceInfo("Getting stores list");
 
-            GetStoresCommand getAppsInSubScopeCommand = new GetStoresCommand();
-            this.CommandRunnerFactory.Create().RunCommand(getAppsInSubScopeCommand);
-            List<SiteSummary> storeSummaries = getAppsInSubScopeCommand.SiteSummaries;
+            GetStoresCommand getStoresCommand = new GetStoresCommand();
+            this.CommandRunnerFactory.Create().RunCommand(getStoresCommand);
+            List<SiteSummary> storeSummaries = getStoresCommand.SiteSummaries;
 
             if (storeSummaries != null && storeSummaries.Count > 0)
             {

@@ -276,10 +276,9 @@ namespace Obrotro.DeliveryServices.Admin.WebReceiver.ScopeNode
         /// <param name="eventArgs">The event args</param>
         private void OnAuthCertificateChanged(ServiceCertificateChangedEventArgs eventArgs)
         {
-            // The certificate update goes to the desktop appliance layer, even though the local
-            // variable name says otherwise.
-            IDesktopApplianceBL webReceiversController = IoC.Resolve<IDesktopApplianceBL>();
-            webReceiversController.UpdateAuthenticationCertificate(eventArgs.ServiceCertificateId, eventArgs.Certificate);
+            // The certificate update goes to the desktop appliance layer.
+            IDesktopApplianceBL desktopApplianceBL = IoC.Resolve<IDesktopApplianceBL>();
+            desktopApplianceBL.UpdateAuthenticationCertificate(eventArgs.ServiceCertificateId, eventArgs.Certificate);
         }
 
         /// <summary>
@@ -302,8 +301,8 @@ namespace Obrotro.DeliveryServices.Admin.WebReceiver.ScopeNode
         {
             // Pack URI into this assembly's embedded Images folder, matching the 32-pixel icon
             // used in SetupIcon.
-            string assemblyName = @"pack://application:,,,/Obrotro.DeliveryServices.Admin.WebReceiver.ScopeNode;Component/Images/";
-            string source = assemblyName + "000_Receiver_h32bit_32.png";
+            string imagesPackUriPrefix = @"pack://application:,,,/Obrotro.DeliveryServices.Admin.WebReceiver.ScopeNode;Component/Images/";
+            string source = imagesPackUriPrefix + "000_Receiver_h32bit_32.png";
 
             return source;
         }

@@ -571,11 +571,11 @@ DependencyProperty.RegisterAttached("PropagateColumnProperties",
                 return;
             }
 
-            GridViewColumn clickedHeader = header.Column;
+            GridViewColumn clickedColumn = header.Column;
 
             // Columns with neither a SortByPropertyName nor a Binding as DisplayMemberBinding
             // cannot be sorted, so their header clicks are ignored.
-            var property = GetPropertyToSortOn(clickedHeader);
+            var property = GetPropertyToSortOn(clickedColumn);
             if (string.IsNullOrEmpty(property))
             {
                 return;
@@ -588,7 +588,7 @@ DependencyProperty.RegisterAttached("PropagateColumnProperties",
             }
 
             // set the current sorting direction
-            ListSortDirection? direction = GetColumnSortDirection(clickedHeader);
+            ListSortDirection? direction = GetColumnSortDirection(clickedColumn);
 
             // firstly click the header - Ascending, otherwise Descending
             ListSortDirection newDir = !direction.HasValue

@@ -25,30 +25,30 @@ namespace Obrotro.DeliveryServices.Admin.LegacySupportViewExtension.Commands
         {
             add
             {
-                EventHandler handler2;
+                EventHandler observedHandlers;
                 EventHandler canExecuteChanged = _canExecuteChanged;
                 // Retry until no other thread changed the field between the read and the swap, so
                 // concurrent subscriptions are never lost.
                 do
                 {
-                    handler2 = canExecuteChanged;
-                    EventHandler handler3 = (EventHandler)Delegate.Combine(handler2, value);
-                    canExecuteChanged = System.Threading.Interlocked.CompareExchange(ref _canExecuteChanged, handler3, handler2);
+                    observedHandlers = canExecuteChanged;
+                    EventHandler updatedHandlers = (EventHandler)Delegate.Combine(observedHandlers, value);
+                    canExecuteChanged = System.Threading.Interlocked.CompareExchange(ref _canExecuteChanged, updatedHandlers, observedHandlers);
                 }
-                while (canExecuteChanged != handler2);
+                while (canExecuteChanged != observedHandlers);
             }
             remove
             {
-                EventHandler handler2;
+                EventHandler observedHandlers;
                 EventHandler canExecuteChanged = _canExecuteChanged;
                 // Same retry loop as add; removing an unknown handler leaves the list unchanged.
                 do
                 {
-                    handler2 = canExecuteChanged;
-                    EventHandler handler3 = (EventHandler)Delegate.Remove(handler2, value);
-                    canExecuteChanged = System.Threading.Interlocked.CompareExchange(ref _canExecuteChanged, handler3, handler2);
+                    observedHandlers = canExecuteChanged;
+                    EventHandler updatedHandlers = (EventHandler)Delegate.Remove(observedHandlers, value);
+                    canExecuteChanged = System.Threading.Interlocked.CompareExchange(ref _canExecuteChanged, updatedHandlers, observedHandlers);
                 }
-                while (canExecuteChanged != handler2);
+                while (canExecuteChanged != observedHandlers);
             }
         }
 

@@ -111,7 +111,7 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.Controller
 
                     // A null beacon list is treated like fewer than two beacons, which keeps the
                     // OK button disabled.
-                    if (externalBeacons != null && externalBeacons.Count >= 2)
+                    if (externalBeacons != null && externalBeacons.Count >= StoreGatewaysAssociation.MinExternalBeaconsCount)
                     {
                         Logger.TraceInfo("External beacons defined");
                         messageBox.ViewModel.Content = new StoreCfgExportProvFileExpandableViewModel(storeSiteSummary, defaultRemoteAccessGateway, remoteAccessGateways, internalBeacons, externalBeacons);
@@ -524,7 +524,7 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.Controller
 
             // Once a store has gateways it needs at least two external beacons; with 0 or 1 the
             // whole multi-store export is blocked, because one failing store makes All() false.
-            if (assocStore.ExternalBeacons.Count < 2)
+            if (assocStore.ExternalBeacons.Count < StoreGatewaysAssociation.MinExternalBeaconsCount)
             {
                 Logger.TraceInfo("'{0}' has associated gateways but has '{1}' external beacons.", storeName, assocStore.ExternalBeacons.Count);
                 return false;

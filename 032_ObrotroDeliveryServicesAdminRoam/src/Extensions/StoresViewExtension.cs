@@ -237,8 +237,8 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.Extensions
                     List<ExtendedGatewayDTO> newGateWayDtoList = new List<ExtendedGatewayDTO>();
                     foreach (var selectedGateway in dialog.ViewModel.RemoteAccessViewModel.SelectedGatewaysList)
                     {
-                        var gatewayDtoList = storesNodeExtension.Gateways.FirstOrDefault(gw => gw.ID == selectedGateway.ID);
-                        newGateWayDtoList.Add(gatewayDtoList);
+                        var matchingGateway = storesNodeExtension.Gateways.FirstOrDefault(gw => gw.ID == selectedGateway.ID);
+                        newGateWayDtoList.Add(matchingGateway);
                     }
                     // Published only on OK; the full new selection is sent, replacing rather than
                     // adding to the previous association.

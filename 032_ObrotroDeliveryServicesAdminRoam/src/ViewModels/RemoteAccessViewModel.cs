@@ -352,13 +352,13 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.StoreExtensions.ViewModels
          }
 
          //Set new gateway to checked
-         var gatewayRef = GatewaysList.FirstOrDefault(gw => !oldGateways.Contains(gw.ID));
-         if (gatewayRef != null)
+         var newGateway = GatewaysList.FirstOrDefault(gw => !oldGateways.Contains(gw.ID));
+         if (newGateway != null)
          {
-            gatewayRef.IsChecked = true;
+            newGateway.IsChecked = true;
             // Only the new gateway is passed here explicitly. Restoring the earlier selections
             // relies on setting IsChecked to refresh the selected list.
-            UpdateSelectedGatewayList(gatewayRef);
+            UpdateSelectedGatewayList(newGateway);
          }
       }
 

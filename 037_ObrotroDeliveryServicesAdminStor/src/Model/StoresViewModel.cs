@@ -187,8 +187,8 @@
 
              stores.Clear();
 
-             var siteName = new GridColumnViewModel(StoreNameColumnID) { Name = Resources.StoresListControl_Name };
-             var nativeUrl = new GridColumnViewModel(StoreUrlColumnID) { Name = Resources.StoresListControl_Store_URL };
+             var nameColumn = new GridColumnViewModel(StoreNameColumnID) { Name = Resources.StoresListControl_Name };
+             var urlColumn = new GridColumnViewModel(StoreUrlColumnID) { Name = Resources.StoresListControl_Store_URL };
 
              // Stores are sorted by friendly name in natural order, so "Store2" comes before
              // "Store10"; the grid values are added in the same loop so row order matches the
@@ -196,8 +196,8 @@
              foreach (var summary in storeSummaries.OrderBy(s => s.IISSiteDetails.FriendlyName, new NaturalStringComparer()))
              {
                  stores.Add(new StoreViewModel(summary));
-                 siteName.AddValue(summary.IISSiteDetails.FriendlyName);
-                 nativeUrl.AddValue(summary.Url);
+                 nameColumn.AddValue(summary.IISSiteDetails.FriendlyName);
+                 urlColumn.AddValue(summary.Url);
              }
 
              Grid.ResetColumns();
@@ -224,7 +224,7 @@
                      SelectedStore = stores[0];
              }
 
-             ResetStoresGrid(new List<GridColumnViewModel> { siteName, nativeUrl });
+             ResetStoresGrid(new List<GridColumnViewModel> { nameColumn, urlColumn });
              // Loading completes only after the grid has been rebuilt, and any earlier refresh
              // error is cleared.
              IsLoading = false;

@@ -46,7 +46,7 @@ namespace Obrotro.DeliveryServices.Admin.Wing.Common.Dialogs
         }
 
         /// <summary>
-        /// InitialFarmName is set before FarmName. IsValidFarmName calls Equals on InitialFarmName,
+        /// InitialFarmName is set before FarmName. GetFarmNameInvalidReason calls Equals on InitialFarmName,
         /// so it must be non-null once a non-empty name is validated. Farms are appended without
         /// checking for duplicates, so calling this twice lists them twice.
         /// </summary>
@@ -343,7 +343,7 @@ namespace Obrotro.DeliveryServices.Admin.Wing.Common.Dialogs
 
         private string GetInvalidReason()
         {
-            string invalidReason = this.IsValidFarmName();
+            string invalidReason = this.GetFarmNameInvalidReason();
             if (invalidReason != null)
             {
                 return invalidReason;
@@ -370,7 +370,7 @@ namespace Obrotro.DeliveryServices.Admin.Wing.Common.Dialogs
         /// <summary>
         /// Returns null when the name is acceptable, otherwise the message to show.
         /// </summary>
-        private string IsValidFarmName()
+        private string GetFarmNameInvalidReason()
         {
             if (string.IsNullOrEmpty(this.FarmName))
             {

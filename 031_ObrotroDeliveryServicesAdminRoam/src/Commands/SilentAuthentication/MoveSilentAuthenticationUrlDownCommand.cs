@@ -46,16 +46,16 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.Gateways.Commands.SilentAuthent
         public override void Execute(object parameter)
         {
             // The value is captured before removal so it can be reinserted and reselected.
-            var selectedAdapter = ViewModel.SelectedSilentAuthenticationUrl;
+            var selectedUrl = ViewModel.SelectedSilentAuthenticationUrl;
             var selectedSilentAuthSvrIndex = SelectedSilentAuthenticationUrlIndex();
             // Example: in [x,y,z], moving y removes it to give [x,z], then inserting at 2 gives
             // [x,z,y].
             var moveDestinationIndex = selectedSilentAuthSvrIndex + 1;
 
             ViewModel.SilentAuthenticationUrls.RemoveAt(selectedSilentAuthSvrIndex);
-            ViewModel.SilentAuthenticationUrls.Insert(moveDestinationIndex, selectedAdapter);
+            ViewModel.SilentAuthenticationUrls.Insert(moveDestinationIndex, selectedUrl);
             // The moved entry is reselected after removal and reinsertion.
-            ViewModel.SelectedSilentAuthenticationUrl = selectedAdapter;
+            ViewModel.SelectedSilentAuthenticationUrl = selectedUrl;
         }
     }
 }

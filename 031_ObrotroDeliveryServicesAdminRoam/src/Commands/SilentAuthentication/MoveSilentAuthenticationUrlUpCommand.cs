@@ -45,16 +45,16 @@ namespace Obrotro.DeliveryServices.Admin.Roaming.Gateways.Commands.SilentAuthent
         /// </param>
         public override void Execute(object parameter)
         {
-            var selectedAdapter = ViewModel.SelectedSilentAuthenticationUrl;
+            var selectedUrl = ViewModel.SelectedSilentAuthenticationUrl;
             var selectedSilentAuthSvrIndex = SelectedSilentAuthenticationUrlIndex();
             // Example: in [x,y,z], moving y removes it to give [x,z], then inserting at 0 gives
             // [y,x,z].
             var moveDestinationIndex = selectedSilentAuthSvrIndex - 1;
 
             ViewModel.SilentAuthenticationUrls.RemoveAt(selectedSilentAuthSvrIndex);
-            ViewModel.SilentAuthenticationUrls.Insert(moveDestinationIndex, selectedAdapter);
+            ViewModel.SilentAuthenticationUrls.Insert(moveDestinationIndex, selectedUrl);
             // The moved entry is reselected so repeated clicks keep moving the same item.
-            ViewModel.SelectedSilentAuthenticationUrl = selectedAdapter;
+            ViewModel.SelectedSilentAuthenticationUrl = selectedUrl;
         }
     }
 }

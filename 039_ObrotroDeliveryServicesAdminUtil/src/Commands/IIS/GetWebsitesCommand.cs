@@ -43,8 +43,8 @@ namespace Obrotro.DeliveryServices.Admin.Utils.PowerShell.Commands.IIS
                                   Id = Convert.ToInt64(psObject.GetMemberValue("Id"))
                               };
             
-            var siteDetailsSInBaseObject = psObject.GetMemberValue("Applications");
-            webSite.Applications.AddRange(GetApplications(siteDetailsSInBaseObject));
+            var applicationsInBaseObject = psObject.GetMemberValue("Applications");
+            webSite.Applications.AddRange(GetApplications(applicationsInBaseObject));
 
             var bindingsInBaseObject = psObject.GetMemberValue("Bindings");
             webSite.Bindings.AddRange(GetBindings(bindingsInBaseObject));

@@ -31,11 +31,11 @@ namespace Obrotro.DeliveryServices.Admin.Authentication.Extensions.ExplicitCommo
                     var parentViewModel = viewModel.DomainsViewModel;
                     // Captured before the lists change, because the comparison needs the old name.
                     var wasDefault = parentViewModel.SelectedItem == parentViewModel.DefaultDomain;
-                    var selectedDomain = parentViewModel.Items.IndexOf(parentViewModel.SelectedItem);
+                    var selectedIndex = parentViewModel.Items.IndexOf(parentViewModel.SelectedItem);
 
-                    parentViewModel.Items[selectedDomain] = viewModel.DomainName;
-                    parentViewModel.DefaultDomainChoices[selectedDomain] = viewModel.DomainName;
-                    parentViewModel.SelectedItem = parentViewModel.Items[selectedDomain];
+                    parentViewModel.Items[selectedIndex] = viewModel.DomainName;
+                    parentViewModel.DefaultDomainChoices[selectedIndex] = viewModel.DomainName;
+                    parentViewModel.SelectedItem = parentViewModel.Items[selectedIndex];
 
                     // If the edited domain was the default, the default follows the new name.
                     if (wasDefault) parentViewModel.DefaultDomain = viewModel.DomainName;

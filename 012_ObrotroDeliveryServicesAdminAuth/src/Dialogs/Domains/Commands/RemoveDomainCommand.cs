@@ -22,10 +22,10 @@ namespace Obrotro.DeliveryServices.Admin.Authentication.Extensions.ExplicitCommo
             var swViewModel = (DomainsFormViewModel)ViewModel;
             var wasDefault = swViewModel.SelectedItem == swViewModel.DefaultDomain;
             // IndexOf returns -1 if nothing is selected, and RemoveAt would then throw.
-            var selectedDomain = swViewModel.Items.IndexOf(ViewModel.SelectedItem);
+            var selectedIndex = swViewModel.Items.IndexOf(ViewModel.SelectedItem);
 
-            swViewModel.Items.RemoveAt(selectedDomain);
-            swViewModel.DefaultDomainChoices.RemoveAt(selectedDomain);
+            swViewModel.Items.RemoveAt(selectedIndex);
+            swViewModel.DefaultDomainChoices.RemoveAt(selectedIndex);
             if (wasDefault)
             {
                 // Removing the default moves the default to the first remaining domain, or to null
