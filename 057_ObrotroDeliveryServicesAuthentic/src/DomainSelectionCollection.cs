@@ -71,7 +71,7 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core.Configuration
                 return new string[0];
             }
 
-            var cds = new List<string>();
+            var distinctDomains = new List<string>();
             var ids = from DomainSelectionElement domain in this
                       select domain.Domain;
 
@@ -79,15 +79,15 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core.Configuration
             {
                 // Domains that differ only by case count as duplicates, and the whole read fails.
                 // The other domains keep the order they have in the configuration.
-                if (cds.Any(MatchesDomain(domain)))
+                if (distinctDomains.Any(MatchesDomain(domain)))
                 {
                     throw new ConfigurationErrorsException(string.Format(Resources.DomainAlreadySpecified, domain));
                 }
 
-                cds.Add(domain);
+                distinctDomains.Add(domain);
             }
 
-            return cds.ToArray();
+            return distinctDomains.ToArray();
         }
     }
 }

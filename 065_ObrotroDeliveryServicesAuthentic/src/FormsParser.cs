@@ -512,7 +512,7 @@ namespace Obrotro.DeliveryServices.Authentication.FormsProtocol
             XmlNodeList nodes = GetNodes(AuthResponseElement + AuthRequirementsElement + RequirementsElement + RequirementElement + LabelElement + TypeElement + "[text()='" + msgType + "']/ancestor::" + LabelElement.Substring(1));
 
             // Always returns an array, which is empty when nothing matches, never null.
-            List<FormsMessage> arr = new List<FormsMessage>();
+            List<FormsMessage> messages = new List<FormsMessage>();
             if (nodes != null)
             {
                 foreach (XmlNode node in nodes)
@@ -541,13 +541,13 @@ namespace Obrotro.DeliveryServices.Authentication.FormsProtocol
                                 Type = msgType
                             };
 
-                        arr.Add(msg);
+                        messages.Add(msg);
                     }
 
                 }
             }
 
-            return arr.ToArray();
+            return messages.ToArray();
             
         }
 

@@ -49,17 +49,17 @@ namespace Obrotro.DeliveryServices.Configuration.Helpers
                     }
                     else if (typeof(IDictionaryArrayProvider).IsAssignableFrom(propertyType))
                     {
-                        var strArray = (IDictionaryArrayProvider)propertyValue;
-                        if (strArray != null)
+                        var arrayProvider = (IDictionaryArrayProvider)propertyValue;
+                        if (arrayProvider != null)
                         {
-                            var arrPropVal = strArray.ToArray();
-                            if (arrPropVal != null)
+                            var values = arrayProvider.ToArray();
+                            if (values != null)
                             {
                                 // Arrays are comma-joined, so ["a","b"] becomes "a,b"; an empty
                                 // array only appears, as "", when IncludeIfEmpty is set.
                                 var includeIfEmpty = (dictAttribute != null) && dictAttribute.IncludeIfEmpty;
-                                if (arrPropVal.Length > 0 || includeIfEmpty)
-                                    result.Add(key, String.Join(",", arrPropVal));
+                                if (values.Length > 0 || includeIfEmpty)
+                                    result.Add(key, String.Join(",", values));
                             }
                         }
                     }

@@ -32,9 +32,9 @@ namespace Obrotro.DeliveryServices.Configuration.Helpers
             if (String.IsNullOrEmpty(factoryType))
                 throw new ArgumentOutOfRangeException("factoryType");
 
-            var c = CreateObjectFactory(factoryType);
+            var factory = CreateObjectFactory(factoryType);
             // The factory gets the element as given, which may be null.
-            return c.CreateObject(config);
+            return factory.CreateObject(config);
         }
 
         /// <summary>
@@ -49,8 +49,8 @@ namespace Obrotro.DeliveryServices.Configuration.Helpers
         public static Object CreateObjectFromFactory(String factoryType, ConfigurationElement configElement, String property)
         {
             // A missing property gives a null element, which is handed on to the factory.
-            var c = ConfigurationUtil.GetElement<ConfigurationElement>(configElement, property);
-            return CreateObjectFromFactory(factoryType, c);
+            var element = ConfigurationUtil.GetElement<ConfigurationElement>(configElement, property);
+            return CreateObjectFromFactory(factoryType, element);
         }
 
         /// <summary>
@@ -102,9 +102,9 @@ namespace Obrotro.DeliveryServices.Configuration.Helpers
         /// </summary>
         public static Object CreateObjectOfType(String typeDef)
         {
-            var c = CreateType(typeDef);
+            var type = CreateType(typeDef);
             // The type needs a public parameterless constructor.
-            return Activator.CreateInstance(c);
+            return Activator.CreateInstance(type);
         }
 
         /// <summary>
@@ -149,14 +149,14 @@ namespace Obrotro.DeliveryServices.Configuration.Helpers
         private static IConfiguredObjectFactory CreateObjectFactory(String factoryType)
         {
             var result = CreateObjectOfType(factoryType);
-            var c = result as IConfiguredObjectFactory;
-            if (c == null)
+            var factory = result as IConfiguredObjectFactory;
+            if (factory == null)
             {
                 Trace.TraceError("{0} does not implement IConfiguredObjectFactory", factoryType);
                 throw new ConfigurationErrorsException(String.Format(Resources.NotConfiguredObjectFactoryFormat, factoryType));
             }
 
-            return c;
+            return factory;
         }
 
         #endregion

@@ -41,14 +41,14 @@ namespace Obrotro.DeliveryServices.DazzleResources.Installer
 			if (deployer != null)
 			{
 				// Every later step edits this file, so deployment stops here if it is missing.
-				string text = base.FindConfigurationFile();
-				if (text == null)
+				string configFilePath = base.FindConfigurationFile();
+				if (configFilePath == null)
 				{
 					throw new Exception(string.Format("Cannot find configuration file for store", new object[0]));
 				}
 				// Starts from the default steps so the custom steps below run after them.
 				deployer.Steps = (deployer.GetDefaultDeploymentSteps() ?? new List<DeploymentStep>());
-				deployer.Steps.Add(new SetConfigurationAttributeToGuidStep(text, "//configuration/obrotro.deliveryservices/resourcesService", "id"));
+				deployer.Steps.Add(new SetConfigurationAttributeToGuidStep(configFilePath, "//configuration/obrotro.deliveryservices/resourcesService", "id"));
 				Trace.WriteLine(string.Format("Adding step to create Local Group: {0} [{1}]", "ObrotroCWServiceReadUsers", Properties.Resources.CWReadGroupDescription));
 				// The group must be created before the app pool account is added to it.
 				deployer.Steps.Add(new CreateLocalGroupStep("ObrotroCWServiceReadUsers", Properties.Resources.CWReadGroupDescription));
@@ -61,7 +61,7 @@ namespace Obrotro.DeliveryServices.DazzleResources.Installer
 					deployer.Steps.Add(new AddBuiltinUsertoLocalGroupStep(appPoolAccount, "ObrotroCWServiceReadUsers"));
 				}
 				// Gives the logoff ticket HMAC a fresh random key on each deployment.
-				deployer.Steps.Add(new SetConfigurationAttributeToSecureRandomValueStep(text, "//configuration/obrotro.deliveryservices/cryptography/hmac/add[@name='logoffTicket']", "key"));
+				deployer.Steps.Add(new SetConfigurationAttributeToSecureRandomValueStep(configFilePath, "//configuration/obrotro.deliveryservices/cryptography/hmac/add[@name='logoffTicket']", "key"));
 			}
 		}
 
@@ -127,17 +127,17 @@ namespace Obrotro.DeliveryServices.DazzleResources.Installer
 						if (dictionary.ContainsKey(instance.Id))
 						{
 							XmlDocument xmlDocument = dictionary[instance.Id];
-							XmlNode xmlNode = xmlDocument.SelectSingleNode("/configuration/connectionStrings/add[@name='DazzleResources.DataSource']/@connectionString");
-							XmlNode xmlNode2 = xmlDocument.SelectSingleNode("/configuration/connectionStrings/add[@name='DazzleResources.DataSource']/@providerName");
+							XmlNode connectionStringNode = xmlDocument.SelectSingleNode("/configuration/connectionStrings/add[@name='DazzleResources.DataSource']/@connectionString");
+							XmlNode providerNameNode = xmlDocument.SelectSingleNode("/configuration/connectionStrings/add[@name='DazzleResources.DataSource']/@providerName");
 							// Empty attributes are ignored so a value already in the data is not
 							// overwritten with blank.
-							if (xmlNode != null && !string.IsNullOrEmpty(xmlNode.InnerText))
+							if (connectionStringNode != null && !string.IsNullOrEmpty(connectionStringNode.InnerText))
 							{
-								base.Data["ConnectionString"] = xmlNode.InnerText;
+								base.Data["ConnectionString"] = connectionStringNode.InnerText;
 							}
-							if (xmlNode2 != null && !string.IsNullOrEmpty(xmlNode2.InnerText))
+							if (providerNameNode != null && !string.IsNullOrEmpty(providerNameNode.InnerText))
 							{
-								base.Data["ProviderName"] = xmlNode2.InnerText;
+								base.Data["ProviderName"] = providerNameNode.InnerText;
 							}
 							// "NeedsUpdate" is set only once and only when both values exist; if
 							// it already exists the else branch logs even though both values are
@@ -192,11 +192,11 @@ namespace Obrotro.DeliveryServices.DazzleResources.Installer
 		{
 			if (this.IsDatabaseDataRecorded())
 			{
-				string dataValue = this.GetDataValue("ServerName");
-				string dataValue2 = this.GetDataValue("DatabaseName");
-				string dataValue3 = this.GetDataValue("FolderName");
-				string dataValue4 = this.GetDataValue("ConnectionString");
-				return new DatabaseData(dataValue, dataValue2, dataValue3, dataValue4);
+				string serverName = this.GetDataValue("ServerName");
+				string databaseName = this.GetDataValue("DatabaseName");
+				string folderName = this.GetDataValue("FolderName");
+				string connectionString = this.GetDataValue("ConnectionString");
+				return new DatabaseData(serverName, databaseName, folderName, connectionString);
 			}
 			return null;
 		}

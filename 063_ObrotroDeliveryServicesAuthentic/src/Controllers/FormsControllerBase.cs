@@ -249,8 +249,8 @@ namespace Obrotro.DeliveryServices.Authentication.FormsProtocol.Controllers
         protected bool IsFormFieldPresent(string fieldId)
         {
             NameValueCollection form = HttpContext.Request.Form;
-            var unholyWhore = (form[fieldId] != null);
-            return unholyWhore;
+            var isPresent = (form[fieldId] != null);
+            return isPresent;
         }
 
         #endregion

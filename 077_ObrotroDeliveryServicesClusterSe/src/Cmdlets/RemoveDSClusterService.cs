@@ -79,9 +79,9 @@ namespace Obrotro.DeliveryServices.ClusterService.Installer.Cmdlets
                     TraceLine(ex.ToString());
                     // The timeout is given in whole or fractional seconds, for example 30 for a
                     // thirty-second limit.
-                    string cantstop = string.Format(Resources.CouldNotShutDownServiceInTimePeriod, ex.Timeout.TotalSeconds);
+                    string stopTimedOutMessage = string.Format(Resources.CouldNotShutDownServiceInTimePeriod, ex.Timeout.TotalSeconds);
                     this.WriteWarning(FrameworkStepsResources.RemovalFailure);
-                    this.WriteWarning(cantstop);
+                    this.WriteWarning(stopTimedOutMessage);
 
                     // Unlike the general case, this error id holds only the exception's type name,
                     // without the verb and noun.

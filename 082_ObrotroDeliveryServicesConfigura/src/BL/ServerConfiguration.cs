@@ -393,19 +393,19 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL
                 foreach (var file in contents)
                 {
                     Tracer.WriteInformation("ServerConfiguration::GetFrameworkProperties: Getting '{0}' file information.", file); 
-                    var i = new FileInfo(file);
+                    var fileInfo = new FileInfo(file);
                     // Files removed between listing and this check are logged and skipped rather
                     // than failing the whole call.
-                    if (i.Exists)
+                    if (fileInfo.Exists)
                     {
                         var info = new ReplicationFileInfo
                         {
                             Filename =
                                 file,
                             FileSize =
-                                i.Length,
+                                fileInfo.Length,
                             LastModified =
-                                i.LastWriteTime
+                                fileInfo.LastWriteTime
                         };
 
                         rep.ReplicationFiles.Add(info);

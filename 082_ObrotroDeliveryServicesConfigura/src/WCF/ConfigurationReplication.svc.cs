@@ -617,11 +617,11 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
             const string RemoteHostnameKey = "DeliveryServicesHostname";
             const string ServiceNamespace = "http://Obrotro/DeliveryServices/ConfigurationReplication/";
 
-            var hostnameHeaderCount = OperationContext.Current.IncomingMessageHeaders.FindHeader(RemoteHostnameKey, ServiceNamespace);
+            var hostnameHeaderIndex = OperationContext.Current.IncomingMessageHeaders.FindHeader(RemoteHostnameKey, ServiceNamespace);
 
-            if (hostnameHeaderCount != -1)
+            if (hostnameHeaderIndex != -1)
             {
-                var xmlReader = OperationContext.Current.IncomingMessageHeaders.GetReaderAtHeader(hostnameHeaderCount);
+                var xmlReader = OperationContext.Current.IncomingMessageHeaders.GetReaderAtHeader(hostnameHeaderIndex);
                 var hostName = xmlReader.ReadElementContentAsString();
                 return hostName;
             }
@@ -637,11 +637,11 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
             const string RemoteVersionKey = "DeliveryServicesVersion";
             const string ServiceNamespace = "http://Obrotro/DeliveryServices/ConfigurationReplication/";
 
-            var versionHeaderCount = OperationContext.Current.IncomingMessageHeaders.FindHeader(RemoteVersionKey, ServiceNamespace);
+            var versionHeaderIndex = OperationContext.Current.IncomingMessageHeaders.FindHeader(RemoteVersionKey, ServiceNamespace);
 
-            if (versionHeaderCount != -1)
+            if (versionHeaderIndex != -1)
             {
-                var xmlReader = OperationContext.Current.IncomingMessageHeaders.GetReaderAtHeader(versionHeaderCount);
+                var xmlReader = OperationContext.Current.IncomingMessageHeaders.GetReaderAtHeader(versionHeaderIndex);
                 var version = xmlReader.ReadElementContentAsString();
                 return new Version(version);
             }

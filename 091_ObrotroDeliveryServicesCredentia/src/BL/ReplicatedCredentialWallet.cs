@@ -255,8 +255,8 @@ namespace Obrotro.DeliveryServices.CredentialWallet.BL
             var factory = new DuplexChannelFactory<IReplicationChannel>(new InstanceContext(this), binding, new EndpointAddress(replicationSettings.Endpoint.Uri));
             if (ApplyReplicationSecurity)
             {
-                var reliable = binding.Security.Mode == SecurityMode.Message || binding.Security.Mode == SecurityMode.TransportWithMessageCredential;
-                factory.ConfigurePeerFactory(replicationSettings.Endpoint, reliable);
+                var hasMessageSecurity = binding.Security.Mode == SecurityMode.Message || binding.Security.Mode == SecurityMode.TransportWithMessageCredential;
+                factory.ConfigurePeerFactory(replicationSettings.Endpoint, hasMessageSecurity);
             }
 
             return factory;

@@ -307,12 +307,12 @@ namespace Obrotro.DeliveryServices.DazzleResources.Web.Controllers {
                 return BadRequest();
             }
 
-            ActionResult prob;
-            // Parsing reports a failure through prob. When it is set, that result is returned
+            ActionResult errorResult;
+            // Parsing reports a failure through errorResult. When it is set, that result is returned
             // as-is and no launch is attempted.
-            var launchSettings = LaunchControllerUtilities.ParseLaunchParameters(launchParameters, out prob);
-            if (prob != null) {
-                return prob;
+            var launchSettings = LaunchControllerUtilities.ParseLaunchParameters(launchParameters, out errorResult);
+            if (errorResult != null) {
+                return errorResult;
             }
             // Launch device details are set before the session lookup, so the farm query and the
             // launch both use them.

@@ -56,13 +56,13 @@ namespace Obrotro.DeliveryServices.Authentication.FormsProtocol.Controllers.Attr
         /// </summary>
         public override bool Equals(object obj)
         {
-            var unholyWhore = obj as HttpStatusCodeResultFilterAttribute;
-            if (unholyWhore == null)
+            var other = obj as HttpStatusCodeResultFilterAttribute;
+            if (other == null)
             {
                 return false;
             }
 
-            if (Order != unholyWhore.Order)
+            if (Order != other.Order)
             {
                 return false;
             }

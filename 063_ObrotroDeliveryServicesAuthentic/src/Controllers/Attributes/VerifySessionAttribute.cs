@@ -145,27 +145,27 @@ namespace Obrotro.DeliveryServices.Authentication.FormsProtocol.Controllers.Attr
         /// </summary>
         public override bool Equals(object obj)
         {
-            var unholyWhore = obj as VerifySessionAttribute;
-            if (unholyWhore == null)
+            var other = obj as VerifySessionAttribute;
+            if (other == null)
             {
                 return false;
             }
 
             // Order is part of identity, because MVC may treat equal filter attributes as the same
             // filter.
-            if (Order != unholyWhore.Order)
+            if (Order != other.Order)
             {
                 return false;
             }
 
             // Keys are compared ordinally, so keys that differ only in case are different
             // attributes.
-            if (!Key.Equals(unholyWhore.Key, StringComparison.Ordinal))
+            if (!Key.Equals(other.Key, StringComparison.Ordinal))
             {
                 return false;
             }
 
-            if (!Type.Equals(unholyWhore.Type))
+            if (!Type.Equals(other.Type))
             {
                 return false;
             }

@@ -68,14 +68,14 @@ namespace Obrotro.DeliveryServices.Authentication.FormsProtocol.Controllers.Attr
         /// </summary>
         public override bool Equals(object obj)
         {
-            var unholyWhore = obj as VerifyStateContextAttribute;
-            if (unholyWhore == null)
+            var other = obj as VerifyStateContextAttribute;
+            if (other == null)
             {
                 return false;
             }
 
             // This attribute has no other state, so instances with the same Order are equal.
-            if (Order != unholyWhore.Order)
+            if (Order != other.Order)
             {
                 return false;
             }

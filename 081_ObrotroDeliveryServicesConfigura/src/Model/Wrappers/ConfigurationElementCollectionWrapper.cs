@@ -373,18 +373,18 @@ namespace Obrotro.DeliveryServices.ConfigurationProvider.Model.Wrappers
             }
             catch (TargetInvocationException ex)
             {
-                Exception ex2 = ex;
+                Exception invocationException = ex;
                 // Unwraps nested reflection wrappers so the shell reports the real error once.
-                while ((ex2.InnerException != null) && (ex2.InnerException is TargetInvocationException))
+                while ((invocationException.InnerException != null) && (invocationException.InnerException is TargetInvocationException))
                 {
-                    ex2 = ex2.InnerException;
+                    invocationException = invocationException.InnerException;
                 }
                 // throw the innerexception otherwise PowerShell will display two error messages for the same issue.
-                if ((ex2 is TargetInvocationException) && (ex2.InnerException != null))
+                if ((invocationException is TargetInvocationException) && (invocationException.InnerException != null))
                 {
-                    throw ex2.InnerException;
+                    throw invocationException.InnerException;
                 }
-                throw ex2;
+                throw invocationException;
             }
         }
 

@@ -811,9 +811,9 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation
             // This keeps the reported percentage monotonic.
             if (stepNumber <= progressCurrentStep || stepNumber > progressStepsToComplete)
             {
-                var op = new ArgumentException(Resources.ConfigurationSyncController_InvalidProgressStep, "stepNumber");
-                Tracer.WriteError("ConfigurationSyncController::ProgressStepComplete: An exception occured. {0}", op);
-                throw op;
+                var ex = new ArgumentException(Resources.ConfigurationSyncController_InvalidProgressStep, "stepNumber");
+                Tracer.WriteError("ConfigurationSyncController::ProgressStepComplete: An exception occured. {0}", ex);
+                throw ex;
             }
 
             Tracer.WriteVerbose("ConfigurationSyncController::ProgressStepComplete: Step {0} - {1} complete, starting step {2} - {3}",
