@@ -207,9 +207,9 @@ namespace Obrotro.DeliveryServices.Install.ServerSetup
 			{
 				// Any selected role or feature not yet installed makes this true and stops the
 				// console launch.
-				bool anyFeatureInstalled = guiModel.SelectedRoles.Where(roleViewModel => roleViewModel.IsInstalled == false || 
+				bool anySelectionNotInstalled = guiModel.SelectedRoles.Where(roleViewModel => roleViewModel.IsInstalled == false || 
 																				roleViewModel.SelectedFeatures.Where(feature => feature.IsInstalled == false).Count() > 0).Count() > 0;
-				if (anyFeatureInstalled) 
+				if (anySelectionNotInstalled) 
 				{ 
 					return; 
 				}

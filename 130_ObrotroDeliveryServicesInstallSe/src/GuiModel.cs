@@ -763,8 +763,8 @@ namespace Obrotro.DeliveryServices.Install.ServerSetup.UserInterface
                 }
                 else
                 {
-                    bool validationResult = ValidateInstall();
-                    if (validationResult == false)
+                    bool anySelectionNotInstalled = AnySelectionNotInstalled();
+                    if (anySelectionNotInstalled == false)
                     {
                         Dispatch(CompleteSuccessfully);
                     }
@@ -778,16 +778,16 @@ namespace Obrotro.DeliveryServices.Install.ServerSetup.UserInterface
             _installProvider.BeginInstall(null);
         }
 
-        private bool ValidateInstall()
+        private bool AnySelectionNotInstalled()
         {
             // Returns true when any selected role is not installed, or any of its selected
             // features is not installed. False means everything selected ended up installed, which
             // is why the Completed handler treats false as success.
-            bool validationResult =
+            bool anySelectionNotInstalled =
                 SelectedRoles.Where(roleVM => !roleVM.IsInstalled || roleVM.SelectedFeatures.Where(featureVM => !featureVM.IsInstalled).Count() > 0).Count()
                 > 0;
 
-            return validationResult;
+            return anySelectionNotInstalled;
         }
         #endregion
         #endregion

@@ -621,10 +621,10 @@ namespace Obrotro.DeliveryServices.ReplicatedPersistentDictionary
             {
                 // ReSharper disable RedundantBoolCompare
 
-                var reliable = binding.Security.Mode == SecurityMode.Message || binding.Security.Mode == SecurityMode.TransportWithMessageCredential;
+                var hasMessageSecurity = binding.Security.Mode == SecurityMode.Message || binding.Security.Mode == SecurityMode.TransportWithMessageCredential;
 
                 // ReSharper restore RedundantBoolCompare
-                factory.ConfigurePeerFactory(Settings.ReplicationSettings.Endpoint, reliable);
+                factory.ConfigurePeerFactory(Settings.ReplicationSettings.Endpoint, hasMessageSecurity);
             }
 
             return factory;

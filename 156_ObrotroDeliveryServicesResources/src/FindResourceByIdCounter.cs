@@ -8,20 +8,19 @@ using Obrotro.DeliveryServices.PerformanceCounters;
 namespace Obrotro.DeliveryServices.ResourcesCommon.PerformanceCounters
 {
     /// <summary>
-    /// Times finding one resource by id; the constant holding its name is the plural-named
-    /// FindResourcesByIdCounterName.
+    /// Times finding one resource by id.
     /// </summary>
     public class FindResourceByIdCounter : AverageRateTotalCounterStopWatch
     {
         public FindResourceByIdCounter()
             : base(PerformanceCounterConstants.Category,
-                   PerformanceCounterConstants.FindResourcesByIdCounterName, true)
+                   PerformanceCounterConstants.FindResourceByIdCounterName, true)
         {
         }
 
         public new static CounterCreationData[] CreateCounterCreationData()
         {
-            return CreateCounterCreationData(PerformanceCounterConstants.FindResourcesByIdCounterName);
+            return CreateCounterCreationData(PerformanceCounterConstants.FindResourceByIdCounterName);
         }
     }
 }

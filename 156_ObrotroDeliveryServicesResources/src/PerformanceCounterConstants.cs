@@ -10,7 +10,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.PerformanceCounters
 
         public const string FindAllResourcesCounterName = "Find all resources";
 
-        public const string FindResourcesByIdCounterName = "Find resource by id";
+        public const string FindResourceByIdCounterName = "Find resource by id";
 
         public const string IcaLaunchCounterName = "ICA Launch";
 

@@ -629,14 +629,14 @@ namespace Obrotro.DeliveryServices.Security.ObneZo
                 str = str.Substring(index).Trim();
             }
             str = str.Substring(ObneZoSchemeNameLength).Trim();
-            int num2 = str.IndexOf(',');
+            int commaIndex = str.IndexOf(',');
             // A comma at position 0 does not cut, so ",abc" is returned whole. "ObneZo" alone
             // yields an empty string.
-            if (num2 <= 0)
+            if (commaIndex <= 0)
             {
                 return str;
             }
-            return str.Substring(0, num2);
+            return str.Substring(0, commaIndex);
         }
 
         /// <summary>

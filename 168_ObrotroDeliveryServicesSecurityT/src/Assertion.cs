@@ -592,8 +592,8 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Saml11
             serviceUrl = null;
 
             // Go to the conditions node.
-            XmlElement nbt = doc.SelectSingleNode(CONDITIONS_PATH, nsmgr) as XmlElement;
-            if (nbt != null)
+            XmlElement conditionsElement = doc.SelectSingleNode(CONDITIONS_PATH, nsmgr) as XmlElement;
+            if (conditionsElement != null)
             {
                 DateTime dt;
                 bool startSuccess = false;
@@ -601,13 +601,13 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Saml11
                 // TryParse honours the offset or Z in the xsd:dateTime text, and ToUniversalTime
                 // then normalises the value, for example "2020-01-01T10:00:00+02:00" becomes 08:00
                 // UTC.
-                if (DateTime.TryParse(nbt.GetAttribute(VALID_START), out dt))
+                if (DateTime.TryParse(conditionsElement.GetAttribute(VALID_START), out dt))
                 {
                     start = dt.ToUniversalTime();
                     startSuccess = true;
                 }
 
-                if (DateTime.TryParse(nbt.GetAttribute(VALID_END), out dt))
+                if (DateTime.TryParse(conditionsElement.GetAttribute(VALID_END), out dt))
                 {
                     end = dt.ToUniversalTime();
                     endSuccess = true;
@@ -643,7 +643,7 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Saml11
 
                 // The audience is read even when the method returns false, but callers only use it
                 // on success.
-                XmlElement audienceRestrictionNode = nbt.SelectSingleNode(AUDIENCE_RESTRICTION_PATH, nsmgr) as XmlElement;
+                XmlElement audienceRestrictionNode = conditionsElement.SelectSingleNode(AUDIENCE_RESTRICTION_PATH, nsmgr) as XmlElement;
                 if (audienceRestrictionNode != null)
                 {
                     serviceUrl = audienceRestrictionNode.InnerText;

@@ -79,18 +79,18 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Saml11
             if (this.RelyingParties != null &&
                 this.RelyingParties.ContainsKey(tokenRequest.ServiceId))
             {
-                IRelyingParty sps = this.RelyingParties[tokenRequest.ServiceId];
+                IRelyingParty relyingParty = this.RelyingParties[tokenRequest.ServiceId];
 
                 // An empty requested lifetime falls back to the service default; any other value
                 // must parse as a TimeSpan, or TimeSpan.Parse throws.
                 TimeSpan expireSpan = string.IsNullOrEmpty(tokenRequest.RequestedLifetime)
-                                          ? sps.DefaultTokenLifetime
+                                          ? relyingParty.DefaultTokenLifetime
                                           : TimeSpan.Parse(tokenRequest.RequestedLifetime);
 
                 // The requested span is capped by the relying party's rules before the expiry is
                 // computed.
                 expireSpan = LimitExpiry(
-                    sps,
+                    relyingParty,
                     expireSpan);
 
                 // The expiry is an absolute UTC instant of now plus the span; the issuer is passed
@@ -101,7 +101,7 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Saml11
                     SystemTime.Now.ToUniversalTime() + expireSpan,
                     tokenRequest.ServiceUrl,
                     tokenRequest.RequestTokenTemplate,
-                    sps,
+                    relyingParty,
                     null);
             }
             else
@@ -187,8 +187,8 @@ namespace Obrotro.DeliveryServices.Security.Tokens.Saml11
                 // past it. For example, with a start of 10:00, a maximum of 8h and now+1h equal to
                 // 17:30, the expiry is 17:30; at now+1h of 18:30 it is 18:00.
                 var instantMax = instantStart + token.RelyingParty.MaxTokenLifetime;
-                var instantNow = SystemTime.Now.ToUniversalTime() + lifetime;
-                var instantStop = instantNow > instantMax ? instantMax : instantNow;
+                var instantRequestedStop = SystemTime.Now.ToUniversalTime() + lifetime;
+                var instantStop = instantRequestedStop > instantMax ? instantMax : instantRequestedStop;
 
                 List<Claim> refreshClaims = null;
 

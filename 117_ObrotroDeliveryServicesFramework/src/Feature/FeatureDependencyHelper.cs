@@ -65,13 +65,13 @@ namespace Obrotro.DeliveryServices.Framework.Feature
         /// Gets the class uninstall order.
         /// </summary>
         /// <param name="controller">The controller.</param>
-        /// <param name="classesToInstall">The classes to uninstall.</param>
+        /// <param name="classesToUninstall">The classes to uninstall.</param>
         /// <returns>The list of classes to uninstall in the order that uninstall should occur.</returns>
-        public static IEnumerable<Guid> GetClassUninstallOrder(IFrameworkController controller, IEnumerable<Guid> classesToInstall)
+        public static IEnumerable<Guid> GetClassUninstallOrder(IFrameworkController controller, IEnumerable<Guid> classesToUninstall)
         {
             Dictionary<Guid, HashSet<FeatureDependency>> dependencies = GetClassDependencyMap(controller);
 
-            var remainingGuids = new HashSet<Guid>(classesToInstall);
+            var remainingGuids = new HashSet<Guid>(classesToUninstall);
 
             return BuildRemovalOrder(remainingGuids, dependencies);
         }

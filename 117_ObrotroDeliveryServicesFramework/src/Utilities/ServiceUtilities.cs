@@ -97,7 +97,7 @@ namespace Obrotro.DeliveryServices.Framework.Utilities
         private const string StartModePropertyKey = "StartMode";
 
         /// <summary>
-        /// Check to see if a service is installed in SCM on this computer. BugzId:57450
+        /// Check to see if a service is installed in SCM on this computer.
         ///  This will check for a service, regardless of permissions.
         /// </summary>
         /// <param name="serviceName">the name of the service to check for.</param>
@@ -652,11 +652,11 @@ namespace Obrotro.DeliveryServices.Framework.Utilities
                 {
                     // A missing DeleteFlag reads as 0; only the value 1 counts as marked for
                     // delete.
-                    var flag = (int) key.GetValue("DeleteFlag", 0);
+                    var deleteFlag = (int) key.GetValue("DeleteFlag", 0);
 
-                    Trace.WriteLine(string.Format("Service {0} DeleteFlag {1}", serviceName, flag));
+                    Trace.WriteLine(string.Format("Service {0} DeleteFlag {1}", serviceName, deleteFlag));
 
-                    return (flag == 1);
+                    return (deleteFlag == 1);
                 }
                 Trace.WriteLine(string.Format("Service {0} not found", serviceName));
                 return false;

@@ -216,16 +216,16 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Web.ControllerAspects
             traceStatus.TokenContext = tokenContext;
             DetectedGatewayState tokenDetectedGatewayState = null;
 
-            bool gatewayTokenDetectedResult = false;
+            bool gatewayTokenDetectionFailed = false;
             if (tokenContext != null)
             {
                 // The result is inverted, so true here means detection from the token failed.
-                gatewayTokenDetectedResult = !gatewayDetector.TryDetectGatewayNoLogging(tokenContext, out tokenDetectedGatewayState);
+                gatewayTokenDetectionFailed = !gatewayDetector.TryDetectGatewayNoLogging(tokenContext, out tokenDetectedGatewayState);
             }
 
             traceStatus.TokenDetectedGateway = tokenDetectedGatewayState;
 
-            if (gatewayTokenDetectedResult)
+            if (gatewayTokenDetectionFailed)
             {
                 // A token whose gateway evidence cannot be resolved counts as an inconsistency and
                 // is logged the same way.

@@ -364,7 +364,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
 
             icaFile.setICAEncoding(IcaUtf8EncodingValue);
 
-            // 69770 - Don't default show desktop viewer if not set
+            // Don't default show desktop viewer if not set
             string showDesktopViewer = icaFile.getValue(ICAConstants.SECTION_APPLICATION, ICAConstants.VALNAME_CONNECTION_BAR);
 
             // The connection bar is added from the caller's setting only for desktops, and only
@@ -376,7 +376,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
                                      ICAConstants.VALUE_CONNECTION_BAR_ENABLED);
             }
 
-            // 96064 override the title from ICA file if resource is a desktop
+            // Override the title from ICA file if resource is a desktop
             if (launchSettings.Title != null)
             {
                 icaFile.setValue(ICAConstants.SECTION_APPLICATION, ICAConstants.VALNAME_TITLE, launchSettings.Title);
@@ -571,7 +571,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
                                  ICAConstants.boolToIcaConstant(launchInfo.VirtualCOMPortEnabled));
             }
 
-            // Make sure Seamless always has LOCAL keypass. See VIS req 1778.
+            // Make sure Seamless always has LOCAL keypass.
             KeyPassthroughOption keyPassthrough = launchInfo.DisplaySize.isSeamless() ?
                                                   KeyPassthroughOption.LOCAL : launchInfo.KeyPassthroughOption;
 
@@ -639,7 +639,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
 
             if (launchInfo.HasClientHostedApps != null && launchInfo.UseRTWIMode != null)
             {
-                // In most cases, 122996 this third field SUPERSEDES the first two and client will look to it to determine whether ISA is supported
+                // In most cases this third field SUPERSEDES the first two and client will look to it to determine whether ISA is supported
                 if (launchInfo.HasClientHostedApps == true)
                 {
                     icaFile.setValue(ICAConstants.SECTION_APPLICATION, ICAConstants.VALNAME_CLIENT_HOSTED_APPS, ICAConstants.VALUE_ON);
@@ -710,7 +710,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
             }
             if (launchInfo.UseSmartCardAuth)
             {
-                // 63818 - Smartcard passthrough for ICA session
+                // Smartcard passthrough for ICA session
                 icaFile.setValue(ICAConstants.SECTION_APPLICATION,
                                  ICAConstants.VALNAME_DISABLE_CTRL_ALT_DEL, ICAConstants.VALUE_OFF);
             }
@@ -934,9 +934,9 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
         {
             // SHA-1 over the UTF-8 bytes gives 20 bytes, which base64 encodes to 28 characters, so
             // the full key is 29 characters with its "-" prefix.
-            using (var hish = new SHA1CryptoServiceProvider())
+            using (var sha1 = new SHA1CryptoServiceProvider())
             {
-                byte[] hashbytes = hish.ComputeHash(Encoding.UTF8.GetBytes(stringToConvert));
+                byte[] hashbytes = sha1.ComputeHash(Encoding.UTF8.GetBytes(stringToConvert));
                 return new string(ObrotroCodec.b64Encode(hashbytes));
             }
         }
@@ -1016,8 +1016,8 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors
                 accessPrefs.AppDisplaySize = dimensions;
             }
 
-            // Force published desktop fullscreen if/when seamless is used. see 104230:
-            // MPS2.5, Workspace Control - unable to re-connect to desktop launched via browser before 2.5 upgrade
+            // Force published desktop fullscreen if/when seamless is used, so that Workspace Control
+            // can re-connect to a desktop launched via browser before the MPS 2.5 upgrade.
             if (resource.GetResourceTypes().Contains("Obrotro.MPS.Desktop") && dimensions == AppDisplaySize.fromSeamless())
             {
                 accessPrefs.AppDisplaySize = AppDisplaySize.fromFullScreen();

@@ -86,10 +86,10 @@ namespace Obrotro.DeliveryServices.Framework.Install.ZipPackage
             using (FileStream stream = new FileStream(metadataFile, FileMode.Open, FileAccess.Read))
             {
                 // load the meta data into our meta object
-                var r = Metadata.FeatureMetadata.Read(stream);
-                if (r != null)
+                var featureMetadata = Metadata.FeatureMetadata.Read(stream);
+                if (featureMetadata != null)
                 {
-                    meta = r.FeatureClass;
+                    meta = featureMetadata.FeatureClass;
                 }
             }
             // Read throws when featureClass is missing, so null here means the document itself

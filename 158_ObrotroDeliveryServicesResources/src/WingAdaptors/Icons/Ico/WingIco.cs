@@ -160,7 +160,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors.Icons.Ico
                 this.maskStart = maskOffset;
             }
 
-            public bool IsMaskSet(int x, int y)
+            public bool IsOpaque(int x, int y)
             {
                 // NOTE: moving back up to (0,0) which is bottom left corner
                 var position = this.maskStart + ((this.height - (y + 1)) * this.stride) + (x / 8);
@@ -258,8 +258,8 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors.Icons.Ico
                 {
                     bitmap.RotateFlip(RotateFlipType.Rotate180FlipX);
 
-                    var stride2 = FindStrideBytes(imageWidth) * imageHeight;
-                    var maskStart = entry.DataStart + entry.DataLength - stride2;
+                    var maskSizeBytes = FindStrideBytes(imageWidth) * imageHeight;
+                    var maskStart = entry.DataStart + entry.DataLength - maskSizeBytes;
                     var maskReader = new MaskReader(icoBytes, maskStart, imageWidth, imageHeight);
 
                     ApplyMaskUsingAlphaTransparency(bitmap, maskReader);
@@ -335,7 +335,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors.Icons.Ico
             {
                 for (var x = 0; x < width; x++)
                 {
-                    if (!maskReader.IsMaskSet(x, y))
+                    if (!maskReader.IsOpaque(x, y))
                     {
                         var sysDrawingColor = outputPngBitmap.GetPixel(x, y);
 
@@ -356,7 +356,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Wing.WingAdaptors.Icons.Ico
             {
                 for (var x = 0; x < width; x++)
                 {
-                    if (!maskReader.IsMaskSet(x, y))
+                    if (!maskReader.IsOpaque(x, y))
                     {
                         // NOTE: setting this white is a bit against the idea of transparency, but is seemingly the best way to write out a gif that won't have a fringe
                         bitmap.SetPixel(x, y, whiteColor);
