@@ -8,7 +8,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsManagement {
         /// <summary>
         /// The tracer name for Subscriptions Manager services.
         /// </summary>
-        public static readonly string SubscriptionsStoreClientTracerName = TracerManager.OBROTRO_PREFIX + "SubscriptionsManagement";
+        public static readonly string SubscriptionsManagementTracerName = TracerManager.OBROTRO_PREFIX + "SubscriptionsManagement";
 
         /// <summary>
         /// The tracer for Subscription Manager services.
@@ -28,7 +28,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsManagement {
         static SubscriptionsManagementTracer() {
             // Runs once on first use of the class, so the tracer exists before any instance method
             // traces.
-            SubscriptionManagementTracer = TracerManager.GetTracer(SubscriptionsStoreClientTracerName);
+            SubscriptionManagementTracer = TracerManager.GetTracer(SubscriptionsManagementTracerName);
         }
     }
 }

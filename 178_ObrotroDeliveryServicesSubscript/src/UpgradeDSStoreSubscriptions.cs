@@ -20,7 +20,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsManagement.Commands
                 int currentStore = 1;
                 var updates = new List<StoreUpgradeStatus>();
                 // One controller is shared by every store in the list.
-                var subsControllerKillSwitch = new SubscriptionsController();
+                var subscriptionsController = new SubscriptionsController();
 
                 foreach (string storeName in StoreNames)
                 {
@@ -36,7 +36,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsManagement.Commands
 
                         // Copied into a local so the lambda below captures this store's name.
                         string name = storeName;
-                        result = subsControllerKillSwitch.UpgradeSubscriptions(storeName, ReportProgress,
+                        result = subscriptionsController.UpgradeSubscriptions(storeName, ReportProgress,
                                         alreadyUpgradedConfirmationAction: () =>
                                             ShouldContinue(String.Format(Resources.ConfirmUpgradeBody, name),
                                                 Resources.ConfirmUpgradeTitle),

@@ -47,12 +47,12 @@ namespace Obrotro.DeliveryServices.SubscriptionsStoreService.FeatureInstance
                 ConfigLocation = System.IO.Path.Combine(deployFolder, Constants.ConfigurationFile);
                 ConfigTypeName = FeatureConfigurationType.DotNetLocalMachineConfiguration.ToString();
 
-                var buildStartTrace = false;
+                var startService = false;
                 if (data.InstanceData.ContainsKey(Constants.StartServiceKey))
                 {
                     // bool.Parse throws on anything other than true or false, ignoring case and
                     // surrounding spaces, which aborts the deploy.
-                    buildStartTrace = bool.Parse(data.InstanceData[Constants.StartServiceKey]);
+                    startService = bool.Parse(data.InstanceData[Constants.StartServiceKey]);
                 }
 
                 string eventSource = null;
@@ -61,7 +61,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsStoreService.FeatureInstance
                     eventSource = data.InstanceData[Constants.EventSourceKey];
                 }
 
-                var deployer = new Deployer(this, eventSource, buildStartTrace);
+                var deployer = new Deployer(this, eventSource, startService);
                 deployer.Steps = deployer.CreateDeploymentSteps();
                 deployer.Execute();
 
@@ -105,10 +105,10 @@ namespace Obrotro.DeliveryServices.SubscriptionsStoreService.FeatureInstance
         /// </summary>
         private Deployer GetDeployer()
         {
-            bool buildStartTrace = false;
+            bool startService = false;
             if (Data.ContainsKey(Constants.StartServiceKey))
             {
-                buildStartTrace = bool.Parse(Data[Constants.StartServiceKey]);
+                startService = bool.Parse(Data[Constants.StartServiceKey]);
             }
 
             string eventSource;
@@ -121,7 +121,7 @@ namespace Obrotro.DeliveryServices.SubscriptionsStoreService.FeatureInstance
                 eventSource = Resources.DefaultEventSourceName;
             }
 
-            var deployer = new Deployer(this, eventSource, buildStartTrace);
+            var deployer = new Deployer(this, eventSource, startService);
             return deployer;
         }
     }

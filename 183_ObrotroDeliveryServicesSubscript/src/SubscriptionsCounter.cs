@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using Obrotro.DeliveryServices.PerformanceCounters;
+using Obrotro.DeliveryServices.PerformanceCounters.Interfaces;
 using Obrotro.DeliveryServices.CoreUtilities;
 
 namespace Obrotro.DeliveryServices.SubscriptionsStoreService.PerformanceCounters
@@ -46,12 +47,12 @@ namespace Obrotro.DeliveryServices.SubscriptionsStoreService.PerformanceCounters
                 // name cannot be empty.
                 validInstanceName = "_";
             }
-            else if (validInstanceName.Length > 127)
+            else if (validInstanceName.Length > CounterInstanceBase.MaxInstanceNameLength)
             {
                 // Windows limits instance names to 127 characters. A 200-character name keeps its
                 // first 127, so two long names with the same first 127 characters share one
                 // instance.
-                validInstanceName = validInstanceName.Substring(0, 127);
+                validInstanceName = validInstanceName.Substring(0, CounterInstanceBase.MaxInstanceNameLength);
             }
 
             return validInstanceName;

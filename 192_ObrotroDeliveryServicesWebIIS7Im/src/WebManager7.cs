@@ -945,12 +945,12 @@ namespace Obrotro.DeliveryServices.Web.IIS7.Impl
 
             foreach (var kvp in directories)
             {
-                foreach (var level1Cascade in WebSites)
+                foreach (var site in WebSites)
                 {
                     bool exit = false;
-                    foreach (var level2Cascade in level1Cascade.Applications)
+                    foreach (var application in site.Applications)
                     {
-                        if (level2Cascade.VirtualPath.StartsWith(kvp.Value))
+                        if (application.VirtualPath.StartsWith(kvp.Value))
                         {
                             foldersToBePruned.Add(kvp.Key);
                             exit = true;
@@ -958,7 +958,7 @@ namespace Obrotro.DeliveryServices.Web.IIS7.Impl
                         }
 
                         var kvp1 = kvp;
-                        if (level2Cascade.VirtualDirectories.Any(
+                        if (application.VirtualDirectories.Any(
                             virtualDirectory =>
                             virtualDirectory.PhysicalPath.StartsWith(kvp1.Key) ||
                             virtualDirectory.VirtualPath.StartsWith(kvp1.Value)))

@@ -48,7 +48,7 @@ namespace Obrotro.DeliveryServices.Web.IISInterfaces
         /// enum member widens this mask automatically.
         /// </summary>
         private static readonly int validFlagsMask =
-            Enum.GetValues(typeof(AuthFlags)).Cast<int>().Aggregate(0, (flag, combinedFlags) => flag | combinedFlags);
+            Enum.GetValues(typeof(AuthFlags)).Cast<int>().Aggregate(0, (combinedFlags, flag) => combinedFlags | flag);
 
         /// <summary>
         /// True only when no flag at all is set, not merely when no known flag is set.

@@ -251,8 +251,8 @@ namespace Obrotro.DeliveryServices.WING
             string username;
             string domain;
             ParseAcountName(accountName, out username, out domain);
-            var wingNtlmToken = GetAccessToken(username, domain, userSid, groupSids, authConfig);
-            return wingNtlmToken;
+            var sidAccessToken = GetAccessToken(username, domain, userSid, groupSids, authConfig);
+            return sidAccessToken;
         }
 
         /// <summary>
@@ -275,8 +275,8 @@ namespace Obrotro.DeliveryServices.WING
             var password = HasPasswordClaim.GetPassword(claim);
             // Passing null for both domain and defaultDomain means the account name itself must
             // hold the domain. A bare user name fails with InvalidDomainException.
-            var wingNtlmToken = GetAccessToken(accountName, null, password, (string)null, authConfig);
-            return wingNtlmToken;
+            var explicitAccessToken = GetAccessToken(accountName, null, password, (string)null, authConfig);
+            return explicitAccessToken;
         }
 
 

@@ -693,9 +693,9 @@ namespace Obrotro.DeliveryServices.Xml.Modifier
                     }
                     else
                     {
-                        var exclusion = new XmlModifierException(ExtraElementsFoundErrorKey);
-                        exclusion.SetElementAndAttribute(parentNode, XpathAttributeName);
-                        throw exclusion;
+                        var exception = new XmlModifierException(ExtraElementsFoundErrorKey);
+                        exception.SetElementAndAttribute(parentNode, XpathAttributeName);
+                        throw exception;
                     }
                 }
             }

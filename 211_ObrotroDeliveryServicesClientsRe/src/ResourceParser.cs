@@ -46,9 +46,7 @@ namespace Obrotro.DeliveryServicesClients.Resources
             // Every value from the DTO may be absent, so flags default to false and strings
             // default to "".
             var isRecommended = resourceDto.GetFeatured() ?? false;
-            // Enabled in ResourceInfo is filled from GetEnabled, although the local variable is
-            // named isAnonymous.
-            var isAnonymous = resourceDto.GetEnabled() ?? false;
+            var isEnabled = resourceDto.GetEnabled() ?? false;
             // A workflow is required only if one is enabled and it needs client interaction. When
             // the without-interaction flag is missing, `!null` is null and the `?? true` turns it
             // into required.
@@ -141,7 +139,7 @@ namespace Obrotro.DeliveryServicesClients.Resources
                                    IconUrl = iconUrl,
                                    IcaLaunchUrl = icaLaunchUrl,
                                    Keywords = keywords,
-                                   Enabled = isAnonymous,
+                                   Enabled = isEnabled,
                                    MachinePowerOffUrl = machinePowerOffUrl,
                                    AssignDesktopUrl = assignDesktopUrl,
                                    PreLaunchUrl = preLaunchURL,

@@ -148,7 +148,7 @@ namespace Obrotro.DeliveryServicesClients.Utilities
 		private static HttpWebRequest CreateRequest(string url, string token, HttpRequestParameters options, object requestData, CookieContainer cookieContainer)
 		{
 			var req = ProxyingWebRequest.Create(url);
-			var asciiEncoding = new UTF8Encoding(false);
+			var utf8Encoding = new UTF8Encoding(false);
 			if (req != null)
 			{
 				req.Timeout = _timeout;
@@ -186,8 +186,8 @@ namespace Obrotro.DeliveryServicesClients.Utilities
 						// body, strings included, is XML-serialized, and both are UTF-8 without a
 						// BOM.
 						var requestBytes = requestData is string && options.ContentType != null && options.ContentType.Contains("text/plain")
-							? asciiEncoding.GetBytes((string)requestData)
-							: asciiEncoding.GetBytes(Serialization.SerializeToXml(requestData));
+							? utf8Encoding.GetBytes((string)requestData)
+							: utf8Encoding.GetBytes(Serialization.SerializeToXml(requestData));
 
 						stream.Write(requestBytes, 0, requestBytes.Length);
 					}

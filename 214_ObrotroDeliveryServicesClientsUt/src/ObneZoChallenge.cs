@@ -162,9 +162,9 @@ namespace Obrotro.DeliveryServicesClients.Utilities
 
 		private static string GetValue(IDictionary<string, string> challengeData, string key)
 		{
-			string reason;
-			challengeData.TryGetValue(key, out reason);
-			return reason;
+			string value;
+			challengeData.TryGetValue(key, out value);
+			return value;
 		}
 	}
 }

@@ -90,11 +90,11 @@ namespace Obrotro.Web.AuthenticationManager
         /// <returns>The security token information for this user.</returns>
         public RequestTokenResponse GetToken(string serviceUrl)
         {
-            RequestTokenResponse os;
+            RequestTokenResponse tokenResponse;
             // A missing URL gives null rather than an exception. A null URL throws from the
             // dictionary.
-            _tokenCache.TryGetValue(serviceUrl, out os);
-            return os;
+            _tokenCache.TryGetValue(serviceUrl, out tokenResponse);
+            return tokenResponse;
         }
 
         /// <summary>

@@ -30,8 +30,8 @@ namespace Obrotro.Web.HttpHandlers
             {
                 // Only the first appPath.Length characters are compared, and ordinally, so a path
                 // whose casing differs from the application path is redirected to appPath itself.
-                var first = reqUrl.Substring(0, appPath.Length);
-                if (!first.Equals(appPath, StringComparison.Ordinal))
+                var requestPathPrefix = reqUrl.Substring(0, appPath.Length);
+                if (!requestPathPrefix.Equals(appPath, StringComparison.Ordinal))
                 {
                     SessTraceSource.TraceInformation("DefaultPageHandler: redirecting to " + appPath);
                     context.Response.Redirect(appPath);

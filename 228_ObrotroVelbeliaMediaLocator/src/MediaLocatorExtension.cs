@@ -142,15 +142,15 @@ namespace Obrotro.Velbelia.MediaLocator
             {
                 if (string.IsNullOrEmpty(_dvdRoot))
                 {
-                    string name = string.Empty;
-                    if (Engine.PropertyStore.TryGetValue("DVDRoot", out name))
+                    string configuredDvdRoot = string.Empty;
+                    if (Engine.PropertyStore.TryGetValue("DVDRoot", out configuredDvdRoot))
                     {
                         try
                         {
                             // Normalises a relative property value to a full path and writes it
                             // back so the store and the cache agree; an invalid path leaves
                             // DVDRoot empty.
-                            _dvdRoot = Path.GetFullPath(name);
+                            _dvdRoot = Path.GetFullPath(configuredDvdRoot);
                             Engine.PropertyStore["DVDRoot"] = _dvdRoot;
                         }
                         catch

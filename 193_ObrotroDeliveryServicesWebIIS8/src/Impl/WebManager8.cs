@@ -298,8 +298,8 @@ namespace Obrotro.DeliveryServices.Web.IIS8.Impl
         /// <returns> The file physical path</returns>
         public override string GetDefaultFilePath(IWebSite site, string virtualPath)
         {
-            List<string> list; string rootPath; string dummyFolderName;
-            return WebSite8.GetDefaultFolderStructure(site, virtualPath, out list, out rootPath, out dummyFolderName);
+            List<string> list; string rootPath; string parentPhysicalPath;
+            return WebSite8.GetDefaultFolderStructure(site, virtualPath, out list, out rootPath, out parentPhysicalPath);
         }
 
         /// <summary>
@@ -560,16 +560,16 @@ namespace Obrotro.DeliveryServices.Web.IIS8.Impl
             directories.Add(applicationFolder, applicationVirtualPath);
             // Dummy Folders can exist across multiple applications
             List<string> dummyFoldersStructure;
-            string dummyFolderName;
+            string parentPhysicalPath;
             string siteRootPath;
-            WebSite8.GetDefaultFolderStructure(webSite, applicationVirtualPath, out dummyFoldersStructure, out siteRootPath, out dummyFolderName);
+            WebSite8.GetDefaultFolderStructure(webSite, applicationVirtualPath, out dummyFoldersStructure, out siteRootPath, out parentPhysicalPath);
 
             // The trailing backslash is removed because every dummy path already starts with "\"
             // after the slash swap, and this avoids a doubled separator.
-            if (dummyFolderName.EndsWith(@"\")) dummyFolderName = dummyFolderName.TrimEnd('\\');
+            if (parentPhysicalPath.EndsWith(@"\")) parentPhysicalPath = parentPhysicalPath.TrimEnd('\\');
             foreach (var dummyFolderPath in dummyFoldersStructure)
             {
-                var dummyFolder = String.Format(@"{0}{1}", dummyFolderName, dummyFolderPath.Replace("/", @"\"));
+                var dummyFolder = String.Format(@"{0}{1}", parentPhysicalPath, dummyFolderPath.Replace("/", @"\"));
                 string dummyFolderVirtualPath;
                 if (!directories.TryGetValue(dummyFolder, out dummyFolderVirtualPath))
                 {
@@ -964,7 +964,7 @@ namespace Obrotro.DeliveryServices.Web.IIS8.Impl
         /// <returns>Virtual paths of the folders that were deleted</returns>
         private IEnumerable<string> RemoveUnusedPhysicalFolders(Dictionary<string, string> directories)
         {
-            var unusedDirs = new List<string>();
+            var dirsInUse = new List<string>();
             var successfullyDeletedDirs = new List<string>();
             bool switchOut;
             // A folder is kept if any application in any cached site has a virtual path starting
@@ -980,7 +980,7 @@ namespace Obrotro.DeliveryServices.Web.IIS8.Impl
                     {
                         if (app.VirtualPath.StartsWith(kvp.Value))
                         {
-                            unusedDirs.Add(kvp.Key);
+                            dirsInUse.Add(kvp.Key);
                             switchOut = true;
                             break;
                         }
@@ -988,7 +988,7 @@ namespace Obrotro.DeliveryServices.Web.IIS8.Impl
                         var kvp1 = kvp;
                         if (app.VirtualDirectories.Any(virtualDirectory => virtualDirectory.PhysicalPath.StartsWith(kvp1.Key) || virtualDirectory.VirtualPath.StartsWith(kvp1.Value)))
                         {
-                            unusedDirs.Add(kvp.Key);
+                            dirsInUse.Add(kvp.Key);
                             switchOut = true;
                             break;
                         }
@@ -999,7 +999,7 @@ namespace Obrotro.DeliveryServices.Web.IIS8.Impl
                     }
                 }
             }
-            foreach (var item in unusedDirs)
+            foreach (var item in dirsInUse)
             {
                 directories.Remove(item);
             }

@@ -243,10 +243,10 @@ namespace Obrotro.DeliveryServices.WING.Adaptors
 
         private void Validate(WingAuthenticationConfiguration authConfig)
         {
-            var clientType = authConfig.CredentialFormat;
+            var credentialFormat = authConfig.CredentialFormat;
             // UPN logins are refused unless the format is All or UPN. Suffixes are only enforced
             // when at least one is configured, so an empty list accepts any suffix.
-            if ((clientType == WingCredentialFormat.All) || (clientType == WingCredentialFormat.UPN))
+            if ((credentialFormat == WingCredentialFormat.All) || (credentialFormat == WingCredentialFormat.UPN))
             {
                 List<string> suffixes = authConfig.UPNSuffixes;
                 if (suffixes.Count > 0)

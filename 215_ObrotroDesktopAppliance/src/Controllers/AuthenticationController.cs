@@ -320,66 +320,66 @@ namespace Obrotro.DesktopAppliance.Controllers
                     ex.Data["AuthenticationControllerRequestUrl"] = Request.Url.ToString();
                 if (!ex.Data.Contains("ActionType"))
                     ex.Data["ActionType"] = type;
-                string l = null;
+                string reason = null;
                 if (ex is DSSessionExpiryException)
                 {
-                    l = "The DS session expired during a part of explicit authentication that could not be recovered from... See log for more details.";
+                    reason = "The DS session expired during a part of explicit authentication that could not be recovered from... See log for more details.";
                 }
                 else if (ex is InvalidPrimaryTokenException)
                 {
-                    l = ex.Message;
+                    reason = ex.Message;
                     Logger.LogInvalidPrimaryToken(ex);
                 }
                 else if (ex is WebException)
                 {
-                    l = "A WebException occurred... See log for more details.";
+                    reason = "A WebException occurred... See log for more details.";
                     Logger.LogNetworkFailureDuringAuthentication(ex as WebException);
                 }
                 else if (ex is ProtocolNotAvailableException)
                 {
-                    l = "A required auth protocol is unavailable... See log for more details.";
+                    reason = "A required auth protocol is unavailable... See log for more details.";
                     Logger.LogExplicitProtocolNotAvailable(ex as ProtocolNotAvailableException);
                 }
                 else if (ex is NullChallengeException)
                 {
-                    l = "A null challenge was received during protocol enumeration... See log for more details.";
+                    reason = "A null challenge was received during protocol enumeration... See log for more details.";
                     Logger.LogNullChallengeDuringProtocolEnumeration(ex as NullChallengeException);
                 }
                 else if (ex is UnknownFormException)
                 {
-                    l = "An unknown form was received... See log for more details.";
+                    reason = "An unknown form was received... See log for more details.";
                     Logger.LogUnexpectedResponseDuringAuthentication(ex);
                 }
                 else if (ex is ExplicitAuthenticationFailure)
                 {
-                    l = "The error response code was error or an unhandled status code was returned by the forms parser.";
+                    reason = "The error response code was error or an unhandled status code was returned by the forms parser.";
                     Logger.LogUnexpectedResponseDuringAuthentication(ex);
                 }
                 else if (ex is RequestTokenResponseException)
                 {
-                    l = "A badly formed or invalid token string was received ... See log for more details.";
+                    reason = "A badly formed or invalid token string was received ... See log for more details.";
                     Logger.LogUnexpectedResponseDuringAuthentication(ex);
                 }
                 else if (ex is UnexpectedResponseContentTypeException) {
-                    l = "An unknown response type was received during explicit authentication... See log for more details.";
+                    reason = "An unknown response type was received during explicit authentication... See log for more details.";
                     Logger.LogUnexpectedResponseDuringAuthentication(ex);
                 }
                 else if (ex is ArgumentException)
                 {
-                    l = "An ArgumentException occurred... See log for more details.";
+                    reason = "An ArgumentException occurred... See log for more details.";
                     Logger.LogGeneralFailureDuringAuthentication(ex);
                 }
                 else if (ex is ExplicitClientNotInitializedException)
                 {
-                    l = "The auth client has not been initialized. - Was login actually called first?";
+                    reason = "The auth client has not been initialized. - Was login actually called first?";
                     Logger.LogGeneralFailureDuringAuthentication(ex);
                 }
                 else
                 {
-                    l = "Unhandled exception type occurred: " + ex;
+                    reason = "Unhandled exception type occurred: " + ex;
                     Logger.LogGeneralFailureDuringAuthentication(ex);
                 }
-                TraceSource.TraceEvent(TraceEventType.Error, 0, SessionId + " - Auth failure due to: " + l);
+                TraceSource.TraceEvent(TraceEventType.Error, 0, SessionId + " - Auth failure due to: " + reason);
                 TraceSource.Flush();
                 throw;
             }

@@ -251,7 +251,7 @@ namespace Obrotro.DesktopAppliance.Controllers
             // and throws on the next line.
             var identity = User.Identity as WindowsIdentity;
 
-            var username = identity.User.Value;
+            var userSid = identity.User.Value;
 
             // If the group list is null, it becomes an empty array so the claim still gets built.
             var groups = identity.Groups != null ?
@@ -260,7 +260,7 @@ namespace Obrotro.DesktopAppliance.Controllers
             var claims = new List<Claim>()
                              {
                                  SecurityIdentifierClaim.CreateSecurityIdentiferClaim(null, service.Id,
-                                                                                      service.Id, username, groups),
+                                                                                      service.Id, userSid, groups),
                                  HasClientCertificateClaim.CreateHasClientCertificateClaim(null, service.Id, service.Id,
                                                                                            Request.ClientCertificate)
                              };

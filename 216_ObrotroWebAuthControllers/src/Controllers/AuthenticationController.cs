@@ -138,13 +138,13 @@ namespace Obrotro.Web.AuthControllers.Controllers
                default:
                   // The raw integer is logged with the invariant culture, so that unknown enum
                   // values read the same on every server locale.
-                  string str = ((int) authenticationMode).ToString(CultureInfo.InvariantCulture);
+                  string modeValue = ((int) authenticationMode).ToString(CultureInfo.InvariantCulture);
                   AuthTraceSource.TraceInformation(SessionId +
                                                    " - Login: the authentication mode was not determined or a new unhandled value: " +
-                                                   str);
+                                                   modeValue);
                   // This is thrown into the catch below, so an unknown mode ends on the failure
                   // page with the "fatalerror" message.
-                  throw new IndexOutOfRangeException("authenticationMode: " + str);
+                  throw new IndexOutOfRangeException("authenticationMode: " + modeValue);
             }
          }
          catch (Exception ex)
@@ -926,7 +926,7 @@ namespace Obrotro.Web.AuthControllers.Controllers
       {
          try
          {
-            string temp = SessionId;
+            string sessionId = SessionId;
 
             // Protocol choices already loaded in this session are reused, so the service is only
             // enumerated once per session.
@@ -934,7 +934,7 @@ namespace Obrotro.Web.AuthControllers.Controllers
                && ProtocolEnumerator.ProtocolChoices.Choices != null
                && ProtocolEnumerator.ProtocolChoices.Choices.Count > 0)
             {
-               AuthTraceSource.TraceEvent(TraceEventType.Verbose, 0, temp + " - GetProtocolInformationForChallenge: Returning previously cached protocol choices.");
+               AuthTraceSource.TraceEvent(TraceEventType.Verbose, 0, sessionId + " - GetProtocolInformationForChallenge: Returning previously cached protocol choices.");
                return;
             }
 
@@ -943,7 +943,7 @@ namespace Obrotro.Web.AuthControllers.Controllers
             // here.
             if (challenge == null)
             {
-               AuthTraceSource.TraceEvent(TraceEventType.Warning, 0, temp + " - GetProtocolInformationForChallenge: There is no challenge!");
+               AuthTraceSource.TraceEvent(TraceEventType.Warning, 0, sessionId + " - GetProtocolInformationForChallenge: There is no challenge!");
                throw new NullChallengeException();
             }
 
@@ -951,18 +951,18 @@ namespace Obrotro.Web.AuthControllers.Controllers
 
             IDictionary<string, string> headers = HeadersHelper.GetHeadersToForwardToDS(Request);
 
-            AuthTraceSource.TraceEvent(TraceEventType.Verbose, 0, temp + " - GetProtocolInformationForChallenge: Initialising ProtocolsServiceClient.");
+            AuthTraceSource.TraceEvent(TraceEventType.Verbose, 0, sessionId + " - GetProtocolInformationForChallenge: Initialising ProtocolsServiceClient.");
             Authentication authenticationSettings = ConfigLoader.Configuration.GetServerSettings().Authentication;
 
             // The configured token lifetime is passed for both lifetime arguments.
             ProtocolEnumerator.Initialise(challenge, authenticationSettings.TokenLifeTime, authenticationSettings.TokenLifeTime, headers);
 
             AuthTraceSource.TraceEvent(TraceEventType.Verbose, 0,
-                                                        temp + " - GetProtocolInformationForChallenge: Getting protocols list.");
+                                                        sessionId + " - GetProtocolInformationForChallenge: Getting protocols list.");
             ProtocolEnumerator.GetProtocolListForService();
 
             AuthTraceSource.TraceEvent(TraceEventType.Verbose, 0,
-                                                        temp + " - GetProtocolInformationForChallenge: Completed protocols list.");
+                                                        sessionId + " - GetProtocolInformationForChallenge: Completed protocols list.");
 
             // An empty protocol list is only a warning. The token manager is then left
             // uninitialised and the mode choice falls back to Explicit.
@@ -970,15 +970,15 @@ namespace Obrotro.Web.AuthControllers.Controllers
                || ProtocolEnumerator.ProtocolChoices.Choices == null
                || ProtocolEnumerator.ProtocolChoices.Choices.Count == 0)
             {
-               AuthTraceSource.TraceEvent(TraceEventType.Warning, 0, temp + " - GetProtocolInformationForChallenge: No protocols available!");
+               AuthTraceSource.TraceEvent(TraceEventType.Warning, 0, sessionId + " - GetProtocolInformationForChallenge: No protocols available!");
                return;
             }
 
             AuthTraceSource.TraceEvent(TraceEventType.Verbose, 0,
-                                       temp + " - GetProtocolInformationForChallenge: Available protocols:");
+                                       sessionId + " - GetProtocolInformationForChallenge: Available protocols:");
             foreach (RequestTokenChoice choice in ProtocolEnumerator.ProtocolChoices.Choices)
             {
-               AuthTraceSource.TraceEvent(TraceEventType.Verbose, 0, temp + " - " + choice.Protocol);
+               AuthTraceSource.TraceEvent(TraceEventType.Verbose, 0, sessionId + " - " + choice.Protocol);
             }
 
             // The token manager is bound to the first location in the challenge. Any further
