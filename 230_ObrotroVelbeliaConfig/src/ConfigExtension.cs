@@ -318,9 +318,9 @@ namespace Obrotro.Velbelia.Config
 
                     if (Engine.PropertyStore.ContainsKey(id) == true)
                     {
-                        string setTo = Engine.PropertyStore[id];
+                        string previousValue = Engine.PropertyStore[id];
                         string newSetting = value;
-                        VelbeliaLog.Instance.Write(LogCategory.Trace, "The value of property '{0}' was overridden. Was: {1}. Now: {2}.", id, setTo, newSetting);
+                        VelbeliaLog.Instance.Write(LogCategory.Trace, "The value of property '{0}' was overridden. Was: {1}. Now: {2}.", id, previousValue, newSetting);
                     }
 
                     // Setup VELBELIA property - no ".Value" appended because that is the default behavior.

@@ -158,12 +158,12 @@ namespace Obrotro.Velbelia.Detection
                     }
                     else
                     {
-                        DetectionVersion fileVersion = GetVersion(relatedProduct);
+                        DetectionVersion installedVersion = GetVersion(relatedProduct);
                         // Version wins over MinVersion and MaxVersion when both are given. The
                         // comparison uses ==, so wildcards in Version are honoured.
                         if (ProductVersion != null)
                         {
-                            if (ProductVersion == fileVersion)
+                            if (ProductVersion == installedVersion)
                             {
                                 return true;
                             }
@@ -183,12 +183,12 @@ namespace Obrotro.Velbelia.Detection
 
                             if (MinVersion != null)
                             {
-                                versionGEMinimum = (fileVersion >= MinVersion);
+                                versionGEMinimum = (installedVersion >= MinVersion);
                             }
 
                             if (MaxVersion != null)
                             {
-                                versionLEMaximum = (fileVersion <= MaxVersion);
+                                versionLEMaximum = (installedVersion <= MaxVersion);
                             }
 
                             if (versionGEMinimum && versionLEMaximum)

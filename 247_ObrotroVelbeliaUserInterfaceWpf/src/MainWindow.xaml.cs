@@ -31,9 +31,9 @@ namespace Obrotro.Velbelia.UserInterface.Wpf
             // user answers No; in every other case ReallyClosing is raised.
             Closing += delegate(object sender, CancelEventArgs e)
                            {
-                               bool isLegitClose = (ViewModel.CurrentState == CommitState.NotStarted
+                               bool closeNeedsConfirmation = (ViewModel.CurrentState == CommitState.NotStarted
                                                         || ViewModel.CurrentState == CommitState.Installing);
-                               if (isLegitClose && !UserConfirmsCancel())
+                               if (closeNeedsConfirmation && !UserConfirmsCancel())
                                {
                                    e.Cancel = true;
                                    return;

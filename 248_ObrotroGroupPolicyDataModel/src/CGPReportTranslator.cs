@@ -528,9 +528,9 @@ namespace Obrotro.GroupPolicy.DataModel
             {
                 // A setting type may supply a public static FormatValue(string). If present, it
                 // takes precedence over the enum string tables.
-                var popMethod = setting.Value.SettingType.GetMethod("FormatValue", BindingFlags.Public | BindingFlags.Static);
+                var formatValueMethod = setting.Value.SettingType.GetMethod("FormatValue", BindingFlags.Public | BindingFlags.Static);
                 var stringTables = setting.Value.StringTables.Where(p => p.Key.IsEnum).ToArray();
-                if (popMethod == null && !stringTables.Any()) continue;
+                if (formatValueMethod == null && !stringTables.Any()) continue;
 
                 var settingKey = setting.Key;
                 // Rows are found by exact equality of any td with the display name, and the value
@@ -538,11 +538,11 @@ namespace Obrotro.GroupPolicy.DataModel
                 var rows = doc.SelectNodes("//tr").Cast<XmlNode>().Where(r => r.SelectNodes("td").Cast<XmlNode>().Any(td => td.InnerText == settingKey));
                 foreach (var cell in rows.Select(r => r.ChildNodes[1]))
                 {
-                    if (popMethod != null)
+                    if (formatValueMethod != null)
                     {
                         // The cell is changed only when the formatter returns a non-empty string;
                         // otherwise the raw value stays.
-                        if (popMethod.Invoke(null, new object[] { cell.InnerText }) is string formatted && !string.IsNullOrEmpty(formatted))
+                        if (formatValueMethod.Invoke(null, new object[] { cell.InnerText }) is string formatted && !string.IsNullOrEmpty(formatted))
                         {
                             cell.InnerText = formatted;
                         }

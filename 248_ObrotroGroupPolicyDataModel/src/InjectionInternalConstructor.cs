@@ -11,7 +11,7 @@ namespace Obrotro.GroupPolicy.DataModel
     /// </summary>
     internal class InjectionInternalConstructor : InjectionConstructor
     {
-        public static void ConfigureContainer(IUnityContainer rtn)
+        public static void ConfigureContainer(IUnityContainer container)
         {
             // Types with zero or several internal constructors are skipped, so Single in
             // SelectMember always finds exactly one.
@@ -19,7 +19,7 @@ namespace Obrotro.GroupPolicy.DataModel
                 .Where(type => GetInternalConstructors(type).Count() == 1);
             foreach (var type in types)
             {
-                rtn.RegisterType(type, new InjectionInternalConstructor());
+                container.RegisterType(type, new InjectionInternalConstructor());
             }
         }
 

@@ -356,14 +356,14 @@ namespace Obrotro.GroupPolicy.DataModel
             // This takes the first public constructor the reflection returns. Each of its
             // parameters must be resolvable from the container, so a definition built by
             // CreateNullDefinition (container null) cannot get this far.
-            var c = SettingType.GetConstructors().First();
-            var args = c.GetParameters().Select( pi => _container.Resolve( pi.ParameterType ) ).ToArray();
-            var o = (INotifyPropertyChanged)c.Invoke( args );
+            var constructor = SettingType.GetConstructors().First();
+            var args = constructor.GetParameters().Select( pi => _container.Resolve( pi.ParameterType ) ).ToArray();
+            var dataObject = (INotifyPropertyChanged)constructor.Invoke( args );
             // Defaults are applied after construction and overwrite whatever values the
             // constructor set.
             foreach( var p in Defaults )
-                SettingInstance.SetProperty( o, p.Key, p.Value );
-            return o;
+                SettingInstance.SetProperty( dataObject, p.Key, p.Value );
+            return dataObject;
         }
 
         internal IGPFObjectType GpfObjectType { get; private set; }

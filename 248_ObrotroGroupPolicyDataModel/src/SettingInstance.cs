@@ -462,14 +462,14 @@ namespace Obrotro.GroupPolicy.DataModel
 			}
 			else if (gpfType == GPFParameterValueType.gpfsvSingleLineStringArray)
 			{
-				IEnumerable<string> a = (IEnumerable<string>)value;
+				IEnumerable<string> collection = (IEnumerable<string>)value;
 
-				if (!a.Any())
+				if (!collection.Any())
 					return new byte[0];
 
-				IEnumerable<string> b = a.Concat(new[] { "\0" });
-				string c = string.Join("\0", b.ToArray());
-				return Encoding.Unicode.GetBytes(c);
+				IEnumerable<string> withEmpty = collection.Concat(new[] { "\0" });
+				string joined = string.Join("\0", withEmpty.ToArray());
+				return Encoding.Unicode.GetBytes(joined);
 			}
 
 			return value;
@@ -522,16 +522,16 @@ namespace Obrotro.GroupPolicy.DataModel
 				var collection = (ICollection<string>)property.GetValue(obj, null);
 				collection.Clear();
 
-				var container = value as ICollection<string>;
-				if (container != null)
+				var sourceValues = value as ICollection<string>;
+				if (sourceValues != null)
 				{
-					foreach (var item in container)
+					foreach (var item in sourceValues)
 						collection.Add(item);
 				}
 				else if (value is byte[])
 				{
-					string tbd = Encoding.Unicode.GetString((byte[])value);
-					foreach (var str in tbd.Split(new[] { "\0" }, StringSplitOptions.RemoveEmptyEntries))
+					string valueString = Encoding.Unicode.GetString((byte[])value);
+					foreach (var str in valueString.Split(new[] { "\0" }, StringSplitOptions.RemoveEmptyEntries))
 						collection.Add(str);
 				}
 				else if (value is String)

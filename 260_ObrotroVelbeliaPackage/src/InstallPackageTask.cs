@@ -128,11 +128,11 @@ namespace Obrotro.Velbelia.Package
 
         private void SendRebootEvent(string eventId, string reason, params object[] args)
         {
-            var args1 = new Dictionary<string, object>
+            var rebootEventArgs = new Dictionary<string, object>
                             {{"Reason", string.Format(reason, args)}, {"Package", this._package}};
 
             // send on reboot schedule event
-            Engine.BroadcastEvent(eventId, args1);
+            Engine.BroadcastEvent(eventId, rebootEventArgs);
         }
 
         /// <summary>

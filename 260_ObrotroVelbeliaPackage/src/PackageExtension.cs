@@ -323,8 +323,8 @@ namespace Obrotro.Velbelia.Package {
 
         private bool GetParameter(string[] parameterNames, out string value) {
             foreach (string parameterName in parameterNames) {
-                string commLine = "CommandLineArgs." + parameterName.ToLower();
-                if (Engine.PropertyStore.TryGetValue(commLine, out value)) {
+                string propertyKey = "CommandLineArgs." + parameterName.ToLower();
+                if (Engine.PropertyStore.TryGetValue(propertyKey, out value)) {
                     // A switch given with no value stores its own name as the value, so that case
                     // is reported as an empty value while still counting as set.
                     if (value == parameterName) {

@@ -52,25 +52,25 @@ namespace Obrotro.Velbelia.Package
         #region Check State
         public bool CanDisable()
         {
-            bool disAllowed = true;
+            bool disableAllowed = true;
             foreach (IPackage p in _internalPackage.Dependents)
             {
                 if (p.IsEnabled)
                 {
-                    disAllowed = false;
+                    disableAllowed = false;
                 }
             }
-            return disAllowed;
+            return disableAllowed;
         }
         public bool CanEnable()
         {
-            bool enAllowed = true;
+            bool enableAllowed = true;
             //ForEach Package that Required by this one whether available.
             foreach (IPackage p in _internalPackage.Requires)
             {
                 if (!p.CanEnable())
                 {
-                    enAllowed = false;
+                    enableAllowed = false;
                 }
             }
             //ForEach Package that Exclude by this one whether not available.
@@ -78,11 +78,11 @@ namespace Obrotro.Velbelia.Package
             {
                 if (p.IsEnabled)
                 {
-                    enAllowed = false;
+                    enableAllowed = false;
                     break;
                 }
             }
-            return enAllowed;
+            return enableAllowed;
         }
         #endregion
 
@@ -115,7 +115,7 @@ namespace Obrotro.Velbelia.Package
                 return false;
             }
             //enable current package
-            bool enAllowed = true;
+            bool enableAllowed = true;
             IsEnabled = true;
             if (_enabledHandler != null)
             {
@@ -130,7 +130,7 @@ namespace Obrotro.Velbelia.Package
                 }
             }
            
-            return enAllowed;
+            return enableAllowed;
         }
         #endregion
          

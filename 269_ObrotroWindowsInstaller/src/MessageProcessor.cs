@@ -323,9 +323,9 @@ namespace Obrotro.WindowsInstaller
             // The result is taken before Reset so that a cancellation still pending at terminate
             // is answered with IDCANCEL. Reset then clears cancellation and progress for the next
             // session.
-            int temp = MakeResult();
+            int result = MakeResult();
             Reset();
-            return temp;
+            return result;
         }
 
         private void OnActionData(string data)

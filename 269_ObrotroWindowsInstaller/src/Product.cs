@@ -23,8 +23,8 @@ namespace Obrotro.WindowsInstaller
 
             switch (errorCode)
             {
-                case 0:   // ERROR_SUCCESS
-                case 234: // ERROR_MORE_DATA
+                case (int)UnsafeNativeMethods.ERROR.SUCCESS:
+                case (int)UnsafeNativeMethods.ERROR.MORE_DATA:
                     {
                         if (bufferSize == 0)
                         {

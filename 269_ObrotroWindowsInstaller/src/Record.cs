@@ -37,10 +37,10 @@ namespace Obrotro.WindowsInstaller
             _fieldCount = UnsafeNativeMethods.MsiRecordGetFieldCount(_handle);
 
             // MsiRecordGetFieldCount returns -1 for a handle that is not a record, and this is
-            // reported as ERROR_INVALID_HANDLE (6).
+            // reported as ERROR_INVALID_HANDLE.
             if (_fieldCount == -1)
             {
-                throw new Win32Exception(6); // ERROR_INVALID_HANDLE
+                throw new Win32Exception((int)UnsafeNativeMethods.ERROR.INVALID_HANDLE);
             }
         }
 
@@ -152,7 +152,7 @@ namespace Obrotro.WindowsInstaller
 
             int error = UnsafeNativeMethods.MsiRecordGetString(_handle, fieldIndex, resultValue, ref dataSize);
 
-            if (error == 234) // ERROR_MORE_DATA
+            if (error == (int)UnsafeNativeMethods.ERROR.MORE_DATA)
             {
                 dataSize++; // add space for a null terminator
                 resultValue = new StringBuilder(dataSize);

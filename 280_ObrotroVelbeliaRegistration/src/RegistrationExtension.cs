@@ -173,9 +173,9 @@ namespace Obrotro.Velbelia.Registration
             IEnumerable<string> paths = GetRegistrationPaths(package);
             string path = string.Empty;
 
-            foreach (var temp in paths)
+            foreach (var relativePath in paths)
             {
-                path = string.Concat(Root, @"\", temp);
+                path = string.Concat(Root, @"\", relativePath);
 
                 WriteLog(LogCategory.Info, "Registering component {0}.", package.Id);
                 WritePackageData(path, package.ToDictionary());
@@ -194,9 +194,9 @@ namespace Obrotro.Velbelia.Registration
             IEnumerable<string> paths = GetRegistrationPaths(package);
             string path = string.Empty;
 
-            foreach (var temp in paths)
+            foreach (var relativePath in paths)
             {
-                path = string.Concat(Root, @"\", temp);
+                path = string.Concat(Root, @"\", relativePath);
 
                 WriteLog(LogCategory.Info, "Unregistering component {0}.", package.Id);
                 RemovePackageData(path);
@@ -212,7 +212,7 @@ namespace Obrotro.Velbelia.Registration
         {
             // This flag records whether at least one parent was registrable. Only then is the bare
             // ID left out, so a nested package is never also written at the top level.
-            bool subPackagesDone = false;
+            bool hasRegistrableParent = false;
 
             foreach (var parent in GetParents(package))
             {
@@ -221,7 +221,7 @@ namespace Obrotro.Velbelia.Registration
                     continue;
                 }
 
-                subPackagesDone = true;
+                hasRegistrableParent = true;
 
                 // The recursion climbs through parents. For role R, group G and package P, this
                 // yields "R\G\P". A parent that is not registrable is skipped, so P is attached to
@@ -234,7 +234,7 @@ namespace Obrotro.Velbelia.Registration
 
             // A package with no registrable parent is registered directly under Root using its own
             // ID.
-            if (subPackagesDone == false)
+            if (hasRegistrableParent == false)
             {
                 yield return package.Id;
             }
@@ -404,11 +404,11 @@ namespace Obrotro.Velbelia.Registration
 
                 foreach (IPackage package in packages)
                 {
-                    foreach (var temp in GetRegistrationPaths(package))
+                    foreach (var relativePath in GetRegistrationPaths(package))
                     {
                         // This repeats the value of Root as a literal, so both must be changed
                         // together.
-                        string path = @"HKEY_LOCAL_MACHINE\Software\Obrotro\Roles\" + temp;
+                        string path = @"HKEY_LOCAL_MACHINE\Software\Obrotro\Roles\" + relativePath;
 
                         WriteLog(LogCategory.Verbose, "Getting package data for {0} at {1}.", package.Id, path);
 

@@ -49,8 +49,8 @@ namespace Obrotro.Install.Utility
             try
             {
                 // This subkey value of 0 means that Incoming Terminal Services connections are allowed
-                int allowConnectionValue = (int)Registry.GetValue(TerminalServerKey, DenyTSConnectionValue, 1);
-                result = allowConnectionValue == 0;
+                int denyConnectionValue = (int)Registry.GetValue(TerminalServerKey, DenyTSConnectionValue, 1);
+                result = denyConnectionValue == 0;
             }
             catch(Exception)
             {

@@ -205,12 +205,12 @@ namespace com.obrotro.sslsdk.dotnet
         {
             get
             {
-                StringBuilder a = new StringBuilder();
+                StringBuilder names = new StringBuilder();
                 bool printAny = false;
 
                 if (certificate.SubjectName != null)
                 {
-                    a.Append(new DistinguishedName(certificate.SubjectName).PrintableName);
+                    names.Append(new DistinguishedName(certificate.SubjectName).PrintableName);
                     printAny = true;
                 }
 
@@ -218,13 +218,13 @@ namespace com.obrotro.sslsdk.dotnet
                 {
                     if (printAny)
                     {
-                        a.Append(", ");
+                        names.Append(", ");
                     }
-                    a.Append(name.Printable);
+                    names.Append(name.Printable);
                     printAny = true;
                 }
 
-                return a.ToString();
+                return names.ToString();
             }
         }
 
@@ -538,9 +538,9 @@ namespace com.obrotro.sslsdk.dotnet
                 return false;
             }
 
-            DERInfo issuerSequence = new DERInfo(certificate.RawData);
+            DERInfo certificateSequence = new DERInfo(certificate.RawData);
 
-            DERIterator iterator = new DERIterator(issuerSequence.Contents);
+            DERIterator iterator = new DERIterator(certificateSequence.Contents);
 
             DERInfo tbsCertificateSequence = iterator.iterate();
 

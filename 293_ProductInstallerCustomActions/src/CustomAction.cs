@@ -218,14 +218,14 @@ namespace ProductInstallerCustomActions
                     }
 
                     // Holds subkeys plus values, or subkeys only when ignoreValues is true.
-                    int valueCount = regKey.GetSubKeyNames().Length;
+                    int childCount = regKey.GetSubKeyNames().Length;
                     if (!ignoreValues)
                     {
-                        valueCount += regKey.GetValueNames().Length;
+                        childCount += regKey.GetValueNames().Length;
                     }
 
                     // Does it have any child keys?
-                    if (valueCount > 0)
+                    if (childCount > 0)
                     {
                         var sb = new System.Text.StringBuilder();
 

@@ -189,15 +189,15 @@ namespace ProductInstallerCustomActions
         private static void FindDotNetVersions(Session session, string dotNetSubFolder, string bitness, bool isMerge)
         {
             // Expands %systemroot%, e.g. to C:\Windows\Microsoft.NET on a typical system.
-            DirectoryInfo systemDrive = new DirectoryInfo(Environment.ExpandEnvironmentVariables(MicrosoftDotNetFolder));
-            if (!systemDrive.Exists)
+            DirectoryInfo dotNetFolder = new DirectoryInfo(Environment.ExpandEnvironmentVariables(MicrosoftDotNetFolder));
+            if (!dotNetFolder.Exists)
             {
                 // Throwing here aborts the whole update, unlike a missing bitness folder, which is
                 // only logged.
                 throw new Exception(DotNetNotInstalledAtDefaultLocation);
             }
 
-            DirectoryInfo netRoot = new DirectoryInfo(Path.Combine(systemDrive.FullName, dotNetSubFolder));
+            DirectoryInfo netRoot = new DirectoryInfo(Path.Combine(dotNetFolder.FullName, dotNetSubFolder));
             if (!netRoot.Exists)
             {
                 string errorMessage = string.Format(DotNetBitnessNotFound, bitness);

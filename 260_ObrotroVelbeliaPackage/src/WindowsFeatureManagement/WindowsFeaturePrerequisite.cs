@@ -273,13 +273,13 @@ namespace Obrotro.Velbelia.Package.WindowsFeatureManagement
         private static string GetRequiredAttribute(XPathNavigator node, string attributeName)
         {
             // The attribute is read with no namespace, so a namespaced Id would not be found.
-            var da = node.GetAttribute(attributeName, string.Empty);
-            if (string.IsNullOrEmpty(da))
+            var value = node.GetAttribute(attributeName, string.Empty);
+            if (string.IsNullOrEmpty(value))
             {
                 throw new VelbeliaException(string.Format("Required {0} attribute '{1}' missing.",
                         XmlName, attributeName));
             }
-            return da;
+            return value;
         }
 
 

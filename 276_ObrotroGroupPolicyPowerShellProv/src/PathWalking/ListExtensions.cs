@@ -17,7 +17,7 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.PathWalking
     {
         public static void ResolvePath(this IList list, string parentPath, string name, Queue<string> path, ModelVisitor visitor)
         {
-            var collection = Path.Combine(parentPath, name);
+            var newParentPath = Path.Combine(parentPath, name);
 
             if (path.Count == 0)
             {
@@ -34,7 +34,7 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.PathWalking
             var items = path.Filter(list.Cast<object>().Select((o, index) => new KeyValuePair<string, object>(ExternalIndex(index), index)));
 
             foreach (int index in items)
-                Utilities.ResolveUnknownObject(list[index], list.ExternalObject(index), collection, ExternalIndex(index), path, visitor);
+                Utilities.ResolveUnknownObject(list[index], list.ExternalObject(index), newParentPath, ExternalIndex(index), path, visitor);
         }
 
         #region Special Items

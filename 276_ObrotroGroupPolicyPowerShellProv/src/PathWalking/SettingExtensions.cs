@@ -66,7 +66,7 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.PathWalking
                 path.Enqueue("*");
             }
 
-            var triggerType = Path.Combine(parentPath, name);      
+            var newParentPath = Path.Combine(parentPath, name);      
             
             // Only properties whose types are not ignored become child nodes.
             IEnumerable<PropertyInfo> unknownProperties = path.Filter(
@@ -78,7 +78,7 @@ namespace Obrotro.GroupPolicy.PowerShellProvider.PathWalking
             {
                 object value = property.GetValue(setting, null);
                 // A property that reads as null would make CreateNamedObject be called on null.
-                Utilities.ResolveUnknownObject(value, value.CreateNamedObject(property.Name), triggerType, property.Name, path, visitor);
+                Utilities.ResolveUnknownObject(value, value.CreateNamedObject(property.Name), newParentPath, property.Name, path, visitor);
             }
 
             Tracer.Provider.Exit(Accessibility.Internal, "SettingExtensions", "ResolveSettingItem");

@@ -116,8 +116,8 @@ namespace Obrotro.ICAPolicies
                             Values.Clear();
                             foreach (var val in Values)
                             {
-                                var userName = ConvUtils.ConvertName2SidString(val);
-                                Values.Add(userName);
+                                var sid = ConvUtils.ConvertName2SidString(val);
+                                Values.Add(sid);
                             }
                             break;
                     }

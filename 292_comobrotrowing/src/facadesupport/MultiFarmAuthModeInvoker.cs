@@ -30,7 +30,7 @@ namespace com.obrotro.wing.facadesupport
         /// </summary>
         public AccessTokenValidity Invoke(IEnumerable<MultiFarmDelegate> farms, AccessToken token)
         {
-            SourceIOException lastSourceIOException = null;
+            SourceIOException firstSourceIOException = null;
             AccessTokenValidity accessTokenValidity = null;
             bool shallUseSourceUnavailable = true;
 
@@ -55,9 +55,9 @@ namespace com.obrotro.wing.facadesupport
                     }
 
                     // The first failure is kept as the inner cause, not the latest.
-                    if (lastSourceIOException == null)
+                    if (firstSourceIOException == null)
                     {
-                        lastSourceIOException = e;
+                        firstSourceIOException = e;
                     }
 
                     // A single I/O failure other than unavailability makes the final error a
@@ -74,11 +74,11 @@ namespace com.obrotro.wing.facadesupport
             {
                 if (shallUseSourceUnavailable)
                 {
-                    throw new SourceUnavailableException("No farms were contactable", lastSourceIOException);
+                    throw new SourceUnavailableException("No farms were contactable", firstSourceIOException);
                 }
                 else
                 {
-                    throw new SourceIOException("No farms returned a valid result", lastSourceIOException);
+                    throw new SourceIOException("No farms returned a valid result", firstSourceIOException);
                 }
             }
 

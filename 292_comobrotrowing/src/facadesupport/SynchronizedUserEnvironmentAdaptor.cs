@@ -20,11 +20,11 @@ namespace com.obrotro.wing.facadesupport
         /// <summary>
         /// One lock per store, so the first fetch of one store never waits on another.
         /// </summary>
-        private readonly object lock_1 = new object();
-        private readonly object lock_2 = new object();
-        private readonly object lock_3 = new object();
-        private readonly object lock_4 = new object();
-        private readonly object lock_5 = new object();
+        private readonly object sessionCacheLock = new object();
+        private readonly object sessionStateLock = new object();
+        private readonly object clientSessionStateLock = new object();
+        private readonly object userStateLock = new object();
+        private readonly object deviceStateLock = new object();
 
         public SynchronizedUserEnvironmentAdaptor(UserEnvironmentAdaptor wrapped)
         {
@@ -45,7 +45,7 @@ namespace com.obrotro.wing.facadesupport
                 return syncedSessionCache;
             }
 
-            lock(lock_1)
+            lock(sessionCacheLock)
             {
                 if (syncedSessionCache == null)
                 {
@@ -63,7 +63,7 @@ namespace com.obrotro.wing.facadesupport
                 return syncedSessionState;
             }
             
-            lock(lock_2)
+            lock(sessionStateLock)
             {
                 if (syncedSessionState == null)
                 {
@@ -81,7 +81,7 @@ namespace com.obrotro.wing.facadesupport
                 return syncedClientSessionState;
             }
 
-            lock(lock_3)
+            lock(clientSessionStateLock)
             {
                 if (syncedClientSessionState == null)
                 {
@@ -99,7 +99,7 @@ namespace com.obrotro.wing.facadesupport
                 return syncedUserState;
             }
 
-            lock(lock_4)
+            lock(userStateLock)
             {
                 if (syncedUserState == null)
                 {
@@ -117,7 +117,7 @@ namespace com.obrotro.wing.facadesupport
                 return syncedDeviceState;
             }
 
-            lock(lock_5)
+            lock(deviceStateLock)
             {
                 if (syncedDeviceState == null)
                 {

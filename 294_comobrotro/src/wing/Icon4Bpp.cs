@@ -48,8 +48,8 @@ namespace com.obrotro.wing
             {
                 if (gif == null)
                 {
-                    var piconedata = new PNIcon(RawBytes);
-                    this.gif = piconedata.toGif().getBytes();
+                    var pnIcon = new PNIcon(RawBytes);
+                    this.gif = pnIcon.toGif().getBytes();
                 }
                 return gif;
             }
@@ -66,8 +66,8 @@ namespace com.obrotro.wing
             {
                 if (smallGif == null)
                 {
-                    var piconedata = new PNIcon(RawBytes);
-                    this.smallGif = piconedata.smallIcon().toGif().getBytes();
+                    var pnIcon = new PNIcon(RawBytes);
+                    this.smallGif = pnIcon.smallIcon().toGif().getBytes();
                 }
                 return smallGif;
             }

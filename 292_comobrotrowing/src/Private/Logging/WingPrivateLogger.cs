@@ -27,7 +27,7 @@ namespace Private.Logging
         /// <summary>
         /// Event ID used only by the obsolete LogErrorMessage, which has no dedicated entry.
         /// </summary>
-        private const short TODO_REMOVE_ME = 0;
+        private const short UncategorisedErrorEventId = 0;
 
         #region ConfReader
 
@@ -317,7 +317,7 @@ namespace Private.Logging
         [System.Obsolete]
 		public static void LogErrorMessage(string message)
 		{
-			Logger.LogMessage(TODO_REMOVE_ME, Category, MessageType.ERROR, null, message);
+			Logger.LogMessage(UncategorisedErrorEventId, Category, MessageType.ERROR, null, message);
 		}
 
 		#region ConfReader

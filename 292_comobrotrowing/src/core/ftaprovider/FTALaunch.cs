@@ -13,14 +13,14 @@ using com.obrotro.wing.core.xmlclient;
     /// </summary>
     public sealed class FTALaunch: MPSLaunch, Behavior
     {
-        public FTALaunch(MPSLaunch m, String d)
+        public FTALaunch(MPSLaunch wrappedLaunch, String documentUrl)
         {
-            if (m == null || d == null)
+            if (wrappedLaunch == null || documentUrl == null)
             {
                 throw new ArgumentException("FTALaunch: constructor cannot have null argument");
             }
-            mpslaunch = m;
-            docURL = d;
+            mpslaunch = wrappedLaunch;
+            docURL = documentUrl;
         }
 
         /// <summary>

@@ -40,9 +40,9 @@ using InternalAPI.MPSSourceApi;
 					// are skipped. The status of the player lookup replaces the overall status
 					// only when its precedence is higher.
 					if (isFileType && !isApp) {
-						var doctatus = convertDocument(resource, env);
-						if (doctatus.isHigherPrecedenceThan(newStatus)) {
-							newStatus = doctatus;
+						var docStatus = convertDocument(resource, env);
+						if (docStatus.isHigherPrecedenceThan(newStatus)) {
+							newStatus = docStatus;
 						}
 					}
 				}

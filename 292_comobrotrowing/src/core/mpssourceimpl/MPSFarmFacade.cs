@@ -884,7 +884,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
         {
             string nfuseTicketTag = null;
             string cgpAddress = null;
-            XMLAddressType fatcgpType = null;
+            XMLAddressType cgpAddressType = null;
             string sslRelayAddress = null;
             XMLAddressType sslRelayType = null;
             string serverAddress = null;
@@ -939,7 +939,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
                         serverAddress = ait.ServerAddress;
                         serverAddressType = ait.ServerAddressType;
                         cgpAddress = ait.CgpAddress;
-                        fatcgpType = ait.CgpAddressType;
+                        cgpAddressType = ait.CgpAddressType;
                         sessionSharingKey = ait.SessionSharingKey;
                         webSocketPort = ait.WebSocketPort;
                         done = true;
@@ -1012,7 +1012,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
             // mpsService here is the service that issued the ticket tag. GetLaunchRef and
             // GetTicket take a service directly and do not fail over, so the caller passes this
             // one back to them.
-            var readdr = new AddressInfo(serverAddress, serverAddressType, sslRelayAddress, sslRelayType, nfuseTicketTag, cgpAddress, fatcgpType, mpsService.ConnectionConfig, webSocketPort);
+            var readdr = new AddressInfo(serverAddress, serverAddressType, sslRelayAddress, sslRelayType, nfuseTicketTag, cgpAddress, cgpAddressType, mpsService.ConnectionConfig, webSocketPort);
             return new AddressInfoSSKAndMPSService(readdr, mpsService, sessionSharingKey);
         }
 

@@ -149,8 +149,8 @@ namespace com.obrotro.wing.core.mpssourceimpl
 
             // allApps must not be null here when the farm is in an aggregation group and
             // initialApp is a desktop.
-            bool foundSmaller = allApps.Any(a => a.IsDesktop && a.AppName != initialApp.AppName && HaveSameAggregationResourceId(a, initialApp));
-            if (foundSmaller)
+            bool hasDuplicateDesktop = allApps.Any(a => a.IsDesktop && a.AppName != initialApp.AppName && HaveSameAggregationResourceId(a, initialApp));
+            if (hasDuplicateDesktop)
                 return false;
 
             return true;
@@ -245,14 +245,14 @@ namespace com.obrotro.wing.core.mpssourceimpl
         }
 
         /// <summary>
-        /// Maps one published app to a resource. autoUpdatedManually records whether the resource
+        /// Maps one published app to a resource. needsDesktopControl records whether the resource
         /// needs a desktop control object. It becomes true for assign-on-first-use desktops and for
         /// desktops that allow power-off.
         /// </summary>
         private Resource CreateResource(App app, MPSFarmConfig farmConfig)
         {
             Resource r = new ResourceImpl();
-            bool autoUpdatedManually = false;
+            bool needsDesktopControl = false;
 
             r.SetId(SingleResourceId.Format(source.Name, app.AppName));
             r.SetDisplayPath(app.Folder);
@@ -271,9 +271,9 @@ namespace com.obrotro.wing.core.mpssourceimpl
             {
                 r.SetMultiImageIcons(app.IconData);
 
-                Icon thirtyTwoBitImage = app.IconData.FirstOrDefault(icon => icon.ColorDepth == 4
+                Icon fourBpp32PixelIcon = app.IconData.FirstOrDefault(icon => icon.ColorDepth == 4
                                                                              && icon.Size == 32);
-                if (thirtyTwoBitImage != null) { r.SetDisplayIcon(thirtyTwoBitImage); }
+                if (fourBpp32PixelIcon != null) { r.SetDisplayIcon(fourBpp32PixelIcon); }
             }
             else if (app.Icon != null)
             {
@@ -334,7 +334,7 @@ namespace com.obrotro.wing.core.mpssourceimpl
                         // Assign-on-first-use is matched without regard to case.
                         if (Strings.EqualsIgnoreCase(app.DesktopAssignmentType, "assign-on-first-use"))
                         {
-                            autoUpdatedManually = true;
+                            needsDesktopControl = true;
                         }
                     }
                     r.SetDesktopHostName(app.DesktopHostName);
@@ -388,13 +388,13 @@ namespace com.obrotro.wing.core.mpssourceimpl
                 if (app.Permissions != null && app.Permissions.Contains("machine-poweroff"))
                 {
                     r.SetDesktopCanPowerOff(true);
-                    autoUpdatedManually = true;
+                    needsDesktopControl = true;
                 }
 
                 IEnumerable<ClientCookie> cookies = GetCookies(app);
                 if (cookies != null) { r.SetClientCookies(cookies); }
 
-                if (autoUpdatedManually) { r.SetDesktopControl(new MPSDesktopControlImpl(source, r)); }
+                if (needsDesktopControl) { r.SetDesktopControl(new MPSDesktopControlImpl(source, r)); }
 
                 r.SetLaunch(new MPSLaunchImpl(source, r));
 
@@ -518,16 +518,16 @@ namespace com.obrotro.wing.core.mpssourceimpl
             // leaves it unset.
             switch (app.ColorDepth)
             {
-                case 1:
+                case AppSettings.COLOR_DEPTH_16_COLORS:
                     colorDepth = ColorDepth.COLOR_16;
                     break;
-                case 2:
+                case AppSettings.COLOR_DEPTH_256_COLORS:
                     colorDepth = ColorDepth.COLOR_256;
                     break;
-                case 4:
+                case AppSettings.COLOR_DEPTH_HIGH_COLOR:
                     colorDepth = ColorDepth.COLOR_HIGH;
                     break;
-                case 8:
+                case AppSettings.COLOR_DEPTH_TRUE_COLOR:
                     colorDepth = ColorDepth.COLOR_TRUE;
                     break;
             }

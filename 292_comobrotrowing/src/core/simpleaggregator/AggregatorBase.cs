@@ -71,10 +71,10 @@ namespace com.obrotro.wing.core.simpleaggregator
 			SourceIOException sourceException = null;
 			// These flags start true and are cleared by the first farm that answers without error.
 			// With no results at all they stay true, but nothing is thrown because
-			// atleastOneAccessTokenFault stays false.
-			var atleastOneException = true;
-			var atleastOneUnavailability = true;
-			var atleastOneAccessTokenFault = false;
+			// anyFarmReported stays false.
+			var noFarmSucceeded = true;
+			var everyFailureUnavailable = true;
+			var anyFarmReported = false;
 			var componentFaults = new List<Exception>();
 
 			foreach (var res in enumResults)
@@ -82,24 +82,24 @@ namespace com.obrotro.wing.core.simpleaggregator
 				if (res.Error == null)
 				{
 					// we've found a farm that is ok
-					atleastOneException = false;
-					atleastOneUnavailability = false;
+					noFarmSucceeded = false;
+					everyFailureUnavailable = false;
 					// A healthy farm also sets this flag. So the throws below happen only when
 					// every farm failed and at least one failure was a source or token fault.
-					atleastOneAccessTokenFault = true;
+					anyFarmReported = true;
 				}
 				else if (res.Error is SourceIOException)
 				{
 					// we've found a farm that is faulted or unavailable
 					sourceException = sourceException ?? (SourceIOException)res.Error;
-					atleastOneAccessTokenFault = true;
+					anyFarmReported = true;
 					// This stays true only while every source failure seen is a
 					// SourceUnavailableException.
-					atleastOneUnavailability = atleastOneUnavailability && (res.Error is SourceUnavailableException);
+					everyFailureUnavailable = everyFailureUnavailable && (res.Error is SourceUnavailableException);
 				}
 				else if (res.Error is AccessTokenException)
 				{
-					atleastOneAccessTokenFault = true;
+					anyFarmReported = true;
 					componentFaults.Add(res.Error);
 				}
 				else
@@ -123,11 +123,11 @@ namespace com.obrotro.wing.core.simpleaggregator
 
 			// When every farm failed, an all-unavailable failure maps to
 			// SourceUnavailableException. Any other source failure maps to SourceIOException.
-			if (atleastOneUnavailability && atleastOneAccessTokenFault)
+			if (everyFailureUnavailable && anyFarmReported)
 			{
 				throw new SourceUnavailableException("No sources returned a result", sourceException);
 			}
-			if (atleastOneException && atleastOneAccessTokenFault)
+			if (noFarmSucceeded && anyFarmReported)
 			{
 				throw new SourceIOException("No XML services available.", sourceException);
 			}

@@ -23,7 +23,7 @@ namespace PublicAPI.Logging{
 		/// <summary>
 		/// ID used only by the obsolete LogErrorMessage.
 		/// </summary>
-		const short TODO_REMOVE_ME = 0;
+		const short UncategorisedErrorEventId = 0;
 
 		/// <summary>
 		/// IDs are grouped by area in blocks: 1000s for configuration and setup, 2000s for launch
@@ -222,7 +222,7 @@ namespace PublicAPI.Logging{
 		{
 			// Logs with no exception attached and no localised text. The raw message is written as
 			// given.
-			Logger.LogMessage(TODO_REMOVE_ME, Category, MessageType.ERROR, null, message);
+			Logger.LogMessage(UncategorisedErrorEventId, Category, MessageType.ERROR, null, message);
 		}
 
 		/// <summary>

@@ -336,9 +336,9 @@ namespace config.config
         /// The rejected port text fills {0}, so a non-numeric value can be reported as it was
         /// entered.
         /// </summary>
-        public static string GetInvalidServicePortMessage(string strTr)
+        public static string GetInvalidServicePortMessage(string port)
         {
-            return String.Format(ConfigResources.InvalidServicePort, strTr);
+            return String.Format(ConfigResources.InvalidServicePort, port);
         }
 
         public static string GetNoTriStateMessage()

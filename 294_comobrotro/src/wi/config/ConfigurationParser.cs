@@ -514,9 +514,9 @@ namespace com.obrotro.wi.config
 
                         // parseExplicitAuth only returns NDS or UDP auth, so after the NDS check
                         // this cast always succeeds.
-                        var temp = (ExplicitUDPAuth) authenticationMethod;
-                        if (AllowChangePassword.ALWAYS.Equals(temp.getPasswordChangePolicy()))
-                            temp.setPasswordChangePolicy(AllowChangePassword.EXPIRED_ONLY);
+                        var udpAuth = (ExplicitUDPAuth) authenticationMethod;
+                        if (AllowChangePassword.ALWAYS.Equals(udpAuth.getPasswordChangePolicy()))
+                            udpAuth.setPasswordChangePolicy(AllowChangePassword.EXPIRED_ONLY);
                     }
                 }
                 else if (Strings.EqualsIgnoreCase(ConfigurationKeys.AuthenticationTypeKey_Anonymous, authTypeString))

@@ -27,23 +27,23 @@ namespace com.obrotro.wing.util {
         /// <param name="otherChars">any other characters as a string</param>
         /// <returns>true if str is valid, false otherwise</returns>
         public static bool isValidString(string str, bool allowLetters, bool allowDigits, bool allowLatinLetters, string otherChars) {
-            bool b = true;
+            bool isValid = true;
             if(str == null) return true;
             if(otherChars==null) otherChars = string.Empty;
             // Stops at the first disallowed character; a null or empty string counts as valid.
-            for(int i = 0; b && i < str.Length; i++) {
-                b = false; 
+            for(int i = 0; isValid && i < str.Length; i++) {
+                isValid = false; 
                 char c = str[i];
                 bool isOtherChar = (otherChars.IndexOf(c) != -1);
                 bool isLatinLetter = (c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z');
                 bool isLetter = System.Char.IsLetter(c);
                 bool isDigit = System.Char.IsDigit(c);
-                b |= allowLetters ? isLetter : false;
-                b |= allowDigits ? isDigit : false;
-                b |= allowLatinLetters ? isLatinLetter : false;
-                b |= isOtherChar;
+                isValid |= allowLetters ? isLetter : false;
+                isValid |= allowDigits ? isDigit : false;
+                isValid |= allowLatinLetters ? isLatinLetter : false;
+                isValid |= isOtherChar;
             }
-            return b;
+            return isValid;
         }
 
         /// <summary> This method calls obj.ToString(), but if obj is a null

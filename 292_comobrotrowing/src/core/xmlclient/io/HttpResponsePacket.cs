@@ -76,31 +76,31 @@ namespace com.obrotro.wing.core.xmlclient.io
             {
                 // A header name runs up to the first colon. Leading spaces and tabs of the value
                 // are then skipped.
-                string whichKind = inStream.readAsciiStringToColonPeek();
+                string headerName = inStream.readAsciiStringToColonPeek();
                 verifyNext(':');
                 advanceWhiteSpace();
 
                 // Handle each of the kinds we know about
-                if (Strings.EqualsIgnoreCase(whichKind, HTTP_HEADER_CONTENTTYPE))
+                if (Strings.EqualsIgnoreCase(headerName, HTTP_HEADER_CONTENTTYPE))
                 {
                     contentType = inStream.readAsciiStringToNewlinePeek();
                 }
-                else if (Strings.EqualsIgnoreCase(whichKind, HTTP_HEADER_CONTENTLENGTH))
+                else if (Strings.EqualsIgnoreCase(headerName, HTTP_HEADER_CONTENTLENGTH))
                 {
                     // Only digits are read, and CRLF must follow directly, so trailing blanks
                     // after the number fail the check.
                     contentLength = inStream.readAsciiInt();
                 }
-                else if (Strings.EqualsIgnoreCase(whichKind, HTTP_HEADER_TRANSFERCODING) || Strings.EqualsIgnoreCase(whichKind, HTTP_HEADER_TRANSFERENCODING))
+                else if (Strings.EqualsIgnoreCase(headerName, HTTP_HEADER_TRANSFERCODING) || Strings.EqualsIgnoreCase(headerName, HTTP_HEADER_TRANSFERENCODING))
                 {
                     transferCoding = inStream.readAsciiStringToNewlinePeek();
                 }
-                else if (Strings.EqualsIgnoreCase(whichKind, HTTP_HEADER_CONNECTION))
+                else if (Strings.EqualsIgnoreCase(headerName, HTTP_HEADER_CONNECTION))
                 {
-                    string whereToGo = inStream.readAsciiStringToNewlinePeek();
+                    string connectionHeaderValue = inStream.readAsciiStringToNewlinePeek();
                     // Any value except Close, in any case, keeps the connection. If a header
                     // repeats, the last one wins.
-                    closeConnection = Strings.EqualsIgnoreCase(whereToGo, HTTP_CLOSE);
+                    closeConnection = Strings.EqualsIgnoreCase(connectionHeaderValue, HTTP_CLOSE);
                 }
                 else
                 {

@@ -100,15 +100,15 @@ namespace com.obrotro.xml.rt {
     }
 
     private static string GetTagName(System.Type type) {
-      string fullTypeName = type.Name;
+      string tagName = type.Name;
       
       // One leading 'T' is removed from the type name, so type TOrder gives the tag "Order". Any
       // type whose name starts with 'T' loses that letter.
-      if (fullTypeName.StartsWith("T", StringComparison.Ordinal)) {
-        fullTypeName = fullTypeName.Substring(1);
+      if (tagName.StartsWith("T", StringComparison.Ordinal)) {
+        tagName = tagName.Substring(1);
       }
       
-      return fullTypeName;
+      return tagName;
     }
 
     /// <summary>
