@@ -256,7 +256,7 @@ namespace Obrotro.DeliveryServices.Authentication.Certificate.Controllers
             var currentTime = SystemTime.Now;
             // Example: 8 hours requested with the certificate expiring in 3 hours gives a lifetime
             // of about 3 hours; 1 hour requested gives 1 hour.
-            if ((currentTime + requestedLifetime).ToUniversalTime() <= this.Request.ClientCertificate.ValidUntil)
+            if (currentTime + requestedLifetime <= this.Request.ClientCertificate.ValidUntil)
             {
                 return requestedLifetime.ToString();
             }
