@@ -104,8 +104,7 @@ namespace Obrotro.DeliveryServices.Web.Route
             if (routes != null)
             {
                 // Entries without a Url are skipped and the rest are added in ascending Order, so
-                // a lower Order matches earlier. The Url is the route name and must be unique, or
-                // Add throws.
+                // a lower Order matches earlier. Each route is added under its configured Name.
                 foreach (RouteElement routeDef in routes.Entries().Where(r => r != null && r.Url != null).OrderBy(r => r.Order))
                 {
                     Trace.WriteLine(string.Format("Adding route name='{0}' order={1}, url='{2}'", 
@@ -115,7 +114,7 @@ namespace Obrotro.DeliveryServices.Web.Route
                     // others.
                     if (route != null)
                     {
-                        targetRouteCollection.Add(routeDef.Url, route);
+                        targetRouteCollection.Add(routeDef.Name, route);
                         Trace.WriteLine("Route added");
                     }
                 }

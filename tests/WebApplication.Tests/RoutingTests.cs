@@ -35,6 +35,23 @@ namespace WebApplication.Tests
         }
 
         [Fact]
+        public void RoutesSharingAUrlAreBothMappedUnderTheirNames()
+        {
+            var configuration = TestConfiguration.Load("sameUrl",
+                "<sectionGroup name=\"obrotro.deliveryservices\"><section name=\"routing\" type=\"" + TestConfiguration.RoutingSectionType + "\"/></sectionGroup>",
+                "<obrotro.deliveryservices><routing><routeTable><routes>" +
+                "<add name=\"get\" url=\"x/{id}\" order=\"1\"><constraints><add name=\"id\" value=\"\\d+\"/></constraints></add>" +
+                "<add name=\"any\" url=\"x/{id}\" order=\"2\"/></routes>" +
+                "</routeTable></routing></obrotro.deliveryservices>");
+            var routes = new RouteCollection();
+
+            RouteHelper.MapAllRoutes(configuration, routes);
+
+            Assert.Equal(2, routes.Count);
+            Assert.Same(routes[1], routes["any"]);
+        }
+
+        [Fact]
         public void EndpointsAreTheRoutesWithAnIdThenTheListedOnesAndAnIdMayStandOnce()
         {
             const string sections = "<sectionGroup name=\"obrotro.deliveryservices\"><section name=\"routing\" type=\"" + TestConfiguration.RoutingSectionType + "\"/></sectionGroup>";
