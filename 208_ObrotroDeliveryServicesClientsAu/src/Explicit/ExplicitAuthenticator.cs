@@ -159,7 +159,8 @@ namespace Obrotro.DeliveryServicesClients.Authentication.Explicit
                             // If we only ever got bad request, its possible that the delivery services restarted and lost all our
                             // session stuff. So just to be safe, if the state is still uninitialised ... OR the last time we hit ExplicitLogonUrl was more than a minute
                             // ago we restart the request (because its possible that the server has resync'ed in the mean time and we can open up a connection there again.
-                            if (State == ExplicitState.UnInitialised || (State == ExplicitState.Authenticate && LastResponseReceivedUTC + TimeSpan.FromSeconds(60) < DateTime.UtcNow))
+                            // A Login is itself that restart, so its bad request fails normally.
+                            if (type != ActionType.Login && (State == ExplicitState.UnInitialised || (State == ExplicitState.Authenticate && LastResponseReceivedUTC + TimeSpan.FromSeconds(60) < DateTime.UtcNow)))
                             {
                                 // first try to reset things to the default state
                                 LoginRet reset = Authenticate(ActionType.Login, null);
