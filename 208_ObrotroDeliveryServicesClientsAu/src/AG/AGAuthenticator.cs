@@ -128,10 +128,13 @@ namespace Obrotro.DeliveryServicesClients.Authentication.AG {
                     var errorResp = (HttpWebResponse) ex.Response;
                     // if in response, AG returns 401 for either Authorization header in request or WWW-Authenticate header in response
                     if (errorResp != null && errorResp.StatusCode == HttpStatusCode.Unauthorized && errorResp.Headers != null && errorResp.Headers.AllKeys.Contains(AuthenticateHeaderName)) {
+                        // Only the headers are kept, so the response is closed to release its connection.
+                        using (errorResp) {
                         return new AGAuthenticationResult() {
                             Result = AGAuthenticationResultState.ChallengeReceived,
                             ChallengeActionResult = new AGChallengeActionResult(errorResp)
                         };
+                        }
                     } else {
                         throw;
                     }
