@@ -118,19 +118,14 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects
     public class AccessOneTimeTicketDto : UrlTypeDto, ICloneable
     {
         #region ICloneable members
-        /// <summary>
-        /// This Clone returns a MachinePowerOffDto carrying the same Url, not an
-        /// AccessOneTimeTicketDto. Callers see that type through both the typed and ICloneable
-        /// paths.
-        /// </summary>
-        public MachinePowerOffDto Clone()
+        public AccessOneTimeTicketDto Clone()
         {
-            return new MachinePowerOffDto { Url = Url };
+            return new AccessOneTimeTicketDto { Url = Url };
         }
 
         object ICloneable.Clone()
         {
-            return new MachinePowerOffDto { Url = Url };
+            return new AccessOneTimeTicketDto { Url = Url };
         }
         #endregion
     }

@@ -67,6 +67,18 @@ namespace Store.Tests
         }
 
         [Fact]
+        public void ClonedAccessOneTimeTicketIsAnAccessOneTimeTicket()
+        {
+            var ticket = new AccessOneTimeTicketDto { Url = "http://127.0.0.1/resources/sso" };
+
+            object typed = ticket.Clone();
+            var cloned = Assert.IsType<AccessOneTimeTicketDto>(((System.ICloneable)ticket).Clone());
+
+            Assert.IsType<AccessOneTimeTicketDto>(typed);
+            Assert.Equal(ticket.Url, cloned.Url);
+        }
+
+        [Fact]
         public void EmptyResourcesElementLeavesTheParentsNextNode()
         {
             var reader = XmlReader.Create(new StringReader("<wrapper><resources xmlns=\"http://obrotro.com/delivery-services/2-0/resources\"/><after/></wrapper>"));
