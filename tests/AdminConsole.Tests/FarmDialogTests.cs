@@ -25,5 +25,18 @@ namespace AdminConsole.Tests
                 dialog.XmlServiceViewModel.TransportList.Select(transport => transport.Caption));
             Assert.False(dialog.XmlServiceViewModel.ShowSSLRelayPortField);
         }
+
+        [Fact]
+        public void AnEditedAppControllerFarmKeepsItsTransportAndRelayPort()
+        {
+            var farm = new FarmSettings { FarmName = "Controller", Platform = Platform.ForFarmType(FarmType.AppController), Port = "80", TransportType = XmlServiceTransport.Http, SSLRelayPort = "8443" };
+            farm.Servers.Add("controller.example.test");
+            var dialog = new EditServerFarmViewModel(null);
+            dialog.Farm = new FarmViewModel(farm);
+
+            // What saving the dialog writes back for an AppController farm.
+            Assert.Equal(XmlServiceTransport.Http, dialog.AppControllerViewModel.TransportType.XmlServiceTransport);
+            Assert.Equal("8443", dialog.AppControllerViewModel.SSLRelayPort);
+        }
     }
 }

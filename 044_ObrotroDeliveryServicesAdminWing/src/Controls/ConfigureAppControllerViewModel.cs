@@ -68,7 +68,7 @@ namespace Obrotro.DeliveryServices.Admin.Wing.Common.Controls
         public string SSLRelayPort
         {
             get;
-            private set;
+            internal set;
         }
 
         protected void ValidateInternal()

@@ -245,6 +245,8 @@ namespace Obrotro.DeliveryServices.Admin.Wing.Common.Dialogs
                 if (this.Platform.FarmType == FarmType.AppController)
                 {
                     appControllerViewModel.Port = this.Farm.Farm.Port;
+                    appControllerViewModel.TransportType.XmlServiceTransport = this.Farm.Farm.TransportType;
+                    appControllerViewModel.SSLRelayPort = this.Farm.Farm.SSLRelayPort;
                     // An AppController farm uses only its first server. An empty list gives an
                     // empty string.
                     appControllerViewModel.Server = (this.Farm.Farm.Servers.Count == 0) ? string.Empty : this.Farm.Farm.Servers[0];
