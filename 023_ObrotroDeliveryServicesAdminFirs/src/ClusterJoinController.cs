@@ -166,16 +166,28 @@ namespace Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode
 
         private ClusterJoinResponse GetJoinAuthorisationResult()
         {
-            ClusterJoinResponse response = ClusterBL.GetLocalJoinServiceStatus();
-            
-            // Polls every half second with no timeout; it blocks the calling thread until the
-            // status leaves AwaitingAuthorization.
-            while (response.Status == ClusterJoinStatus.JoinerAuthorizing) {
-                Thread.Sleep(TimeSpan.FromSeconds(0.5));
-                response = ClusterBL.GetLocalJoinServiceStatus();
-            }
+            try
+            {
+                ClusterJoinResponse response = ClusterBL.GetLocalJoinServiceStatus();
 
-            return response;
+                // Polls every half second with no timeout; it blocks the calling thread until the
+                // status leaves AwaitingAuthorization.
+                while (response.Status == ClusterJoinStatus.JoinerAuthorizing) {
+                    Thread.Sleep(TimeSpan.FromSeconds(0.5));
+                    response = ClusterBL.GetLocalJoinServiceStatus();
+                }
+
+                return response;
+            }
+            catch (Exception exception)
+            {
+                Logger.TraceError("[ClusterJoinController::GetJoinAuthorisationResult] Exception waiting for authorization: {0}", exception);
+
+                JoinResponse.Status = ClusterJoinStatus.Error;
+                JoinResponse.StatusMessage = Resources.ErrorMonitoringJoin_Error_Text;
+
+                return JoinResponse;
+            }
         }
         
         private void MonitorJoinProgress()
