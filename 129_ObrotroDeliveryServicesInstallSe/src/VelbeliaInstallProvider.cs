@@ -69,10 +69,10 @@ namespace Obrotro.DeliveryServices.Install.ServerSetup.Core
         /// </summary>
         public void BeginInstall(ObservableCollection<IRole> roles)
         {
-            _context.BeginInstall();
-            // Set after BeginInstall returns, so an error raised while BeginInstall is still
-            // running is overwritten by this.
+            // Set before BeginInstall, so an error raised while BeginInstall is still running
+            // clears it.
             InstallSucceeded = true;
+            _context.BeginInstall();
         }
 
         public bool InstallSucceeded

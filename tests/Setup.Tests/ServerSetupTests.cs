@@ -99,6 +99,16 @@ namespace Setup.Tests
         }
 
         [Fact]
+        public void AnErrorRaisedWhileTheInstallStartsIsNotReportedAsSuccess()
+        {
+            var provider = new VelbeliaInstallProvider(new FailingContext());
+
+            provider.BeginInstall(null);
+
+            Assert.False(provider.InstallSucceeded);
+        }
+
+        [Fact]
         public void SdkSetupModelInstallsTheEnabledPackagesThroughTheContext()
         {
             SetupUserInterface setup;
@@ -168,6 +178,23 @@ namespace Setup.Tests
             }
             engine.AddConfigFile(Path.Combine(media, "Velbelia", "Setup.xml"));
             return engine;
+        }
+
+        /// <summary>
+        /// A context that raises its error while its install starts.
+        /// </summary>
+        private sealed class FailingContext : IVelbeliaContext
+        {
+            public event EventHandler OnShutdown;
+            public event EventHandler<VelbeliaErrorEventArgs> OnError;
+            public event EventHandler<VelbeliaMessageBoxEventArgs> OnMessageBox;
+            public event EventHandler<Obrotro.Velbelia.Common.InstallStatusEventArgs> OnStatusChanged;
+            public event EventHandler OnRebootPending;
+            public IVelbeliaEngine Engine { get { return null; } }
+            public void BeginInstall() { OnError(this, new VelbeliaErrorEventArgs("The install could not start.")); }
+            public void Cancel() { }
+            public IDialogInfoProvider GetDialogProvider() { return null; }
+            public IPackageProvider GetPackageProvider() { return null; }
         }
 
         /// <summary>
