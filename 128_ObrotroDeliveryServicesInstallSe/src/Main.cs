@@ -25,6 +25,9 @@ namespace Obrotro.DeliveryServices.Install.ServerSetup
             
             container.RegisterInstance<Core.IInstallModel>(mockInstallModal);
             container.RegisterInstance<Core.IInstallProvider>(installProvider);
+            // MainWindow subscribes to the context's message boxes; on the mock engine this
+            // context raises none.
+            container.RegisterInstance<IVelbeliaContext>(new SetupUserInterface { Engine = VelbeliaResourceManager.Engine });
             // MainWindow reads the EULA path back under this name, so both entry points must
             // register it.
             container.RegisterInstance(typeof(string), "EulaPath", @"Eula.rtf");
