@@ -88,10 +88,10 @@ namespace Obrotro.DeliveryServices.Authentication.Explicit.Core
                 // get account info of the app pool
                 string appPoolAccount;
 
-                // Windows major version 6 and later run each pool under a virtual "IIS
-                // APPPOOL\<pool name>" identity, so that name is built from the pool; on version 5
-                // and earlier the account configured on the pool is used.
-                if (Environment.OSVersion.Version.Major > 5)
+                // On Windows major version 6 and later a pool set to its own identity runs under a
+                // virtual "IIS APPPOOL\<pool name>" identity, so that name is built from the pool;
+                // otherwise the account configured on the pool is used.
+                if (Environment.OSVersion.Version.Major > 5 && appPool.IsAppPoolIdentity())
                 {
                     // use the built in account
                     appPoolAccount = string.Format(@"IIS APPPOOL\{0}", appPool.Name);

@@ -107,6 +107,46 @@ namespace Framework.Tests
             Assert.Null(IisManagerFactory.Create().FindApplication(site.Id, "/Store"));
         }
 
+        [Fact]
+        public void ExplicitCoreAddsThePoolsConfiguredAccountToItsGroups()
+        {
+            Environment.SetEnvironmentVariable("IIS_ROOT", Path.Combine(host.Root, "iis"));
+            Environment.SetEnvironmentVariable("LOCAL_GROUPS_ROOT", Path.Combine(host.Root, "groups"));
+            IisManagerFactory.AssemblyPath = Path.Combine(FrameworkHost.BinDirectory, "Obrotro.DeliveryServices.Web.IIS8.dll");
+            IisManagerFactory.IisManagerType = "Obrotro.DeliveryServices.Web.IIS8.Impl.WebManager8";
+            using (var manager = new Microsoft.Web.Administration.ServerManager())
+            {
+                var model = manager.ApplicationPools.Add("StorePool").ProcessModel;
+                model.IdentityType = Microsoft.Web.Administration.ProcessModelIdentityType.SpecificUser;
+                model.UserName = @"CORP\svc";
+                manager.CommitChanges();
+            }
+            IIISManager iis = IisManagerFactory.Create();
+            IWebSite site = iis.Sites.Single();
+            iis.SetApplicationPool(iis.CreateApplication(site, "/Store", Path.Combine(host.Root, "store")), iis.FindAppPool("StorePool"));
+            var deployer = new Obrotro.DeliveryServices.Framework.Web.Deployment.WebFeatureDeployer(
+                new FeatureClass { DirectoryPath = host.Root, TemplateFiles = new FolderDTO { Name = "template" } }, site.Id, "/Store", host.Root);
+
+            new ExplicitCore().AddSteps(deployer);
+            Obrotro.DeliveryServices.Framework.Utilities.LocalGroupManager.CreateGroup("ObrotroCWServiceReadUsers", null, false);
+            deployer.Steps.OfType<AddBuiltinUsertoLocalGroupStep>().First().Execute(null);
+
+            Assert.Contains(@"CORP\svc", Obrotro.DeliveryServices.Framework.Utilities.LocalGroupManager.GetMembers("ObrotroCWServiceReadUsers"));
+        }
+
+        private class ExplicitCore : Obrotro.DeliveryServices.Authentication.Explicit.Core.ExplicitCoreFeatureInstance
+        {
+            public ExplicitCore()
+                : base(Guid.NewGuid(), Guid.NewGuid(), Guid.Empty, new InstanceProperties(new Dictionary<string, string>()), false, null)
+            {
+            }
+
+            public void AddSteps(Obrotro.DeliveryServices.Framework.Web.Deployment.WebFeatureDeployer deployer)
+            {
+                AddDeploymentSteps(deployer);
+            }
+        }
+
         private class FailingStep : DeploymentStep
         {
             private readonly Func<bool> earlierStepsDone;
