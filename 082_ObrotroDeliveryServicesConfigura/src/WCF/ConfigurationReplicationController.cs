@@ -41,12 +41,14 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.WCF
             // Create the WCF host
             Host = CreateServiceHost();
 
-            Host.Faulted += HostFaulted;
-
             Host.Closing += HostClosing;
 
             // Open the host up for business
             Host.Open(Settings.Endpoint.OpenTimeout);
+
+            // Only a host that opened is restarted when it faults; a failed open faults the host
+            // and throws to the caller instead of starting again.
+            Host.Faulted += HostFaulted;
 
             ConfigurationReplicationLogger.ServiceOpened(Settings.Endpoint.Uri);
         }
