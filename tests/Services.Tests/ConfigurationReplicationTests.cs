@@ -57,26 +57,51 @@ namespace Services.Tests
                     Assert.True(primary.WaitForLog("ConfigurationReplication.log", "opened its endpoint at: " + endpoint), primary.Log("ConfigurationReplication.log"));
                     Assert.True(secondary.WaitForLog("ConfigurationReplication.log", "opened its endpoint at: "), secondary.Log("ConfigurationReplication.log"));
 
-                    var state = cluster.First.Run(() =>
-                    {
-                        using (var proxy = Proxy(endpoint))
-                        {
-                            proxy.StartUpdateAllServers();
-                            var current = proxy.GetServiceState();
-                            for (var i = 0; i < 600 && current.CurrentUpdateStatus != UpdateStatus.Idle; i++)
-                            {
-                                Thread.Sleep(200);
-                                current = proxy.GetServiceState();
-                            }
-                            return current;
-                        }
-                    });
+                    var state = UpdateAllServers(cluster.First, endpoint);
 
                     Assert.True(state.LastUpdateStatus == UpdateStatus.Succeeded, state.LastUpdateStatus + " " + state.LastError + "\n" + primary.Log("ConfigurationReplication.log") + "\n" + secondary.Log("ConfigurationReplication.log"));
                     Assert.Equal("Blue|Red", cluster.Second.Pwsh("(Get-DSFrameworkProperty -Key Color) + '|' + (Get-DSFeatureInstanceProperty -FeatureInstanceId " + first + " -Key Color)"));
                     Assert.Equal(configuration, File.ReadAllText(cluster.Second.RealPath(Path.Combine(store, "web.config"))).Trim());
                 }
             }
+        }
+
+        /// <summary>
+        /// A member whose host name makes no address (an IPv6 address without brackets) fails the
+        /// update, and the service goes on.
+        /// </summary>
+        [Fact]
+        public void ClusterUpdateWithAMemberWithoutAnAddressFails()
+        {
+            using (var cluster = new Cluster())
+            {
+                cluster.First.Pwsh(Members.Replace("127.0.0.2", "fd00::2"));
+                using (var primary = new HostedService(Exe, cluster.First))
+                {
+                    var endpoint = primary.Endpoint("/Obrotro/ConfigurationReplication");
+                    Assert.True(primary.WaitForLog("ConfigurationReplication.log", "opened its endpoint at: " + endpoint), primary.Log("ConfigurationReplication.log"));
+
+                    Assert.Equal(UpdateStatus.Failed, UpdateAllServers(cluster.First, endpoint).LastUpdateStatus);
+                }
+            }
+        }
+
+        private static SynchronisationState UpdateAllServers(Member member, Uri endpoint)
+        {
+            return member.Run(() =>
+            {
+                using (var proxy = Proxy(endpoint))
+                {
+                    proxy.StartUpdateAllServers();
+                    var current = proxy.GetServiceState();
+                    for (var i = 0; i < 600 && current.CurrentUpdateStatus != UpdateStatus.Idle; i++)
+                    {
+                        Thread.Sleep(200);
+                        current = proxy.GetServiceState();
+                    }
+                    return current;
+                }
+            });
         }
 
         private static readonly string Members = "Import-Module '" + Path.Combine(Cluster.BinDirectory, "Cmdlets", "ClusterConfigurationModule.psm1") + "'\n"

@@ -275,11 +275,21 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation
             // cluster member.
             var serverUri = string.Format("net.tcp://{0}/Obrotro/ConfigurationReplication", callingHost);
 
-            var remoteServerProxy = (ConfigurationReplicationProxyWrapper)GetConfigurationClientProxy(serverUri);
-            remoteServerProxy.ExecuteConfigurationUpdateCompleted += OnUpdateCompleted;
-            UpdateServerProxies[serverUri] = remoteServerProxy;
+            try
+            {
+                var remoteServerProxy = (ConfigurationReplicationProxyWrapper)GetConfigurationClientProxy(serverUri);
+                remoteServerProxy.ExecuteConfigurationUpdateCompleted += OnUpdateCompleted;
+                UpdateServerProxies[serverUri] = remoteServerProxy;
 
-            remoteServerProxy.ExecuteConfigurationUpdate(synchronisationLevel, string.Format("net.tcp://{0}/Obrotro/ConfigurationReplication", clusterMember));
+                remoteServerProxy.ExecuteConfigurationUpdate(synchronisationLevel, string.Format("net.tcp://{0}/Obrotro/ConfigurationReplication", clusterMember));
+            }
+            catch (Exception ex)
+            {
+                // An exception left on this thread would end the process; the thread is released
+                // so that a later update can start.
+                Tracer.WriteError("ConfigurationSyncController::ExecuteUpdateServer: An exception occured. {0}", ex);
+                updateThread = null;
+            }
         }
 
         /// <summary>
@@ -360,46 +370,57 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation
 
             ConfigurationReplicationTracer.Tracer.WriteVerbose("ConfigurationSyncController::ExecuteUpdateAllServers {0}", callingHost);
 
-            IConfigurationReaderBL configurationReaderBl = new ConfigurationReaderBL();
-            var clusterMembers =
-                configurationReaderBl
-                    .GetClusterMemberNames()
-                    .Where(name => !name.Equals(callingHost, StringComparison.OrdinalIgnoreCase))
-                    .ToList();
-
-            // The calling host is excluded. The count is later decremented once per completion and
-            // must reach zero together with the proxy map.
-            clusterUpdateMemberCount = clusterMembers.Count;
-            // When there are no other members, the run completes at once on the update thread
-            // itself. UpdateThreadComplete then skips the Join.
-            if (!clusterMembers.Any())
+            try
             {
-                UpdateThreadComplete(UpdateStatus.Succeeded);
-                return;
+                IConfigurationReaderBL configurationReaderBl = new ConfigurationReaderBL();
+                var clusterMembers =
+                    configurationReaderBl
+                        .GetClusterMemberNames()
+                        .Where(name => !name.Equals(callingHost, StringComparison.OrdinalIgnoreCase))
+                        .ToList();
+
+                // The calling host is excluded. The count is later decremented once per completion and
+                // must reach zero together with the proxy map.
+                clusterUpdateMemberCount = clusterMembers.Count;
+                // When there are no other members, the run completes at once on the update thread
+                // itself. UpdateThreadComplete then skips the Join.
+                if (!clusterMembers.Any())
+                {
+                    UpdateThreadComplete(UpdateStatus.Succeeded);
+                    return;
+                }
+
+                // Every member's record is reset before any proxy is created. Starting the
+                // notification time now gives each member a full timeout before State can mark it
+                // failed.
+                foreach (var serverName in clusterMembers)
+                {
+                    ServiceState.SetServerLastSyncStartTime(serverName, SystemTime.Now);
+                    ServiceState.SetServerLastSyncError(serverName, string.Empty);
+                    ServiceState.SetServerLastUpdateStatus(serverName, CurrentUpdateStatus);
+                    ServiceState.SetServerLastUpdateProgress(serverName, 0);
+                    ServiceState.SetLastNotificationTime(serverName, SystemTime.Now);
+                }
+
+                foreach (var clusterMember in clusterMembers)
+                {
+                    var serverUri = string.Format("net.tcp://{0}/Obrotro/ConfigurationReplication", clusterMember);
+                    var remoteServerProxy = (ConfigurationReplicationProxyWrapper)GetConfigurationClientProxy(serverUri);
+
+                    ConfigurationReplicationTracer.Tracer.WriteVerbose("ConfigurationSyncController::ExecuteUpdateAllServers, Adding server {0} <- {1}",
+                                                                       clusterMember, callingHost);
+                    remoteServerProxy.ExecuteConfigurationUpdateCompleted += OnServerUpdateCompleted;
+                    UpdateServerProxies[serverUri] = remoteServerProxy;
+                    remoteServerProxy.ExecuteConfigurationUpdate(synchronisationLevel, string.Format("net.tcp://{0}/Obrotro/ConfigurationReplication", callingHost));
+                }
             }
-
-            // Every member's record is reset before any proxy is created. Starting the
-            // notification time now gives each member a full timeout before State can mark it
-            // failed.
-            foreach (var serverName in clusterMembers)
+            catch (Exception ex)
             {
-                ServiceState.SetServerLastSyncStartTime(serverName, SystemTime.Now);
-                ServiceState.SetServerLastSyncError(serverName, string.Empty);
-                ServiceState.SetServerLastUpdateStatus(serverName, CurrentUpdateStatus);
-                ServiceState.SetServerLastUpdateProgress(serverName, 0);
-                ServiceState.SetLastNotificationTime(serverName, SystemTime.Now);
-            }
-
-            foreach (var clusterMember in clusterMembers)
-            {
-                var serverUri = string.Format("net.tcp://{0}/Obrotro/ConfigurationReplication", clusterMember);
-                var remoteServerProxy = (ConfigurationReplicationProxyWrapper)GetConfigurationClientProxy(serverUri);
-
-                ConfigurationReplicationTracer.Tracer.WriteVerbose("ConfigurationSyncController::ExecuteUpdateAllServers, Adding server {0} <- {1}",
-                                                                   clusterMember, callingHost);
-                remoteServerProxy.ExecuteConfigurationUpdateCompleted += OnServerUpdateCompleted;
-                UpdateServerProxies[serverUri] = remoteServerProxy;
-                remoteServerProxy.ExecuteConfigurationUpdate(synchronisationLevel, string.Format("net.tcp://{0}/Obrotro/ConfigurationReplication", callingHost));
+                // An exception left on this thread would end the process and leave the run in
+                // progress, so the run ends as failed instead.
+                Tracer.WriteError("ConfigurationSyncController::ExecuteUpdateAllServers: An exception occured. {0}", ex);
+                clusterMemberErrorMsg = ex.Message;
+                UpdateThreadComplete(UpdateStatus.Failed);
             }
         }
 
