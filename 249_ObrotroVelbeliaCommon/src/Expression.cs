@@ -523,15 +523,25 @@ namespace Obrotro.Velbelia.Common
         /// Repeats EvaluateString until a pass leaves the string unchanged, so values that contain
         /// placeholders are expanded too. With A="[B]\bin" and B="C:", "[A]" becomes "[B]\bin",
         /// then "C:\bin", and the next pass changes nothing. Unknown keys stay as "[key]" and do
-        /// not change.
+        /// not change. Properties that refer to each other or to themselves throw.
         /// </summary>
         public static string FullyEvaluateString(string inString)
         {
             string orig = inString;
             string after = EvaluateString(inString);
+            int passes = 0;
 
             while (after != orig)
             {
+                // A chain of placeholders is at most as long as the store has keys, and one more
+                // pass may only trim, so a string still changing after that refers back to
+                // itself. The first pass may only trim, without an engine.
+                if (++passes > 1 && passes > Engine.PropertyStore.Count + 1)
+                {
+                    string message = string.Format(CultureInfo.InvariantCulture, "String has properties that refer to themselves: '{0}'", inString);
+                    throw new VelbeliaException(message);
+                }
+
                 orig = after;
                 after = EvaluateString(orig);
             }

@@ -158,6 +158,19 @@ namespace Setup.Tests
             engine.Shutdown();
         }
 
+        [Fact]
+        public void PropertiesThatReferToEachOtherStopTheFullEvaluation()
+        {
+            var engine = new Engine();
+            engine.PropertyStore["Left"] = "[Right]";
+            engine.PropertyStore["Right"] = "[Left]";
+
+            var evaluation = System.Threading.Tasks.Task.Run(() => Expression.FullyEvaluateString("[Left]"));
+            var error = Assert.Throws<AggregateException>(() => evaluation.Wait(TimeSpan.FromSeconds(10)));
+            Assert.IsType<VelbeliaException>(error.InnerException);
+            engine.Shutdown();
+        }
+
         /// <summary>
         /// The engine with the extensions of the setup's program folder, on a copy of the media, as
         /// a silent install starts it (/install, or /install:role adds that role to the defaults).
