@@ -45,6 +45,24 @@ $port = Get-ItemProperty Farm:/Computer/Sales/Settings/VirtualDesktopAgent/Contr
         }
 
         [Fact]
+        public void SavingOnlyTheMachinePoliciesKeepsTheUserPoliciesOnTheFarm()
+        {
+            // The blob: machine length 1, user length 1, then the machine byte M and the user byte U.
+            byte[] policies = { 1, 0, 0, 0, 1, 0, 0, 0, (byte)'M', (byte)'U' };
+            Directory.CreateDirectory(Path.Combine(host.Root, "farm"));
+            File.WriteAllBytes(Path.Combine(host.Root, "farm", "ddc1.policy"), policies);
+            host.Pwsh(@"
+Add-Type -Path ./ExtensionsV2/Obrotro.RalveVan.VirtualDesktopAgent.dll
+$parameters = [Obrotro.GroupPolicy.Schema.GpoDescriptors.XDFarm]::CreateParameters()
+$parameters['Controller'].Value = 'ddc1'
+$farm = [Obrotro.GroupPolicy.Schema.GpoDescriptors.XDFarm]::new($parameters)
+$null = $farm.GetMachineGpo()
+$farm.Save()");
+
+            Assert.Equal(policies, File.ReadAllBytes(Path.Combine(host.Root, "farm", "ddc1.policy")));
+        }
+
+        [Fact]
         public void DesktopGroupFilterMadeByNameIsReadBackInANewSession()
         {
             Guid group = Guid.NewGuid();

@@ -113,7 +113,11 @@ namespace Obrotro.GroupPolicy.Schema.GpoDescriptors
             set
             {
                 // The set imports both policies together. The other policy is sent from whatever
-                // copy this object last held, which is null, and thus empty, if it was never read.
+                // copy this object last held, read from the broker first if it was never read.
+                if (m_machinePolicies == null)
+                {
+                    getPolicyStreams();
+                }
                 m_userPolicies = value;
                 setPolicyStreams();
             }
@@ -128,7 +132,11 @@ namespace Obrotro.GroupPolicy.Schema.GpoDescriptors
             set
             {
                 // The same rule applies here: the user policy is re-sent from the last copy held,
-                // or as empty if it was never read.
+                // or as the broker holds it if it was never read.
+                if (m_userPolicies == null)
+                {
+                    getPolicyStreams();
+                }
                 m_machinePolicies = value;
                 setPolicyStreams();
             }
