@@ -12,7 +12,15 @@ namespace Obrotro.GroupPolicy.Utilities
     public class ObrotroLogEntry : IGPFLogEntry, IGPFLog
     {
         string _message;
-        System.Collections.Generic.List<IGPFLogEntry> _children = new System.Collections.Generic.List<IGPFLogEntry>();
+        EntryCollection _children = new EntryCollection();
+
+        /// <summary>
+        /// The child entries in a list that is also the scripting library's entry collection, so
+        /// Children can hand it out.
+        /// </summary>
+        class EntryCollection : System.Collections.Generic.List<IGPFLogEntry>, IGPFLogEntryCollection
+        {
+        }
 
         /// <summary>
         /// Only Description is set here; Message stays null and Type and OperationCode keep their
