@@ -34,6 +34,19 @@ namespace Wing.Tests
             }
         }
 
+        [Fact]
+        public void ABestOnlyQueryOfExplicitSourcesGivesThePrimaryFarmsResource()
+        {
+            using (var farm = new StandInFarm())
+            {
+                var query = new Query(Query.QuerySelectType.SelectBestOnly, Query.QuerySourceSelectorType.ExplicitSources, StandInFarm.Applications.Rules);
+
+                QueryResult result = Aggregator(farm.Address).findResources(query, new UserContext(StandInFarm.Alice()));
+
+                Assert.Single(result.Resources);
+            }
+        }
+
         /// <summary>
         /// The store's aggregator over one source per farm, each farm a grouping of its own.
         /// </summary>

@@ -51,19 +51,18 @@ namespace com.obrotro.wing.core.simpleaggregator
                 var pfcResult = GetBestResult(pfc, farmQuerier);
                 if (pfcResult != null)
                 {
-                    // Failed results are still yielded in Launch mode; only a non-failed result
-                    // suppresses the backup farms.
+                    // Failed results are still yielded; only a non-failed result suppresses the
+                    // backup farms.
                     anyOnline = anyOnline || (!pfcResult.IsFailed);
 
-                    // Query types other than Launch and Select yield no primary results, but their
-                    // results still count toward anyOnline.
-                    if (queryType == Query.QuerySelectType.Launch)
+                    // Every query type but Select yields each primary result as it comes.
+                    if (queryType != Query.QuerySelectType.Select)
                     {
                         yield return pfcResult;
                     }
                     // From a select standpoint, we don't want to stop if the Farm returns a resource but we don't
                     // want to return the same Resource back multiple times (eg, the primary AND the secondary)
-                    else if (queryType == Query.QuerySelectType.Select)
+                    else
                     {
                         // Secondary results are held back. Only the last one seen survives and is
                         // yielded after the loop; earlier ones are dropped with IsBestResult left
