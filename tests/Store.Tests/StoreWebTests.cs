@@ -208,7 +208,7 @@ namespace Store.Tests
             Assert.Equal(HttpStatusCode.Unauthorized, withoutToken.StatusCode);
             Assert.Contains("reason=\"notoken\"", withoutToken.Headers.WwwAuthenticate.ToString());
 
-            var unknown = LaunchIca("/Resources/LaunchIca/" + IdSanitiser.GetSanitisedId("Aggregated.Main.Solitaire.\\Games\\"), SignIn(@"EXAMPLE\alice"));
+            var unknown = LaunchIca("/Resources/LaunchIca/" + IdSanitiser.GetSanitisedId("Aggregated.Main.\\Games\\.Solitaire"), SignIn(@"EXAMPLE\alice"));
             Assert.Equal(HttpStatusCode.NotFound, unknown.StatusCode);
             Assert.Equal("ResourceNotFound", unknown.Headers.GetValues("X-Obrotro-Error-Reason").Single());
         }
@@ -240,7 +240,7 @@ namespace Store.Tests
             Assert.Empty(resources.Resources);
             Assert.Equal(EnumerationResultTypeDto.Empty, resources.GetEnumerationResultType());
 
-            var subscribe = Send(HttpMethod.Post, "/Subscriptions/" + IdSanitiser.GetSanitisedId("Aggregated.Main.Notepad.\\Accessories\\"), alice,
+            var subscribe = Send(HttpMethod.Post, "/Subscriptions/" + IdSanitiser.GetSanitisedId("Aggregated.Main.\\Accessories\\.Notepad"), alice,
                 "application/vnd.obrotro.subscriptionresult+xml", "application/vnd.obrotro.subscriptionupdate+xml",
                 "<subscriptionupdate xmlns=\"http://obrotro.com/delivery-services/2-0/subscriptions\" updateType=\"subscribe\" />");
             Assert.Equal(HttpStatusCode.ServiceUnavailable, subscribe.StatusCode);

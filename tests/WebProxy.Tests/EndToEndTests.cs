@@ -16,7 +16,7 @@ namespace WebProxy.Tests
     public partial class EndToEndTests : IClassFixture<EndToEndTests.ProxyDeployment>
     {
         private static readonly XNamespace Forms = AuthProtocols.Tests.AuthenticationService.Forms;
-        private const string Notepad = "Aggregated.Main.Notepad.\\Accessories\\";
+        private const string Notepad = "Aggregated.Main.\\Accessories\\.Notepad";
 
         private readonly ProxyDeployment deployment;
 
@@ -131,7 +131,7 @@ namespace WebProxy.Tests
                 var list = browser.Post("Resources/List");
 
                 Assert.Contains("\"name\":\"Notepad\"", list);
-                Assert.Contains("\"launchurl\":\"Resources\\/LaunchIca?id=Aggregated.Main.Notepad.%5CAccessories%5C\"", list);
+                Assert.Contains("\"launchurl\":\"Resources\\/LaunchIca?id=Aggregated.Main.%5CAccessories%5C.Notepad\"", list);
                 Assert.Contains("\"name\":\"Alice's Desktop\"", list);
                 Assert.Contains("\"isdesktop\":true", list);
             }

@@ -47,6 +47,21 @@ namespace Wing.Tests
             }
         }
 
+        [Fact]
+        public void AFarmInAnAggregationGroupGivesItsResourcesTheGroupFolderAndNameId()
+        {
+            using (var farm = new StandInFarm())
+            {
+                var configuration = StandInFarm.Configuration(farm.Address);
+                configuration.MPSFarmConfigs[0].AggregationGroup = "Main";
+
+                Resource notepad = StandInFarm.Source(configuration).findResources(StandInFarm.Applications, new UserContext(StandInFarm.Alice()))
+                    .Resources.Single(r => r.GetDisplayName() == "Notepad");
+
+                Assert.Equal(AggregatedResourceId.Format("Main", notepad.GetDisplayPath(), "Notepad"), notepad.GetAggregationId());
+            }
+        }
+
         /// <summary>
         /// The store's aggregator over one source per farm, each farm a grouping of its own.
         /// </summary>

@@ -170,8 +170,8 @@ namespace com.obrotro.wing.core.mpssourceimpl
         // Builds the aggregated resource id from the display name and folder of the app
         private static string GetAggregatedResourceId(App app, MPSFarmConfig farmConfig)
         {
-            string folder = app.DisplayName;
-            string displayName = app.Folder;
+            string folder = app.Folder;
+            string displayName = app.DisplayName;
 
             return AggregatedResourceId.Format(farmConfig.AggregationGroup, folder, displayName);
         }
