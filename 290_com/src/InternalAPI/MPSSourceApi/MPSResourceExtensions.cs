@@ -309,13 +309,9 @@ namespace InternalAPI.MPSSourceApi
             resource.SetAttributeValue(MPSAttributeName.SESSION_RESOURCE_TYPE, value);
         }
 
-        /// <summary>
-        /// This getter returns nothing, so callers cannot read the session resource type through
-        /// it.
-        /// </summary>
-        public static void GetSessionResourceType(this Resource resource)
+        public static string GetSessionResourceType(this Resource resource)
         {
-            resource.GetAttributeValue<string>(MPSAttributeName.SESSION_RESOURCE_TYPE, null);
+            return resource.GetAttributeValue<string>(MPSAttributeName.SESSION_RESOURCE_TYPE, null);
         }
 
         public static string GetDesktopHostName(this Resource resource)
