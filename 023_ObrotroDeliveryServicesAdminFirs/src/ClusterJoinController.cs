@@ -322,24 +322,33 @@ namespace Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode
 
         private void MonitorReceiveConfiguration()
         {
-            ViewModel.InProgressMessage = Resources.JoinExistingClusterDialog_StatusMessage_DownloadingConfiguration;
-
-            SynchronisationState synchronisationState;
-            do
+            try
             {
-                Thread.Sleep(TimeSpan.FromSeconds(0.5));
+                ViewModel.InProgressMessage = Resources.JoinExistingClusterDialog_StatusMessage_DownloadingConfiguration;
 
+                SynchronisationState synchronisationState;
+                do
+                {
+                    Thread.Sleep(TimeSpan.FromSeconds(0.5));
+
+                    synchronisationState = ConfigReplicationBL.GetLocalSynchronisationState();
+                    Logger.TraceInfo("ClusterJoinController.MonitorReceiveConfiguration: CurrentUpdateStatus is {0}", synchronisationState.CurrentUpdateStatus);
+                    // Maps the copy's 0..100 progress onto 50..100 of the bar, for example 40 gives
+                    // 70.
+                    ViewModel.ProgressPercent = 50 + synchronisationState.CurrentUpdateProgress / 2;
+
+                } while (!IsReceiveConfigurationCompleted(synchronisationState.CurrentUpdateStatus, synchronisationState.LastEndTime));
+                // Read once more after the loop so the error flag comes from LastUpdateStatus, not
+                // from the state that ended the loop.
                 synchronisationState = ConfigReplicationBL.GetLocalSynchronisationState();
-                Logger.TraceInfo("ClusterJoinController.MonitorReceiveConfiguration: CurrentUpdateStatus is {0}", synchronisationState.CurrentUpdateStatus);
-                // Maps the copy's 0..100 progress onto 50..100 of the bar, for example 40 gives
-                // 70.
-                ViewModel.ProgressPercent = 50 + synchronisationState.CurrentUpdateProgress / 2;
+                ReceiveConfigurationErrored = (synchronisationState.LastUpdateStatus == UpdateStatus.Errored);
+            }
+            catch (Exception exception)
+            {
+                Logger.TraceError("[ClusterJoinController::MonitorReceiveConfiguration] Exception monitoring the configuration copy: {0}", exception);
 
-            } while (!IsReceiveConfigurationCompleted(synchronisationState.CurrentUpdateStatus, synchronisationState.LastEndTime));
-            // Read once more after the loop so the error flag comes from LastUpdateStatus, not
-            // from the state that ended the loop.
-            synchronisationState = ConfigReplicationBL.GetLocalSynchronisationState();
-            ReceiveConfigurationErrored = (synchronisationState.LastUpdateStatus == UpdateStatus.Errored);
+                ReceiveConfigurationErrored = true;
+            }
         }
 
         /// <summary>
