@@ -108,7 +108,7 @@ namespace Obrotro.DeliveryServices.Admin.FirstTimeConfiguration.ScopeNode.Proper
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} {1}.
+        ///   Looks up a localized string similar to Error monitoring the join process - status {0}.
         /// </summary>
         public static string ErrorMonitoringJoin_Error_FormatText {
             get {
