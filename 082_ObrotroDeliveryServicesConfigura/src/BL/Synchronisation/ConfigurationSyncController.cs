@@ -308,12 +308,14 @@ namespace Obrotro.DeliveryServices.ConfigurationReplication.BL.Synchronisation
             UpdateServerProxies.Remove(uriString);
             proxy.Close();
 
-            // The thread is released only once the last outstanding proxy has completed. This
-            // completion handler runs on a different thread from updateThread, so the Join does
-            // not wait on itself.
+            // The thread is released only once the last outstanding proxy has completed. A call
+            // that fails to start completes on updateThread itself, which is not joined.
             if (UpdateServerProxies.Count == 0)
             {
-                updateThread.Join();
+                if (Thread.CurrentThread != updateThread)
+                {
+                    updateThread.Join();
+                }
                 updateThread = null;
             }
         }
