@@ -7,6 +7,7 @@ using Obrotro.DeliveryServices.Framework.Feature.Interfaces;
 using Obrotro.DeliveryServices.Framework.Web.Deployment;
 using Obrotro.DeliveryServices.Framework.Web.Deployment.WebSteps;
 using Obrotro.DeliveryServices.Framework.Web.Feature.Web;
+using Obrotro.DeliveryServices.Web.IISInterfaces;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -101,9 +102,10 @@ namespace Obrotro.DeliveryServices.DazzleResources.Installer
 			{
 				return null;
 			}
-			// Major version 5 or lower uses the pool's configured account; later versions use the
-			// virtual account, e.g. pool "Store" gives "IIS APPPOOL\Store".
-			if (Environment.OSVersion.Version.Major <= 5)
+			// Major version 5 or lower, or a pool set to another account, uses the pool's configured
+			// account; later versions use the virtual account, e.g. pool "Store" gives
+			// "IIS APPPOOL\Store".
+			if (Environment.OSVersion.Version.Major <= 5 || !appPool.IsAppPoolIdentity())
 			{
 				return appPool.Account.Value;
 			}

@@ -108,7 +108,7 @@ namespace Framework.Tests
         }
 
         [Fact]
-        public void ExplicitCoreAddsThePoolsConfiguredAccountToItsGroups()
+        public void WebFeaturesAddThePoolsConfiguredAccountToTheirGroups()
         {
             Environment.SetEnvironmentVariable("IIS_ROOT", Path.Combine(host.Root, "iis"));
             Environment.SetEnvironmentVariable("LOCAL_GROUPS_ROOT", Path.Combine(host.Root, "groups"));
@@ -132,6 +132,7 @@ namespace Framework.Tests
             deployer.Steps.OfType<AddBuiltinUsertoLocalGroupStep>().First().Execute(null);
 
             Assert.Contains(@"CORP\svc", Obrotro.DeliveryServices.Framework.Utilities.LocalGroupManager.GetMembers("ObrotroCWServiceReadUsers"));
+            Assert.Equal(@"CORP\svc", new DazzleResources().AppPoolAccount(deployer));
         }
 
         private class ExplicitCore : Obrotro.DeliveryServices.Authentication.Explicit.Core.ExplicitCoreFeatureInstance
@@ -144,6 +145,19 @@ namespace Framework.Tests
             public void AddSteps(Obrotro.DeliveryServices.Framework.Web.Deployment.WebFeatureDeployer deployer)
             {
                 AddDeploymentSteps(deployer);
+            }
+        }
+
+        private class DazzleResources : Obrotro.DeliveryServices.DazzleResources.Installer.DazzleResourcesFeatureInstance
+        {
+            public DazzleResources()
+                : base(Guid.NewGuid(), Guid.NewGuid(), Guid.Empty, new InstanceProperties(new Dictionary<string, string>()), false, null)
+            {
+            }
+
+            public string AppPoolAccount(Obrotro.DeliveryServices.Framework.Web.Deployment.WebFeatureDeployer deployer)
+            {
+                return GetAppPoolAccount(deployer);
             }
         }
 
