@@ -44,9 +44,9 @@ namespace Obrotro.XenApp.SdkSetup.UserInterface
             // A pending reboot counts as completed without checking package states.
             _context.OnRebootPending += (sender, args) => OnInstallCompleted();
 
-            _context.BeginInstall();
-
             this.Installing = true;
+
+            _context.BeginInstall();
         }
 
         public void Cancel()

@@ -106,6 +106,17 @@ namespace Setup.Tests
             provider.BeginInstall(null);
 
             Assert.False(provider.InstallSucceeded);
+
+            // The SDK setup's model on such a context is no longer installing.
+            var context = new FailingContext();
+            var container = new UnityContainer();
+            container.RegisterInstance<IVelbeliaContext>(context);
+            container.RegisterInstance<IPackageProvider>(context);
+            var model = new Obrotro.XenApp.SdkSetup.UserInterface.InstallModel(container);
+
+            model.InstallAsync();
+
+            Assert.False(model.Installing);
         }
 
         [Fact]
@@ -196,7 +207,7 @@ namespace Setup.Tests
         /// <summary>
         /// A context that raises its error while its install starts.
         /// </summary>
-        private sealed class FailingContext : IVelbeliaContext
+        private sealed class FailingContext : IVelbeliaContext, IPackageProvider
         {
             public event EventHandler OnShutdown;
             public event EventHandler<VelbeliaErrorEventArgs> OnError;
@@ -208,6 +219,8 @@ namespace Setup.Tests
             public void Cancel() { }
             public IDialogInfoProvider GetDialogProvider() { return null; }
             public IPackageProvider GetPackageProvider() { return null; }
+            public IEnumerable<IPackage> GetPackagesWhere(Predicate<IPackage> theyMatch) { return new IPackage[0]; }
+            public void Refresh() { }
         }
 
         /// <summary>
