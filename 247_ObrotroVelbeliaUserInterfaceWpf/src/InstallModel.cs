@@ -171,8 +171,8 @@ namespace Obrotro.Velbelia.UserInterface.Wpf
                                         };
 
             // Handlers are attached before BeginInstall so events raised early are not missed.
-            _context.BeginInstall();
             this.Installing = true;
+            _context.BeginInstall();
         }
 
         public void Cancel()
