@@ -1,8 +1,7 @@
-using System;
-using System.Collections.Generic;
 using Microsoft.Practices.Unity;
 using Obrotro.Velbelia.Common;
 using Obrotro.Velbelia.UserInterface.Wpf;
+using Setup.Tests;
 using Xunit;
 
 namespace Installer.Tests
@@ -24,22 +23,6 @@ namespace Installer.Tests
             model.InstallAsync();
 
             Assert.False(model.Installing);
-        }
-
-        private sealed class FailingContext : IVelbeliaContext, IPackageProvider
-        {
-            public event EventHandler OnShutdown;
-            public event EventHandler<VelbeliaErrorEventArgs> OnError;
-            public event EventHandler<VelbeliaMessageBoxEventArgs> OnMessageBox;
-            public event EventHandler<InstallStatusEventArgs> OnStatusChanged;
-            public event EventHandler OnRebootPending;
-            public IVelbeliaEngine Engine { get { return null; } }
-            public void BeginInstall() { OnError(this, new VelbeliaErrorEventArgs("The install could not start.")); }
-            public void Cancel() { }
-            public IDialogInfoProvider GetDialogProvider() { return null; }
-            public IPackageProvider GetPackageProvider() { return this; }
-            public IEnumerable<IPackage> GetPackagesWhere(Predicate<IPackage> theyMatch) { return new IPackage[0]; }
-            public void Refresh() { }
         }
     }
 }

@@ -205,25 +205,6 @@ namespace Setup.Tests
         }
 
         /// <summary>
-        /// A context that raises its error while its install starts.
-        /// </summary>
-        private sealed class FailingContext : IVelbeliaContext, IPackageProvider
-        {
-            public event EventHandler OnShutdown;
-            public event EventHandler<VelbeliaErrorEventArgs> OnError;
-            public event EventHandler<VelbeliaMessageBoxEventArgs> OnMessageBox;
-            public event EventHandler<Obrotro.Velbelia.Common.InstallStatusEventArgs> OnStatusChanged;
-            public event EventHandler OnRebootPending;
-            public IVelbeliaEngine Engine { get { return null; } }
-            public void BeginInstall() { OnError(this, new VelbeliaErrorEventArgs("The install could not start.")); }
-            public void Cancel() { }
-            public IDialogInfoProvider GetDialogProvider() { return null; }
-            public IPackageProvider GetPackageProvider() { return null; }
-            public IEnumerable<IPackage> GetPackagesWhere(Predicate<IPackage> theyMatch) { return new IPackage[0]; }
-            public void Refresh() { }
-        }
-
-        /// <summary>
         /// The detection registry on Mono's registry: Mono has no OpenRemoteBaseKey, so the hive is
         /// opened on this machine and its keys are read through the setup's DetectionRegistry.
         /// </summary>
